@@ -1,0 +1,34 @@
+namespace Suite.Service.Av
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.Immutable;
+    using System.Runtime.Serialization;
+    using Foundation.Common;
+    using Foundation.Common.Data;
+
+    [Serializable]
+    [KnownType(typeof(Dictionary<string, string>))]
+    public record ScanActionMetadata
+    {
+        /// <summary>
+        /// Shared instance with an empty reason and no payload entries; its payload is a copied
+        /// empty dictionary.
+        /// </summary>
+        public static readonly ScanActionMetadata Empty = new(
+            Foundation.Common.Reason.Empty,
+            ImmutableDictionary<string, string>.Empty);
+
+        public ScanActionMetadata(Reason reason, IDictionary<string, string> payload)
+        {
+            Reason = reason;
+            // Copies the payload so later changes to the caller's dictionary never show through; a
+            // null payload makes this constructor throw.
+            Payload = new Dictionary<string, string>(payload);
+        }
+
+        public Reason Reason { get; }
+
+        public IReadOnlyDictionary<string, string> Payload { get; }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.IO.Abstractions;
+using Foundation.Diagnostics.LogsGatherers;
+using Suite.Identity;
+
+namespace Suite.Diagnostics.LogsGatherers;
+
+internal sealed class SuiteEventLogFilesGatherer : EventLogFilesGathererBase
+{
+  private readonly string _eventLogQuery;
+
+  private readonly IEnumerable<(string logName, string sourceName)> _eventLogList;
+
+  public SuiteEventLogFilesGatherer(IFileSystem fileSystem) : base(fileSystem)
+  {
+    // The trailing asterisk inside each provider name matches any provider whose name starts with
+    // either display name.
+    _eventLogQuery = "*[System[Provider[@Name='" + Defs.ProductVersionedServiceDisplayName + "*' or @Name='" +
+                     Defs.ProductVersionedServiceDisplayName2 + "*']]]";
+
+    // Extra runtime and crash sources from the Application log, gathered besides the query above.
+    _eventLogList = new[]
+    {
+      ("Application", ".NET Runtime"),
+      ("Application", "Application Error"),
+    };
+  }
+
+  protected override string EventLogQuery => _eventLogQuery;
+
+  protected override IEnumerable<(string logName, string sourceName)> EventLogList => _eventLogList;
+}

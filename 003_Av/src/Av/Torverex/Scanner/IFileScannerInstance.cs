@@ -1,0 +1,17 @@
+using System;
+using System.Threading;
+using Av.Torverex.Communicator.Communication.Models;
+
+namespace Av.Torverex.Scanner
+{
+	/// <summary>
+	/// A scan engine instance that raises ThreatDetected while ScanFile runs, so subscribe before
+	/// scanning.
+	/// </summary>
+	internal interface IFileScannerInstance: IScannerInstance, IDisposable
+	{
+		event EventHandler<ThreatDetectedEventArgs> ThreatDetected;
+
+		ScanFileResult ScanFile(FileScanItem file, CancellationToken token);
+	}
+}

@@ -1,0 +1,10 @@
+namespace Av.Torverex.Scanner.OnAccessScan
+{
+	/// <summary>
+	/// Membership test for paths that are blocked from executing.
+	/// </summary>
+	internal interface IExecuteBlockListProvider
+	{
+		bool Contains(string path);
+	}
+}

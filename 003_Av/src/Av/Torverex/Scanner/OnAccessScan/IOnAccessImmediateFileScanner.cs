@@ -1,0 +1,12 @@
+using System;
+
+namespace Av.Torverex.Scanner.OnAccessScan
+{
+	/// <summary>
+	/// Scans a file synchronously on the calling thread.
+	/// </summary>
+	internal interface IOnAccessImmediateFileScanner: IDisposable
+	{
+		FileScanResult ScanFile(FileScanItem file);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Av.Torverex.Scanner.OnDemandScan
+{
+	public interface IOnDemandScannerParameters
+	{
+		int WorkerThreads { get; }
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Av.Torverex.Scanner.OnDemandScan
+{
+	/// <summary>
+	/// Timeout for online lookups made during on-demand scans.
+	/// </summary>
+	internal interface IOnDemandSettings
+	{
+		TimeSpan OnlineScanTimeout { get; }
+	}
+}

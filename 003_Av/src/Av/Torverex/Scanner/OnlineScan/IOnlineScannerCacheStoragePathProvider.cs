@@ -1,0 +1,7 @@
+namespace Av.Torverex.Scanner.OnlineScan
+{
+	internal interface IOnlineScannerCacheStoragePathProvider
+	{
+		string FilePath { get; }
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Threading;
+
+namespace Av.Torverex.Scanner.OnlineScan
+{
+	/// <summary>
+	/// Holds one waiter's timeout and its cancellation registration, and disposes them together.
+	/// </summary>
+	internal interface IOnlineScannerTaskInfo : IDisposable
+	{
+		TimeSpan Timeout { get; }
+
+		void Initialize(TimeSpan timeout, CancellationTokenRegistration cancellationTokenRegistration);
+
+		void StartTimeoutCountdown(Action timeoutAction);
+	}
+}

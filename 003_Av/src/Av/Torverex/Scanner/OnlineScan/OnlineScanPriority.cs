@@ -1,0 +1,12 @@
+namespace Av.Torverex.Scanner.OnlineScan
+{
+	/// <summary>
+	/// Ordered lowest to highest, so Realtime is the most urgent.
+	/// </summary>
+	internal enum OnlineScanPriority
+	{
+		Normal,
+		High,
+		Realtime
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using Foundation.Bcl.Util;
+
+namespace Foundation.Auth
+{
+    /// <summary>
+    /// Plans compare through IEquatable, so equality need not mean the same instance.
+    /// </summary>
+    public interface IPlan : IEquatable<IPlan>
+    {
+        string Title { get; }
+    }
+}

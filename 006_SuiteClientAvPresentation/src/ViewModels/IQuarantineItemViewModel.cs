@@ -1,0 +1,21 @@
+using Foundation.Sdk.Presentation.ViewModels;
+using Foundation.Sdk.Presentation.ViewModels.Commands;
+
+namespace Suite.Client.Av.Presentation.ViewModels
+{
+    /// <summary>
+    /// A detected or quarantined threat with per-item delete, ignore and detail actions.
+    /// </summary>
+    public interface IQuarantineItemViewModel : IViewModel
+    {
+        string Name { get; }
+
+        bool IsSevere { get; }
+
+        IPresentationCommand DeleteCommand { get; }
+
+        IPresentationCommand IgnoreCommand { get; }
+
+        IPresentationCommand DetailsCommand { get; }
+    }
+}

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.Linq;
+using Foundation.Auth;
+using Foundation.Common;
+using Foundation.Common.Data;
+using Foundation.Common.Data.Persistence;
+using Foundation.Common.Diagnostics;
+using Foundation.Composition;
+using Foundation.Diagnostics.Launcher;
+using Foundation.Sdk;
+using Foundation.Sdk.Composition;
+using Foundation.Sdk.Composition.Modularity;
+using Foundation.Sdk.Diagnostics;
+using Foundation.Sdk.Ipc;
+using Suite.Common;
+using Suite.Common.Account;
+using Suite.Common.Web;
+using Suite.Service.ServiceProcess;
+using Suite.Service.Scheduling;
+using Suite.Service.Scheduling.Internal;
+
+namespace Suite.Service
+{
+    /// <summary>
+    /// Composition root of the background service; it lists the components that make up the service
+    /// container.
+    /// </summary>
+    public sealed class SuiteServiceHostModule : UnloadableModule<IServiceRegistry>
+    {
+        #region UnloadableModule members
+        public override string Name => "UNREADABLE_MODULE_NAME";
+
+        protected override IEnumerable<ICompositionComponent> Components
+        {
+            get
+            {
+                // Components are yielded in a fixed order, and later registrations may depend on
+                // services from earlier ones, so reorder with care.
+                yield return new Suite.Common.SuiteProductCommonComponent();
+                // Registers the storage, path, scheduling and diagnostics session services below
+                // through a single delegate, after the common product component.
+                yield return CompositionComponent.Create(RegisterServices);
+                yield return new SdkModularityComponent();
+                yield return new App.Common.Sdk.Diagnostics.DiagnosticsComponent();
+                yield return new Suite.Service.Diagnostics.AuraServiceDiagnosticsComponent();
+                // Passing true to this singleton registration changes how it is registered
+                // compared with the plain overloads; keep the flag when moving it.
+                yield return CompositionComponent.Create(registrar =>
+                    registrar.RegisterSingleton<IDiagnosticsLauncher, Suite.Common.Diagnostics.DiagnosticsLauncher>(true));
+                yield return new Foundation.Sdk.Features.FeaturesCoreComponent();
+                yield return new Foundation.ServiceDiscovery.ServiceDiscoveryComponent();
+                yield return new App.Common.Sdk.ServiceDiscovery.ExperimentsServiceDiscoveryComponent();
+                yield return new Suite.Common.ServiceDiscovery.AuraPlatformServiceDiscoveryComponent();
+                yield return new Suite.Service.ServiceDiscovery.AuraServiceDiscoveryComponent();
+                yield return new Suite.Service.Account.ServiceAccountComponent();
+                yield return new Suite.Common.Browser.BrowserComponent();
+                yield return new Suite.Service.Tracking.SuiteServiceTrackingComponent();
+                yield return new Suite.Common.Tracking.SuiteCommonTrackingComponent();
+                yield return new Suite.Service.Communication.CommunicationServerComponent();
+                yield return new Suite.Service.Updates.ApplicationUpdatesComponent();
+                yield return new Suite.Service.Settings.SettingsComponent();
+                yield return new Suite.Service.Modularity.ServiceModularityComponent();
+                yield return new Foundation.Networking.NetworkingComponent();
+                yield return new Foundation.Memory.MemoryManagerComponent();
+                yield return new Foundation.Sdk.Process.PlatformComponent();
+                yield return new Suite.Service.CredentialManager.SuiteCredentialManagerComponent();
+                // Reflection scan over assemblies matching the pattern, tagged with this module's
+                // own Name so the results belong to it.
+                yield return ReflectionModule.All("UNREADABLE_ASSEMBLY_PATTERN", Name);
+
+                // One reflection module per transport pattern; if no patterns are returned, no
+                // transport modules are added.
+                foreach (var pattern in AssemblyPatterns.EnumerateTransportAssemblyPatterns())
+                {
+                    yield return ReflectionModule.All(pattern, "UNREADABLE_TRANSPORT_MODULE_NAME");
+                }
+
+                // Feature toggle assemblies are scanned the same way, one reflection module per
+                // returned pattern.
+                foreach (var pattern in AssemblyPatterns.EnumerateServiceFeatureToggleAssemblyPatterns())
+                {
+                    yield return ReflectionModule.All(pattern, "UNREADABLE_FEATURE_TOGGLE_MODULE_NAME");
+                }
+            }
+        }
+
+        /// <summary>
+        /// This module adds nothing to the isolated set; everything is composed into the shared
+        /// registry.
+        /// </summary>
+        protected override IEnumerable<ICompositionComponent> IsolatedComponents => Enumerable.Empty<ICompositionComponent>();
+        #endregion
+
+        #region Implementation
+        private void RegisterServices(ICompositionRegistrar registrar)
+        {
+            registrar.RegisterSingleton<IDataContainerCatalog, ServiceDataContainerCatalog>();
+            // The data container is resolved from the catalog, so it is always the catalog's user
+            // container and never a separate instance.
+            registrar.RegisterSingleton<IDataContainer>(registry => registry.GetInstance<IDataContainerCatalog>().UserDataContainer);
+            registrar.AddComponent<SuiteCommonWebComponent>();
+            registrar.RegisterSingleton<IComputerSystem, ComputerSystem>();
+            // Decorates an IPathCatalog that must already be registered, so the base registration
+            // has to come from an earlier component.
+            registrar.RegisterSingletonDecorator<IPathCatalog, ServicePathCatalogDecorator>();
+
+            // Default values for these keys are set before any component reads them: off for the
+            // flags, an invalid token and an unauthorized state.
+            _valueProviderRegistrar.Register<Bool>("UNREADABLE_KEY_1", Valuable.Create(Bool.False));
+            _valueProviderRegistrar.Register<IAuthToken>("UNREADABLE_KEY_2", Valuable.Create<IAuthToken>(AuthToken.Invalid));
+            _valueProviderRegistrar.Register<AuthState>("UNREADABLE_KEY_3", Valuable.Create(AuthState.Unauthorized));
+            _valueProviderRegistrar.Register<Bool>("UNREADABLE_KEY_4", Valuable.Create(Bool.False));
+            _valueProviderRegistrar.Register<Bool>("UNREADABLE_KEY_5", Valuable.Create(Bool.False));
+
+            registrar.AppendContainerScopeService<ClientStartupOnLoadService>();
+            registrar.RegisterSingleton<IClientLauncherService, ClientLauncherService>();
+
+            registrar.AppendContainerScopeService<DiagnosticSessionService>();
+            registrar.AppendContainerScopeService<TriggeredDiagnosticSessionService>();
+            // The same session services are also added to the state provider collection, so
+            // consumers of IDiagnosticSessionStateProvider see both.
+            registrar.AppendToSingletonCollection<IDiagnosticSessionStateProvider, DiagnosticSessionService>();
+            registrar.AppendToSingletonCollection<IDiagnosticSessionStateProvider, TriggeredDiagnosticSessionService>();
+            registrar.AppendContainerScopeService<RemoteLogFlushControl>();
+
+            registrar.RegisterSingleton<ICalendarScheduler, CalendarScheduler>();
+            registrar.RegisterSingleton<ScheduleTimetable>();
+            registrar.RegisterSingleton<ScheduleExecutionHistory>();
+        }
+        #endregion
+
+        #region Fields
+        private readonly IValueProviderRegistrar _valueProviderRegistrar;
+        #endregion
+    }
+}

@@ -1,0 +1,32 @@
+using Foundation.Annotations;
+using Foundation.Composition;
+
+namespace Foundation.Firewall.Rules
+{
+    /// <summary>
+    /// Resolves builders from the service registry instead of creating them, so their lifetime
+    /// follows how IBindingRuleBuilder and IFilteringRuleBuilder are registered there.
+    /// </summary>
+    internal sealed class ContainerBasedRuleBuilderFactory : IFilteringRuleBuilderFactory, IBindingRuleBuilderFactory
+    {
+        private readonly IServiceRegistry m_serviceRegistry;
+
+        public ContainerBasedRuleBuilderFactory(IServiceRegistry serviceRegistry)
+        {
+            m_serviceRegistry = Check.NotNull(serviceRegistry, nameof(serviceRegistry));
+        }
+
+        public IBindingRuleBuilder CreateBindingRule()
+        {
+            return m_serviceRegistry.GetInstance<IBindingRuleBuilder>();
+        }
+
+        /// <summary>
+        /// The description is not passed on to the resolved builder.
+        /// </summary>
+        public IFilteringRuleBuilder CreateFilteringRule(string description)
+        {
+            return m_serviceRegistry.GetInstance<IFilteringRuleBuilder>();
+        }
+    }
+}

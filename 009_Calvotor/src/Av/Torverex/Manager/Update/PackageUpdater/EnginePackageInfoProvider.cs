@@ -1,0 +1,17 @@
+using System;
+using Foundation.SystemInstallation.Msi;
+using Suite.Identity;
+
+namespace Av.Torverex.Manager.Update.PackageUpdater
+{
+    internal class EnginePackageInfoProvider : PackageInfoProviderBase, IEnginePackageInfoProvider
+    {
+        public EnginePackageInfoProvider(IMsiPackageDetector msiPackageDetector,
+            IMsiPackageVersionResolver msiPackageVersionResolver)
+            : base(msiPackageDetector, msiPackageVersionResolver)
+        {
+        }
+
+        protected override Guid ProjectId => Defs.AvEngineX64Id;
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Threading.Tasks;
+using Calvotor.PackageManager;
+using Foundation.Annotations;
+using Foundation.Sdk.Process;
+
+namespace Av.Torverex.Manager.Update.PackageUpdater
+{
+    internal sealed class TorverexPackageUrlSource : IPackageUrlsSource
+    {
+        private readonly Uri uri;
+        private static readonly string ConfigUrlOverride = "";
+
+        public TorverexPackageUrlSource(IPlatformResolver platformResolver)
+        {
+            Check.NotNull(platformResolver, nameof(platformResolver));
+            string platformName;
+            switch (platformResolver.Platform)
+            {
+                case Platform.Windows32:
+                    platformName = string.Empty;
+                    break;
+                case Platform.Windows64:
+                    platformName = "64";
+                    break;
+                default:
+                    throw new NotImplementedException();
+            }
+            var configUrl = string.IsNullOrEmpty(ConfigUrlOverride)
+                ? $"http://files.updates.example/updater/win{platformName}/config.json"
+                : ConfigUrlOverride;
+            uri = new Uri(configUrl, UriKind.Absolute);
+        }
+
+        public Task<Uri> GetConfigUrlAsync() => Task.FromResult(uri);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Foundation.Sdk.Presentation.Controls
+{
+	/// <summary>
+	/// Chooses whether trimmed content is handled as plain text or as a path.
+	/// </summary>
+	public enum TrimTextBlockContentType
+	{
+		Text,
+		Path
+	}
+}

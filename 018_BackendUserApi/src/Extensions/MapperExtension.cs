@@ -1,0 +1,15 @@
+using System;
+
+namespace Backend.UserApi.Extensions
+{
+    internal static class MapperExtension
+    {
+        /// <summary>
+        /// Treats the value as milliseconds, so 1000 gives 1970-01-01 00:00:01 UTC.
+        /// </summary>
+        internal static DateTime FromUnixTimestamp(this long timestamp)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(timestamp);
+        }
+    }
+}

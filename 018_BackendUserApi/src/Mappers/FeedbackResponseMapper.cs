@@ -1,0 +1,12 @@
+using System.Net.Http;
+using Backend.UserApi.Responses;
+
+namespace Backend.UserApi.Mappers
+{
+    /// <summary>
+    /// Uses the base mapping unchanged.
+    /// </summary>
+    internal sealed class FeedbackResponseMapper : ResponseMapper<FeedbackResponse>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Calvotor.Abstractions.Engine;
+
+public enum OnAccessEngineState
+{
+    Uninitialized,
+
+    Initializing,
+
+    Initialized,
+
+    Uninitializing
+}

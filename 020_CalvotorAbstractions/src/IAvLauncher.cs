@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Calvotor.Abstractions;
+
+public interface IAvLauncher
+{
+    Task StartAsync();
+
+    Task StopAsync();
+}

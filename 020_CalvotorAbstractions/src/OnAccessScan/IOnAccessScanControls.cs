@@ -1,0 +1,8 @@
+namespace Calvotor.Abstractions.OnAccessScan;
+
+public interface IOnAccessScanControls
+{
+    void Enable();
+
+    void Disable();
+}

@@ -1,0 +1,21 @@
+using Foundation.Sdk;
+
+namespace Suite.Common
+{
+    /// <summary>
+    /// Left unsealed so the product instance can inherit it. The canonical name is constant, which
+    /// keeps data folder names stable.
+    /// </summary>
+    public class SuiteStaticProductInfo : IStaticProductInfo
+    {
+        #region Implementation of IStaticProductInfo
+
+        /// <summary>
+        ///     Gets the name of the product.
+        /// </summary>
+        /// <value>The name of the product.</value>
+        public string PrimaryCanonicalName => "Suite";
+
+        #endregion
+    }
+}

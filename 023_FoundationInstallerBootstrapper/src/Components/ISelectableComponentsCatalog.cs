@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Foundation.Installer.Bootstrapper.Components;
+
+public interface ISelectableComponentsCatalog
+{
+	IReadOnlyCollection<ISelectableComponent> Components { get; }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Foundation.Installer.Bootstrapper;
+
+public interface INotifyTornetorUpdate
+{
+  /// <summary>
+  /// Raised as a plain EventHandler that carries no data.
+  /// </summary>
+  event EventHandler TornetorDetected;
+
+  void ReportTornetorInstallation();
+}

@@ -1,0 +1,9 @@
+namespace Foundation.Installer.Bootstrapper;
+
+public interface IPlanInfo
+{
+	/// <summary>
+	/// Read side of the action stored through IPlanInfoSetter.
+	/// </summary>
+	PlanAction Action { get; }
+}

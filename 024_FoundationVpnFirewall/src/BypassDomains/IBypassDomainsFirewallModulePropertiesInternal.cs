@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Foundation.Common;
+
+namespace Foundation.Vpn.Firewall.BypassDomains
+{
+    internal interface IBypassDomainsFirewallModulePropertiesInternal : IBypassDomainsFirewallModuleProperties
+    {
+        /// <summary>
+        /// Internal view that adds notification for each settable property.
+        /// </summary>
+        event ValueEventHandler<bool> EnabledChanged;
+
+        /// <summary>
+        /// Carries the new domain collection that replaced the previous one.
+        /// </summary>
+        event ValueEventHandler<IReadOnlyCollection<string>> BypassDomainsChanged;
+    }
+}

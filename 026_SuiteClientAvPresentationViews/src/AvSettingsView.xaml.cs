@@ -1,0 +1,33 @@
+namespace Suite.Client.Av.Presentation.Views
+{
+    #region Directives
+
+    using System.Windows;
+    using System.Windows.Controls;
+
+    using Suite.Client.Av.Presentation.ViewModels;
+    using Foundation.Sdk.Presentation.Composition;
+    using Foundation.Sdk.Presentation.Services.Input;
+    #endregion
+
+    /// <summary>
+    /// Interaction logic for AvSettingsView.xaml
+    /// </summary>
+    [DataTemplate(typeof(IAvSettingsViewModel))]
+    public partial class AvSettingsView
+    {
+        #region Constructors
+
+        /// <summary>
+        /// InitializeComponent builds this view from its XAML markup; named elements are null until
+        /// it has run.
+        /// </summary>
+        public AvSettingsView()
+        {
+            // Keep this first so that controls declared in the markup exist before anything uses
+            // them.
+            InitializeComponent();
+        }
+        #endregion
+    }
+}

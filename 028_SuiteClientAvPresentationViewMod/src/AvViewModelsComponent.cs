@@ -1,0 +1,20 @@
+using Foundation.Composition;
+using Foundation.Sdk.Presentation.Composition;
+
+namespace Suite.Client.Av.Presentation.ViewModels
+{
+    public sealed class AvViewModelsComponent : ViewModelsComponent
+    {
+        protected override void OnRegister(ICompositionRegistrar registrar)
+        {
+            // Registered as singletons, so one factory instance serves every consumer and must not
+            // keep per-view state.
+            registrar.RegisterSingleton<IQuarantineItemViewModelFactory, QuarantineItemViewModelFactory>();
+            registrar.RegisterSingleton<IDriveInstanceViewModelsFactory, DriveInstanceViewModelsFactory>();
+            registrar.RegisterSingleton<IScanReportPreviewViewModelFactory, ScanReportPreviewViewModelFactory>();
+
+            // Base registration runs after these factory registrations.
+            base.OnRegister(registrar);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+#region Using Directives
+
+using System;
+using Foundation.Annotations;
+using Foundation.Sdk.Composition;
+using Foundation.Sdk.Presentation.Composition;
+using Foundation.Sdk.Presentation.ViewModels;
+using Foundation.Sdk.Presentation.ViewModels.Tracking;
+using Suite.Client.Av;
+using Suite.Client.Presentation;
+using Suite.Client.Presentation.Sdk;
+using Suite.Client.Presentation.ViewModels;
+using Suite.Common.Scheduling;
+
+#endregion
+
+namespace Suite.Client.Av.Presentation.ViewModels
+{
+	/// <summary>
+	/// Immutable option built by the content view model rather than by composition.
+	/// </summary>
+	[NonComposable]
+	internal sealed class ScheduleTermViewModel : ViewModel, IScheduleTermViewModel
+	{
+		#region Construction
+
+		public ScheduleTermViewModel (string title, TrackingKey key, ScheduleRule rule, bool isRecommended = false)
+		{
+			// The title must not be empty and the key must not be null; the rule is not checked.
+			Check.NotEmpty (title, nameof (title));
+			Check.NotNull (key, nameof (key));
+
+			this.title = title;
+			this.key = key;
+			this.rule = rule;
+			this.isRecommended = isRecommended;
+		}
+
+		#endregion
+
+		#region Properties
+
+		public string Title => title;
+
+		public TrackingKey Key => key;
+
+		/// <summary>
+		/// Never assigned here, so it is always TimeSpan.Zero.
+		/// </summary>
+		public TimeSpan Duration => duration;
+
+		public ScheduleRule Rule => rule;
+
+		public bool IsRecommended => isRecommended;
+
+		#endregion
+
+		#region Fields
+
+		private readonly string title;
+		private readonly TrackingKey key;
+		private readonly TimeSpan duration;
+		private readonly ScheduleRule rule;
+		private readonly bool isRecommended;
+
+		#endregion
+	}
+}

@@ -1,0 +1,110 @@
+using System.Diagnostics.Eventing.Reader;
+using System.IO.Abstractions;
+using Foundation.Diagnostics.Backup;
+using System.Runtime.CompilerServices;
+using System.Diagnostics.CodeAnalysis;
+using NLog;
+
+namespace Foundation.Diagnostics.LogsGatherers;
+
+/// <summary>
+/// Base class for classes that collect eventlogs.
+/// </summary>
+/// <seealso cref="System.IDisposable" />
+/// <remarks><see cref="NLog.LogManager.GetCurrentClassLogger()"/> is used in order to obtain a <see cref="NLog.Logger"/> instance for logging.</remarks>
+public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposable
+{
+  /// <summary>
+  /// Static NLog logger shared by all instances.
+  /// </summary>
+  private static readonly ILogger Log = NLog.LogManager.GetCurrentClassLogger();
+  private readonly EventLogSession _eventLogSession;
+  private bool _disposed;
+
+  /// <summary>
+  /// Initializes a new instance of the <see cref="EventLogFilesGathererBase"/> class.
+  /// </summary>
+  protected EventLogFilesGathererBase(IFileSystem fileSystem) : base(fileSystem)
+  {
+    // One session is reused for every export and released in Dispose.
+    _eventLogSession = new EventLogSession();
+  }
+
+  /// <summary>
+  /// Gets the XPath query fpr reading out the event log.
+  /// </summary>
+  protected abstract string EventLogQuery { get; }
+
+  /// <summary>
+  /// Gets the list of event logs that will be collected.
+  /// </summary>
+  protected abstract IEnumerable<(string logName, string backupFileName)> EventLogList { get; }
+
+  /// <summary>
+  /// Releases unmanaged and - optionally - managed resources.
+  /// </summary>
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+  }
+
+  protected override async IAsyncEnumerable<FileGathererEntry> CollectAsyncCore(IDiagnosticsBackup backup, [EnumeratorCancellation] CancellationToken token = new CancellationToken())
+  {
+    Check.NotNull(backup, nameof(backup));
+    await Task.CompletedTask;
+    foreach (var (logName, backupFileName) in EventLogList)
+    {
+      // Logs that fail to export are skipped, so fewer entries than listed logs may be produced.
+      if (!TryCreateEntryFromEventLog(logName, backupFileName, backup.Directory.FullName, out var file))
+      {
+        continue;
+      }
+
+      // Event log entries carry an empty scope.
+      yield return new FileGathererEntry(file, string.Empty);
+    }
+  }
+
+  private bool TryCreateEntryFromEventLog(string eventLogName, string backupFileName, string backupDirectoryPath, [NotNullWhen(true)] out IFileInfo? file)
+  {
+    var backupEntryPath = FileSystem.Path.Combine(backupDirectoryPath, $"{backupFileName}.xml");
+    try
+    {
+      // Writes the log with its rendered messages straight into the backup directory, overwriting
+      // nothing beyond the target path.
+      _eventLogSession.ExportLogAndMessages(eventLogName, PathType.LogName, EventLogQuery, backupEntryPath);
+    }
+    catch (Exception ex)
+    {
+      // Any export failure, such as missing rights to the Security log, is only logged; the file
+      // check below decides success.
+      Log.Warn(ex);
+    }
+
+    file = FileSystem.FileInfo.FromFileName(backupEntryPath);
+    // Success depends on the file existing, so a file left by an earlier run counts even if this
+    // export failed.
+    return file is not null && file.Exists;
+  }
+
+  /// <summary>
+  /// Releases unmanaged and - optionally - managed resources.
+  /// </summary>
+  /// <param name="disposing"><c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged resources.</param>
+  protected virtual void Dispose(bool disposing)
+  {
+    // Repeated Dispose calls are ignored.
+    if (_disposed)
+    {
+      return;
+    }
+
+    if (disposing)
+    {
+      _eventLogSession.Dispose();
+    }
+
+    _disposed = true;
+  }
+}

@@ -1,0 +1,124 @@
+namespace Foundation.Rpc.Server.Internal
+{
+    using System;
+    using System.Collections.Concurrent;
+    using System.Diagnostics.CodeAnalysis;
+    using Foundation.Annotations;
+    using Foundation.Common;
+
+    /// <summary>
+    /// Keeps one registration per callback type and hands out resolvers so the channel can build
+    /// callbacks by type.
+    /// </summary>
+    internal sealed class CallbackCatalog : ICallbackCatalog, ICallbackRegistrar
+    {
+        private readonly ICallbackChannel _callbackChannel;
+        private readonly ConcurrentDictionary<Type, CallbackRegistration> _registry;
+
+        /// <summary>
+        /// Creates a new instance of <see cref="CallbackCatalog"/>
+        /// </summary>
+        /// <param name="callbackChannel">The <see cref="ICallbackChannel"/></param>
+        public CallbackCatalog([NotNull] ICallbackChannel callbackChannel)
+        {
+            _registry = new ConcurrentDictionary<Type, CallbackRegistration>();
+            Check.NotNull(callbackChannel, nameof(callbackChannel));
+
+            _callbackChannel = callbackChannel;
+        }
+
+        /// <summary>
+        /// Fires when a callback is registered
+        /// </summary>
+        public event EventHandler<ValueEventArgs<Type>>? CallbackRegistered;
+
+        /// <summary>
+        /// Registers a callback for Dependency injection
+        /// </summary>
+        /// <param name="resolveAction">The resolve action that the callback channel uses to dispatch callbacks</param>
+        /// <returns>An <see cref="ICallbackRegistration"/> that can be used to dispose the callback</returns>
+        public ICallbackRegistration Register<T>(Func<T> resolveAction) 
+            where T : Callback
+        {
+            var type = typeof(T);
+
+            // Disposing the registration removes its type from the catalog, which frees the type
+            // to be registered again.
+            var registration = new CallbackRegistration(_callbackChannel, resolveAction, () =>
+            {
+                _registry.TryRemove(type, out _);
+            });
+
+            try
+            {
+                // A second registration of the same type is refused rather than overwriting the
+                // first, so an existing registration's dispose never removes a newer one.
+                if (!_registry.TryAdd(type, registration))
+                {
+                    throw new InvalidOperationException($"Specified callback type: {type} has already been registered.");
+                }
+
+                CallbackRegistered?.Invoke(this, ValueEventArgs.Create(type));
+            }
+            catch
+            {
+                // Disposing here undoes the add when a subscriber of CallbackRegistered throws, so
+                // the type does not stay registered after the caller saw the failure.
+                registration.Dispose();
+                throw;
+            }
+            
+            return registration;
+        }
+
+        /// <summary>
+        /// Returns false with a null resolver when the type was never registered or its
+        /// registration has been disposed.
+        /// </summary>
+        public bool TryGetCallbackResolver(Type type, [NotNullWhenAttribute(true)] out Func<Callback>? resolveAction)
+        {
+            if(_registry.TryGetValue(type, out var registration))
+            {
+                resolveAction = registration.ResolveAction;
+                return true;
+            }
+
+            resolveAction = null;
+            return false;
+        }
+
+        /// <summary>
+        /// Represents a callback registration that can be synchronously sent. The instance should be disposed when the callback is no longer needed
+        /// </summary>
+        private class CallbackRegistration : ICallbackRegistration, IDisposable
+        {
+            private readonly ICallbackChannel _callbackChannel;
+            private readonly Action _disposeAction;
+            private readonly object _syncRoot;
+            private readonly Func<Callback> _resolveAction;
+
+            public CallbackRegistration(ICallbackChannel callbackChannel, Func<Callback> resolveAction, Action disposeAction)
+            {
+                _syncRoot = new object();
+
+                _callbackChannel = callbackChannel;
+                _resolveAction = resolveAction;
+                _disposeAction = disposeAction;
+            }
+
+            public Func<Callback> ResolveAction => _resolveAction;
+
+            public void Dispose() => _disposeAction();
+
+            public void Send()
+            {
+                // Serialises sends from this registration so one resolve-and-send finishes before
+                // the next starts.
+                lock (_syncRoot)
+                {
+                    _callbackChannel.SendCallback(ResolveAction());
+                }
+            }
+        }
+    }
+}

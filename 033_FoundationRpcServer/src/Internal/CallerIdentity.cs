@@ -1,0 +1,57 @@
+namespace Foundation.Rpc.Server.Internal
+{
+    using System;
+    using System.Security.Principal;
+    using System.ServiceModel;
+    using Foundation.Annotations;
+
+    internal sealed class CallerIdentity : ICallerIdentity, IEquatable<ICallerIdentity>
+    {
+        private readonly ServiceSecurityContext _securityContext;
+
+        /// <summary>
+        /// Id and IsAdmin are computed once on first use and cached.
+        /// </summary>
+        private string? _id;
+        private bool? _isAdmin;
+
+        /// <summary>
+        /// Constructs a new <see cref="CallerIdentity"/>
+        /// </summary>
+        public CallerIdentity([NotNull] ServiceSecurityContext securityContext)
+        {
+            Check.NotNull(securityContext, nameof(securityContext));
+            _securityContext = securityContext;
+        }
+
+        /// <summary>
+        /// Gets the Caller Id associated with the channel
+        /// </summary>
+        public string Id => _id 
+                                ?? (_id = _securityContext.WindowsIdentity.User?.Value 
+                                        ?? string.Empty);
+        
+        /// <summary>
+        /// Gets a value indicating if the user is an administrator
+        /// </summary>
+        public bool IsAdmin => _isAdmin ?? 
+                (bool)(_isAdmin = new WindowsPrincipal(_securityContext.WindowsIdentity)
+                                        .IsInRole(WindowsBuiltInRole.Administrator));
+        
+        /* These methods are important for the Caller Identity in dictionaries and other collections */
+
+        public override int GetHashCode() => Id.GetHashCode();
+
+        public override bool Equals(object? obj)
+        {
+            return obj is ICallerIdentity identity && 
+                   Equals(identity);
+        }
+
+        public bool Equals(ICallerIdentity? other)
+        {
+            return other != null &&
+                   string.Equals(Id, other.Id, StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Threading.Tasks;
+using Foundation.Bcl;
+using Foundation.Bcl.Contracts;
+using Foundation.Bcl.Diagnostics.Tracing;
+using Foundation.Common;
+using Foundation.Common.Collections;
+using Foundation.Common.Diagnostics.Tracing.Extensions;
+using Foundation.Logging.LoggerFactory;
+using Microsoft.Extensions.Logging.Abstractions;
+using Suite.Common.Av.Activity;
+using Suite.Common.Av.Communication;
+using Suite.Common.Av.Quarantine;
+using Suite.Common.Network.LicenseInformation;
+using Suite.Common.ServicesProxy;
+
+namespace Suite.Client.Av
+{
+    /// <summary>
+    /// Activity history exposed as an observable collection so bound views refresh as items change.
+    /// ClearAllAsync reports success as a bool instead of throwing.
+    /// </summary>
+    public interface IActivity
+    {
+        IObservableReadOnlyCollection<ActivityItem> Items { get; }
+
+        Task<bool> ClearAllAsync();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Foundation.ServiceDiscovery.Configuration.IfConfig {
+    /// <summary>
+    /// Unknown is the default value, since it is first in the enum.
+    /// </summary>
+    public enum TunTapSetupMethod
+    {
+        Unknown,
+        DHCP,
+        Static,
+    }
+}

@@ -1,0 +1,18 @@
+#region Using Directives
+
+using System.Runtime.Serialization;
+
+using Foundation.Rpc.Communication.Base;
+
+#endregion
+
+namespace Foundation.Rpc.Communication
+{
+    /// <summary>
+    /// Has no members. The type alone identifies the request.
+    /// </summary>
+    [DataContract]
+    public sealed class RegisteredCommandQueryComponentsQuery : Query
+    {
+    }
+}

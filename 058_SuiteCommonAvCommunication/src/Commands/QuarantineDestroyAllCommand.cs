@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+using Foundation.Rpc;
+using Suite.Common.Communication;
+
+namespace Suite.Common.Av.Communication.Commands;
+
+/// <summary>
+/// Needs administrator rights because it destroys every quarantined item.
+/// </summary>
+[DataContract]
+[Elevated]
+public sealed class QuarantineDestroyAllCommand : Command
+{
+}

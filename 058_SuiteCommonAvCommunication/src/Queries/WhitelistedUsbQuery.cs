@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Foundation.Rpc;
+
+namespace Suite.Common.Av.Communication.Queries;
+
+/// <summary>
+/// Asks for the whitelisted USB devices; it carries no fields.
+/// </summary>
+[DataContract]
+public sealed class WhitelistedUsbQuery : Query
+{
+}

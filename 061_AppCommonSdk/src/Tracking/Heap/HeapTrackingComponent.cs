@@ -1,0 +1,28 @@
+using Foundation.Tracking.Heap;
+using JetBrains.Annotations;
+using Foundation.Annotations;
+using Foundation.Composition;
+using Foundation.Tracking.Heap.Abstraction;
+
+#nullable enable
+namespace App.Common.Sdk.Tracking.Heap
+{
+public sealed class HeapTrackingComponent : HeapTrackingComponentBase
+{
+    public override void Register(ICompositionRegistrar registrar)
+    {
+        registrar.CheckNotNull(nameof(registrar));
+        base.Register(registrar);
+
+        // The plain file storage is registered first so the decorator below has an instance to
+        // wrap.
+        registrar.RegisterSingleton<IHeapEventRecordStorage, HeapEventRecordStorage>();
+        // insertBefore places the save optimizer in front, so consumers of the storage interface
+        // receive the decorated one.
+        registrar.RegisterSingletonDecorator
+            <IHeapEventRecordStorage, HeapEventRecordStorageSaveOptimizer>(insertBefore: true);
+
+        registrar.RegisterSingleton<IHeapUserIdProvider, HeapUserIdProvider>();
+    }
+}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Foundation.Composition.Annotations
+{
+    /// <summary>
+    /// Marker that can only be placed on properties. It carries no data.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class ExternallyAttribute
+        : Attribute { }
+}

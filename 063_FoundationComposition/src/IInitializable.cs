@@ -1,0 +1,9 @@
+using Foundation.Composition.Internal;
+
+namespace Foundation.Composition
+{
+    public interface IInitializable
+    {
+        void Initialize();
+    }
+}

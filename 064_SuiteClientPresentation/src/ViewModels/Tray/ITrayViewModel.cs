@@ -1,0 +1,31 @@
+using System.Runtime.CompilerServices;
+using Foundation.Common.Collections;
+using Foundation.Sdk.Presentation.ViewModels;
+using Foundation.Sdk.Presentation.ViewModels.Commands;
+
+namespace Suite.Client.Presentation.ViewModels.Tray
+{
+    public enum TrayState
+    {
+        Normal,
+        /// <summary>
+        /// Alert and Success are separate states, with AlertSuccess covering both at once.
+        /// </summary>
+        Alert,
+        Success,
+        AlertSuccess
+    }
+
+    public interface ITrayViewModel : IViewModel
+    {
+        IPresentationCommand TrayCommand { get; }
+        /// <summary>
+        /// Observable so the tray menu follows buttons being added or removed.
+        /// </summary>
+        IObservableReadOnlyCollection<ITrayButtonViewModel> Buttons { get; }
+        [NotifyPropertySet]
+        TrayState State { get; }
+        [NotifyPropertySet]
+        string ErrorMessage { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Net.Http;
+
+using Backend.UserApi.Responses;
+
+namespace Backend.UserApi.Mappers
+{
+  /// <summary>
+  /// Needs only the shared result-code and error handling.
+  /// </summary>
+  internal class IsVpnResponseMapper : ResponseMapper<IsVpnResponse>
+  {
+
+  }
+}

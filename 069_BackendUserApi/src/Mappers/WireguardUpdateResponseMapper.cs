@@ -1,0 +1,11 @@
+using Backend.UserApi.Responses;
+
+namespace Backend.UserApi.Mappers
+{
+  /// <summary>
+  /// Uses the raw mapper, so no result code is parsed.
+  /// </summary>
+  internal class WireguardUpdateResponseMapper : RawResponseMapper<WireguardUpdateResponse>
+  {
+  }
+}

@@ -1,0 +1,12 @@
+using Foundation.Sdk.Features;
+
+namespace Suite.Service.Vpn.Features
+{
+    public static class VpnFeatures
+    {
+        /// <summary>
+        /// The key string equals the field name, so renaming the field changes the flag key.
+        /// </summary>
+        public static readonly FeatureKey VpnConnectFailedReport = new FeatureKey(nameof(VpnConnectFailedReport));
+    }
+}
