@@ -65,7 +65,7 @@ namespace Foundation.Composition.Lifetimes
         /// Searches this node, then its ancestors, and returns the nearest match; null when no node
         /// in the chain registers the service type.
         /// </summary>
-        internal static ICompositionRegistration FindRegistration<TService>(ICompositionNode compositionNode)
+        internal static ICompositionRegistration FindRegistration<TService>(this ICompositionNode compositionNode)
             where TService : class
         {
             ICompositionRegistration result =

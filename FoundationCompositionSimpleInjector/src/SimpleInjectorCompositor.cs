@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Foundation.Annotations;
+using Foundation.Composition.Containers;
+using Foundation.Composition.Registrations;
+using SimpleInjector;
+
+namespace Foundation.Composition.SimpleInjector
+{
+    /// <summary>
+    /// Builds composition containers over SimpleInjector.
+    /// </summary>
+    public sealed class SimpleInjectorCompositor : ICompositor
+    {
+        public ICompositionContainerBuilder Create(string name)
+        {
+            return new Builder(this, name, null, null);
+        }
+
+        private sealed class Builder : CompositionContainerBuilderBase
+        {
+            private readonly SimpleInjectorCompositor _compositor;
+            private readonly ICompositionRegistrationFilter? _filter;
+
+            public Builder(SimpleInjectorCompositor compositor, string name, CompositionContainerBase? parent, ICompositionRegistrationFilter? filter)
+                : base(name, parent)
+            {
+                _compositor = compositor;
+                _filter = filter;
+            }
+
+            protected override ICompositionContainer Build(IReadOnlyList<IRegistration> registrations, CompositionContainerOptions options)
+            {
+                return new Container(_compositor, Path, Parent, _filter, registrations, options);
+            }
+        }
+
+        private sealed class Container : CompositionContainerBase, ICompositionRegistrationVisitor
+        {
+            private readonly global::SimpleInjector.Container _container = new global::SimpleInjector.Container();
+
+            public Container(SimpleInjectorCompositor compositor, string path, CompositionContainerBase? parent,
+                ICompositionRegistrationFilter? filter, IReadOnlyList<IRegistration> registrations, CompositionContainerOptions options)
+                : base(compositor, path, parent, filter, registrations, options)
+            {
+                _container.Options.AllowOverridingRegistrations = true;
+                _container.Options.EnableAutoVerification = false;
+                _container.Options.ResolveUnregisteredConcreteTypes = true;
+                _container.Options.SuppressLifestyleMismatchVerification = true;
+                _container.ResolveUnregisteredType += ResolveFromParent;
+
+                foreach (var registration in BuiltInRegistrations.Concat(registrations))
+                {
+                    registration.Visit(this);
+                }
+
+                if (options.ValidateOnBuild)
+                {
+                    _container.Verify(VerificationOption.VerifyOnly);
+                }
+
+                InitializeScopeServices(OwnInstances(typeof(IContainerScopeService)).Cast<IContainerScopeService>());
+            }
+
+            public override object GetInstance(Type serviceType)
+            {
+                Check.NotNull(serviceType, nameof(serviceType));
+                try
+                {
+                    return _container.GetInstance(serviceType);
+                }
+                catch (ActivationException exception)
+                {
+                    throw new CompositionException(exception.Message, exception);
+                }
+            }
+
+            public override IEnumerable<object> GetAllInstances(Type serviceType)
+            {
+                Check.NotNull(serviceType, nameof(serviceType));
+                var own = OwnInstances(serviceType);
+                return own.Count > 0 || !ParentOffersCollection(serviceType)
+                    ? own
+                    : ParentContainer!.GetAllInstances(serviceType);
+            }
+
+            public override bool IsRegistered(Type serviceType)
+            {
+                Check.NotNull(serviceType, nameof(serviceType));
+                return _container.GetCurrentRegistrations().Any(producer => producer.ServiceType == serviceType)
+                       || (serviceType.IsGenericType && _container.GetCurrentRegistrations().Any(producer => producer.ServiceType.IsGenericType && producer.ServiceType.GetGenericTypeDefinition() == serviceType.GetGenericTypeDefinition()))
+                       || ParentOffers(serviceType);
+            }
+
+            public override ICompositionContainerBuilder CreateChild(string name, ICompositionRegistrationFilter parentRegistrationFilter)
+            {
+                return new Builder((SimpleInjectorCompositor)Compositor, name, this, Check.NotNull(parentRegistrationFilter, nameof(parentRegistrationFilter)));
+            }
+
+            protected override void DisposeContainer()
+            {
+                _container.Dispose();
+            }
+
+            private IReadOnlyList<object> OwnInstances(Type serviceType)
+            {
+                var collectionType = typeof(IEnumerable<>).MakeGenericType(serviceType);
+                return _container.GetCurrentRegistrations().Any(producer => producer.ServiceType == collectionType)
+                    ? _container.GetAllInstances(serviceType).ToList()
+                    : (IReadOnlyList<object>)Array.Empty<object>();
+            }
+
+            private bool ParentOffersCollection(Type serviceType)
+            {
+                return ParentContainer != null && ParentOffers(typeof(IEnumerable<>).MakeGenericType(serviceType));
+            }
+
+            private void ResolveFromParent(object sender, UnregisteredTypeEventArgs e)
+            {
+                var serviceType = e.UnregisteredServiceType;
+                if (ParentContainer == null)
+                {
+                    return;
+                }
+
+                if (serviceType.IsGenericType && serviceType.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+                {
+                    var itemType = serviceType.GetGenericArguments()[0];
+                    if (ParentOffersCollection(itemType))
+                    {
+                        e.Register(() => CastCollection(itemType, ParentContainer.GetAllInstances(itemType)));
+                    }
+
+                    return;
+                }
+
+                if (ParentOffers(serviceType))
+                {
+                    e.Register(() => ParentContainer.GetInstance(serviceType));
+                }
+            }
+
+            private static object CastCollection(Type itemType, IEnumerable<object> items)
+            {
+                var array = Array.CreateInstance(itemType, items.Count());
+                var index = 0;
+                foreach (var item in items)
+                {
+                    array.SetValue(item, index++);
+                }
+
+                return array;
+            }
+
+            private static Lifestyle ToLifestyle(CompositionLifetime lifetime)
+            {
+                return lifetime == CompositionLifetime.Singleton ? Lifestyle.Singleton : Lifestyle.Transient;
+            }
+
+            void ICompositionRegistrationVisitor.Visit(TypeRegistration registration)
+            {
+                if (registration.ImplementationType.ContainsGenericParameters)
+                {
+                    foreach (var serviceType in registration.ServiceTypes)
+                    {
+                        _container.Register(serviceType, registration.ImplementationType, ToLifestyle(registration.Lifetime));
+                    }
+
+                    return;
+                }
+
+                var producer = ToLifestyle(registration.Lifetime).CreateRegistration(registration.ImplementationType, _container);
+                foreach (var serviceType in registration.ServiceTypes)
+                {
+                    _container.AddRegistration(serviceType, producer);
+                }
+            }
+
+            void ICompositionRegistrationVisitor.Visit(FactoryRegistration registration)
+            {
+                var creator = registration.InstanceCreator;
+                _container.AddRegistration(
+                    registration.ServiceType,
+                    ToLifestyle(registration.Lifetime).CreateRegistration(registration.ServiceType, () => creator(this), _container));
+            }
+
+            void ICompositionRegistrationVisitor.Visit(DecoratorRegistration registration)
+            {
+                _container.RegisterDecorator(registration.ServiceType, registration.DecoratorType, ToLifestyle(registration.Lifetime));
+            }
+
+            void ICompositionRegistrationVisitor.Visit(InstanceRegistration registration)
+            {
+                var instance = registration.Instance;
+                foreach (var serviceType in registration.ServiceTypes)
+                {
+                    var producer = Lifestyle.Singleton.CreateRegistration(serviceType, () => instance, _container);
+                    producer.SuppressDiagnosticWarning(global::SimpleInjector.Diagnostics.DiagnosticType.DisposableTransientComponent, "Registered instance");
+                    _container.AddRegistration(serviceType, producer);
+                }
+            }
+
+            void ICompositionRegistrationVisitor.Visit(CollectionTypeRegistration registration)
+            {
+                _container.Collection.Append(registration.ServiceType, registration.ImplementationType, ToLifestyle(registration.Lifetime));
+            }
+
+            void ICompositionRegistrationVisitor.Visit(CollectionInstanceRegistration registration)
+            {
+                var instance = registration.Instance;
+                _container.Collection.Append(registration.ServiceType, Lifestyle.Singleton.CreateRegistration(registration.ServiceType, () => instance, _container));
+            }
+        }
+    }
+}
