@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Foundation.Composition;
 using Foundation.Sdk.Composition.Modularity;
+using Microsoft.Extensions.Logging;
 using Suite.Service.Av.Tracking;
 
 namespace Suite.Service.Av;
@@ -10,6 +11,14 @@ namespace Suite.Service.Av;
 /// </summary>
 internal sealed class AvPluginModule : UnloadableModule<IServiceRegistry>
 {
+    /// <summary>
+    /// The startup behavior starts the engine with the module and stops it on unload.
+    /// </summary>
+    public AvPluginModule(ILogger<UnloadableModule<IServiceRegistry>> logger, IApplicationModule parent)
+        : base(logger, parent, new NotifyLoadedModuleBehavior(), new AvStartupBehavior())
+    {
+    }
+
     /// <inheritdoc />
     public override string Name => Constants.Av;
 

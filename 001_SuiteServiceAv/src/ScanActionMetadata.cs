@@ -27,6 +27,14 @@ namespace Suite.Service.Av
             Payload = new Dictionary<string, string>(payload);
         }
 
+        /// <summary>
+        /// An action with a reason only, and no payload entries.
+        /// </summary>
+        public ScanActionMetadata(Reason reason)
+            : this(reason, ImmutableDictionary<string, string>.Empty)
+        {
+        }
+
         public Reason Reason { get; }
 
         public IReadOnlyDictionary<string, string> Payload { get; }

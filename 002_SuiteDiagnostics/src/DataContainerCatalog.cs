@@ -26,9 +26,9 @@ namespace Suite.Diagnostics
 			Check.NotNull(productInfo, nameof(productInfo));
 			Check.NotNull(callerIdentity, nameof(callerIdentity));
 
-			// The interpolation turns the doubled braces into a literal "{0}", so a canonical name
-			// "Product" gives "DataContainerCatalog\Product".
-			var dataStoreCanonicalName = string.Format(CultureInfo.InvariantCulture, $@"{nameof(DataContainerCatalog)}\{{0}}", productInfo.PrimaryCanonicalName);
+			// The product's machine-wide key, the one the client reads as its system data, so a
+			// canonical name "Product" gives "LocalMachine:Software\Product".
+			var dataStoreCanonicalName = string.Format(CultureInfo.InvariantCulture, @"LocalMachine:Software\{0}", productInfo.PrimaryCanonicalName);
 			// The second argument is true only for callers who are not administrators.
 			this.dataContainer = registryDataContainerFactory.Open(dataStoreCanonicalName, !callerIdentity.IsAdmin);
 		}

@@ -29,6 +29,6 @@ namespace Suite.Diagnostics
 			this.services = builder.ToImmutable();
 		}
 
-		public ISet<(bool IsNetwork, string Host)> Services => this.services;
+		public ISet<(bool, string)> Services => this.services;
 	}
 }

@@ -1,6 +1,5 @@
 using Calvotor.Aura.Common;
 using Foundation.Annotations;
-using Foundation.Bcl.Diagnostics.AppDiagnostics;
 using Foundation.Common.Data.Persistence.Registry;
 using Foundation.Common.Process;
 using Foundation.Common.Products;
@@ -53,10 +52,10 @@ namespace Suite.Diagnostics
 			registrar.RegisterSingleton<IAuraDiagnosticsService, AuraDiagnosticsService>();
 			registrar.RegisterSingleton<IDiagnosticSessionService, DiagnosticSessionService>();
 			registrar.RegisterTransient<IDescriptionGatherer, DescriptionGatherer>();
-			// Duplicates are allowed so this registration can sit alongside another user info
-			// provider without the registrar rejecting it.
-			registrar.RegisterSingleton<IUserInfoProvider, UserInfoProvider>(allowDuplicates: true);
-			registrar.RegisterSingleton<IApplicationLogFilesGathererCollectPrepender, ApplicationLogFilesGathererCollectPrepender>(allowDuplicates: true);
+			// Both may override an earlier registration (the diagnostics component registers a no-op
+			// prepender), so these replace it rather than being rejected.
+			registrar.RegisterSingleton<IUserInfoProvider, UserInfoProvider>(canOverrideRegistration: true);
+			registrar.RegisterSingleton<IApplicationLogFilesGathererCollectPrepender, ApplicationLogFilesGathererCollectPrepender>(canOverrideRegistration: true);
 			registrar.RegisterSingleton<IInstalledProductsProvider, InstalledProductsProvider>();
 			registrar.RegisterSingleton<IServicesPipeTimeoutService, ServicesPipeTimeoutService>();
 			registrar.RegisterSingleton<IRebootRequiredService, RebootRequiredService>();

@@ -162,7 +162,7 @@ namespace Foundation.ErrorTracking.Sentry
 
         User GetUser() => new User {Id = _user.UserId, Email = _user.Email};
 
-        App GetApp() => new App {DeviceHash = _device.DeviceHash};
+        Model.App GetApp() => new Model.App {DeviceHash = _device.DeviceHash};
 
         Device GetDevice() => new Device
         {

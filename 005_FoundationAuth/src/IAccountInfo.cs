@@ -1,7 +1,4 @@
 using Foundation.Rpc;
-using Foundation.Bcl.Errors;
-using Foundation.Bcl.Http;
-using Foundation.Rpc.LowLevel;
 using System.Net.Http;
 using System.Security;
  
@@ -26,6 +23,11 @@ namespace Foundation.Auth
     /// </summary>
     public enum Cohort
     {
-        Unknown, KL, Tornetor 
+        Unknown, KL, Tornetor,
+
+        /// <summary>
+        /// No cohort: the same value as Unknown.
+        /// </summary>
+        None = Unknown
     }
 }

@@ -1,8 +1,5 @@
 using System.Threading.Tasks;
 using Foundation.Rpc;
-using Foundation.Bcl.Errors;
-using Foundation.Bcl.Http;
-using Foundation.Rpc.LowLevel;
 using System.Net.Http;
 using System.Security;
 using System.Diagnostics.Contracts;

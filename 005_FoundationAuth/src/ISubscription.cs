@@ -1,5 +1,4 @@
 using System;
-using Foundation.Bcl.Util;
 
 namespace Foundation.Auth
 {

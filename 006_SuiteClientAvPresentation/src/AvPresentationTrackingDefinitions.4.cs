@@ -37,7 +37,7 @@ namespace Suite.Client.Av.Presentation
                         // Placement and PlacementFromRegion are reached through the
                         // PlacementTrackingBuilder view of the same object.
                         current = ((PlacementTrackingBuilder<IAvOnboardingViewModel, ViewModelTrackingBuilder<IAvOnboardingViewModel>>)Tracking.For<IAvOnboardingViewModel>())
-                            .Placement((TrackingKey)351654)
+                            .Placement((TrackingKey)"351654")
                             .WhenExecuted(viewModel => viewModel.StartScanCommand, Callbacks.Instance.OnboardingStartScan)
                             .WhenExecuted(viewModel => viewModel.ScheduleScanCommand, Callbacks.Instance.OnboardingScheduleScan)
                             .WhenExecuted(viewModel => viewModel.SkipCommand, Callbacks.Instance.OnboardingSkip)
@@ -49,7 +49,7 @@ namespace Suite.Client.Av.Presentation
                     case 1:
                         state = -1;
                         current = ((PlacementTrackingBuilder<IAvOnboardingRealtimeViewModel, ViewModelTrackingBuilder<IAvOnboardingRealtimeViewModel>>)Tracking.For<IAvOnboardingRealtimeViewModel>())
-                            .Placement((TrackingKey)351636)
+                            .Placement((TrackingKey)"351636")
                             .WhenExecuted(viewModel => viewModel.GotItCommand, Callbacks.Instance.OnboardingRealtimeGotIt)
                             .Build();
                         state = 2;
@@ -102,7 +102,7 @@ namespace Suite.Client.Av.Presentation
                         // Only changes to IsEnabled are reported for this view model; commands on
                         // it are not tracked.
                         current = ((PlacementTrackingBuilder<IReadyToScanViewModel, ViewModelTrackingBuilder<IReadyToScanViewModel>>)Tracking.For<IReadyToScanViewModel>())
-                            .Placement((TrackingKey)351653)
+                            .Placement((TrackingKey)"351653")
                             .WhenPropertySet(viewModel => viewModel.IsEnabled, Callbacks.Instance.ReadyToScanIsEnabled)
                             .Build();
                         state = 8;
@@ -110,14 +110,14 @@ namespace Suite.Client.Av.Presentation
                     case 8:
                         state = -1;
                         current = ((PlacementTrackingBuilder<IQuickScanViewModel, ViewModelTrackingBuilder<IQuickScanViewModel>>)Tracking.For<IQuickScanViewModel>())
-                            .Placement((TrackingKey)351639)
+                            .Placement((TrackingKey)"351639")
                             .Build();
                         state = 9;
                         return true;
                     case 9:
                         state = -1;
                         current = ((PlacementTrackingBuilder<IFullScanViewModel, ViewModelTrackingBuilder<IFullScanViewModel>>)Tracking.For<IFullScanViewModel>())
-                            .Placement((TrackingKey)351647)
+                            .Placement((TrackingKey)"351647")
                             .Build();
                         state = 10;
                         return true;
@@ -125,7 +125,7 @@ namespace Suite.Client.Av.Presentation
                         state = -1;
                         // This uses the same key, 351654, as the onboarding screen in state 0.
                         current = ((PlacementTrackingBuilder<IScheduleScanViewModel, ViewModelTrackingBuilder<IScheduleScanViewModel>>)Tracking.For<IScheduleScanViewModel>())
-                            .Placement((TrackingKey)351654)
+                            .Placement((TrackingKey)"351654")
                             .Build();
                         state = 11;
                         return true;
@@ -147,7 +147,7 @@ namespace Suite.Client.Av.Presentation
                     case 13:
                         state = -1;
                         current = ((PlacementTrackingBuilder<IUsbFeaturesViewModel, ViewModelTrackingBuilder<IUsbFeaturesViewModel>>)Tracking.For<IUsbFeaturesViewModel>())
-                            .Placement((TrackingKey)351506)
+                            .Placement((TrackingKey)"351506")
                             .Build();
                         state = 14;
                         return true;
@@ -155,7 +155,7 @@ namespace Suite.Client.Av.Presentation
                         state = -1;
                         // Key 351536 is shared with the ignored-threats view model in state 28.
                         current = ((PlacementTrackingBuilder<IUsbAddToWhitelistViewModel, ViewModelTrackingBuilder<IUsbAddToWhitelistViewModel>>)Tracking.For<IUsbAddToWhitelistViewModel>())
-                            .Placement((TrackingKey)351536)
+                            .Placement((TrackingKey)"351536")
                             .Build();
                         state = 15;
                         return true;
@@ -163,7 +163,7 @@ namespace Suite.Client.Av.Presentation
                         state = -1;
                         // Key 351570 is shared with the quarantine view model in state 29.
                         current = ((PlacementTrackingBuilder<IUsbWhitelistViewModel, ViewModelTrackingBuilder<IUsbWhitelistViewModel>>)Tracking.For<IUsbWhitelistViewModel>())
-                            .Placement((TrackingKey)351570)
+                            .Placement((TrackingKey)"351570")
                             .Build();
                         state = 16;
                         return true;
@@ -188,7 +188,7 @@ namespace Suite.Client.Av.Presentation
                     case 18:
                         state = -1;
                         current = ((PlacementTrackingBuilder<IScanProgressViewModel, ViewModelTrackingBuilder<IScanProgressViewModel>>)Tracking.For<IScanProgressViewModel>())
-                            .Placement((TrackingKey)351322)
+                            .Placement((TrackingKey)"351322")
                             .WhenExecuted(viewModel => viewModel.ResumeCommand, Callbacks.Instance.ScanProgressResume)
                             .WhenExecuted(viewModel => viewModel.PauseCommand, Callbacks.Instance.ScanProgressPause)
                             .WhenExecuted(viewModel => viewModel.StopCommand, Callbacks.Instance.ScanProgressStop)
@@ -201,7 +201,7 @@ namespace Suite.Client.Av.Presentation
                         // NotesTrackingBuilder view to attach notes. Notes(0) passes a constant
                         // instead of a callback, so this screen always reports the same note.
                         current = ((NotesTrackingBuilder<IScanResultNoThreatsViewModel, ViewModelTrackingBuilder<IScanResultNoThreatsViewModel>>)((PlacementTrackingBuilder<IScanResultNoThreatsViewModel, ViewModelTrackingBuilder<IScanResultNoThreatsViewModel>>)Tracking.For<IScanResultNoThreatsViewModel>())
-                                .Placement((TrackingKey)351523))
+                                .Placement((TrackingKey)"351523"))
                             .Notes(0)
                             .WhenExecuted(viewModel => viewModel.DoneCommand, Callbacks.Instance.ScanResultNoThreatsDone)
                             .Build();
@@ -213,7 +213,7 @@ namespace Suite.Client.Av.Presentation
                         // event is recorded. Key 351509 is also used by the activity view model in
                         // state 30.
                         current = ((NotesTrackingBuilder<IScanResultThreatsViewModel, ViewModelTrackingBuilder<IScanResultThreatsViewModel>>)((PlacementTrackingBuilder<IScanResultThreatsViewModel, ViewModelTrackingBuilder<IScanResultThreatsViewModel>>)Tracking.For<IScanResultThreatsViewModel>())
-                                .Placement((TrackingKey)351509))
+                                .Placement((TrackingKey)"351509"))
                             .Notes(Callbacks.Instance.ScanResultThreatsNotes)
                             .WhenExecuted(viewModel => viewModel.IgnoreAllCommand, Callbacks.Instance.ScanResultThreatsIgnoreAll)
                             .WhenExecuted(viewModel => viewModel.DeleteAllCommand, Callbacks.Instance.ScanResultThreatsDeleteAll)
@@ -227,7 +227,7 @@ namespace Suite.Client.Av.Presentation
                         // add-location commands, so changing the scan type is recorded even when
                         // no button is pressed.
                         current = ((NotesTrackingBuilder<IScanTypeViewModel, ViewModelTrackingBuilder<IScanTypeViewModel>>)((PlacementTrackingBuilder<IScanTypeViewModel, ViewModelTrackingBuilder<IScanTypeViewModel>>)Tracking.For<IScanTypeViewModel>())
-                                .Placement((TrackingKey)351574))
+                                .Placement((TrackingKey)"351574"))
                             .Notes(Callbacks.Instance.ScanTypeNotes)
                             .WhenExecuted(viewModel => viewModel.BackCommand, Callbacks.Instance.ScanTypeBack)
                             .WhenExecuted(viewModel => viewModel.AddCustomScanLocationCommand, Callbacks.Instance.ScanTypeAddCustomScanLocation)
@@ -264,7 +264,7 @@ namespace Suite.Client.Av.Presentation
                         // confirm and cancel commands. A toggle that is later cancelled is still
                         // recorded.
                         current = ((PlacementTrackingBuilder<IIgnoreThreatConfirmationDialogViewModel, ViewModelTrackingBuilder<IIgnoreThreatConfirmationDialogViewModel>>)Tracking.For<IIgnoreThreatConfirmationDialogViewModel>())
-                            .Placement((TrackingKey)351677)
+                            .Placement((TrackingKey)"351677")
                             .WhenPropertySet(viewModel => viewModel.ReportFalsePositive, Callbacks.Instance.IgnoreThreatConfirmationReportFalsePositive)
                             .WhenExecuted(viewModel => viewModel.ConfirmCommand, Callbacks.Instance.IgnoreThreatConfirmationConfirm)
                             .WhenExecuted(viewModel => viewModel.CancelCommand, Callbacks.Instance.IgnoreThreatConfirmationCancel)
@@ -277,7 +277,7 @@ namespace Suite.Client.Av.Presentation
                         // every assignment fires its callback, not only the final value at report
                         // time.
                         current = ((PlacementTrackingBuilder<IReportFalsePositiveDialogViewModel, ViewModelTrackingBuilder<IReportFalsePositiveDialogViewModel>>)Tracking.For<IReportFalsePositiveDialogViewModel>())
-                            .Placement((TrackingKey)351646)
+                            .Placement((TrackingKey)"351646")
                             .WhenPropertySet(viewModel => viewModel.UserNote, Callbacks.Instance.ReportFalsePositiveUserNote)
                             .WhenPropertySet(viewModel => viewModel.ErrorMessage, Callbacks.Instance.ReportFalsePositiveErrorMessage)
                             .WhenExecuted(viewModel => viewModel.PrivacyPolicyCommand, Callbacks.Instance.ReportFalsePositivePrivacyPolicy)
@@ -289,7 +289,7 @@ namespace Suite.Client.Av.Presentation
                     case 26:
                         state = -1;
                         current = ((NotesTrackingBuilder<IThreatDetailsDialogViewModel, ViewModelTrackingBuilder<IThreatDetailsDialogViewModel>>)((PlacementTrackingBuilder<IThreatDetailsDialogViewModel, ViewModelTrackingBuilder<IThreatDetailsDialogViewModel>>)Tracking.For<IThreatDetailsDialogViewModel>())
-                                .Placement((TrackingKey)351619))
+                                .Placement((TrackingKey)"351619"))
                             .Notes(Callbacks.Instance.ThreatDetailsNotes)
                             .WhenExecuted(viewModel => viewModel.OkCommand, Callbacks.Instance.ThreatDetailsOk)
                             .WhenExecuted(viewModel => viewModel.LearnMoreCommand, Callbacks.Instance.ThreatDetailsLearnMore)
@@ -307,7 +307,7 @@ namespace Suite.Client.Av.Presentation
                     case 28:
                         state = -1;
                         current = ((NotesTrackingBuilder<IIgnoredThreatsViewModel, ViewModelTrackingBuilder<IIgnoredThreatsViewModel>>)((PlacementTrackingBuilder<IIgnoredThreatsViewModel, ViewModelTrackingBuilder<IIgnoredThreatsViewModel>>)Tracking.For<IIgnoredThreatsViewModel>())
-                                .Placement((TrackingKey)351536))
+                                .Placement((TrackingKey)"351536"))
                             .Notes(Callbacks.Instance.IgnoredThreatsNotes)
                             .WhenExecuted(viewModel => viewModel.BackCommand, Callbacks.Instance.IgnoredThreatsBack)
                             .WhenExecuted(viewModel => viewModel.AddToWhitelistCommand, Callbacks.Instance.IgnoredThreatsAddToWhitelist)
@@ -318,7 +318,7 @@ namespace Suite.Client.Av.Presentation
                     case 29:
                         state = -1;
                         current = ((NotesTrackingBuilder<IQuarantineViewModel, ViewModelTrackingBuilder<IQuarantineViewModel>>)((PlacementTrackingBuilder<IQuarantineViewModel, ViewModelTrackingBuilder<IQuarantineViewModel>>)Tracking.For<IQuarantineViewModel>())
-                                .Placement((TrackingKey)351570))
+                                .Placement((TrackingKey)"351570"))
                             .Notes(Callbacks.Instance.QuarantineNotes)
                             .WhenExecuted(viewModel => viewModel.IgnoreAllCommand, Callbacks.Instance.QuarantineIgnoreAll)
                             .WhenExecuted(viewModel => viewModel.DeleteAllCommand, Callbacks.Instance.QuarantineDeleteAll)
@@ -329,7 +329,7 @@ namespace Suite.Client.Av.Presentation
                     case 30:
                         state = -1;
                         current = ((NotesTrackingBuilder<IActivityViewModel, ViewModelTrackingBuilder<IActivityViewModel>>)((PlacementTrackingBuilder<IActivityViewModel, ViewModelTrackingBuilder<IActivityViewModel>>)Tracking.For<IActivityViewModel>())
-                                .Placement((TrackingKey)351509))
+                                .Placement((TrackingKey)"351509"))
                             .Notes(Callbacks.Instance.ActivityNotes)
                             .WhenExecuted(viewModel => viewModel.ClearAllCommand, Callbacks.Instance.ActivityClearAll)
                             .Build();

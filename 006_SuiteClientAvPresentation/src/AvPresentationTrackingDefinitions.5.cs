@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Suite.Client.Av.ViewModels;
 using Foundation.Composition;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 

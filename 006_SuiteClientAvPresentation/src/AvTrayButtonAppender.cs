@@ -9,10 +9,8 @@ using Suite.Client.Account;
 using Foundation.Composition;
 using Foundation.Composition.Extensibility;
 using Foundation.Composition.Lifetimes;
-using Suite.Client.Presentation.Resources;
 using Suite.Client.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels;
-using Suite.Av.Presentation.Wpf;
 using Calvotor.Abstractions.OnAccessScan;
 using Calvotor.Abstractions.OnDemandScan;
 using global::Calvotor.Abstractions.Engine;
@@ -141,20 +139,20 @@ namespace Suite.Client.Av.Presentation
          // misconfigured; its separator follows the same flag.
          var showProtect = isPremium &&
                            (state == AvOnAccessScanSettingState.Disabled ||
-                            state == AvOnAccessScanSettingState.InvalidConfiguration);
+                            state == AvOnAccessScanSettingState.Disabled);
 
          // Pause has no premium check while Resume does, so a non-premium user can pause a scan
          // but will not see Resume afterwards.
-         var showPause = scanState == AvOnDemandScanState.ScanStarted && engineState == EngineState.Active;
+         var showPause = scanState == AvOnDemandScanState.Scanning && engineState == EngineState.Initialized;
 
          var showResume = isPremium &&
-                          scanState == AvOnDemandScanState.ScanPaused &&
-                          engineState == EngineState.Active;
+                          scanState == AvOnDemandScanState.Paused &&
+                          engineState == EngineState.Initialized;
 
          // Stop, progress and their separator show for both started and paused scans, and only
          // while the engine is active; an inactive engine hides every scan control.
-         var showScanActions = (scanState == AvOnDemandScanState.ScanStarted || scanState == AvOnDemandScanState.ScanPaused) &&
-                               engineState == EngineState.Active;
+         var showScanActions = (scanState == AvOnDemandScanState.Scanning || scanState == AvOnDemandScanState.Paused) &&
+                               engineState == EngineState.Initialized;
 
          var viewmodels = new List<(String automationID, Boolean visible)>
          {

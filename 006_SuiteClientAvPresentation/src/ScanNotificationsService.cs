@@ -114,11 +114,11 @@ namespace Suite.Client.Av.Presentation
             switch (threatsCount)
             {
                 case 0:
-                    return Resources.Presentation.Business.Resources.Scan_Notification_Item_Text_NoThreatsFound;
+                    return Resources.Scan_Notification_Item_Text_NoThreatsFound;
                 case 1:
-                    return Resources.Presentation.Business.Resources.Scan_Notification_Item_Text_OneThreatFound;
+                    return Resources.Scan_Notification_Item_Text_OneThreatFound;
                 default:
-                    return string.Format(CultureInfo.CurrentCulture, Resources.Presentation.Business.Resources.Scan_Notification_Item_Text_MultipleThreatsFound, threatsCount);
+                    return string.Format(CultureInfo.CurrentCulture, Resources.Scan_Notification_Item_Text_MultipleThreatsFound, threatsCount);
             }
         }
 
@@ -217,7 +217,7 @@ namespace Suite.Client.Av.Presentation
             // The header gets the same arguments, so clicking the header opens the same view as
             // clicking the body.
             var builder = notificationManager.CreateNotificationBuilder()
-                                             .AddHeader(Resources.Presentation.Business.Resources.Scan_Notification_Header_Text, arguments)
+                                             .AddHeader(Resources.Scan_Notification_Header_Text, arguments)
                                              .AddText(GetScanResultNotificationText(e))
                                              .AddArguments(arguments)
                                              .SetKey(String.Format(CultureInfo.InvariantCulture, "{0}_{1}", "OnScanCompletedNotification", Interlocked.Increment(ref lastUniquenessNotificationIndex)), "ScanNotifications");
@@ -241,8 +241,8 @@ namespace Suite.Client.Av.Presentation
             };
 
             notificationManager.CreateNotificationBuilder()
-                               .AddHeader(Resources.Presentation.Business.Resources.ThreatTerminated_Notification_Header_Text, arguments)
-                               .AddText(Resources.Presentation.Business.Resources.ThreatTerminated_Notification_Item_Text_OneThreatFound)
+                               .AddHeader(Resources.ThreatTerminated_Notification_Header_Text, arguments)
+                               .AddText(Resources.ThreatTerminated_Notification_Item_Text_OneThreatFound)
                                .AddText(PrepareFromNotificationTriggerText(e.ExecutablePath))
                                .AddArguments(arguments)
                                .SetKey($"{"HandleTerminateThreat"}_{Interlocked.Increment(ref lastUniquenessNotificationIndex)}", "ScanNotifications").Show();
@@ -253,14 +253,14 @@ namespace Suite.Client.Av.Presentation
             // Brings the window forward first, so the workflow opens in a visible window.
             mainWindowControls.ShowAndActivate();
 
-            ((IWorkflowManager) workflowManager).RunAsync(antivirusWorkflowFactory.CreateTransient(), WorkflowRunOptions.ExcludeOtherWorkflows);
+            ((IWorkflowManager) workflowManager).RunAsync(antivirusWorkflowFactory.CreateTransient(), WorkflowRunOptions.None);
         }
 
         private void RunRecoverFilesWorkflow()
         {
             mainWindowControls.ShowAndActivate();
 
-            ((IWorkflowManager) workflowManager).RunAsync(avRecoverFilesWorkflowFactory.CreateTransient(), WorkflowRunOptions.ExcludeOtherWorkflows);
+            ((IWorkflowManager) workflowManager).RunAsync(avRecoverFilesWorkflowFactory.CreateTransient(), WorkflowRunOptions.None);
         }
 
         #endregion

@@ -101,8 +101,8 @@ namespace Suite.Client.Av.Presentation
 
             // The prompt is only offered when no on-demand scan is running and the engine is
             // operational.
-            var shouldPresent = this._antivirusStatusInfo.ScanState == global::Calvotor.Abstractions.OnDemandScan.AvOnDemandScanState.Stopped &&
-                                this._antivirusStatusInfo.EngineState == global::Calvotor.Abstractions.Engine.EngineState.Operational;
+            var shouldPresent = this._antivirusStatusInfo.ScanState == global::Calvotor.Abstractions.OnDemandScan.AvOnDemandScanState.Inactive &&
+                                this._antivirusStatusInfo.EngineState == global::Calvotor.Abstractions.Engine.EngineState.Initialized;
 
             var fullScanCompleted = this._protectionState.FullScanCompleted;
             // Only a non-recurring full-scan entry counts as a scheduled first scan. A recurring

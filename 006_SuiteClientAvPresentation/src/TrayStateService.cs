@@ -7,8 +7,6 @@ using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.Window;
-using Suite.Client.Av.Presentation.Settings;
-using Suite.Client.Av.Scanning;
 using Suite.Client.Settings;
 using Suite.Common.Av;
 
@@ -102,7 +100,7 @@ namespace Suite.Client.Av.Presentation
             {
                 // Update shows only while not up to date and not yet at 100%, so a finished update
                 // falls through to scan state even before UpdateState settles.
-                if (_antivirusUpdateInfo.UpdateState != EngineUpdateState.UpToDate && _antivirusUpdateInfo.UpdateProgress != Foundation.Common.Percentage.Completed)
+                if (_antivirusUpdateInfo.UpdateState != EngineUpdateState.None && _antivirusUpdateInfo.UpdateProgress != Foundation.Common.Percentage.Completed)
                 {
                     // Taskbar calls are marshalled to the UI thread because the handlers raise on
                     // arbitrary threads.
@@ -112,11 +110,11 @@ namespace Suite.Client.Av.Presentation
 
                 switch (_antivirusStatusInfo.ScanState)
                 {
-                    case AvOnDemandScanState.Running:
+                    case AvOnDemandScanState.Scanning:
                         _dispatcherScheduler.Invoke(OnOnDemandScan);
                         break;
 
-                    case AvOnDemandScanState.Suspended:
+                    case AvOnDemandScanState.Paused:
                         _dispatcherScheduler.Invoke(OnPausingScan);
                         break;
 
@@ -143,7 +141,7 @@ namespace Suite.Client.Av.Presentation
         private void OnPausingScan()
         {
             // The flag passed as true selects the paused wording for the status message.
-            _taskBarControls.SetProgress(TaskbarProgressState.Paused, _currentScanData.Progress, ScanStatusMessageHelper.GetMessage(_currentScanData.Reason, true));
+            _taskBarControls.SetProgress(TaskbarProgressState.Warning, _currentScanData.Progress, ScanStatusMessageHelper.GetMessage(_currentScanData.Reason, true));
         }
 
         private void OnNoScan()

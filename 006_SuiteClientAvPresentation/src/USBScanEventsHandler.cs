@@ -5,7 +5,6 @@ using Foundation.Common.Reactive;
 using Foundation.Composition;
 using Foundation.Composition.Lifetimes;
 using Foundation.Rpc.Client;
-using Foundation.Sdk.Annotations;
 using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
@@ -122,7 +121,7 @@ namespace Suite.Client.Av.Presentation
                     {
                         (object) drive
                     });
-                    if (e.Items.USBAction == USBScanActionStatus.USBScanRequest)
+                    if (e.Items.USBAction == USBScanActionStatus.USBAttached)
                     {
                         LoggerExtensions.LogInformation(this._logger, "usb detection", Array.Empty<object>());
                         // The button arguments carry the action name and drive;
@@ -143,12 +142,12 @@ namespace Suite.Client.Av.Presentation
                         // notification.
                         SystemNotificationHelper.Show(builder.AddButton("CustomScanLinkAction", (IEnumerable<KeyValuePair<string, string>>)new Dictionary<string, string>(), new SystemNotificationButtonSettings()
                         {
-                            ButtonType = SystemNotificationButtonType.Link
+                            ButtonType = SystemNotificationButtonType.Normal
                         }));
                     }
                     // A start action only produces an info notification while another scan is
                     // running; when none is running this handler does nothing for it.
-                    if (this._antivirusStatusInfo.ScanState != AvOnDemandScanState.NotRunning && e.Items.USBAction == USBScanActionStatus.USBScanStart)
+                    if (this._antivirusStatusInfo.ScanState != AvOnDemandScanState.Inactive && e.Items.USBAction == USBScanActionStatus.USBScanAuto)
                     {
                         LoggerExtensions.LogInformation(this._logger, "Ongoing on demand scan, showing info notification", new object[1]
                         {
@@ -185,7 +184,7 @@ namespace Suite.Client.Av.Presentation
                 });
                 // A running scan of any kind makes the drive scan queue with no delay instead of
                 // starting, and the user is told it was delayed.
-                if (this._antivirusStatusInfo.ScanState != AvOnDemandScanState.NotRunning)
+                if (this._antivirusStatusInfo.ScanState != AvOnDemandScanState.Inactive)
                 {
                     LoggerExtensions.LogInformation(this._logger, "Delaying usb scan because there's an on demand scan ongoing state {0}", new object[1]
                     {
@@ -241,7 +240,7 @@ namespace Suite.Client.Av.Presentation
                 this._dispatcherScheduler.Invoke((Action)(() =>
                 {
                     LoggerExtensions.LogInformation(this._logger, "Opening antivirus view as consequence of on demand usb scan", Array.Empty<object>());
-                    this._workflowManager.RunAsync((IWorkflow)this._antivirusWorkflowFactory.CreateTransient<IAntivirusWorkflow>(), WorkflowRunOptions.New, Array.Empty<ExplicitDependency>());
+                    this._workflowManager.RunAsync((IWorkflow)this._antivirusWorkflowFactory.CreateTransient<IAntivirusWorkflow>(), WorkflowRunOptions.ForceRun, Array.Empty<ExplicitDependency>());
                 }));
             }
         }

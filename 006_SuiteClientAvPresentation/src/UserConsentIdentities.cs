@@ -32,5 +32,10 @@ namespace Suite.Client.Av.Presentation
         /// Defines a user consent identity that represents the user consent for showing the education main video
         /// </summary>
         public static readonly UserConsentIdentity MainEducation = UserConsentIdentity.Create("Antivirus.MainEducation");
+
+        /// <summary>
+        /// Defines a user consent identity for the onboarding page that presents real-time protection.
+        /// </summary>
+        public static readonly UserConsentIdentity RealtimeEducation = UserConsentIdentity.Create("Antivirus.RealtimeEducation");
     }
 }

@@ -5,6 +5,7 @@ using Foundation.Update.Features;
 
 using App.Common.Sdk.ServiceDiscovery.Experiments.Features;
 using Foundation.Sdk.Features.Fluent;
+using ConditionFactory = App.Common.Sdk.ServiceDiscovery.Experiments.Features.ConditionFactory;
 
 namespace Suite.Service
 {

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using Foundation.Annotations;
 using Foundation.Auth;
 using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
 using Foundation.Common.Diagnostics;
+using Foundation.Common.Web;
 using Foundation.Composition;
 using Foundation.Diagnostics.Launcher;
 using Foundation.Sdk;
@@ -12,9 +14,11 @@ using Foundation.Sdk.Composition;
 using Foundation.Sdk.Composition.Modularity;
 using Foundation.Sdk.Diagnostics;
 using Foundation.Sdk.Ipc;
+using Microsoft.Extensions.Logging;
 using Suite.Common;
 using Suite.Common.Account;
 using Suite.Common.Web;
+using Suite.Service.Account.Auth;
 using Suite.Service.ServiceProcess;
 using Suite.Service.Scheduling;
 using Suite.Service.Scheduling.Internal;
@@ -27,8 +31,17 @@ namespace Suite.Service
     /// </summary>
     public sealed class SuiteServiceHostModule : UnloadableModule<IServiceRegistry>
     {
+        /// <summary>
+        /// The plugin behavior loads the plugins the reflection scan registers.
+        /// </summary>
+        public SuiteServiceHostModule(ILogger<UnloadableModule<IServiceRegistry>> logger, IApplicationModule parent, IValueProviderRegistrar valueProviderRegistrar)
+            : base(logger, parent, new PluginModuleBehavior())
+        {
+            _valueProviderRegistrar = Check.NotNull(valueProviderRegistrar, nameof(valueProviderRegistrar));
+        }
+
         #region UnloadableModule members
-        public override string Name => "UNREADABLE_MODULE_NAME";
+        public override string Name => "Host";
 
         protected override IEnumerable<ICompositionComponent> Components
         {
@@ -66,20 +79,20 @@ namespace Suite.Service
                 yield return new Suite.Service.CredentialManager.SuiteCredentialManagerComponent();
                 // Reflection scan over assemblies matching the pattern, tagged with this module's
                 // own Name so the results belong to it.
-                yield return ReflectionModule.All("UNREADABLE_ASSEMBLY_PATTERN", Name);
+                yield return ReflectionModule.All("Suite.Service.*.dll", Name);
 
                 // One reflection module per transport pattern; if no patterns are returned, no
                 // transport modules are added.
                 foreach (var pattern in AssemblyPatterns.EnumerateTransportAssemblyPatterns())
                 {
-                    yield return ReflectionModule.All(pattern, "UNREADABLE_TRANSPORT_MODULE_NAME");
+                    yield return ReflectionModule.All(pattern, "Transport");
                 }
 
                 // Feature toggle assemblies are scanned the same way, one reflection module per
                 // returned pattern.
                 foreach (var pattern in AssemblyPatterns.EnumerateServiceFeatureToggleAssemblyPatterns())
                 {
-                    yield return ReflectionModule.All(pattern, "UNREADABLE_FEATURE_TOGGLE_MODULE_NAME");
+                    yield return ReflectionModule.All(pattern, "FeatureToggle");
                 }
             }
         }
@@ -106,14 +119,15 @@ namespace Suite.Service
 
             // Default values for these keys are set before any component reads them: off for the
             // flags, an invalid token and an unauthorized state.
-            _valueProviderRegistrar.Register<Bool>("UNREADABLE_KEY_1", Valuable.Create(Bool.False));
-            _valueProviderRegistrar.Register<IAuthToken>("UNREADABLE_KEY_2", Valuable.Create<IAuthToken>(AuthToken.Invalid));
-            _valueProviderRegistrar.Register<AuthState>("UNREADABLE_KEY_3", Valuable.Create(AuthState.Unauthorized));
-            _valueProviderRegistrar.Register<Bool>("UNREADABLE_KEY_4", Valuable.Create(Bool.False));
-            _valueProviderRegistrar.Register<Bool>("UNREADABLE_KEY_5", Valuable.Create(Bool.False));
+            _valueProviderRegistrar.Register<Bool>(Definitions.IapProductValue, Valuable.Create(Bool.False));
+            _valueProviderRegistrar.Register<IAuthToken>(Definitions.AuthTokenValue, Valuable.Create<IAuthToken>(AuthToken.Invalid));
+            _valueProviderRegistrar.Register<AuthState>(Definitions.AuthStateValue, Valuable.Create(AuthState.Unauthorized));
+            _valueProviderRegistrar.Register<Bool>(SdkValueProvider.IsTestEnvironment, Valuable.Create(Bool.False));
+            _valueProviderRegistrar.Register<Bool>(ValueKeys.Connectivity.TrafficDiverted, Valuable.Create(Bool.False));
 
             registrar.AppendContainerScopeService<ClientStartupOnLoadService>();
             registrar.RegisterSingleton<IClientLauncherService, ClientLauncherService>();
+            registrar.RegisterSingleton<IUSBScanUIEvents, USBScanUIEvents>();
 
             registrar.AppendContainerScopeService<DiagnosticSessionService>();
             registrar.AppendContainerScopeService<TriggeredDiagnosticSessionService>();

@@ -1,5 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
+using Foundation.Annotations;
+using Foundation.Common.Ipc;
 using Foundation.Sdk.Ipc;
 
 namespace Foundation.Sdk.Presentation
@@ -8,6 +10,15 @@ namespace Foundation.Sdk.Presentation
         : IpcEventReceiverService
     {
         private readonly IApplicationControls control;
+
+        /// <summary>
+        /// Listens for the shutdown event that other programs signal to this process.
+        /// </summary>
+        public RemoteApplicationControl(IApplicationControls control)
+            : base(IpcEventNames.ShutdownApplication)
+        {
+            this.control = Check.NotNull(control, nameof(control));
+        }
 
         // [override IpcEventReceiverService]
         protected override Task<bool> HandleEventSignaled(CancellationToken cancellationToken)

@@ -1,7 +1,7 @@
 namespace Foundation.Sdk.Presentation
 {
     using System.Collections.Generic;
-    using Composition;
+    using Foundation.Composition;
     using Diagnostics;
     using Foundation.Common.Diagnostics;
 
@@ -11,10 +11,10 @@ namespace Foundation.Sdk.Presentation
 
         protected override IEnumerable<ICompositionComponent> EnumerateComponents()
         {
-            // Registered as a decorator, so it wraps any existing exception previewer; an existing
-            // registration is kept, and generic previewers are included.
+            // Registered as a decorator, so it wraps the existing exception previewer; decorating
+            // it twice with this previewer throws.
             yield return CompositionComponent.Create(registrar =>
-                registrar.RegisterSingletonDecorator<IExceptionPreviewer, DuceChannelSyncFlushExceptionPreviewer>(overrideExisting: false, includeGenericTypes: true));
+                registrar.RegisterSingletonDecorator<IExceptionPreviewer, DuceChannelSyncFlushExceptionPreviewer>(canDuplicateRegistration: false));
         }
     }
 }

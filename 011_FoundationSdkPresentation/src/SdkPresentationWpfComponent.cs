@@ -2,7 +2,7 @@ namespace Foundation.Sdk.Presentation
 {
     using System.Windows;
     using Annotations;
-    using Composition;
+    using Foundation.Composition;
     using Markdown;
     using Markdown.Rendering;
     using Resources;
@@ -19,20 +19,20 @@ namespace Foundation.Sdk.Presentation
         {
             Check.NotNull(registrar, nameof(registrar));
 
-            // Components are added in this order; the singleton registrations below use
-            // overrideExisting false, so an earlier registration of the same service wins.
+            // Components are added in this order; the singleton registrations below do not
+            // override, so a different earlier registration of the same service is an error.
             registrar.AddComponent<SdkPresentationDiagnosticsComponent>();
             registrar.AddComponent<PresentationResourcesComponent>();
             registrar.AddComponent<ViewModelTrackingComponent>();
             registrar.AppendToSingletonCollection<IContainerScopeService, WpfCollectionBindingSynchronizationService>();
             registrar.AddComponent<PresentationWindowComponent>();
-            // These scope services must not be transient, so each container scope keeps one
-            // instance of each.
-            registrar.AppendContainerScopeService<RenderingSettingsService>(allowTransient: false);
-            registrar.AppendContainerScopeService<SecondInstanceAppStartHandler>(allowTransient: false);
-            registrar.AppendContainerScopeService<RemoteApplicationControl>(allowTransient: false);
+            // Each scope service is appended once, so each container scope keeps one instance of
+            // each.
+            registrar.AppendContainerScopeService<RenderingSettingsService>(canDuplicateRegistration: false);
+            registrar.AppendContainerScopeService<SecondInstanceAppStartHandler>(canDuplicateRegistration: false);
+            registrar.AppendContainerScopeService<RemoteApplicationControl>(canDuplicateRegistration: false);
             // A hyperlink handler registered before this component is kept.
-            registrar.RegisterSingleton<IHyperlinkHandler, HyperlinkHandler>(overrideExisting: false);
+            registrar.RegisterSingleton<IHyperlinkHandler, HyperlinkHandler>(canOverrideRegistration: false);
         }
     }
 }

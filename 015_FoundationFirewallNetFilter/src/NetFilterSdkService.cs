@@ -1,4 +1,5 @@
 using System;
+using System.Composition;
 using Foundation.Composition;
 using Foundation.NetFilterSdk.Interop;
 using Foundation.Annotations;

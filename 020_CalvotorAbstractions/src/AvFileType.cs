@@ -12,5 +12,9 @@ public enum AvFileType
     None = 0,
     Archive = 1,
     InArchive = 2,
-    Regular = 4
+    Regular = 4,
+    /// <summary>
+    /// A file the real-time (on-access) scanner met.
+    /// </summary>
+    RealTime = 8
 }

@@ -12,6 +12,7 @@ using Suite.Common.Account;
 using Suite.Common.EnvironmentInfo;
 using Suite.Common.Features.Entitlements;
 using System.IO.Abstractions;
+using ITimer = Foundation.Common.Threading.ITimer;
 
 #endregion
 

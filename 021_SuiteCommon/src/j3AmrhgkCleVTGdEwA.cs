@@ -228,16 +228,3 @@ namespace Suite.Common.ServiceDiscovery.AuraPlatform
 
 
 }
-namespace Suite.Common.Web
-{
-   /// <summary>
-   /// Consumer for Http responses.
-   /// Used to track information about the web traffic across the suite
-   /// </summary>
-   public interface IHttpResponseConsumer
-   {
-     
-      void Consume(System.Net.Http.HttpResponseMessage responseMessage);
-   }
-
-}

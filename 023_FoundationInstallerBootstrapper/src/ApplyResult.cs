@@ -9,6 +9,7 @@ using BootstrapperApplication = Microsoft.Tools.WindowsInstallerXml.Bootstrapper
 using ExecutePackageCompleteEventArgs = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ExecutePackageCompleteEventArgs;
 using ApplyCompleteEventArgs = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ApplyCompleteEventArgs;
 using ApplyRestart = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ApplyRestart;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Installer.Bootstrapper;
 

@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using BootstrapperApplication = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.BootstrapperApplication;
 using Engine = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Engine;
 using ILogger = Foundation.Installer.Common.Logging.ILogger;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Installer.Bootstrapper;
 

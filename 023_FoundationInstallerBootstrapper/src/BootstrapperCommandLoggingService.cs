@@ -2,6 +2,7 @@ using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Installer.Common.Logging;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Installer.Bootstrapper;
 

@@ -3,6 +3,7 @@ using Foundation.Annotations;
 using Foundation.Composition;
 using JetBrains.Annotations;
 using BootstrapperApplication = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.BootstrapperApplication;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Installer.Bootstrapper;
 

@@ -6,6 +6,7 @@ using Foundation.Installer.Bootstrapper.Services;
 using JetBrains.Annotations;
 using BootstrapperApplication = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.BootstrapperApplication;
 using ResolveSourceEventArgs = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ResolveSourceEventArgs;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Installer.Bootstrapper;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Foundation.Annotations;
 using Foundation.Installer.Bootstrapper.Metadata;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Installer.Bootstrapper;
 

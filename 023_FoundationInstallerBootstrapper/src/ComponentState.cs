@@ -7,5 +7,12 @@ public enum ComponentState
 	/// </summary>
 	Unknown,
 	Installed,
-	NotInstalled
+	NotInstalled,
+	/// <summary>
+	/// The names another version uses: a present package or a local feature is installed, an
+	/// absent one is not.
+	/// </summary>
+	Present = Installed,
+	Local = Installed,
+	Absent = NotInstalled
 }

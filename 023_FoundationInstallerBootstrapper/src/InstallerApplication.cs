@@ -98,7 +98,11 @@ namespace Foundation.Installer.Bootstrapper
                     .AddComponent<ServicesComponent>();
 
 
-                ICompositionContainer container = containerBuilder.Build();
+                // Not validated on build: headless runs leave out the interactive services that some
+                // registrations (the Tornetor migration's) resolve only when used.
+                ICompositionContainer container = containerBuilder
+                    .WithOptions(new CompositionContainerOptionsBuilder { ValidateOnBuild = false })
+                    .Build();
                 await using (container.ConfigureAwait(false))
                 {
                     // Removal creates a new delegate for the same method and target, which

@@ -13,5 +13,18 @@ public enum InstallerStage
 	Finished,
 	Error,
   TornetorUpdate,
-  TornetorUninstall
+  TornetorUninstall,
+  /// <summary>
+  /// The names another version gives the stages above.
+  /// </summary>
+  NotPresent = StartupNotPresent,
+  Present = StartupPresent,
+  Upgrade = StartupUpgrade,
+  TornetorInstallation = TornetorUpdate,
+  TornetorUninstalling = TornetorUninstall,
+  /// <summary>
+  /// Stages of another version that no state of this machine enters.
+  /// </summary>
+  Cancelling = TornetorUninstall + 1,
+  Rebooting
 }

@@ -10,5 +10,9 @@ public enum PlanAction
     Uninstall,
     Modify,
     Repair,
-    UninstallTornetor
+    UninstallTornetor,
+    /// <summary>
+    /// Another version's action for an upgrade; this one plans an upgrade as Install.
+    /// </summary>
+    Upgrade
 }

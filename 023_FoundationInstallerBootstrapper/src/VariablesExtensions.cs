@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Engine;
+using static Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Engine;
 
 namespace Foundation.Installer.Bootstrapper
 {

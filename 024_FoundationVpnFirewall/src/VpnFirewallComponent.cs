@@ -31,10 +31,9 @@ namespace Foundation.Vpn.Firewall
 		public void Register(ICompositionRegistrar registrar) {
 			Check.NotNull(registrar, nameof(registrar));
 
-			// Registers the Bool.False and Reason.Empty values with the value provider registrar
-			// before any module is registered.
-			_valueProviderRegistrar.Register(Valuable.Create(Bool.False));
-			_valueProviderRegistrar.Register(Valuable.Create(Reason.Empty));
+			// Registers the kill switch's block-filter flag (Bool.False) with the value provider
+			// registrar before any module is registered; its was-connected flag is the VPN module's.
+			_valueProviderRegistrar.Register(BoolValues.BlockFilterState, Valuable.Create(Bool.False));
 
 			// modules
 			registrar.RegisterSingleton(new[] { typeof(IKillSwitchFirewallModuleProperties), typeof(IKillSwitchFirewallModulePropertiesInternal) }, typeof(DefaultKillSwitchFirewallModuleProperties));

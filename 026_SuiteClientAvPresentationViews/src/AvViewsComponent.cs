@@ -12,7 +12,7 @@ namespace Suite.Client.Av.Presentation.Views
     /// <summary>
     /// AvViewsComponent definition
     /// </summary>
-    [ExtensionModule("Av")]
+    [ExtensionModule("Suite.Client.Presentation")]
     public sealed class AvViewsComponent : ViewsComponent
     {
         #region Methods

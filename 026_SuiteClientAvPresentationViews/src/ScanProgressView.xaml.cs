@@ -7,7 +7,6 @@ namespace Suite.Client.Av.Presentation.Views
 
     using Suite.Client.Av.Presentation.ViewModels;
     using Foundation.Sdk.Presentation.Composition;
-    using Foundation.Sdk.Presentation.Services.Input;
     #endregion
 
     /// <summary>

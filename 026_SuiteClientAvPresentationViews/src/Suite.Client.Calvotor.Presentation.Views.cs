@@ -169,69 +169,15 @@ namespace Suite.Client.Av.Presentation.Views.Themes {
 }
 namespace Suite.Client.Av.Presentation.Views.Tabs {
     [Foundation.Sdk.Presentation.Composition.DataTemplateAttribute(typeof(Suite.Client.Av.Presentation.ViewModels.Tabs.IFullScanViewModel))]
-    public class FullScanView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
-        private bool _contentLoaded;
-
+    public partial class FullScanView {
         public FullScanView() {
             this.InitializeComponent();
         }
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-        [System.Diagnostics.DebuggerNonUserCode()]
-        public void InitializeComponent() {
-            if (this._contentLoaded) {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/Suite.Client.Av.Presentation.Views;component/tabs/view/fullscanview.xaml", System.UriKind.Relative);
-
-            #line 1 "..\..\..\Tabs\View\FullScanView.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            this._contentLoaded = true;
-        }
     }
     [Foundation.Sdk.Presentation.Composition.DataTemplateAttribute(typeof(Suite.Client.Av.Presentation.ViewModels.Tabs.IQuickScanViewModel))]
-    public class QuickScanView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
-        private bool _contentLoaded;
-
+    public partial class QuickScanView {
         public QuickScanView() {
             this.InitializeComponent();
-        }
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-        public void InitializeComponent() {
-            if (this._contentLoaded) {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/Suite.Client.Av.Presentation.Views;component/tabs/view/quickscanview.xaml", System.UriKind.Relative);
-            #line 1 "..\..\..\Tabs\View\QuickScanView.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            #line default
-            #line hidden
-        }
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            this._contentLoaded = true;
         }
     }
     [Foundation.Sdk.Presentation.Composition.DataTemplateAttribute(typeof(Suite.Client.Av.Presentation.ViewModels.Tabs.IScanHistoryViewModel))]

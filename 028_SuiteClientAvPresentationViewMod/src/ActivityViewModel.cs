@@ -14,7 +14,8 @@ using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using JetBrains.Annotations;
-using Suite.Client.Av.Presentation.Localization;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using CanBeNullAttribute = JetBrains.Annotations.CanBeNullAttribute;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Client.Presentation.Workflows;
@@ -46,7 +47,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
         {
             // The subscriptions handle is produced together with the shared activity instance and
             // is disposed in OnCleanup.
-            m_Activity            = Check.NotNull(activityFactory,           nameof(activityFactory)).GetOrCreate(ref m_Subscriptions);
+            m_Activity            = Check.NotNull(activityFactory,           nameof(activityFactory)).GetOrCreate(out m_Subscriptions);
             m_MessageToastService = Check.NotNull(messageToastService,       nameof(messageToastService));
             m_MessageDialogService= Check.NotNull(messageDialogPresenter,    nameof(messageDialogPresenter));
             m_WorkflowDataAcceptor= Check.NotNull(workflowDataAcceptor,      nameof(workflowDataAcceptor));

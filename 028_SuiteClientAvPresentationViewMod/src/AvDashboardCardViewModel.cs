@@ -77,7 +77,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
         /// in flight; this also blocks a second toggle while one is pending.
         /// </summary>
         public bool IsEnableAvailable =>
-            onAccessScanManager.EngineState == OnAccessEngineState.Ready && onAccessScanManager.CanBeEnabled && !IsBusy;
+            onAccessScanManager.EngineState == OnAccessEngineState.Initialized && onAccessScanManager.CanBeEnabled && !IsBusy;
 
         public bool IsEnabled
         {
@@ -150,15 +150,15 @@ namespace Suite.Client.Av.Presentation.ViewModels
             // result is an empty string.
             return antivirusUpdateInfo.UpdateState switch
             {
-                EngineUpdateState.Updating or EngineUpdateState.Importing
+                EngineUpdateState.Updating or EngineUpdateState.Installing
                     => "AntivirusCardOption_Available_DatabaseUpdate0",
-                _ when antivirusStatusInfo.EngineState == EngineState.NotInstalled
+                _ when antivirusStatusInfo.EngineState == EngineState.Uninitialized
                     => "AntivirusCardOption_Available_NotInstalled0",
                 _ => onAccessScanManager.EngineState switch
                 {
-                    OnAccessEngineState.Unknown
+                    OnAccessEngineState.Uninitialized
                         => "AntivirusCardOption_Available_Unknown0",
-                    OnAccessEngineState.Ready
+                    OnAccessEngineState.Initialized
                         => onAccessScanManager.ScanState switch
                         {
                             AvOnAccessScanState.Enabling
@@ -176,9 +176,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
                                 => "AntivirusCardOption_Description0",
                             _ => onAccessScanManager.ScanSettingState switch
                             {
-                                AvOnAccessScanSettingState.DisabledByOrg
-                                    => "AntivirusCardOption_Available_DisabledByOrgDescription0",
-                                AvOnAccessScanSettingState.DisabledByUser
+                                AvOnAccessScanSettingState.Disabled
                                     => "AntivirusCardOption_Available_Disabled0",
                                 _ => string.Empty,
                             },

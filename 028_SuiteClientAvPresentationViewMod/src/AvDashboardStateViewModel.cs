@@ -37,10 +37,10 @@ internal sealed class AvDashboardStateViewModel : ViewModel, IAvDashboardStateVi
 	#region Properties
 
 	/// <inheritdoc />
-	public bool IsError => onAccessScanManager.ScanState is not AvOnAccessScanState.Ready;
+	public bool IsError => onAccessScanManager.ScanState is not AvOnAccessScanState.Enabled;
 
 	/// <inheritdoc />
-	public bool IsActive => onAccessScanManager.ScanState is AvOnAccessScanState.Ready;
+	public bool IsActive => onAccessScanManager.ScanState is AvOnAccessScanState.Enabled;
 
 	/// <inheritdoc />
 	public string ErrorMessage => IsError ? "Anti-Virus is offline." : string.Empty;

@@ -159,7 +159,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
             {
                 // A resume time is reported only while the setting is Snoozed. Otherwise the value
                 // is null, even if the manager still holds one.
-                if (_onAccessScanManager.ScanSettingState != AvOnAccessScanSettingState.Snoozed)
+                if (_onAccessScanManager.ScanSettingState != AvOnAccessScanSettingState.Paused)
                 {
                     return null;
                 }
@@ -217,11 +217,11 @@ namespace Suite.Client.Av.Presentation.ViewModels
         public IPresentationCommand GoToPaywallCommand => _goToPaywallCommand;
 
         public bool IsOnDemandScanAvailable =>
-            _antivirusStatusInfo.EngineState == EngineState.Normal
+            _antivirusStatusInfo.EngineState == EngineState.Initialized
             && !IsUpdating;
 
         public bool IsOnAccessScanAvailable =>
-           _onAccessScanManager.EngineState == OnAccessEngineState.Normal
+           _onAccessScanManager.EngineState == OnAccessEngineState.Initialized
            && _onAccessScanManager.CanBeEnabled;
 
         public Cohort Cohort => _authStateService.AuthState.Subscription.Cohort;
@@ -232,7 +232,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
         /// Any update state other than Completed counts as updating, including states that are not
         /// in progress. This keeps on-demand scans off and switches the tooltip.
         /// </summary>
-        private bool IsUpdating => _antivirusUpdateInfo.UpdateState != global::Calvotor.Abstractions.Update.EngineUpdateState.Completed;
+        private bool IsUpdating => _antivirusUpdateInfo.UpdateState != global::Calvotor.Abstractions.Update.EngineUpdateState.None;
 
         public Percentage UpdateProgress => _antivirusUpdateInfo.UpdateProgress;
 
@@ -243,7 +243,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
         }
 
         public bool HasProgress =>
-            _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.InProgress;
+            _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Updating;
 
         [Child]
 		[Externally]
@@ -300,11 +300,11 @@ namespace Suite.Client.Av.Presentation.ViewModels
             {
                 // The switch is busy while either enable or disable command runs, an update is in
                 // progress or stuck, an engine starts or stops, or the scan state is changing.
-                return _accessScanControls.EnableCommand.IsBusy || _accessScanControls.DisableCommand.IsBusy || _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.InProgress ||
-                       _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Stuck ||
-                       _antivirusStatusInfo.EngineState == EngineState.Starting || _antivirusStatusInfo.EngineState == EngineState.Stopping ||
-                       _onAccessScanManager.EngineState == OnAccessEngineState.Starting ||
-                       _onAccessScanManager.EngineState == OnAccessEngineState.Stopping ||
+                return _accessScanControls.EnableCommand.IsBusy || _accessScanControls.DisableCommand.IsBusy || _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Updating ||
+                       _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Downloading ||
+                       _antivirusStatusInfo.EngineState == EngineState.Initializing || _antivirusStatusInfo.EngineState == EngineState.Uninitializing ||
+                       _onAccessScanManager.EngineState == OnAccessEngineState.Initializing ||
+                       _onAccessScanManager.EngineState == OnAccessEngineState.Uninitializing ||
                        _onAccessScanManager.ScanState == AvOnAccessScanState.Enabling ||
                        _onAccessScanManager.ScanState == AvOnAccessScanState.Disabling;
             }
@@ -331,15 +331,15 @@ namespace Suite.Client.Av.Presentation.ViewModels
             // the Normal engine state, each guard is tried in order, so a busy enable command wins
             // over a Disabling scan state.
             var result =
-                updateState == global::Calvotor.Abstractions.Update.EngineUpdateState.InProgress ||
-                updateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Stuck
+                updateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Updating ||
+                updateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Downloading
                     ? AuraStrings.Dashboard_AutoScanCard_Subtitle_Enabling
-                    : engineState == EngineState.Starting
+                    : engineState == EngineState.Initializing
                         ? AuraStrings.Dashboard_AutoScanCard_Subtitle_Enabling
                         : onAccessEngineState switch
                         {
-                            OnAccessEngineState.Starting => AuraStrings.Dashboard_AutoScanCard_Subtitle_Enabling,
-                            OnAccessEngineState.Normal => onAccessScanState switch
+                            OnAccessEngineState.Initializing => AuraStrings.Dashboard_AutoScanCard_Subtitle_Enabling,
+                            OnAccessEngineState.Initialized => onAccessScanState switch
                             {
                                 AvOnAccessScanState.Enabling => AuraStrings.Dashboard_AutoScanCard_Subtitle_Starting,
                                 _ when isEnableCommandBusy => AuraStrings.Dashboard_AutoScanCard_Subtitle_Starting,
@@ -350,7 +350,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
                                 _ => scanSettingState switch
                                 {
                                     AvOnAccessScanSettingState.Disabled => AuraStrings.Dashboard_AutoScanCard_Subtitle_Off,
-                                    AvOnAccessScanSettingState.Snoozed => AuraStrings.Dashboard_AutoScanCard_Subtitle_Snoozed,
+                                    AvOnAccessScanSettingState.Paused => AuraStrings.Dashboard_AutoScanCard_Subtitle_Snoozed,
                                     _ => string.Empty,
                                 }
                             },
@@ -376,11 +376,11 @@ namespace Suite.Client.Av.Presentation.ViewModels
 
         private string GetSubStatusMessage()
         {
-            var engineStarting = _antivirusStatusInfo.EngineState == EngineState.Starting || _onAccessScanManager.EngineState == OnAccessEngineState.Starting;
+            var engineStarting = _antivirusStatusInfo.EngineState == EngineState.Initializing || _onAccessScanManager.EngineState == OnAccessEngineState.Initializing;
             var scanGoingTo = _onAccessScanManager.ScanState == AvOnAccessScanState.Enabling ||
                                _onAccessScanManager.ScanState == AvOnAccessScanState.Disabling;
-            var updateInProgress = _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.InProgress ||
-                                   _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Stuck;
+            var updateInProgress = _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Updating ||
+                                   _antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Downloading;
             // Transitions come first, then updates, then the on state, then a snooze countdown.
             // After those, the disabled reason decides the message. If there is no known reason,
             // the text depends on CanBeEnabled and whether a resume time exists.
@@ -388,13 +388,13 @@ namespace Suite.Client.Av.Presentation.ViewModels
                 AuraStrings.Dashboard_AutoScanCard_EnableInProgress : updateInProgress ?
                 AuraStrings.Dashboard_AutoScanCard_EnableInProgress : IsEnabled ?
                 AuraStrings.Dashboard_AutoScanCard_Description_On :
-                _onAccessScanManager.ScanSettingState == AvOnAccessScanSettingState.Snoozed && ResumeTime is not null ?
-                        AuraStrings.Dashboard_AutoScanCard_Description_TurnsBackIn + DisplayTimeConverter.Convert((TimeSpan)ResumeTime, false, TimeConverterFormat.Seconds) :
+                _onAccessScanManager.ScanSettingState == AvOnAccessScanSettingState.Paused && ResumeTime is not null ?
+                        AuraStrings.Dashboard_AutoScanCard_Description_TurnsBackIn + DisplayTimeConverter.Convert((TimeSpan)ResumeTime, false, TimeConverterFormat.Full) :
                         _onAccessScanManager.DisabledReason switch
                         {
-                            AvOnAccessDisabledReason.DisabledByOs => AuraStrings.Dashboard_AutoScanCard_Description_DisabledByTheSystem,
-                            AvOnAccessDisabledReason.Error => AuraStrings.Dashboard_AutoScanCard_Description_Error,
-                            AvOnAccessDisabledReason.NotAvailable => AuraStrings.Dashboard_AutoScanCard_Description_NotAvailable,
+                            AvOnAccessDisabledReason.NoWscIntegration => AuraStrings.Dashboard_AutoScanCard_Description_DisabledByTheSystem,
+                            AvOnAccessDisabledReason.NoDrivers => AuraStrings.Dashboard_AutoScanCard_Description_Error,
+                            AvOnAccessDisabledReason.SignedOut => AuraStrings.Dashboard_AutoScanCard_Description_NotAvailable,
                             _ => _onAccessScanManager.CanBeEnabled
                                 ? ResumeTime is not null
                                     ? AuraStrings.Dashboard_AutoScanCard_Description_TurnsOnIn
@@ -492,7 +492,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
             var subscriptionTermEnd = (DateTimeOffset?)SubscriptionTermEnd;
             var timeDiff = subscriptionTermEnd - DateTimeOffset.UtcNow;
 
-            if (timeDiff?.Days < 10 && _authStateService.AuthState.Subscription.IsOneTimePayment && Cohort == Cohort.V1)
+            if (timeDiff?.Days < 10 && _authStateService.AuthState.Subscription.IsOneTimePayment && Cohort == Cohort.KL)
             {
                 _expirationBannerTimer = new System.Threading.Timer(OnExpirationJustAfterMidnight, null, 0, 1000);
             }
@@ -555,7 +555,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
                 return;
             }
 
-            IsExpirationBannerAvailable = ExpirationType.SoonToBeDiscontinued;
+            IsExpirationBannerAvailable = ExpirationType.ExpirationInProgress;
 
             // The parts are split from the same remaining time. For example, 3 days 4:05:06
             // remaining gives Days 3, Hours 4, Minutes 5, Seconds 6. Hours never exceed 23,

@@ -41,7 +41,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 			_userConsentHistorian = userConsentHistorian;
 			// Recording consent alone does not notify the view, so IsActive is raised by hand to
 			// hide the tip at once.
-			_presentationCommand = new DelegateCommand(delegate
+			_presentationCommand = new DelegateCommand(delegate ()
 			{
 				_userConsentHistorian.Acquired(UserConsentIdentities.MainEducation);
 				RaisePropertyChanged("IsActive");
@@ -54,7 +54,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 			{
 				// Any busy enable or disable command counts as a transition, so the tip stays
 				// hidden until the toggle settles.
-				if (_antivirusStatusInfo.ScanState == AvOnDemandScanState.Idle && _antivirusStatusInfo.EngineState == EngineState.Started && _onAccessScanManager.ScanState == AvOnAccessScanState.Idle && _onAccessScanManager.EngineState == OnAccessEngineState.Started && _onAccessScanManager.ScanSettingState == AvOnAccessScanSettingState.Enabled && _onAccessScanManager.CanBeEnabled && !_accessScanControls.EnableCommand.IsBusy && !_accessScanControls.DisableCommand.IsBusy)
+				if (_antivirusStatusInfo.ScanState == AvOnDemandScanState.Inactive && _antivirusStatusInfo.EngineState == EngineState.Initialized && _onAccessScanManager.ScanState == AvOnAccessScanState.Disabled && _onAccessScanManager.EngineState == OnAccessEngineState.Initialized && _onAccessScanManager.ScanSettingState == AvOnAccessScanSettingState.Enabled && _onAccessScanManager.CanBeEnabled && !_accessScanControls.EnableCommand.IsBusy && !_accessScanControls.DisableCommand.IsBusy)
 				{
 					// Once the consent is recorded this stays false for good, whatever the
 					// protection state.

@@ -19,7 +19,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 			_workflowDataAcceptor = workflowDataAcceptor;
 			// Confirming submits an empty OnboardingData to the workflow, which decides what comes
 			// next.
-			_gotItCommand = new AsyncCommand(async delegate
+			_gotItCommand = new AsyncCommand(async delegate ()
 			{
 				// The continuation does no UI work, so it need not return to the captured context.
 				await _workflowDataAcceptor.SubmitAsync(new OnboardingData()).ConfigureAwait(continueOnCapturedContext: false);

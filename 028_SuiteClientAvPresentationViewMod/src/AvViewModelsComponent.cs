@@ -1,8 +1,10 @@
 using Foundation.Composition;
+using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.Composition;
 
 namespace Suite.Client.Av.Presentation.ViewModels
 {
+    [ExtensionModule("Suite.Client.Presentation")]
     public sealed class AvViewModelsComponent : ViewModelsComponent
     {
         protected override void OnRegister(ICompositionRegistrar registrar)

@@ -9,8 +9,6 @@ namespace Suite.Client.Av.Presentation.ViewModels
     using Foundation.Sdk.Presentation.ViewModels;
     using Foundation.Sdk.Presentation.ViewModels.Commands;
 
-    using Suite.Client.Av.Events;
-    using Suite.Client.Av.Presentation.Resources;
     using Suite.Client.Helpers;
     using Suite.Client.Presentation.ViewModels.Toasts;
 

@@ -10,7 +10,6 @@ namespace Suite.Client.Av.Presentation.ViewModels
    using Foundation.Sdk.Presentation.ViewModels;
    using Foundation.Sdk.Presentation.ViewModels.Commands;
    using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
-   using Suite.Client.Av.Localization;
    using Suite.Client.Presentation.ViewModels.Dialogs;
    using Suite.Client.Presentation.ViewModels.Toasts;
    using Suite.Client.Presentation.Workflows;
@@ -53,7 +52,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
          m_workflowDataAcceptor  = Check.NotNull( workflowDataAcceptor, nameof( workflowDataAcceptor ) );
          // Each item view model is built from the whitelist items and cleaned up when its item
          // leaves the list, and the collection is kept ordered by name.
-         m_ignored = m_whitelist.Items.Select( item => new IgnoredThreatItemViewModel( item, m_whitelist, m_messageToastService, m_fileSystem ), vm => vm.Cleanup(), false )
+         m_ignored = m_whitelist.Items.Select( item => new IgnoredThreatItemViewModel( item, m_whitelist, m_messageToastService, m_fileSystem ), vm => vm.Cleanup() )
                                 .OrderBy( p => p.Name, true );
 
          // The task is discarded, so the command completes at once and an exception thrown after
@@ -91,7 +90,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
          // in letter case is refused with a notice and the list is left unchanged.
          if( m_whitelist.Items.Any( i => i.Location.Equals( newPath, StringComparison.OrdinalIgnoreCase ) ) )
          {
-            m_messageToastService.Show(WhitelistStrings.WhitelistItemAddExistsText, buttonAvailable: true, trackingKey: "fragment", suppressRepeatMessages: false);
+            m_messageToastService.Show(WhitelistStrings.WhitelistItemAddExistsText, false, "fragment");
             return;
          }
 
@@ -108,7 +107,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
          bool removed = await m_whitelist.RemoveAllAsync().ConfigureAwait( false );
          if( removed )
          {
-            m_messageToastService.Show( WhitelistStrings.IgnoredThreatResetText, buttonAvailable: false, trackingKey: "fragment", suppressRepeatMessages: false );
+            m_messageToastService.Show( WhitelistStrings.IgnoredThreatResetText, false, "fragment" );
          }
       }
 

@@ -5,7 +5,6 @@ namespace Suite.Client.Av.Presentation.ViewModels
    using System.Linq;
    using System.Threading;
    using Foundation.Sdk.Presentation.ViewModels;
-   using Suite.Client.Av.Localization;
 
    internal sealed class PauseDeviceProtectionViewModel : ViewModel, IPauseDeviceProtectionViewModel
    {

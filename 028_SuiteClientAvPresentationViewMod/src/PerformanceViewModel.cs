@@ -1,4 +1,3 @@
-using Calvotor.Abstractions.Telemetry;
 using Foundation.Annotations;
 using Foundation.Common.Collections;
 using Foundation.Sdk.Composition;
@@ -11,8 +10,6 @@ using Suite.Client.Presentation.ViewModels;
 using Suite.Client.Presentation.ViewModels.Menu;
 
 namespace Suite.Client.Av.Presentation.ViewModels;
-
-internal interface IPerformanceViewModel;
 
 /// <summary>
 /// Performance page view model: builds the tab list once from the user's cohort features and

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Calvotor.Abstractions.Telemetry;
 using Foundation.Annotations;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Composition;
@@ -18,16 +17,6 @@ using Suite.Client.Presentation.Workflows;
 using Suite.Common.Av.Communication;
 
 namespace Suite.Client.Av.Presentation.ViewModels;
-
-internal interface IQuarantineItemViewModel : ICleanableComponent
-{
-    ThreatInfo Threat { get; }
-    bool IsSevere { get; }
-    string Name { get; }
-    IPresentationCommand DeleteCommand { get; }
-    IPresentationCommand IgnoreCommand { get; }
-    IPresentationCommand DetailsCommand { get; }
-}
 
 /// <summary>
 /// Shows one quarantined item with its first threat and offers delete, ignore and details commands;

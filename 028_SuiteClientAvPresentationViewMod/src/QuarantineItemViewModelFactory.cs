@@ -1,4 +1,3 @@
-using Calvotor.Abstractions.Telemetry;
 using Foundation.Annotations;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Composition;

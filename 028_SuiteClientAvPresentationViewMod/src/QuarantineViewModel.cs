@@ -10,9 +10,7 @@ using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.Threading;
 using Suite.Client.Av;
-using Suite.Client.Av.Presentation.Quirks;
 using Suite.Client.Localization.Properties.Aura;
-using Suite.Client.Presentation.ViewModels.Commands;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Client.Presentation.Workflows;
 

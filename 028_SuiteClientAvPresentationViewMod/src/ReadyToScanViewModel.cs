@@ -63,12 +63,12 @@ namespace Suite.Client.Av.Presentation.ViewModels
 
         public IAsyncPresentationCommand EnableCommand => _accessScanControls.EnableCommand;
         public IAsyncPresentationCommand DisableCommand => _accessScanControls.DisableCommand;
-        public bool IsOnDemandScanAvailable => _antivirusStatusInfo.EngineState == EngineState.HasDefinitions;
+        public bool IsOnDemandScanAvailable => _antivirusStatusInfo.EngineState == EngineState.Initialized;
         public Percentage UpdateProgress => _antivirusUpdateInfo.UpdateProgress;
 
         public bool IsEnabled
         {
-            get => _onAccessScanManager.ScanState == AvOnAccessScanState.Running;
+            get => _onAccessScanManager.ScanState == AvOnAccessScanState.Enabled;
             set
             {
                 // Notifies before the command runs; the getter still reflects the manager's

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Composition;
-using Foundation.Sdk.Presentation.Composition.Lifetimes;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
@@ -61,7 +60,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 		protected override async void OnInitialize()
 		{
 			_scanWorkflow.Exited += _onWorkflowExited;
-			await _workflowManager.RunAsync(_scanWorkflow, ExplicitDependency.From(_workflowData, strict: false)).ConfigureAwait(false);
+			await _workflowManager.RunAsync(_scanWorkflow, ExplicitDependency.From(_workflowData, canOverrideRegistration: false)).ConfigureAwait(false);
 		}
 
 		/// <summary>

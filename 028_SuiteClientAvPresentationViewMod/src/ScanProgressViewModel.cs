@@ -173,11 +173,9 @@ internal sealed class ScanProgressViewModel : ViewModel, IScanProgressViewModel
 
         // These bindings live only while the prompt is open. The using declaration disposes them
         // when this method returns, so later state changes no longer touch the source.
-        using var bag = new DisposableBag(1)
-                        {
-                            StatusInfo.Bind(info => info.ScanState, UpdateScanningState),
-                            StatusInfo.Bind(info => info.EngineState, UpdateScanningState),
-                        };
+        using var bag = new DisposableBag(2);
+        bag.Add(StatusInfo.Bind(info => info.ScanState, UpdateScanningState));
+        bag.Add(StatusInfo.Bind(info => info.EngineState, UpdateScanningState));
 
         // Only a true result goes on to submit the stop action. Choosing No, or the prompt closing
         // through the cancelled token, submits nothing.
@@ -202,7 +200,7 @@ internal sealed class ScanProgressViewModel : ViewModel, IScanProgressViewModel
     private void UpdateScanningState()
     {
         // once the scan is no longer active or the engine is no longer running, cancel the request
-        if (StatusInfo.ScanState != AvOnDemandScanState.Active || StatusInfo.EngineState != EngineState.Running)
+        if (StatusInfo.ScanState != AvOnDemandScanState.Scanning || StatusInfo.EngineState != EngineState.Initialized)
         {
             // cleaning up
             StopScanRequest();

@@ -8,7 +8,6 @@ using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.ViewModels;
 using Suite.Client.Av;
-using Suite.Client.Av.Presentation.Support;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Client.Presentation.Workflows;
 using Foundation.Common.Collections;
@@ -61,10 +60,10 @@ internal sealed class ScanResultThreatsViewModel : ViewModel, IScanResultThreats
         _ignoreAllCommand = new AsyncCommand(IgnoreAll, () => !_quarantine.IsRemovingOrIgnoring && _deleteAllCommand?.IsBusy == false);
         _backCommand = new AsyncCommand(Back);
 
-        // Each threat item is projected into its own view model, and the `cleanup` callback is
+        // Each threat item is projected into its own view model, and the `onRemoved` callback is
         // passed for every item view model created here.
         Threats = currentScansAggregatedInfo.QuarantinedThreats
-            .Select(item => threatItemFactory.Create(item, workflowDataAcceptor), cleanup: vm => vm.Cleanup());
+            .Select(item => threatItemFactory.Create(item, workflowDataAcceptor), onRemoved: vm => vm.Cleanup());
     }
 
     public IPresentationCommand DeleteAllCommand => _deleteAllCommand;
@@ -107,7 +106,7 @@ internal sealed class ScanResultThreatsViewModel : ViewModel, IScanResultThreats
     {
         // Copies the threats to an array before awaiting, so the operation works on the threats
         // present at click time even if the live collection shrinks meanwhile.
-        var items = _currentScanData.QuarantinedThreats.ToArray(_currentScanData.QuarantinedThreats.Count);
+        var items = _currentScanData.QuarantinedThreats.ToArray();
         // The toast is shown only when the quarantine reports success.
         if (await _quarantine.IgnoreAsync(items).ConfigureAwait(false))
         {
@@ -117,7 +116,7 @@ internal sealed class ScanResultThreatsViewModel : ViewModel, IScanResultThreats
 
     private async Task DeleteAll()
     {
-        var items = _currentScanData.QuarantinedThreats.ToArray(_currentScanData.QuarantinedThreats.Count);
+        var items = _currentScanData.QuarantinedThreats.ToArray();
         if (await _quarantine.RemoveAsync(items).ConfigureAwait(false))
         {
             _messageToastService.Show(ToastConstants.QuarantineRemoveCommandFinishedToastId, false, TrackingKeys.ObjectDetails, false);

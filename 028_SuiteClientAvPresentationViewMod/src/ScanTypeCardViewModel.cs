@@ -42,8 +42,8 @@ namespace Suite.Client.Av.Presentation.ViewModels
                 () => messageDialogService.ShowDialog(
                     "ScanTypeCardViewModel_InfoDialog_Title",
                     "ScanTypeCardViewModel_InfoDialog_Description",
-                    Tracking.TrackingKeys.Dialogs.OnDemandScanInfo,
-                    new CustomDialogButtonParameters("ScanTypeCardViewModel_InfoDialog_CloseButton", Tracking.TrackingKeys.Dialogs.CloseButton)));
+                    TrackingKeys.Dialogs.OnDemandScanInfo,
+                    new CustomDialogButtonParameters("ScanTypeCardViewModel_InfoDialog_CloseButton", TrackingKeys.Dialogs.CloseButton)));
         }
 
         #region property(ScanType)

@@ -34,6 +34,25 @@ namespace Suite.Client.Av.Presentation.ViewModels
         private readonly IPresentationCommand backCommand;
         private readonly IPresentationCommand runScanCommand;
 
+        public ScanTypeViewModel(IScanSettings scanSettings, ISystemDialogFactory systemDialogFactory, IWorkflowDataAcceptor workflowDataAcceptor)
+        {
+            Foundation.Annotations.Check.NotNull(scanSettings, nameof(scanSettings));
+            Foundation.Annotations.Check.NotNull(systemDialogFactory, nameof(systemDialogFactory));
+            Foundation.Annotations.Check.NotNull(workflowDataAcceptor, nameof(workflowDataAcceptor));
+
+            this.scanSettings = scanSettings;
+            this.systemDialogFactory = systemDialogFactory;
+            this.workflowDataAcceptor = workflowDataAcceptor;
+            // The type chosen before this page is remembered, so leaving Custom without folders
+            // can return to it.
+            this.scanType = scanSettings.ScanType;
+            this.scanTypes = new[] { OnDemandScanType.Quick, OnDemandScanType.Full, OnDemandScanType.Custom };
+            this.customScanLocations = scanSettings.CustomScanLocations.Select<string, ICustomScanLocationItemViewModel>(location => new CustomScanLocationItemViewModel(scanSettings, location), item => item.Cleanup());
+            this.addCustomScanLocationCommand = new DelegateCommand(this.ExecuteAddCustomScanLocation);
+            this.backCommand = new AsyncCommand(this.NavigateBackAsync);
+            this.runScanCommand = new AsyncCommand(this.RunScanAsync);
+        }
+
         /// <inheritdoc/>
         public IEnumerable<OnDemandScanType> ScanTypes => this.scanTypes;
 
@@ -146,7 +165,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
                 // Example: Quick is switched to Custom and the page is left with no folders, so
                 // the type reverts to Quick. If the remembered type is Custom as well,
                 // ThreatsOnlyQuick is used instead.
-                this.ScanType = this.scanType == OnDemandScanType.Custom ? OnDemandScanType.ThreatsOnlyQuick : this.scanType;
+                this.ScanType = this.scanType == OnDemandScanType.Custom ? OnDemandScanType.Quick : this.scanType;
             }
         }
 

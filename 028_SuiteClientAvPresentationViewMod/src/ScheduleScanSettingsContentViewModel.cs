@@ -109,7 +109,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 			periodicScanSettings.FullScanSchedule =
 				ScheduleRule.Recurrent (selectedOption.Rule.EffectiveDateTime +
 									selectedTime,
-									selectedOption.Rule.RecurrenceInterval,sender:"");
+									selectedOption.Rule.RecurrenceInterval, name: "");
 		}
 
 		#endregion
@@ -119,7 +119,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 		private IEnumerable<IScheduleTermViewModel> WeekDays ()
 		{
 			yield return new ScheduleTermViewModel ("Every Day", "everyday",
-				ScheduleRule.Recurrent (DateForDayOfWeek (DayOfWeek.Sunday), TimeSpan.FromDays (1),sender:""), isRecommended:true);
+				ScheduleRule.Recurrent (DateForDayOfWeek (DayOfWeek.Sunday), TimeSpan.FromDays (1), name: ""), isRecommended:true);
 
 			foreach (DayOfWeek item in Enum.GetValues (typeof (DayOfWeek)))
 				yield return ViewModelForDayOfWeek (item);
@@ -140,7 +140,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 		{
 			var caption = string.Format (CultureInfo.InvariantCulture, VSTR.av_periodicScan_everyday_descipt, day);
 			var key = day.ToString().ToLowerInvariant();
-			var rule = ScheduleRule.Recurrent (DateForDayOfWeek (day), TimeSpan.FromDays (7),sender:"");
+			var rule = ScheduleRule.Recurrent (DateForDayOfWeek (day), TimeSpan.FromDays (7), name: "");
 			return new ScheduleTermViewModel (caption, key, rule);
 		}
 

@@ -10,7 +10,6 @@ using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Suite.Client.Av;
 using Suite.Client.Presentation;
-using Suite.Client.Presentation.Sdk;
 using Suite.Client.Presentation.ViewModels;
 
 #endregion

@@ -8,7 +8,6 @@ using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Suite.Client.Av;
 using Suite.Client.Presentation;
-using Suite.Client.Presentation.Sdk;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Common.Scheduling;
 
@@ -36,6 +35,20 @@ namespace Suite.Client.Av.Presentation.ViewModels
 			this.isRecommended = isRecommended;
 		}
 
+		/// <summary>
+		/// A term measured from now, such as "in 3 days", rather than a recurring rule.
+		/// </summary>
+		public ScheduleTermViewModel (string title, TrackingKey key, TimeSpan duration, bool preSelect = false)
+		{
+			Check.NotEmpty (title, nameof (title));
+			Check.NotNull (key, nameof (key));
+
+			this.title = title;
+			this.key = key;
+			this.duration = duration;
+			this.isRecommended = preSelect;
+		}
+
 		#endregion
 
 		#region Properties
@@ -45,7 +58,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
 		public TrackingKey Key => key;
 
 		/// <summary>
-		/// Never assigned here, so it is always TimeSpan.Zero.
+		/// Set only by the duration form; a rule-based term keeps TimeSpan.Zero.
 		/// </summary>
 		public TimeSpan Duration => duration;
 

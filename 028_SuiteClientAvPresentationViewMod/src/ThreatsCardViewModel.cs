@@ -6,11 +6,8 @@ using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
-using Foundation.Sdk.Presentation.Workflows;
 using JetBrains.Annotations;
-using Suite.Client.Av.Presentation.Properties;
-using Suite.Client.Presentation.Properties;
-using Suite.Client.Presentation.Toolbar;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.Workflows;
 

@@ -21,5 +21,9 @@ namespace Suite.Installer.Cleanup
         public const string UltraAvAppDirectoryName = "UltraAvApp";
         public static readonly Guid AvAuraEngineX64Id = new Guid("E43F2902-B5C4-44B1-85D3-98BB206FE98A");
         public static readonly Guid AvAuraDriverX64Id = new Guid("59468A1F-56A7-4CE1-B525-2099A91C13C3");
+        public static readonly Guid UpgradeCode = Identity.Defs.UpgradeCode;
+        public static readonly Guid ProjectGuidX64 = Identity.Defs.ProjectGuidX64;
+        public static readonly Guid CleanupProjectGuid = Identity.Defs.CleanupProjectGuid;
+        public static readonly Guid LegacyDravofenCode = Identity.Defs.LegacyDravofenCode;
     }
 }

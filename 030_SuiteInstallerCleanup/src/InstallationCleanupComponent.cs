@@ -19,6 +19,7 @@ using Suite.Installer.Cleanup.TelmeTo;
 using Suite.Installer.Cleanup.Bundle;
 using Suite.Installer.Cleanup.Executor;
 using Suite.Installer.Cleanup.FileSystem;
+using Suite.Installer.Cleanup.InnoSetup;
 using Suite.Installer.Cleanup.Msi;
 using Suite.Installer.Cleanup.Operations;
 using Suite.Installer.Cleanup.Reboot;
@@ -28,8 +29,9 @@ using System.Security.Claims;
 using System.Security.Principal;
 using App.Common.Sdk.Diagnostics;
 using App.Common.Sdk;
-using App.Tracking;
-using App.Tracking.Gpr;
+using App.Common.Sdk.Tracking;
+using App.Common.Sdk.Tracking.Gpr;
+using Calvotor.Aura.Common.Services;
 using Foundation.Annotations;
 using Microsoft.Extensions.Logging.Abstractions;
 
@@ -107,8 +109,9 @@ namespace Suite.Installer.Cleanup
             // instead of replacing it.
             registrar.RegisterSingletonDecorator<ISystemChangesExecutor, SystemChangesExecutor>();
 
-            registrar.RegisterSingleton<IMsiServiceFreeProvider, MsiServiceFreeProvider>();
             registrar.RegisterSingleton<IMsiServiceFreeDelayProvider, MsiServiceFreeDelayProvider>();
+            registrar.RegisterSingleton<IInnoSetupPackageDetector, InnoSetupPackageDetector>();
+            registrar.RegisterSingleton<IInnoSetupUninstaller, InnoSetupUninstaller>();
 
             registrar.RegisterSingleton<IWatchDogService, WatchDogService>();
             registrar.RegisterSingleton<IIpcClient, NamedPipeClient>();
@@ -128,10 +131,12 @@ namespace Suite.Installer.Cleanup
                 registrar.AppendToSingletonCollection<IOperation, UninstallAvAuraEngineX64MsiOperation>();
                 registrar.AppendToSingletonCollection<IOperation, UninstallAvAuraDriversX64MsiOperation>();
                 registrar.AppendToSingletonCollection<IOperation, UninstallCleanupX86MsiOperation>();
+                registrar.AppendToSingletonCollection<IOperation, UninstallLegacyDravofenPackageOperation>();
             }
             // Stopping comes after the uninstall steps and before services and files are deleted,
             // because Windows generally refuses to delete files that a running process holds open.
             registrar.AppendToSingletonCollection<IOperation, StopSuiteProcessesAndServicesOperation>();
+            registrar.AppendToSingletonCollection<IOperation, StopLegacyProcessesAndServicesOperation>();
             registrar.AppendToSingletonCollection<IOperation, StopAvAuraProtectedServiceOperation>();
             registrar.AppendToSingletonCollection<IOperation, UnprotectAvSdkProtectedServiceOperation>();
             registrar.AppendToSingletonCollection<IOperation, StopAvAuraProcessesOperation>();
@@ -139,15 +144,22 @@ namespace Suite.Installer.Cleanup
             registrar.AppendToSingletonCollection<IOperation, DeleteAvDalrotiaServicesOperation>();
             registrar.AppendToSingletonCollection<IOperation, DeleteAvAuraServicesOperation>();
             registrar.AppendToSingletonCollection<IOperation, DeleteVpnSdkServicesOperation>();
+            registrar.AppendToSingletonCollection<IOperation, DeleteLegacyDravofenServiceOperation>();
+            registrar.AppendToSingletonCollection<IOperation, DeleteAnchorFreeTAPDriver>();
 
             // Files and shell integration go before the registry entries and package caches.
             registrar.AppendToSingletonCollection<IOperation, DeleteSuiteFilesOperation>();
             registrar.AppendToSingletonCollection<IOperation, DeleteAvAuraFilesOperation>();
             registrar.AppendToSingletonCollection<IOperation, DeleteAvAuraRansomwareTrapsOperation>();
             registrar.AppendToSingletonCollection<IOperation, DeleteShellIntegrationOperation>();
+            // Reads the legacy install folder from its Uninstall entry, so it goes before that
+            // entry is deleted below.
+            registrar.AppendToSingletonCollection<IOperation, DeleteLegacyFilesOperation>();
 
             registrar.AppendToSingletonCollection<IOperation, DeleteSuiteRegistryEntriesOperation>();
             registrar.AppendToSingletonCollection<IOperation, DeleteAvAuraRegistryEntriesOperation>();
+            registrar.AppendToSingletonCollection<IOperation, DeleteLegacyDravofenNetworkAdapterOperation>();
+            registrar.AppendToSingletonCollection<IOperation, DeleteLegacyDravofenPackageRegistryOperation>();
             // Each package's cache deletion is paired with its registry removal, with the cache
             // always handled first.
             registrar.AppendToSingletonCollection<IOperation, DeleteSuiteBundlePackageCacheOperation>();

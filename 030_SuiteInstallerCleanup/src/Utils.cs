@@ -4,7 +4,7 @@ namespace Suite.Installer.Cleanup
 {
     internal static class Utils
     {
-        public static bool IsVersionedService(string name)
+        public static bool IsVersionedService(this string name)
         {
             // Matches anywhere in the name; "UltraAV.Service_10.2.3" matches,
             // "UltraAV.Service_10.2" does not.

@@ -69,7 +69,15 @@ namespace Foundation.Common.Data
         #region Constructor
 
         /// <summary>
-        /// Private: catalogs are only created as children through CreateChild.
+        /// Creates a root catalog: keys it does not hold are not found.
+        /// </summary>
+        public ValueProviderCatalog()
+            : this(new EmptyValueProviderCatalog())
+        {
+        }
+
+        /// <summary>
+        /// Private: child catalogs are created through CreateChild.
         /// </summary>
         private ValueProviderCatalog([NotNull] IValueProviderCatalog parentValueProviderCatalog)
         {

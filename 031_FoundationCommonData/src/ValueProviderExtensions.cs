@@ -198,6 +198,11 @@ namespace Foundation.Common.Data
 			private readonly T m_undefinedValue;
 			private readonly IEqualityComparer<T> m_comparer;
 
+			public PersistedValueValuable(Valuable<String> storage, T undefinedValue)
+				: this(storage, undefinedValue, DefaultComparer)
+			{
+			}
+
 			public PersistedValueValuable(Valuable<String> storage, T undefinedValue, IEqualityComparer<T> comparer)
 			{
 				m_storage = storage;

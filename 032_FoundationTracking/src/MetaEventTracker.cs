@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Foundation.Annotations;
 using Foundation.Tracking.Declarative;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 

@@ -131,7 +131,7 @@ public sealed record TrackMetadata : IExtensibleDataObject
 
                 // A value outside the range DateTimeOffset can hold makes this return false and
                 // the caller falls back to the current time.
-                if (Chrono.TryFromUnixTimeMilliseconds(unixTime, ref timeMilliseconds))
+                if (Chrono.TryFromUnixTimeMilliseconds(unixTime, out timeMilliseconds))
                 {
                     // Returned as a UTC DateTime, which becomes a zero-offset DateTimeOffset when
                     // assigned.
@@ -143,7 +143,7 @@ public sealed record TrackMetadata : IExtensibleDataObject
             {
                 var timeSeconds = default(DateTimeOffset);
 
-                if (Chrono.TryFromUnixTimeSeconds(unixTime, ref timeSeconds))
+                if (Chrono.TryFromUnixTimeSeconds(unixTime, out timeSeconds))
                 {
                     time = timeSeconds.UtcDateTime;
                     return true;

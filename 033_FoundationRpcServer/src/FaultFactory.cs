@@ -23,19 +23,19 @@ namespace Foundation.Rpc.Server
 		}
 
 		/// <summary>
-		/// Use this overload when the client needs structured details; the message and details must
+		/// Use this overload when the client needs structured details; the message and fault must
 		/// be non-empty and non-null.
 		/// </summary>
-		public static System.ServiceModel.FaultException<GenericOperationFault> CreateFaultException(string caller, string message, Fault details)
+		public static System.ServiceModel.FaultException<GenericOperationFault> CreateFaultException(string caller, string message, Fault fault)
 		{
 			Check.NotEmpty(caller, "caller");
 			Check.NotEmpty(message, "message");
-			Check.NotNull(details, "details");
+			Check.NotNull(fault, "fault");
 			return new System.ServiceModel.FaultException<GenericOperationFault>(new GenericOperationFault
 			{
 				Message = message,
 				Operation = caller,
-				Details = details
+				Details = fault
 			});
 		}
 	}

@@ -15,7 +15,20 @@ namespace Foundation.Rpc.Server
     public enum CallbackRegistrationOptions
     {
         None = 0,
-        Heavy = 1 << 0
+        Heavy = 1 << 0,
+        /// <summary>
+        /// The registration answers requests for the current state with the callback it last sent.
+        /// </summary>
+        RetainLast = 1 << 1,
+        /// <summary>
+        /// Like <see cref="RetainLast"/>: the last sent callback stays the state later subscribers get.
+        /// </summary>
+        Persistent = 1 << 2,
+        /// <summary>
+        /// The callback type may be registered again while registered; the newest registration
+        /// answers requests for the current state, and each one sends on its own.
+        /// </summary>
+        MultiRegistrationMultiSend = 1 << 3
     }
 
     internal interface ICallbackCatalog
@@ -31,6 +44,8 @@ namespace Foundation.Rpc.Server
     public interface ICallbackRegistrar
     {
         ICallbackRegistration Register<T>(Func<T> resolver) where T : Callback;
+
+        ICallbackRegistration Register<T>(Func<T> resolver, CallbackRegistrationOptions options) where T : Callback;
     }
 
     public interface ICallbackRegistration : IDisposable

@@ -1,17 +1,10 @@
 using System.Threading.Tasks;
 using Foundation.Bcl;
-using Foundation.Bcl.Contracts;
-using Foundation.Bcl.Diagnostics.Tracing;
 using Foundation.Common;
 using Foundation.Common.Collections;
-using Foundation.Common.Diagnostics.Tracing.Extensions;
-using Foundation.Logging.LoggerFactory;
 using Microsoft.Extensions.Logging.Abstractions;
 using Suite.Common.Av.Activity;
 using Suite.Common.Av.Communication;
-using Suite.Common.Av.Quarantine;
-using Suite.Common.Network.LicenseInformation;
-using Suite.Common.ServicesProxy;
 
 namespace Suite.Client.Av
 {

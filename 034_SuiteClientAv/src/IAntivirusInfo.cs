@@ -1,17 +1,9 @@
 using System;
-using Foundation.Bcl.Contracts;
 using Foundation.Common;
 using Foundation.Common.Collections;
-using Foundation.Common.Rules;
-using Foundation.Common.Rules.Impl.Composite;
 using Suite.Common.Av;
-using Suite.Common.Av.ActiveProtectionState.ScanningRulesConjunctions;
 using Suite.Common.Av.Communication;
-using Suite.Common.Av.Remediation;
-using Suite.Common.Av.Update;
-using Suite.Common.Av.Whitelist;
 using Suite.Common.Communication;
-using Suite.Common.ServicesProxy;
 using EngineInfoDetailsItem = Suite.Common.Communication.EngineInfoDetailsItem;
 
 namespace Suite.Client.Av

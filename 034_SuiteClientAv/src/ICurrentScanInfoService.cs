@@ -1,35 +1,14 @@
 using System;
 using System.Collections.Concurrent;
 using Calvotor.Abstractions;
-using Calvotor.Abstractions.Diagnostics;
-using Calvotor.Abstractions.Drivers.Container;
 using Calvotor.Abstractions.Engine;
-using Calvotor.Abstractions.Exceptions;
 using Calvotor.Abstractions.OnDemandScan;
-using Calvotor.Abstractions.QuarantineBackup;
 using Foundation.Bcl;
-using Foundation.Bcl.Contracts;
-using Foundation.Bcl.Contracts.DataItems;
-using Foundation.Bcl.IO;
 using Foundation.Common;
 using Foundation.Common.Collections;
-using Foundation.Common.Concurrency;
-using Foundation.Common.DateTime;
-using Foundation.Common.Diagnostics.Tracing;
-using Foundation.Common.Diagnostics.Tracing.Extensions;
-using Foundation.Common.Operation;
-using Foundation.Logging.LoggerFactory;
 using Microsoft.Extensions.Logging.Abstractions;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication;
-using Suite.Common.Av.Package.OnDemandScan;
-using Suite.Common.Av.Remediation;
-using Suite.Common.Av.Settings;
-using Suite.Common.Av.Statistics;
-using Suite.Common.Av.Time;
-using Suite.Common.Av.Web;
-using Suite.Common.Av.Web.ScanTargetParser.Interfaces;
-using Suite.Common.ServicesProxy;
 
 
 namespace Suite.Client.Av

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Foundation.Common.Collections;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication;
-using Suite.Common.Av.Settings;
 using DriveInfo = Suite.Common.Av.Communication.DriveInfo;
 
 namespace Suite.Client.Av

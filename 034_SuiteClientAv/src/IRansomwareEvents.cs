@@ -1,5 +1,4 @@
 using System;
-using Calvotor.Abstractions.ProcessFilters;
 using Foundation.Common;
 
 namespace Suite.Client.Av

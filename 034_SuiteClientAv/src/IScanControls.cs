@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Foundation.Common;
 using Suite.Common.Av;
-using Suite.Common.Av.Scanner;
 using Reason = Foundation.Common.Reason;
 
 namespace Suite.Client.Av

@@ -19,6 +19,11 @@ namespace Suite.Client.Av
         Task ScheduleAsync(OnDemandScanType scanType, IReadOnlyCollection<string> paths, Reason reason, TimeSpan after);
 
         /// <summary>
+        /// Plans one scan of the type's own locations, started by the schedule, after the delay.
+        /// </summary>
+        void Schedule(OnDemandScanType scanType, TimeSpan after);
+
+        /// <summary>
         /// Recurring scan starting at startTime and repeating every period; name is empty by
         /// default.
         /// </summary>

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Foundation.Common.Collections;
 using Suite.Common.Av;
 using System.Collections.Generic;
-using Suite.Common.Av.Settings;
 
 
 namespace Suite.Client.Av

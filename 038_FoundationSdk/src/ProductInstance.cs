@@ -9,6 +9,10 @@ namespace Foundation.Sdk
     public interface IStaticProductInfo
     {
         string PrimaryCanonicalName { get; }
+        /// <summary>
+        /// The carrier the product is known by at the partner VPN backend.
+        /// </summary>
+        string PartnerApiCarrierID { get; }
     }
 
     /// <summary>

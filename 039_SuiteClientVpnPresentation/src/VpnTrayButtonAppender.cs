@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Extensions;
-using Foundation.Common.Linq;
 using Foundation.Composition;
 using Foundation.Composition.Extensibility;
 using Foundation.Composition.Lifetimes;
 using Foundation.Networking;
 using Foundation.Sdk.Presentation.ViewModels;
 using Suite.Client.Presentation.ViewModels;
+using Suite.Client.Vpn.Presentation.ViewModels;
 using Suite.Client.Vpn.Connection;
 using Suite.Client.Vpn.Presentation.ViewModels.Tray;
 

@@ -15,5 +15,16 @@ namespace Suite.Client.Presentation.Views
             // Builds the tree from the XAML; without it the control is empty.
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A password box has no bindable password, so each change is handed to the view model.
+        /// </summary>
+        private void OnPasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (DataContext is ILoginViewModel viewModel)
+            {
+                viewModel.Password = ((PasswordBox)sender).SecurePassword;
+            }
+        }
     }
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Extensions;
 using Foundation.Common.Reactive;
-using Foundation.Linq;
 
 namespace Foundation.ServiceDiscovery
 {
@@ -189,6 +192,33 @@ namespace Foundation.ServiceDiscovery
 
             // The reason defaults to Reason.Empty when only a build action is given.
             return configurationDiscoverer.GetObservable(key, Reason.Empty, buildParametersAction);
+        }
+
+        /// <summary>
+        /// Gets the next raw section of each of the specified keys, asked for in one batch.
+        /// </summary>
+        /// <param name="configurationDiscoverer">The configuration discoverer to extend.</param>
+        /// <param name="keys">The keys of the sections to discover.</param>
+        /// <param name="reason">The reason for discovering the sections.</param>
+        /// <param name="buildParametersAction">An action to build service discovery parameters.</param>
+        /// <param name="cancellationToken">Cancels the wait for the sections.</param>
+        /// <returns>The sections, in the order of the keys.</returns>
+        [NotNull]
+        public static async Task<IReadOnlyList<IRawSection>> GetAllAsync([NotNull] this IBatchedConfigurationDiscoverer configurationDiscoverer, [NotNull] IEnumerable<SectionKey> keys, Reason reason, [NotNull] Action<IServiceDiscoveryParametersBuilder> buildParametersAction, CancellationToken cancellationToken = default)
+        {
+            Check.NotNull(configurationDiscoverer, nameof(configurationDiscoverer));
+            Check.NotNull(keys, nameof(keys));
+
+            Task<IRawSection>[] sections;
+
+            // Every key is subscribed while the batch is open, so their updates go out together
+            // when it closes.
+            using (configurationDiscoverer.OpenBatch())
+            {
+                sections = keys.Select(key => configurationDiscoverer.GetObservable(key, reason, buildParametersAction).GetNextAsync(cancellationToken)).ToArray();
+            }
+
+            return await Task.WhenAll(sections).ConfigureAwait(false);
         }
     }
 }

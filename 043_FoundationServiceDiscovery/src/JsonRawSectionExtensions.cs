@@ -14,7 +14,7 @@ namespace Foundation.ServiceDiscovery
     /// </summary>
     public static class JsonRawSectionExtensions
     {
-        public static async Task<JObject> ToJsonObjectAsync(this IRawSection rawSection, System.Threading.CancellationToken cancellationToken)
+        public static async Task<JObject> ToJsonObjectAsync(this IRawSection rawSection, System.Threading.CancellationToken cancellationToken = default)
         {
             Check.NotNull(rawSection, nameof(rawSection));
 

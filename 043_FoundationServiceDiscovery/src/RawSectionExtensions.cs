@@ -1,6 +1,7 @@
 using System.IO;
 using System.Runtime.Serialization;
 using Foundation.Annotations;
+using Foundation.Common.Reflection;
 using Foundation.Common.Serialization;
 using NLog;
 
@@ -72,7 +73,7 @@ namespace Foundation.ServiceDiscovery
             {
                 // Only SerializationException is wrapped; other serializer exceptions propagate as
                 // they are.
-                throw new ServiceDiscoveryException($"Failed to deserialize raw section 'key:{rawSection.SectionKey}, id:{rawSection.Metadata.Id}' to '{typeof(T).GetFriendlyName()}'.\n--> {e.Message}", e);
+                throw new ServiceDiscoveryException($"Failed to deserialize raw section 'key:{rawSection.SectionKey}, id:{rawSection.Metadata.Id}' to '{typeof(T).GetPrettyTypeName()}'.\n--> {e.Message}", e);
             }
         }
 

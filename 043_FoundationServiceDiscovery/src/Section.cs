@@ -16,10 +16,9 @@ namespace Foundation.ServiceDiscovery
         /// <param name="value">The value existing inside this section.</param>
         /// <param name="customData">Optional custom data of this section.</param>
         /// <exception cref="ArgumentNullException"><paramref name="key"/> or <paramref name="metadata"/> is null.</exception>
-        public Section(SectionKey key, SectionMetadata metadata, T value, SectionCustomData customData)
+        public Section(SectionKey key, SectionMetadata metadata, T value, SectionCustomData? customData = null)
         {
-            // Key and metadata are required, while value and custom data may be null, so callers
-            // reading CustomData must handle a missing instance.
+            // Key and metadata are required, while value and custom data may be null.
             Annotations.Check.NotNull(key, nameof(key));
             Annotations.Check.NotNull(metadata, nameof(metadata));
 
@@ -28,7 +27,8 @@ namespace Foundation.ServiceDiscovery
             // Value is stored as given; for a reference type T the record shares that object with
             // the caller rather than owning a copy.
             Value = value;
-            CustomData = customData;
+            // Without custom data the section gets its own empty bag, so a source can be set on it.
+            CustomData = customData ?? new SectionCustomData();
         }
 
         /// <summary>

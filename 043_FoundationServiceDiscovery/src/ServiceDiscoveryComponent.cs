@@ -1,8 +1,12 @@
 namespace Foundation.ServiceDiscovery
 {
+    using Foundation.Composition;
     using Foundation.ServiceDiscovery.Internal;
     using Foundation.ServiceDiscovery.Internal.Attribution;
-    using Foundation.ServiceDiscovery.Internal.Embedded.ServiceDiscoveryResource;
+    using static Foundation.ServiceDiscovery.Internal.Embedded.ServiceDiscoveryResource;
+    using Foundation.ServiceDiscovery.Configuration;
+    using Foundation.ServiceDiscovery.Configuration.Partner;
+    using Foundation.ServiceDiscovery.Configuration.UnifiedProtocols;
     using Foundation.ServiceDiscovery.Internal.Web;
     using Foundation.ServiceDiscovery.Internal.Web.Reporting;
 
@@ -45,6 +49,11 @@ namespace Foundation.ServiceDiscovery
             registrar.AppendToSingletonCollection<Foundation.Composition.IContainerScopeService, CdmsDomainsFetchService>();
 
             registrar.RegisterSingleton<ISdApiReportingService, SdApiReportingService>();
+
+            registrar.RegisterSingleton<IServiceConfigurationDiscoverer<PartnerApi>, PartnerApiDiscoverer>();
+            registrar.RegisterSingleton<IServiceConfigurationDiscoverer<UnifiedProtocolsSettings>, UnifiedProtocolsSettingsDiscoverer>();
+            registrar.RegisterSingleton<Unified.Authentication.IUnifiedSDAuthenticationService, Unified.Authentication.UnifiedSDAuthenticationService>();
+            registrar.RegisterSingleton<Unified.Configuration.IConfigurationProvider, Unified.Configuration.UnifiedSDConfigurationProvider>();
 
             // Added to the scope-service collection so it is created with the container scope and
             // can hook premium changes from Initialize.

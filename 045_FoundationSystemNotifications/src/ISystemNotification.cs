@@ -1,5 +1,3 @@
-using Foundation.Common.TypeExtensions;
-
 namespace Foundation.SystemNotifications
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Foundation.Common.TypeExtensions;
 using Windows.UI.Notifications;
-using Windows.Foundation.Metadata;
 
 namespace Foundation.SystemNotifications
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Foundation.Common.TypeExtensions;
 
 namespace Foundation.SystemNotifications
 {

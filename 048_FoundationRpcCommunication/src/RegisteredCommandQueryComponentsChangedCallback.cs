@@ -3,14 +3,13 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-using Foundation.Rpc.Communication.Base;
 
 #endregion
 
 namespace Foundation.Rpc.Communication
 {
     [DataContract]
-    public sealed class RegisteredCommandQueryComponentsChangedCallback : Callback
+    public sealed record RegisteredCommandQueryComponentsChangedCallback : Callback
     {
         [DataMember]
         public ICollection<string> RegisteredComponents { get; init; }

@@ -2,7 +2,6 @@
 
 using System.Runtime.Serialization;
 
-using Foundation.Rpc.Communication.Base;
 
 #endregion
 

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-using Foundation.Rpc.Communication.Base;
 
 #endregion
 

@@ -1,6 +1,5 @@
 using App.Common.Sdk.Diagnostics;
 using Foundation.AuraPlatform;
-using Foundation.Bcl.Net;
 using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
@@ -8,12 +7,9 @@ using Foundation.Common.Data.Persistence.Registry;
 using Foundation.Common.Events;
 using Foundation.Common.Time;
 using Foundation.Common.Web;
-using Foundation.Common.Web.OsConfiguration;
 using Foundation.Composition;
 using Foundation.Composition.Extensibility;
-using Foundation.Composition.Extensibility.Container;
 using Foundation.Diagnostics.Launcher;
-using Foundation.Diagnostics.Triggers;
 using Foundation.Promotions;
 using Foundation.Rpc;
 using Foundation.Sdk;
@@ -23,7 +19,6 @@ using Foundation.Sdk.Composition.Modularity;
 using Foundation.Sdk.Diagnostics;
 using Foundation.Sdk.Features;
 using Foundation.Sdk.Ipc;
-using Foundation.Sdk.Notifications;
 using Foundation.ServiceDiscovery;
 using Foundation.Tracking;
 using Foundation.Update;
@@ -33,27 +28,20 @@ using App.Common.Sdk.ServiceDiscovery;
 using Foundation.Auth;
 using NLog.Common;
 using Suite.Client.Account;
-using Suite.Client.Browser;
 using Suite.Client.Communication;
 using Suite.Client.Consent;
 using Suite.Client.Debugging;
 using Suite.Client.Settings;
 using Suite.Client.StartupCommands;
 using Suite.Client.Tracking;
-using Suite.Client.Tracking.Clicks;
 using Suite.Client.Update;
 using Suite.Common;
 using Suite.Common.Account;
 using Suite.Common.Browser;
 using Suite.Common.Communication.Callbacks;
 using Suite.Common.Diagnostics;
-using Suite.Common.IpcCommands;
-using Suite.Common.Notifications;
 using Suite.Common.ServiceDiscovery;
 using Suite.Common.Tracking;
-using Suite.Common.VisibilityLayer;
-using Suite.Common.VisibilityLayer.Actions;
-using Suite.Common.VisibilityLayer.Rules;
 using Suite.Common.Web;
 using System;
 using System.Collections.Generic;
@@ -111,14 +99,15 @@ namespace Suite.Client {
 			// These shared defaults are registered while the enumeration is walked, after the
 			// first component is yielded and before the rest, so they exist before any later
 			// component is composed.
-			valueProviderRegistrar_.Register<IAuthToken>( 0, Valuable.Create( AuthToken.Invalid ) );
-			valueProviderRegistrar_.Register<AuthState>( 0, Valuable.Create( AuthState.Unauthorized ) );
-			valueProviderRegistrar_.Register<Bool>( 0, Valuable.Create( Bool.False ) );
-			valueProviderRegistrar_.Register<Bool>( 0, Valuable.Create( Bool.False ) );
-			valueProviderRegistrar_.Register<Bool>( 0, Valuable.Create( Bool.False ) );
+			// The keys are the ones the service registers and the shared readers ask for.
+			valueProviderRegistrar_.Register<IAuthToken>( "AuthToken", Valuable.Create<IAuthToken>( AuthToken.Invalid ) );
+			valueProviderRegistrar_.Register<AuthState>( "AuthState", Valuable.Create( AuthState.Unauthorized ) );
+			valueProviderRegistrar_.Register<Bool>( "IsPremium", Valuable.Create( Bool.False ) );
+			valueProviderRegistrar_.Register<Bool>( SdkValueProvider.IsTestEnvironment, Valuable.Create( Bool.False ) );
+			valueProviderRegistrar_.Register<Bool>( ValueKeys.Connectivity.TrafficDiverted, Valuable.Create( Bool.False ) );
 			// The name combines the app domain's friendly name with a fresh GUID, so each process
 			// start gets a distinct value, for example "Client.exe-IPC-" followed by a new GUID.
-			valueProviderRegistrar_.Register<String>( 0, ValueProvider.Create( $"{AppDomain.CurrentDomain.FriendlyName}-IPC-{Guid.NewGuid()}" ) );
+			valueProviderRegistrar_.Register<String>( "IpcName", ValueProvider.Create( $"{AppDomain.CurrentDomain.FriendlyName}-IPC-{Guid.NewGuid()}" ) );
 
 			yield return new SuiteCommonWebComponent();
 			yield return new SdkModularityComponent();
@@ -127,7 +116,7 @@ namespace Suite.Client {
 			// Overwrite lets this launcher replace the one registered by the diagnostics component
 			// just before it; moving it above that component would let the earlier registration
 			// win.
-			yield return CompositionComponent.Create( x => x.RegisterSingleton<IDiagnosticsLauncher, DiagnosticsLauncher>( overwrite: true ) );
+			yield return CompositionComponent.Create( x => x.RegisterSingleton<IDiagnosticsLauncher, DiagnosticsLauncher>( canOverrideRegistration: true ) );
 			yield return new FeaturesCoreComponent();
 			yield return new Suite.Common.ServiceDiscovery.AuraPlatformServiceDiscoveryComponent();
 			yield return new ServiceDiscoveryComponent();
@@ -146,10 +135,10 @@ namespace Suite.Client {
 			// One reflection module is yielded per pattern, so an empty pattern list adds no
 			// transport assemblies and startup still continues.
 			foreach ( var assemblyPatternName in AssemblyPatterns.EnumerateTransportAssemblyPatterns() ) {
-				yield return ReflectionModule.All( assemblyPatternName, "TransportAssemblies" );
+				yield return ReflectionModule.All( assemblyPatternName, "Transport" );
 			}
 			foreach ( var assemblyPatternName in AssemblyPatterns.EnumerateClientFeatureToggleAssemblyPatterns() ) {
-				yield return ReflectionModule.All( assemblyPatternName, "ClientFeatureToggleAssemblies" );
+				yield return ReflectionModule.All( assemblyPatternName, "FeatureToggle" );
 			}
 
 			yield return new BrowserComponent();

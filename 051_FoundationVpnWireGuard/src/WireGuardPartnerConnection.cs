@@ -2,8 +2,6 @@ using System.IO;
 using Foundation.Annotations;
 using Foundation.Sdk.Features;
 using Foundation.Vpn.Partner;
-using Foundation.Vpn.WireGuard.Configuration;
-using Foundation.Vpn.WireGuard.Configuration.Protocol.Interface;
 using Foundation.Vpn.WireGuard.Firewall;
 using Foundation.Vpn.WireGuard.Tunnel;
 using NLog;

@@ -10,15 +10,12 @@ using UnifiedSDK.Tunnel.Model.Tunnel;
 
 using NLog;
 
-using Backend.UserApi.Elite;
 
 using Foundation.Annotations;
-using Foundation.Bcl.Collections;
 using Foundation.Common;
 using Foundation.Common.Debugging;
 using Foundation.Common.Networking;
 using Foundation.Common.Reactive;
-using Foundation.Common.Reactive.Observable;
 using Foundation.Networking;
 using Foundation.Sdk;
 using Foundation.Sdk.Features;
@@ -31,8 +28,6 @@ using Foundation.UnifiedAuthentication.State;
 using Foundation.UnifiedAuthentication.Vpn;
 using Foundation.Vpn.Identity;
 using Foundation.Vpn.Reporting;
-using Foundation.Vpn.Metrics;
-using Foundation.Vpn.Modes;
 using Foundation.Vpn.Diagnostics;
 
 namespace Foundation.Vpn.WireGuard
@@ -89,6 +84,8 @@ namespace Foundation.Vpn.WireGuard
 		private readonly IVpnConnectionErrorReportingService          vpnConnectionErrorReportingService;
 		private readonly IUnifiedAuthenticationStateService unifiedAuthenticationStateService;
 		private readonly         Boolean                    unifiedPasswordAuthenticationEnabled;
+
+		protected override IFeatureManager FeatureManager => this.featureManager;
 
 		#endregion
 

@@ -22,7 +22,7 @@ using Suite.Installer.Bootstrapper.Presentation.ViewModels;
 using Suite.Installer.Bootstrapper.Presentation.Views;
 using Suite.Installer.Bootstrapper.ServiceDiscovery;
 using Suite.Installer.Bootstrapper.Services;
-using Suite.WixInstaller.Common;
+using Suite.Identity;
 
 namespace Suite.Installer.Bootstrapper
 {
@@ -54,7 +54,7 @@ namespace Suite.Installer.Bootstrapper
                         registrar.RegisterSingleton<DistributionChannelInfo>();
                     });
 
-                yield return new ServicesComponent();
+                yield return new Services.ServicesComponent();
             }
         }
 

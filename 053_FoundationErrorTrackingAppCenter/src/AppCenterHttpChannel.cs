@@ -11,6 +11,8 @@ using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Web;
+using Foundation.ErrorTracking.AppCenter.Model;
+using Foundation.ErrorTracking.AppCenter.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
@@ -19,7 +21,7 @@ namespace Foundation.ErrorTracking.AppCenter
 {
     internal sealed class AppCenterHttpChannel : IAppCenterHttpChannel, IDisposable
     {
-        private static readonly Uri BaseUri;
+        private readonly Uri BaseUri;
 
         private static readonly Uri LogsUri;
 
@@ -35,7 +37,6 @@ namespace Foundation.ErrorTracking.AppCenter
 
         static AppCenterHttpChannel()
         {
-            BaseUri = new Uri("", UriKind.Absolute);
             LogsUri = new Uri("", UriKind.Relative);
             Logger = LogManager.GetCurrentClassLogger();
             // This sets the process-wide protocol list, so it affects every connection in the
@@ -43,15 +44,18 @@ namespace Foundation.ErrorTracking.AppCenter
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         }
 
-        public AppCenterHttpChannel([NotNull] IAppCenterSecret appCenterSecret, [NotNull] IInstallIdProvider installIdProvider, [NotNull] IValueProviderCatalog valueProviderCatalog, [NotNull] IHttpChannelFactory channelFactory)
+        public AppCenterHttpChannel([NotNull] IAppCenterSecret appCenterSecret, [NotNull] IAppCenterUrlsSource urlsSource, [NotNull] IInstallIdProvider installIdProvider, [NotNull] IValueProviderCatalog valueProviderCatalog, [NotNull] IHttpChannelFactory channelFactory)
         {
             Check.NotNull(appCenterSecret, "");
+            Check.NotNull(urlsSource, nameof(urlsSource));
             Check.NotNull(installIdProvider, "");
             Check.NotNull(valueProviderCatalog, "");
             Check.NotNull(channelFactory, "");
 
             _appCenterSecret = appCenterSecret;
             _installIdProvider = installIdProvider;
+            // The address comes from the host's settings through the URL source.
+            BaseUri = urlsSource.BaseAddress;
 
             // An empty app secret or install id would send headers the service cannot match, so
             // construction fails early instead of at each send.
@@ -70,12 +74,12 @@ namespace Foundation.ErrorTracking.AppCenter
             // subscription is made and _subscription stays null.
             if (valueProviderCatalog.TryGet<Bool>("", out provider))
             {
-                provider.TryObserveValueChanged(new EventHandler<ValueEventArgs<Bool>>(OnValueChanged), ref _subscription);
+                provider.TryObserveValueChanged(new EventHandler<ValueEventArgs<Bool>>(OnValueChanged), out _subscription);
             }
 
             var parameters = new ChannelParameters
             {
-                AcceptedMediaType = new MediaTypeWithQualityHeaderValue("") { CharSet = "" },
+                AcceptedMediaType = new MediaTypeWithQualityHeaderValue("application/json") { CharSet = "utf-8" },
                 MaxPayloadSize = int.MaxValue
             };
 
@@ -88,8 +92,8 @@ namespace Foundation.ErrorTracking.AppCenter
 
             using (var httpContent = new StringContent(content, Encoding.UTF8))
             using (var request = _channel.CreateRequest(HttpMethod.Post, LogsUri, httpContent)
-                .WithHeader("", _appCenterSecret.AppSecret.ToString())
-                .WithHeader("", _installIdProvider.InstallId.ToString()))
+                .WithHeader("App-Secret", _appCenterSecret.AppSecret.ToString())
+                .WithHeader("Install-ID", _installIdProvider.InstallId.ToString()))
             {
                 // The request is raised to sixty seconds before sending, so a slow upload of a
                 // large report is not cut off by the channel's shorter default.
@@ -104,6 +108,16 @@ namespace Foundation.ErrorTracking.AppCenter
                     response.EnsureSuccessStatusCode();
                 }
             }
+        }
+
+        /// <summary>
+        /// Every log is sent at once, whatever the priority.
+        /// </summary>
+        public Task SendLogsAsync(ChannelPriority priority, IList<Log> logs)
+        {
+            Check.NotNull(logs, nameof(logs));
+
+            return SendAsync(LogSerializer.Serialize(new LogContainer(logs)));
         }
 
         public void Dispose()

@@ -20,7 +20,7 @@ using FileSystem = System.IO.Abstractions.FileSystem;
 
 namespace Calvotor.PackageManager
 {
-	public abstract class PackageInstaller
+	public abstract class PackageInstaller : IPackageInstaller
 	{
 		private readonly INetworkConnectivityProvider _networkConnectivityProvider;
 		private readonly string                       _name;

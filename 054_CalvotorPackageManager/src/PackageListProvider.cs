@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Foundation.Annotations;
-using Foundation.Common.ApplicationInfo;
 using Foundation.Common.Serialization;
 using Foundation.Common.Web;
 using Foundation.Composition;
-using Foundation.Primitives.Collections;
 using Microsoft.Extensions.Logging;
 
 namespace Calvotor.PackageManager

@@ -11,8 +11,8 @@ using Foundation.ServiceDiscovery;
 using Foundation.ServiceDiscovery.Unified.Authentication;
 using Foundation.ServiceDiscovery.Unified.Configuration;
 using Foundation.UnifiedAuthentication;
-using Foundation.UnifiedSDK.ServiceDiscovery;
 using NLog;
+using Nito.AsyncEx;
 using Foundation.UnifiedApi;
 using UnifiedSDK.Tunnel.Model.Exceptions;
 using IUnifiedSDAuthenticationService = Foundation.ServiceDiscovery.Unified.Authentication.IUnifiedSDAuthenticationService;
@@ -188,7 +188,7 @@ namespace Foundation.UnifiedAuthentication.State
                 return Task.CompletedTask;
             }
         }
-        public void Dispose() => _lock.Dispose();
+        public void Dispose() { } // the AsyncLock holds nothing to release
 
         /// <summary>
         /// True from five minutes before expiry on: a token expiring at 12:00 UTC counts as

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Foundation.Annotations;
 
@@ -9,6 +10,12 @@ namespace Foundation.Composition
             where TComponent : ICompositionComponent, new()
         {
             return Check.NotNull(builder, nameof(builder)).AddComponent(new TComponent());
+        }
+
+        /// <summary>Adds a component made from the delegate, as <see cref="CompositionComponent.Create"/> does.</summary>
+        public static ICompositionContainerBuilder AddComponent(this ICompositionContainerBuilder builder, Action<ICompositionRegistrar> register)
+        {
+            return Check.NotNull(builder, nameof(builder)).AddComponent(CompositionComponent.Create(register));
         }
 
         public static ICompositionContainerBuilder AddComponents(this ICompositionContainerBuilder builder, IEnumerable<ICompositionComponent> components)

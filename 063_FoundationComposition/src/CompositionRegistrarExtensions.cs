@@ -46,6 +46,22 @@ namespace Foundation.Composition
         }
 
         /// <summary>
+        /// Registers one implementation under TService and one more service type given at run time.
+        /// </summary>
+        public static void RegisterSingleton<TService, TImplementation>(
+                this ICompositionRegistrar registrar,
+                Type additionalServiceType,
+                bool canOverrideRegistration = false)
+            where TService : class
+            where TImplementation : class, TService
+        {
+            Check.NotNull(registrar, nameof(registrar));
+            Check.NotNull(additionalServiceType, nameof(additionalServiceType));
+
+            registrar.RegisterSingleton(new[] { typeof(TService), additionalServiceType }, typeof(TImplementation), canOverrideRegistration);
+        }
+
+        /// <summary>
         /// Registers one implementation under two service types in a single call, so the registrar
         /// receives both types together rather than as two separate registrations.
         /// </summary>

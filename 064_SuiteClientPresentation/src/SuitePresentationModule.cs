@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Foundation.Annotations;
 using Foundation.Common.Data;
 using Foundation.Composition;
 using Foundation.Composition.Lifetimes;
@@ -8,9 +9,7 @@ using Foundation.Sdk.Composition.Modularity;
 using Foundation.Sdk.Presentation;
 using Foundation.Sdk.Presentation.Shutdown;
 using Foundation.Sdk.Presentation.ViewModels.Dialogs;
-using Foundation.Sdk.Presentation.ViewModels.Localization;
 using Foundation.Sdk.Presentation.Wpf;
-using Foundation.Sdk.Presentation.Wpf.Controls.MessageBoxes;
 using Foundation.SystemNotifications;
 using Suite.Client.Presentation.Actions;
 using Suite.Client.Presentation.Services;
@@ -20,11 +19,8 @@ using Suite.Client.Presentation.Update;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Client.Presentation.Workflows;
-using Suite.Client.Presentation.Workflows.Authentication;
-using Suite.Client.Presentation.Workflows.Authentication.SignIn;
-using Suite.Client.Presentation.Workflows.Authentication.SignUp;
-using Suite.Client.Presentation.Workflows.Authentication.Suspended;
 using Suite.Common;
+using Microsoft.Extensions.Logging;
 
 namespace Suite.Client.Presentation;
 
@@ -36,13 +32,30 @@ namespace Suite.Client.Presentation;
 public sealed class SuitePresentationModule : LoadableModule<IApplication>
 {
     /// <summary>
-    /// Passed to the suite component, which is always yielded first; no assignment to this field
-    /// appears in this class, so it holds whatever the containing type sets.
+    /// Passed to the suite component, which is always yielded first.
     /// </summary>
     private readonly IValueProviderRegistrar valueProviders;
 
+    /// <summary>
+    /// The module hangs below the application's root module; the value providers are the
+    /// application's catalog, where the suite component registers the shared values.
+    /// </summary>
+    public SuitePresentationModule(ILogger<SuitePresentationModule> logger, IApplicationModule parent, IValueProviderRegistrar valueProviders)
+        : base(logger, parent)
+    {
+        Check.NotNull(valueProviders, nameof(valueProviders));
+
+        this.valueProviders = valueProviders;
+    }
+
     /// <inheritdoc />
     public override string Name => "Suite.Client.Presentation";
+
+    /// <summary>
+    /// The client's parts and plugins are built into the program itself, so the scans search its
+    /// own file.
+    /// </summary>
+    private static string ClientAssemblyPattern => System.IO.Path.GetFileName(typeof(SuitePresentationModule).Assembly.Location);
 
     /// <inheritdoc />
     protected override IEnumerable<ICompositionComponent> Components
@@ -95,10 +108,11 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
             yield return new WorkflowsComponent();
             yield return new PresentationServicesComponent();
 
-            // Reflections
-            yield return ReflectionModule.All("AuthorizedWorkflowManager", this.Name);
-            yield return ReflectionModule.All("AuthorizedWorkflowProvider", this.Name);
-            yield return ReflectionModule.All("ViewModelProvider", this.Name);
+            // Reflections: the suite's views and view models, then the antivirus and VPN plugins,
+            // each found by the tag on its components.
+            yield return ReflectionModule.All(ClientAssemblyPattern, "Suite.Presentation");
+            yield return ReflectionModule.All(ClientAssemblyPattern, "Av");
+            yield return ReflectionModule.All(ClientAssemblyPattern, "Vpn");
         }
     }
 
@@ -110,8 +124,8 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
         get
         {
             // Reflections
-            yield return ReflectionModule.All("DefaultLocalizationProvider", this.Name);
-            yield return ReflectionModule.All("CustomLocalizationProvider", this.Name);
+            yield return ReflectionModule.All(ClientAssemblyPattern, "DefaultLocalizationProvider");
+            yield return ReflectionModule.All(ClientAssemblyPattern, "CustomLocalizationProvider");
         }
     }
 

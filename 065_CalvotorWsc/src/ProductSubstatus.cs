@@ -11,5 +11,9 @@ public enum ProductSubstatus
 
     ActionRecommended = 2,
 
-    ActionNeeded = 3
+    ActionNeeded = 3,
+
+    Snoozed = 4,
+
+    Expired = 5
 }

@@ -50,9 +50,9 @@ namespace Suite.Client.Presentation.ViewModels
             Check.NotNull(profileInfoService, nameof(profileInfoService));
             Check.NotNull(partnerInfoService, nameof(partnerInfoService));
 
-            Cards = dashboardCardRegister.Plugins.Select(Create).OrderBy(p => p.Order, true);
-            States = dashboardStateRegister.Plugins.Select(Create);
-            Banners = dashboardBannerRegister.Plugins.Select(Create);
+            Cards = dashboardCardRegister.Plugins.Select(factory => factory.Create()).OrderBy(p => p.Order, true);
+            States = dashboardStateRegister.Plugins.Select(factory => factory.Create());
+            Banners = dashboardBannerRegister.Plugins.Select(factory => factory.Create());
 
             _profileInfoService = profileInfoService;
             _partnerInfoService = partnerInfoService;

@@ -8,7 +8,6 @@ using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
-using Foundation.Sdk.Presentation.ViewModels.Plugins;
 using Suite.Client.Localization.Properties.Aura;
 using Suite.Client.Presentation.ViewModels.Header;
 using Suite.Client.Presentation.ViewModels.Menu;

@@ -1,6 +1,5 @@
 using Foundation.Annotations;
 using Foundation.Common;
-using Foundation.Common.Event;
 using Foundation.Sdk.Presentation.ViewModels;
 using Suite.Common.Account;
 

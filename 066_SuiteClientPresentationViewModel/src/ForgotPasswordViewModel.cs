@@ -180,7 +180,7 @@ namespace Suite.Client.Presentation.ViewModels
         private Task<ActivationResult> SendResetLinkRequest()
         {
             // The request is made by calling ActivateAccount with a null activation token.
-            return _activationService.ActivateAccount(_email, activationToken: null);
+            return _activationService.ActivateAccount(_email, null);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Suite.Client.Presentation.ViewModels
             _productInstance = productInstance;
             // The provider is looked up by name, so this key must match the name it is registered
             // under.
-            _authTokenValueProvider = valueProviderCatalog.Get<IAuthToken>("authTokenValueProvider");
+            _authTokenValueProvider = valueProviderCatalog.Get<IAuthToken>("AuthToken");
         }
 
         public string DeviceHash => _productInstance.DeviceHash.Value;

@@ -34,7 +34,7 @@ namespace Suite.Client.Presentation.ViewModels
                 // workflow only advances once enrollment is active.
                 if (!identityStatus.IsActivated)
                 {
-                    _messageToastService.ShowError(Resources.UCIdentity_Error_Enrollment_Failed, TrackingKey.IdentityActivationError);
+                    _messageToastService.ShowError(Resources.UCIdentity_Error_Enrollment_Failed, TrackingKeys.IdentityActivationError);
                     return;
                 }
 
@@ -42,7 +42,7 @@ namespace Suite.Client.Presentation.ViewModels
             }
             catch (Exception ex)
             {
-                _messageToastService.ShowError(Resources.UCIdentity_Error_Generic, TrackingKey.IdentityActivationError);
+                _messageToastService.ShowError(Resources.UCIdentity_Error_Generic, TrackingKeys.IdentityActivationError);
                 Logger.Error(ex);
             }
         }
@@ -55,13 +55,13 @@ namespace Suite.Client.Presentation.ViewModels
         {
             if (string.IsNullOrWhiteSpace(FirstName))
             {
-                _messageToastService.ShowError(Resources.UCIdentity_Error_First_Name, TrackingKey.IdentityActivationError);
+                _messageToastService.ShowError(Resources.UCIdentity_Error_First_Name, TrackingKeys.IdentityActivationError);
                 return false;
             }
 
             if (string.IsNullOrWhiteSpace(LastName))
             {
-                _messageToastService.ShowError(Resources.UCIdentity_Error_Last_Name, TrackingKey.IdentityActivationError);
+                _messageToastService.ShowError(Resources.UCIdentity_Error_Last_Name, TrackingKeys.IdentityActivationError);
                 return false;
             }
             return true;

@@ -10,7 +10,6 @@ using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.ViewModels.Validation;
 using Suite.Client.Account;
-using Suite.Client.Localization.Properties.Generic;
 using Suite.Client.Presentation.Workflows.Main.ForgotPassword;
 using Suite.Client.Presentation.Workflows.Main.Login;
 using Suite.Common.Browser;

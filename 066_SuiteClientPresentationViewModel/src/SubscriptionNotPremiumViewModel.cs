@@ -4,7 +4,6 @@ using Foundation.Annotations;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Suite.Client.Account;
-using Suite.Client.Subscription;
 using Suite.Common.Browser;
 
 namespace Suite.Client.Presentation.ViewModels

@@ -14,8 +14,6 @@ using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Suite.Client.Presentation.Actions;
 using Suite.Client.Presentation.ViewModels.Header;
-using Suite.Client.Presentation.Localization;
-using Suite.Client.Presentation.ViewModels.Navigation;
 using Suite.Client.Presentation.Workflows;
 
 namespace Suite.Client.Presentation.ViewModels

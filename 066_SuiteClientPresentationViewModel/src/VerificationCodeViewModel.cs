@@ -118,7 +118,7 @@ namespace Suite.Client.Presentation.ViewModels
 				}
 			}
 
-			_messageToastService.Show(Resources.VerificationCode_Notification, dontShowAgain: false, TrackingKey.VerifyCode, deferShow: false);
+			_messageToastService.Show(Resources.VerificationCode_Notification, false, TrackingKeys.VerifyCode, false);
 
 			// The subscription happens after the awaited activation, so a deep-link code that
 			// arrives during that wait is not forwarded. It is removed again in OnCleanup.
@@ -162,7 +162,7 @@ namespace Suite.Client.Presentation.ViewModels
 			}
 			else
 			{
-				_messageToastService.Show(Resources.VerificationCode_ResendNotification, dontShowAgain: false, TrackingKey.VerifyCode, deferShow: false);
+				_messageToastService.Show(Resources.VerificationCode_ResendNotification, false, TrackingKeys.VerifyCode, false);
 			}
 		}
 
@@ -181,12 +181,12 @@ namespace Suite.Client.Presentation.ViewModels
 
 		private Task<Suite.Common.Account.ActivationResult> ActivateWithCachedCode()
 		{
-			return _activationService.ActivateAccount(Email, code: null);
+			return _activationService.ActivateAccount(Email, null);
 		}
 
 		private Task<Suite.Common.Account.ActivationResult> ActivateWithCachedCodeAsync()
 		{
-			return _activationService.ActivateAccount(Email, code: null);
+			return _activationService.ActivateAccount(Email, null);
 		}
 	}
 }

@@ -10,7 +10,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Backend.UserApi.Model.Exceptions;
-using Backend.UserApi.Model.Extensions;
 using Backend.UserApi.Misc;
 using Backend.UserApi.Parameters;
 using Backend.UserApi.Proxies;

@@ -5,6 +5,7 @@ using Foundation.Common.Networking.Wireless.Notification.AutoConfiguration;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Networking;
+using Foundation.Composition;
 using Foundation.Networking.Wireless;
 
 namespace Foundation.Networking
@@ -14,7 +15,7 @@ namespace Foundation.Networking
     /// are rewritten together on each refresh, so listeners may briefly see a mix of old and new
     /// values.
     /// </summary>
-    internal sealed class PrimaryNetworkInformation : NotifyPropertyChanged, IPrimaryNetworkInformation
+    internal sealed class PrimaryNetworkInformation : NotifyPropertyChanged, IPrimaryNetworkInformation, IInitializable, IDisposable
     {
         private static readonly ILogger LOGGER = LogManager.GetCurrentClassLogger();
 

@@ -43,6 +43,18 @@ namespace Foundation.Annotations
             return value;
         }
 
+        public static TCollection NotEmpty<TCollection, TItem>([ValidatedNotNull] TCollection value, string? parameterName = null)
+            where TCollection : IEnumerable<TItem>
+        {
+            NotNull(value, parameterName);
+            if (!value.Any())
+            {
+                throw new ArgumentException("Collection must not be empty.", parameterName);
+            }
+
+            return value;
+        }
+
         public static void Condition(Func<bool> condition, string? parameterName, string message)
         {
             if (!NotNull(condition, nameof(condition))())
@@ -56,19 +68,34 @@ namespace Foundation.Annotations
             Condition(condition, null, message);
         }
 
-        public static void InRange<T>(ref T value, T minimum, T maximum, string? parameterName)
+        public static T InRange<T>(ref T value, T minimum, T maximum, string? parameterName)
             where T : IComparable<T>
         {
             if (value.CompareTo(minimum) < 0 || value.CompareTo(maximum) > 0)
             {
                 throw new ArgumentOutOfRangeException(parameterName, value, $"Value must lie between {minimum} and {maximum}.");
             }
+
+            return value;
         }
 
-        public static void InRange<T>(ref T value, string? parameterName, T minimum, T maximum)
+        public static T InRange<T>(ref T value, string? parameterName, T minimum, T maximum)
             where T : IComparable<T>
         {
-            InRange(ref value, minimum, maximum, parameterName);
+            return InRange(ref value, minimum, maximum, parameterName);
+        }
+
+        public static TValues InRange<TValues, T>(TValues values, T minimum, T maximum, string? parameterName)
+            where TValues : IEnumerable<T>
+            where T : IComparable<T>
+        {
+            foreach (var value in NotNull(values, parameterName))
+            {
+                var item = value;
+                InRange(ref item, minimum, maximum, parameterName);
+            }
+
+            return values;
         }
 
         public static TDerived OfType<TBase, TDerived>(TBase value, string? parameterName = null)
@@ -87,5 +114,11 @@ namespace Foundation.Annotations
     {
         public static T NotNull<T>([ValidatedNotNull] this T value, string? parameterName = null)
             => Check.NotNull(value, parameterName);
+
+        public static T CheckNotNull<T>([ValidatedNotNull] this T value, string? parameterName = null)
+            => Check.NotNull(value, parameterName);
+
+        public static string NotEmpty([ValidatedNotNull] this string value, string? parameterName = null)
+            => Check.NotEmpty(value, parameterName);
     }
 }

@@ -40,6 +40,9 @@ namespace Foundation.Composition.SimpleInjector
         {
             private readonly global::SimpleInjector.Container _container = new global::SimpleInjector.Container();
 
+            /// <summary>The item types of the collections appended to here; an unverified container does not list them yet.</summary>
+            private readonly HashSet<Type> _collections = new HashSet<Type>();
+
             public Container(SimpleInjectorCompositor compositor, string path, CompositionContainerBase? parent,
                 ICompositionRegistrationFilter? filter, IReadOnlyList<IRegistration> registrations, CompositionContainerOptions options)
                 : base(compositor, path, parent, filter, registrations, options)
@@ -49,6 +52,8 @@ namespace Foundation.Composition.SimpleInjector
                 _container.Options.ResolveUnregisteredConcreteTypes = true;
                 _container.Options.SuppressLifestyleMismatchVerification = true;
                 _container.ResolveUnregisteredType += ResolveFromParent;
+                // What the container creates and asks to be initialized is initialized once, as it is created.
+                _container.RegisterInitializer<IInitializable>(instance => instance.Initialize());
 
                 foreach (var registration in BuiltInRegistrations.Concat(registrations))
                 {
@@ -105,8 +110,7 @@ namespace Foundation.Composition.SimpleInjector
 
             private IReadOnlyList<object> OwnInstances(Type serviceType)
             {
-                var collectionType = typeof(IEnumerable<>).MakeGenericType(serviceType);
-                return _container.GetCurrentRegistrations().Any(producer => producer.ServiceType == collectionType)
+                return _collections.Contains(serviceType)
                     ? _container.GetAllInstances(serviceType).ToList()
                     : (IReadOnlyList<object>)Array.Empty<object>();
             }
@@ -203,12 +207,14 @@ namespace Foundation.Composition.SimpleInjector
 
             void ICompositionRegistrationVisitor.Visit(CollectionTypeRegistration registration)
             {
+                _collections.Add(registration.ServiceType);
                 _container.Collection.Append(registration.ServiceType, registration.ImplementationType, ToLifestyle(registration.Lifetime));
             }
 
             void ICompositionRegistrationVisitor.Visit(CollectionInstanceRegistration registration)
             {
                 var instance = registration.Instance;
+                _collections.Add(registration.ServiceType);
                 _container.Collection.Append(registration.ServiceType, Lifestyle.Singleton.CreateRegistration(registration.ServiceType, () => instance, _container));
             }
         }

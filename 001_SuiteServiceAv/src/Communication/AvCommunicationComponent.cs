@@ -1,22 +1,14 @@
 using Calvotor.Aura;
 using Foundation.Bcl;
 using Foundation.Rpc;
-using Foundation.Rpc.Communicator;
 using Foundation.Rpc.Server;
 using Foundation.Tracking;
-using Foundation.Tracking.Extensions;
 using Suite.Common.Av.Communication;
 using Suite.Service.Av.Communication.Handlers.Queries;
 using Suite.Service.Av.History;
-using Suite.Service.Av.Security;
 using Suite.Service.Av.Settings;
-using Foundation.Common.Application.Watchdog;
-using Foundation.Common.Bus;
 using Foundation.Composition;
 using Microsoft.Extensions.Logging;
-using Suite.Common.Av.Drives;
-using Suite.Service.Av.Drives;
-using Suite.Service.Av.ScanExcluders;
 
 namespace Suite.Service.Av.Communication;
 

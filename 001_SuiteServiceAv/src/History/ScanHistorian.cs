@@ -1,5 +1,6 @@
 using Foundation.Annotations;
 using Foundation.Common.Time;
+using Foundation.Composition;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication;
 using System;
@@ -13,7 +14,7 @@ namespace Suite.Service.Av.History
     /// Routes every call to one ScanTypeHistorian per ScanType value, so each scan type keeps and
     /// persists its own history.
     /// </summary>
-    internal sealed class ScanHistorian : IScanHistorian
+    internal sealed class ScanHistorian : IScanHistorian, IContainerScopeService, IDisposable, IAsyncDisposable
     {
         private readonly Dictionary<ScanType, ScanTypeHistorian> _historians;
 

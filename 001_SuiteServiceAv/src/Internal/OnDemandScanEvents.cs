@@ -21,7 +21,7 @@ namespace Suite.Service.Av.Internal
     {
         private readonly IOnDemandScanEvents _onDemandScanEvents;
         private readonly IQuarantineContents _quarantineContents;
-        private readonly Suite.Common.Av.IQuarantine _quarantine;
+        private readonly IQuarantine _quarantine;
         private readonly IScanContext _scanContext;
         private readonly IScannerCatalog _scannerCatalog;
         private readonly object _syncLock;
@@ -37,7 +37,7 @@ namespace Suite.Service.Av.Internal
             IQuarantineContents quarantineContents,
             IScanContext scanContext,
             IScannerCatalog scannerCatalog,
-            Suite.Common.Av.IQuarantine quarantine)
+            IQuarantine quarantine)
         {
             // Every metadata field starts as Empty, so the metadata properties never return null
             // before a Set call.

@@ -8,7 +8,6 @@ using Foundation.Composition;
 using Suite.Common.Av;
 using Suite.Common.Scheduling;
 using Suite.Service.Scheduling;
-using Suite.Service.Settings.Av;
 
 namespace Suite.Service.Av.Internal
 {

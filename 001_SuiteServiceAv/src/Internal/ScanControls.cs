@@ -8,7 +8,6 @@ using Foundation.Annotations;
 using Foundation.Common.IO;
 using Microsoft.Extensions.Logging;
 using Suite.Common.Av;
-using Suite.Service.Log;
 
 namespace Suite.Service.Av.Internal
 {

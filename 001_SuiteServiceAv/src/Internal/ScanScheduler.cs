@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Calvotor.Abstractions.Engine;
+using Calvotor.Abstractions.OnDemandScan;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Data;
@@ -9,6 +11,7 @@ using Foundation.Common.Data.Persistence;
 using Foundation.Common.Extensions;
 using Suite.Common.Av;
 using Suite.Common.Scheduling;
+using Suite.Service.Account.Auth;
 using Suite.Service.Scheduling;
 
 namespace Suite.Service.Av.Internal;
@@ -19,6 +22,17 @@ namespace Suite.Service.Av.Internal;
 /// </summary>
 internal sealed class ScanScheduler : ScanSchedulerBase<ScanScheduleItem>, IScanScheduler
 {
+    public ScanScheduler(
+        ICalendarScheduler calendarScheduler,
+        IEngineManager engineManager,
+        IScanControls scanControls,
+        IOnDemandScanStateProvider onDemandScanStateProvider,
+        ISuiteAuthService authService,
+        IDataContainer dataContainer)
+        : base(calendarScheduler, engineManager, scanControls, onDemandScanStateProvider, authService, CreateValuable(dataContainer))
+    {
+    }
+
     private static Valuable<ScanScheduleItem[]> CreateValuable(IDataContainer container)
     {
         Check.NotNull(container);

@@ -15,6 +15,7 @@ using Suite.Common.Av;
 using Suite.Common.Av.Communication;
 using Suite.Common.Scheduling;
 using Suite.Service.ServiceProcess;
+using USBScanActionStatus = Suite.Common.Av.Communication.USBScanActionStatus;
 
 namespace Suite.Service.Av.Internal
 {
@@ -23,7 +24,7 @@ namespace Suite.Service.Av.Internal
     /// trusted-drive edits to the USB manager control. Item holds only the latest drive event and
     /// is replaced on each one.
     /// </summary>
-    internal sealed class UsbManager : IUsbManager, IInitializable
+    internal sealed class UsbManager : IUsbManager, IInitializable, IDisposable
     {
         private readonly IUsbManagerControl _UsbManagerControl;
         private readonly ILogger _logger;
@@ -33,7 +34,13 @@ namespace Suite.Service.Av.Internal
         private readonly IScanControls _scanControls;
         private readonly IScanScheduler _scanScheduler;
         private readonly IOnDemandScanStateProvider _onDemandScanStateProvider;
+        private readonly object _temporaryWhitelistLock = new object();
         private USBScanElements _UsbScanElements;
+        /// <summary>
+        /// The devices whitelisted for this run of the service only; they leave the engine's
+        /// whitelist again when the list changes or the service stops.
+        /// </summary>
+        private IReadOnlyCollection<USBElements> _temporaryWhitelist = Array.Empty<USBElements>();
         public event EventHandler USBScanEvent;
 
         public UsbManager(ILogger<UsbManager> logger, IUsbManagerControl usbManagerControl,
@@ -211,6 +218,78 @@ namespace Suite.Service.Av.Internal
             _logger.LogInformation("DeleteUsbWhitelist exited with {0} & Count {1}", deleteUsb, count);
         }
 
+
+        public void UpdateUsbSetting(UsbSettingElements element)
+        {
+            SaveUsbSetting(element);
+        }
+
+        /// <summary>
+        /// Makes the engine's whitelist hold exactly the given devices, each named by its drive.
+        /// </summary>
+        public void UpdateWhitelistedUSB(IReadOnlyCollection<USBElements> whitelistedUsb)
+        {
+            Check.NotNull(whitelistedUsb, nameof(whitelistedUsb));
+
+            var current = GetWhitelistedUSBFromEngine();
+            var removed = new ObservableCollection<USBElements>(current.Where(device => !whitelistedUsb.Any(x => IsSameDevice(x, device))));
+            if (removed.Count > 0)
+            {
+                DeleteUsbWhitelist(removed, removed.Count);
+            }
+
+            foreach (var item in whitelistedUsb.Where(x => !current.Any(device => IsSameDevice(x, device))))
+            {
+                SetUsbWhitelist(item, item.USBDrive);
+            }
+        }
+
+        /// <summary>
+        /// Whitelists the given devices until the list changes again or the service stops; devices
+        /// the user whitelisted for good are left as they are.
+        /// </summary>
+        public void UpdateTemporaryUsbWhitelist(IReadOnlyCollection<USBElements> temporaryList)
+        {
+            Check.NotNull(temporaryList, nameof(temporaryList));
+
+            lock (_temporaryWhitelistLock)
+            {
+                RemoveTemporaryWhitelist(temporaryList);
+
+                var current = GetWhitelistedUSBFromEngine();
+                var added = temporaryList.Where(x => !current.Any(device => IsSameDevice(x, device))).ToArray();
+                foreach (var item in added)
+                {
+                    SetUsbWhitelist(item, item.USBDrive);
+                }
+
+                _temporaryWhitelist = added;
+            }
+        }
+
+        public void Dispose()
+        {
+            lock (_temporaryWhitelistLock)
+            {
+                RemoveTemporaryWhitelist(Array.Empty<USBElements>());
+                _temporaryWhitelist = Array.Empty<USBElements>();
+            }
+        }
+
+        private void RemoveTemporaryWhitelist(IReadOnlyCollection<USBElements> kept)
+        {
+            var removed = new ObservableCollection<USBElements>(_temporaryWhitelist.Where(x => !kept.Any(device => IsSameDevice(x, device))));
+            if (removed.Count > 0)
+            {
+                DeleteUsbWhitelist(removed, removed.Count);
+            }
+        }
+
+        private static bool IsSameDevice(USBElements a, USBElements b)
+        {
+            return string.Equals(a.USBSerialNumber, b.USBSerialNumber, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(a.USBDrive, b.USBDrive, StringComparison.OrdinalIgnoreCase);
+        }
 
         public int GetUnfilteredAttachedUsbsCountAsync()
         {

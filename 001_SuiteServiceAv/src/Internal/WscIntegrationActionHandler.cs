@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using Calvotor.Abstractions.Exceptions;
 using Calvotor.Abstractions.OnAccessScan;
 using Calvotor.Abstractions.Update;
 using Calvotor.Common;

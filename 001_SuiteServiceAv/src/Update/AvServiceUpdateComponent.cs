@@ -7,7 +7,6 @@ using Foundation.Common.Data.Persistence;
 using Foundation.Common.Data.Persistence.Registry;
 using Foundation.Common.Extensions;
 using Foundation.Composition;
-using Suite.Common.Av.Update;
 using Foundation.Composition.Extensibility;
 using Foundation.Update.Runner;
 using Microsoft.Extensions.Logging;
@@ -27,14 +26,14 @@ internal sealed class AvServiceUpdateComponent : ICompositionComponent
         Check.NotNull(registrar, nameof(registrar));
 
         // register singletons
-        _ = registrar.RegisterSingleton<ScanInProgressUpdateRunnerGuard>();
-        _ = registrar.RegisterSingleton<RebootUpdateRunnerGuard>();
+        registrar.RegisterSingleton<ScanInProgressUpdateRunnerGuard>();
+        registrar.RegisterSingleton<RebootUpdateRunnerGuard>();
 
-        _ = registrar.RegisterSingleton<ScanInProgressUpdateRunnerTrigger>();
+        registrar.RegisterSingleton<ScanInProgressUpdateRunnerTrigger>();
 
         // Without this scope service the singletons exist but are never plugged into the guard and
         // trigger registers, so they never block or start an update.
-        _ = registrar.AppendContainerScopeService<TrackingServices>();
+        registrar.AppendContainerScopeService<TrackingServices>();
     }
 
     /// <summary>
@@ -76,11 +75,11 @@ internal sealed class AvServiceUpdateComponent : ICompositionComponent
         /// </summary>
         public void Initialize()
         {
-            _ = _disposables.Add(_guardPluginRegister.Register(_scanInProgressUpdateRunnerGuard));
-            _ = _disposables.Add(_guardPluginRegister.Register(_rebootUpdateRunnerGuard));
+            _disposables.Add(_guardPluginRegister.Register(_scanInProgressUpdateRunnerGuard));
+            _disposables.Add(_guardPluginRegister.Register(_rebootUpdateRunnerGuard));
             // The trigger is registered as a trigger, not a guard, though it shares the scan state
             // with the scan guard.
-            _ = _disposables.Add(_triggerPluginRegister.Register(_scanInProgressUpdateRunnerTrigger));
+            _disposables.Add(_triggerPluginRegister.Register(_scanInProgressUpdateRunnerTrigger));
         }
 
         public void Dispose()

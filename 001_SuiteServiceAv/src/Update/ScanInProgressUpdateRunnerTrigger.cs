@@ -2,6 +2,7 @@ using System;
 using Foundation.Annotations;
 using Foundation.Update.Runner;
 using Foundation;
+using Foundation.Common;
 using Calvotor.Abstractions.OnDemandScan;
 
 namespace Suite.Service.Av.Update;

@@ -11,10 +11,10 @@ internal class WscComponent : ICompositionComponent
     {
         // Each registration result is discarded; only the side effect on the registrar matters
         // here.
-        _ = registrar.AppendContainerScopeService<WscStatusService>();
-        _ = registrar.AppendContainerScopeService<WscUpToDateService>();
-        _ = registrar.AppendContainerScopeService<WscScanSubstatusService>();
-        _ = registrar.AppendContainerScopeService<WscSettingsSubstatusService>();
-        _ = registrar.AppendContainerScopeService<WscProtectionUpdateSubstatusService>();
+        registrar.AppendContainerScopeService<WscStatusService>();
+        registrar.AppendContainerScopeService<WscUpToDateService>();
+        registrar.AppendContainerScopeService<WscScanSubstatusService>();
+        registrar.AppendContainerScopeService<WscSettingsSubstatusService>();
+        registrar.AppendContainerScopeService<WscProtectionUpdateSubstatusService>();
     }
 }

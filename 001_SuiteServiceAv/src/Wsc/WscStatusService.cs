@@ -40,7 +40,7 @@ internal partial class WscStatusService : IContainerScopeService, IDisposable
     {
         // Built before the null checks, so Dispose can still run on this bag if construction
         // throws.
-        this.disposables = new DisposableBag(capacity: 1);
+        this.disposables = new DisposableBag(1);
         this.stateLock = new object();
 
         Check.NotNull(onAccessScanStateProvider, nameof(onAccessScanStateProvider));

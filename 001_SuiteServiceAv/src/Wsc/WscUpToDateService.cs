@@ -79,6 +79,6 @@ internal class WscUpToDateService : IContainerScopeService, IDisposable
         // Inclusive: exactly at the deadline the definitions still count as up to date.
         var value = upToDateUntil >= now;
 
-        _ = this.wscProductStatusControl.SetUpToDate(value);
+        this.wscProductStatusControl.SetUpToDate(value);
     }
 }

@@ -141,7 +141,7 @@ namespace Suite.Diagnostics.Gatherers
         {
             FileGathererEntry fileGathererEntry;
             IFileInfo fileInfo = base.GenerateFileInfo(backup, this.DiagnosticsResultFileName);
-            using (FileStream stream = fileInfo.CreateAsyncWrite())
+            using (Stream stream = fileInfo.CreateAsyncWrite())
             {
                 // UTF-8 here emits a byte-order mark at the start of the file. Disposing the
                 // writer flushes it before the stream is closed by the outer using.

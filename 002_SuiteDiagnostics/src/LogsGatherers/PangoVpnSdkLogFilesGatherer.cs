@@ -5,6 +5,7 @@ using System.IO.Abstractions;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Calvotor.Aura.Common.Execution;
 using Foundation.Diagnostics;
 using Foundation.Diagnostics.Backup;
 using Foundation.Diagnostics.LogsGatherers;

@@ -9,7 +9,7 @@ internal sealed class SuiteEventLogFilesGatherer : EventLogFilesGathererBase
 {
   private readonly string _eventLogQuery;
 
-  private readonly IEnumerable<(string logName, string sourceName)> _eventLogList;
+  private readonly IEnumerable<(string logName, string backupFileName)> _eventLogList;
 
   public SuiteEventLogFilesGatherer(IFileSystem fileSystem) : base(fileSystem)
   {
@@ -28,5 +28,5 @@ internal sealed class SuiteEventLogFilesGatherer : EventLogFilesGathererBase
 
   protected override string EventLogQuery => _eventLogQuery;
 
-  protected override IEnumerable<(string logName, string sourceName)> EventLogList => _eventLogList;
+  protected override IEnumerable<(string logName, string backupFileName)> EventLogList => _eventLogList;
 }

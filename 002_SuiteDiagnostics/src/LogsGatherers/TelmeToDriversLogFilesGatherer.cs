@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.IO;
 using System.IO.Abstractions;
 using System.Runtime.CompilerServices;
@@ -12,7 +13,7 @@ using Foundation.Diagnostics.LogsGatherers;
 
 namespace Suite.Diagnostics.LogsGatherers
 {
-    [Export(typeof(IAsyncLogFilesGatherer))]
+    [Export(typeof(IFilesGatherer))]
     internal class TelmeToDriversLogFilesGatherer : LogFilesGathererBase
     {
         [ImportingConstructor]

@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
 using Foundation.Common.Diagnostics;

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
 using Foundation.ErrorTracking.Sentry;

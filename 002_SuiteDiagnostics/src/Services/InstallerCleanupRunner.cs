@@ -10,7 +10,7 @@ namespace Suite.Diagnostics.Services
 		{
 			// The tool is looked up next to this assembly, not the working directory, so it must
 			// ship alongside it.
-			var cleanupFilePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "BD_InstallerCleanup.exe");
+			var cleanupFilePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Suite.Installer.Cleanup.exe");
 			// Run blocks until the tool exits, with no timeout.
 			using(var cleanupProcess = Process.Start(cleanupFilePath))
 			{

@@ -11,7 +11,7 @@ namespace Suite.Diagnostics.Services
 	/// Decorator that also reports a reboot as required when any of the three driver value names is
 	/// present under the version-specific key.
 	/// </summary>
-	internal class RebootRequiredAvDalrotiaService : IRebootRequiredService
+	internal class RebootRequiredAvDalrotiaService : IRebootRequiredService, IInitializable, IDisposable
 	{
 		private static readonly HashSet<string> DriversNames = new HashSet<string>(3)
 		{
@@ -32,7 +32,7 @@ namespace Suite.Diagnostics.Services
 			this.decoratee = decoratee;
 			// The key path ends in 64 or 32 depending on the OS bitness, so each bitness has its
 			// own set of values.
-			container = registryDataContainerFactory.Open($"SOFTWARE\\microsoft\\windows\\currentversion\\{(Environment.Is64BitOperatingSystem ? 64 : 32)}", false);
+			container = registryDataContainerFactory.Open($"LocalMachine:SOFTWARE\\microsoft\\windows\\currentversion\\{(Environment.Is64BitOperatingSystem ? 64 : 32)}", false);
 		}
 
 		public event EventHandler RebootRequiredChanged

@@ -10,7 +10,7 @@ namespace Suite.Diagnostics.Services
 	/// <summary>
 	/// Reports a reboot as required while the pending-rename list holds an entry for this product.
 	/// </summary>
-	internal class RebootRequiredService : IRebootRequiredService
+	internal class RebootRequiredService : IRebootRequiredService, IInitializable, IDisposable
 	{
 		private readonly IRegistryDataContainer container;
 		private readonly string drvstoreValueName;
@@ -22,7 +22,7 @@ namespace Suite.Diagnostics.Services
 			Check.NotNull(registryDataContainerFactory, nameof(registryDataContainerFactory));
 			Check.NotNull(productInstance, nameof(productInstance));
 
-			container = registryDataContainerFactory.Open("SYSTEM\\CurrentControlSet\\Control\\Session Manager\\PendingFileRenameOperations", false);
+			container = registryDataContainerFactory.Open("LocalMachine:SYSTEM\\CurrentControlSet\\Control\\Session Manager\\PendingFileRenameOperations", false);
 			// Entries are compared with this prefixed name after stripping leading '*' and '!'
 			// characters.
 			drvstoreValueName = "\\??\\" + productInstance.PrimaryCanonicalName;

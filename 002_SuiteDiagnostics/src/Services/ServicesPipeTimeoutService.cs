@@ -10,7 +10,7 @@ namespace Suite.Diagnostics.Services
 	/// Mirrors the ServicesPipeTimeout registry value, raising ServicesPipeTimeoutChanged when it
 	/// changes.
 	/// </summary>
-	internal sealed class ServicesPipeTimeoutService : IServicesPipeTimeoutService
+	internal sealed class ServicesPipeTimeoutService : IServicesPipeTimeoutService, IInitializable, IDisposable
 	{
 		private const string ServicesPipeTimeoutValueName = "ServicesPipeTimeout";
 		private readonly IRegistryDataContainer container;
@@ -21,7 +21,7 @@ namespace Suite.Diagnostics.Services
 		{
 			Check.NotNull(registryDataContainerFactory, nameof(registryDataContainerFactory));
 
-			container = registryDataContainerFactory.Open("SYSTEM\\CurrentControlSet\\Control", false);
+			container = registryDataContainerFactory.Open("LocalMachine:SYSTEM\\CurrentControlSet\\Control", false);
 		}
 
 		public event EventHandler ServicesPipeTimeoutChanged

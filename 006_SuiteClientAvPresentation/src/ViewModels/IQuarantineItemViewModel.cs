@@ -1,5 +1,6 @@
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
+using Suite.Common.Av.Communication;
 
 namespace Suite.Client.Av.Presentation.ViewModels
 {
@@ -9,6 +10,8 @@ namespace Suite.Client.Av.Presentation.ViewModels
     public interface IQuarantineItemViewModel : IViewModel
     {
         string Name { get; }
+
+        ThreatInfo Threat { get; }
 
         bool IsSevere { get; }
 

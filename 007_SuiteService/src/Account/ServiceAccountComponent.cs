@@ -9,6 +9,7 @@ using Suite.Service.AuraPlatform;
 using Suite.Service.AuraPlatform.Profile;
 using Suite.Common;
 using Foundation.Auth;
+using Foundation.Tracking.Web;
 
 namespace Suite.Service.Account;
 

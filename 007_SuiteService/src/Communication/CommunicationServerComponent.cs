@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Foundation.Composition;
 using Foundation.Rpc.Server;
-using Foundation.ServiceDiscovery.Server;
 using Suite.Common;
 using Suite.Common.Communication;
-using Suite.Common.Communication.Operations;
 
 namespace Suite.Service.Communication;
 
@@ -27,12 +25,12 @@ internal sealed class CommunicationServerComponent : AggregatedComponent
         {
             // Both types are scope services, so the container runs their Initialize and Dispose
             // along with the scope.
-            registrar.AppendToSingletonCollection<IContainerScopeService, WcfHostLoader>(singleComposition: false);
-            registrar.AppendToSingletonCollection<IContainerScopeService, ServiceClientCommunicationInfo>(singleComposition: false);
+            registrar.AppendToSingletonCollection<IContainerScopeService, WcfHostLoader>(canDuplicateRegistration: false);
+            registrar.AppendToSingletonCollection<IContainerScopeService, ServiceClientCommunicationInfo>(canDuplicateRegistration: false);
 
             // The same type is also exposed under the suite interface, so consumers can subscribe
             // to its events.
-            registrar.RegisterSingleton<IServiceClientCommunicationInfo, ServiceClientCommunicationInfo>(singleComposition: false);
+            registrar.RegisterSingleton<IServiceClientCommunicationInfo, ServiceClientCommunicationInfo>(canOverrideRegistration: false);
 
             base.OnRegister(registrar);
         }

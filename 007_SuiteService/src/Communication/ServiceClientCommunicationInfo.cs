@@ -1,6 +1,7 @@
 using System;
 using Foundation.Annotations;
 using Foundation.Common;
+using Foundation.Composition;
 using Foundation.Rpc.Server;
 
 namespace Suite.Service.Communication;
@@ -9,7 +10,7 @@ namespace Suite.Service.Communication;
 /// Re-raises the RPC server's connection events under the suite interface, with this object as the
 /// sender.
 /// </summary>
-internal class ServiceClientCommunicationInfo : IServiceClientCommunicationInfo
+internal class ServiceClientCommunicationInfo : IServiceClientCommunicationInfo, IContainerScopeService, IDisposable
 {
     private readonly Foundation.Rpc.Server.IServiceClientCommunicationInfo ClientCommunicationInfo;
     public ServiceClientCommunicationInfo(Foundation.Rpc.Server.IServiceClientCommunicationInfo serviceClientCommunicationInfo)

@@ -38,7 +38,7 @@ internal sealed class WcfHostLoader : IContainerScopeService, IAsyncDisposable
         // here.
         _ = HostLoadQueue
             .WithOperationName(nameof(Initialize))
-            .OnException<Exception>(ExceptionPolicy.ReportException)
+            .OnException<Exception>(exception => ExceptionPolicy.ReportException(exception))
             .Enqueue(CreateWcfHost);
     }
 

@@ -8,6 +8,6 @@ public class SuiteCredentialManagerComponent : ICompositionComponent
     {
         // A single instance serves both the public and the internal interface, so both share one
         // open container.
-        registrar.RegisterSingleton<ISuiteCredentialManager, ISuiteCredentialManagerInternal, SuiteCredentialManager>(singleComposition: false);
+        registrar.RegisterSingleton<ISuiteCredentialManager, ISuiteCredentialManagerInternal, SuiteCredentialManager>(canOverrideRegistration: false);
     }
 }

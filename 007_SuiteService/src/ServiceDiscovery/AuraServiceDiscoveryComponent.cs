@@ -20,8 +20,8 @@ namespace Suite.Service.ServiceDiscovery
                 /* implementationType: */SuiteFeaturesConfigDiscoverer>(false);
 
             // Appended to the collection of condition resolvers rather than replacing it;
-            // replaceTheSame: false keeps any existing entry of this type.
-            registrar.AppendToSingletonCollection<IFeatureConditionResolver, SuiteFeatureConditionResolver>(replaceTheSame: false);
+            // canDuplicateRegistration: false keeps any existing entry of this type.
+            registrar.AppendToSingletonCollection<IFeatureConditionResolver, SuiteFeatureConditionResolver>(canDuplicateRegistration: false);
 
             registrar.RegisterSingleton<IServiceDiscoveryApiVersionProvider, SuiteServiceDiscoveryApiVersionProvider>(true);
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using Foundation.Composition;
 using Foundation.Common.Process;
 using NLog;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.ServiceProcess
 {

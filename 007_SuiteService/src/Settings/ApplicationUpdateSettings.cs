@@ -2,6 +2,7 @@ using Foundation.Annotations;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
 using Foundation.Composition;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.Settings
 {

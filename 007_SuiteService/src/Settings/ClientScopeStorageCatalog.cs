@@ -6,6 +6,7 @@ using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
 using Foundation.Common.Extensions;
 using Foundation.Composition;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.Settings
 {

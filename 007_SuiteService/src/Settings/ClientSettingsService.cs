@@ -2,7 +2,9 @@ using System;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Data;
+using Foundation.Common.Data.Persistence;
 using Foundation.Composition;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.Settings
 {

@@ -4,6 +4,7 @@ using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
 using Foundation.Composition;
 using NLog;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.Settings
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Suite.Common.Tracking.Diagnostics;
 
 namespace Suite.Service.Tracking
 {

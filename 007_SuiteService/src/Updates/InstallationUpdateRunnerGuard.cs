@@ -37,7 +37,7 @@ namespace Suite.Service.Updates
         {
           // A key that cannot be opened is logged and skipped, so the guard may hold fewer
           // containers than there are keys, or none.
-          if (registryDataContainerFactory.TryOpen(registryKey: registryKey, readOnly: true, value: out value))
+          if (registryDataContainerFactory.TryOpen(registryKey, true, out value))
             source.Add(item: value);
           else
             Logger.Error(formatProvider: CultureInfo.InvariantCulture, message: "{0}\\{1}", argument1: NativeStrings.NativeRegistryPrefix, argument2: registryKey);

@@ -59,7 +59,7 @@ namespace Suite.Service.Updates
       }
       catch (Exception ex) when (ex is InvalidOperationException || ex is Win32Exception)
       {
-        Logger.Error(exception: ex, message: "Error killing processes " + fileNameWithoutExtension);
+        Logger.Error(ex, "Error killing processes " + fileNameWithoutExtension);
       }
     }
 
@@ -76,7 +76,7 @@ namespace Suite.Service.Updates
       {
         // Deletion failure is logged only, so the following copy may meet leftover files and
         // relies on overwrite.
-        Logger.Error(exception: ex, message: "Can't delete: " + _notificationDirectory);
+        Logger.Error(ex, "Can't delete: " + _notificationDirectory);
       }
     }
 

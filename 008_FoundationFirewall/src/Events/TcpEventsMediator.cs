@@ -7,6 +7,8 @@ using Foundation.Annotations;
 using Foundation.Common;
 
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using PublicAPIAttribute = JetBrains.Annotations.PublicAPIAttribute;
 
 using NLog;
 

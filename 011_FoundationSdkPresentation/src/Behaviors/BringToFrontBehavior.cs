@@ -6,7 +6,7 @@ namespace Foundation.Sdk.Presentation.Behaviors
     /// Brings its window in front of others once it has loaded. Needs the window type because it
     /// uses Topmost and Activate.
     /// </summary>
-    public sealed class BringToFrontBehavior : BehaviorBase<Window>
+    public sealed class BringToFrontBehavior : BehaviorBase<System.Windows.Window>
     {
         protected override void OnAttach()
         {
@@ -20,7 +20,7 @@ namespace Foundation.Sdk.Presentation.Behaviors
 
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
-            Window associatedWindow = (Window)sender;
+            var associatedWindow = (System.Windows.Window)sender;
 
             if (!associatedWindow.Topmost)
             {

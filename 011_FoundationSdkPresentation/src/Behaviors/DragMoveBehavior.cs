@@ -7,7 +7,7 @@ namespace Foundation.Sdk.Presentation.Behaviors
     /// <summary>
     /// Lets the user drag the whole window by pressing the left button anywhere on it.
     /// </summary>
-    public sealed class DragMoveBehavior : BehaviorBase<Window>
+    public sealed class DragMoveBehavior : BehaviorBase<System.Windows.Window>
     {
         protected override void OnAttach()
         {

@@ -7,7 +7,7 @@ using Foundation.Sdk.Presentation.ViewModels.Dialogs;
 
 namespace Foundation.Sdk.Presentation.Composition
 {
-    internal sealed class ViewModelCompositionRegistrationHelper
+    internal static class ViewModelCompositionRegistrationHelper
     {
         #region  Methods
 
@@ -15,7 +15,7 @@ namespace Foundation.Sdk.Presentation.Composition
         /// Returns only the most derived view-model interfaces. Base ones are removed, along with
         /// IViewModel and IDialogViewModel. Example: for IA : IB, only IA is returned.
         /// </summary>
-        public static IEnumerable<Type> GetViewModelContracts(Type viewModelType)
+        public static IEnumerable<Type> GetViewModelContracts(this Type viewModelType)
         {
             Check.NotNull(viewModelType, nameof(viewModelType));
 

@@ -7,7 +7,7 @@ namespace Foundation.Sdk.Presentation.Diagnostics
   using System.Windows.Interop;
   using System.Windows.Media;
   using Annotations;
-  using Composition;
+  using Foundation.Composition;
   using Foundation.Common;
   using Foundation.Common.Data.Persistence;
   using Foundation.Common.Data.Persistence.Registry;

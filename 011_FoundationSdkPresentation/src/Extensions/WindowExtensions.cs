@@ -12,7 +12,7 @@ namespace Foundation.Sdk.Presentation.Extensions
         /// </summary>
         /// <param name="window">The window on which to set the Taskbar Item Info.</param>
         /// <param name="info">The information to set.</param>
-        public static void SafeSetTaskbarItemInfo(this Window window, TaskbarItemInfo info)
+        public static void SafeSetTaskbarItemInfo(this System.Windows.Window window, TaskbarItemInfo info)
         {
             Check.NotNull(window, nameof(window));
 
@@ -26,7 +26,7 @@ namespace Foundation.Sdk.Presentation.Extensions
             }
         }
 
-        public static void BringToFront(this Window window)
+        public static void BringToFront(this System.Windows.Window window)
         {
             Check.NotNull(window, nameof(window));
 

@@ -45,6 +45,23 @@ namespace Foundation.Sdk.Presentation.Resources
             }
         }
 
+        /// <summary>
+        /// The dictionary merges the dictionaries of GetResourceUris, built on first use.
+        /// </summary>
+        public PresentationModuleResource()
+        {
+            resourceDictionaryDeferred = new Lazy<ResourceDictionary>(() => BuildMergedDictionary(GetResourceUris()));
+            resourcesByKey = new Dictionary<string, TrackableResource>();
+        }
+
+        /// <summary>
+        /// The dictionary merges the dictionaries at the given URIs, built on first use.
+        /// </summary>
+        protected PresentationModuleResource(params Uri[] uris)
+            : this(new Lazy<ResourceDictionary>(() => BuildMergedDictionary(uris)))
+        {
+        }
+
         public PresentationModuleResource(Lazy<ResourceDictionary> resourceDictionary)
         {
             Check.NotNull(resourceDictionary, nameof(resourceDictionary));
@@ -105,6 +122,14 @@ namespace Foundation.Sdk.Presentation.Resources
 
             resource = null;
             return false;
+        }
+
+        /// <summary>
+        /// The dictionaries a derived resource brings; none by default.
+        /// </summary>
+        protected virtual IEnumerable<Uri> GetResourceUris()
+        {
+            return Array.Empty<Uri>();
         }
 
         /// <summary>

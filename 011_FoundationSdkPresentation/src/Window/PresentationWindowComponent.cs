@@ -1,7 +1,7 @@
 namespace Foundation.Sdk.Presentation.Window
 {
     using Annotations;
-    using Composition;
+    using Foundation.Composition;
 
     public sealed class PresentationWindowComponent : ICompositionComponent
     {
@@ -15,10 +15,10 @@ namespace Foundation.Sdk.Presentation.Window
             // reach the same window.
             registrar.RegisterSingleton(
                 serviceTypes: [typeof(IMainWindowControls), typeof(ITaskBarControls), typeof(MainWindowHolder)],
-                concreteType: typeof(MainWindowHolder),
-                overrideExisting: false);
-            // A closing handler registered earlier replaces this do-nothing default.
-            registrar.RegisterSingleton<IMainWindowClosingHandler, DefaultMainWindowClosingHandler>(overrideExisting: false);
+                implementationType: typeof(MainWindowHolder),
+                canOverrideRegistration: false);
+            // A closing handler registered later with override replaces this do-nothing default.
+            registrar.RegisterSingleton<IMainWindowClosingHandler, DefaultMainWindowClosingHandler>(canOverrideRegistration: false);
         }
     }
 }

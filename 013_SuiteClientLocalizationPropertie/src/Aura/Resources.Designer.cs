@@ -2517,5 +2517,179 @@ namespace Suite.Client.Localization.Properties.Aura {
                 return ResourceManager.GetString("VerificationCode_Title", resourceCulture);
             }
         }
+
+        public static string AuraMessageToast_Error_CannotOpenApp {
+            get {
+                return ResourceManager.GetString("AuraMessageToast_Error_CannotOpenApp", resourceCulture);
+            }
+        }
+
+        public static string Av_ViewModels_UsbManager_CtorChecks_CreatingVM {
+            get {
+                return ResourceManager.GetString("Av_ViewModels_UsbManager_CtorChecks_CreatingVM", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_DisabledByTheSystem {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_DisabledByTheSystem", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_Error {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_Error", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_NotAvailable {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_NotAvailable", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_Off {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_Off", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_On {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_On", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_TurnsBackIn {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_TurnsBackIn", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_Description_TurnsOnIn {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_Description_TurnsOnIn", resourceCulture);
+            }
+        }
+
+        public static string Dashboard_AutoScanCard_EnableInProgress {
+            get {
+                return ResourceManager.GetString("Dashboard_AutoScanCard_EnableInProgress", resourceCulture);
+            }
+        }
+
+        public static string ForgotPasswordViewModel_SendPasswordResetTokenError {
+            get {
+                return ResourceManager.GetString("ForgotPasswordViewModel_SendPasswordResetTokenError", resourceCulture);
+            }
+        }
+
+        public static string Mba_UsbDevice {
+            get {
+                return ResourceManager.GetString("Mba_UsbDevice", resourceCulture);
+            }
+        }
+
+        public static string ModuleName_UsbManager {
+            get {
+                return ResourceManager.GetString("ModuleName_UsbManager", resourceCulture);
+            }
+        }
+
+        public static string No {
+            get {
+                return ResourceManager.GetString("No", resourceCulture);
+            }
+        }
+
+        public static string USBWhitelistDefaultTextBoxText {
+            get {
+                return ResourceManager.GetString("USBWhitelistDefaultTextBoxText", resourceCulture);
+            }
+        }
+
+        public static string UsbConnectedDevices_ApplyUsbSettings_USBSettingsOperationFailed {
+            get {
+                return ResourceManager.GetString("UsbConnectedDevices_ApplyUsbSettings_USBSettingsOperationFailed", resourceCulture);
+            }
+        }
+
+        public static string UsbConnectedDevices_ApplyUsbSettings_USBSettingsUpdated_WithDaemon {
+            get {
+                return ResourceManager.GetString("UsbConnectedDevices_ApplyUsbSettings_USBSettingsUpdated_WithDaemon", resourceCulture);
+            }
+        }
+
+        public static string UsbConnectedDevices_UpdateCurrentSettings_UsbSettings {
+            get {
+                return ResourceManager.GetString("UsbConnectedDevices_UpdateCurrentSettings_UsbSettings", resourceCulture);
+            }
+        }
+
+        public static string WebExtensionConnection_ToastCouldNotConnect {
+            get {
+                return ResourceManager.GetString("WebExtensionConnection_ToastCouldNotConnect", resourceCulture);
+            }
+        }
+
+        public static string WebExtensionConnection_ToastNotConfirmed {
+            get {
+                return ResourceManager.GetString("WebExtensionConnection_ToastNotConfirmed", resourceCulture);
+            }
+        }
+
+        public static string WebExtensionConnection_ToastUnknownError {
+            get {
+                return ResourceManager.GetString("WebExtensionConnection_ToastUnknownError", resourceCulture);
+            }
+        }
+
+        public static string Yes {
+            get {
+                return ResourceManager.GetString("Yes", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_LoginWrongPasswordError {
+            get {
+                return ResourceManager.GetString("Login_Notification_LoginWrongPasswordError", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_LoginReqThrottlingError {
+            get {
+                return ResourceManager.GetString("Login_Notification_LoginReqThrottlingError", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_LoginLockedError {
+            get {
+                return ResourceManager.GetString("Login_Notification_LoginLockedError", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_LoginServerError {
+            get {
+                return ResourceManager.GetString("Login_Notification_LoginServerError", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_LoginDeviceLimitError {
+            get {
+                return ResourceManager.GetString("Login_Notification_LoginDeviceLimitError", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_NoInternetError {
+            get {
+                return ResourceManager.GetString("Login_Notification_NoInternetError", resourceCulture);
+            }
+        }
+
+        public static string Login_Notification_LoginUnknownError {
+            get {
+                return ResourceManager.GetString("Login_Notification_LoginUnknownError", resourceCulture);
+            }
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace Foundation.Sdk.Presentation.Composition
         /// <summary>
         /// Returns false and a null type for an unmapped contract.
         /// </summary>
-        public bool TryGetDataTemplateType(Type dataTemplateContract, [MaybeNullWhen(false)] out Type dataTemplateType)
+        public bool TryGetDataTemplateType(Type dataTemplateContract, [MaybeNullWhen(false)] ref Type dataTemplateType)
         {
 
             Check.NotNull(dataTemplateContract, z2jc63fLkugS1X8Q9N.tE1kD1vbB(-952769479 ^ -952767379));

@@ -45,5 +45,20 @@ namespace Suite.Client.Vpn.Connection
         /// VPN Service is not available.
         /// </summary>
         ServiceUnavailable,
+
+        // Failures of the VPN account's certificate or token, as the presentation tells them apart.
+        CertificateOrToken,
+        CertificateExpired,
+        CertificateIllegible,
+        CertificateRevoked,
+        CertificateReplaced,
+        CertificateNotConfirmed,
+        CertificateQuotaExceeded,
+        CertificateMigration,
+
+        /// <summary>
+        /// The VPN core was turned off on purpose; nothing is shown for it.
+        /// </summary>
+        DeactivatedVpnCore,
     }
 }

@@ -1,3 +1,6 @@
+using Foundation.Rpc.Client;
+using Foundation.Common.Reactive;
+using Foundation.Annotations;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Common;
@@ -10,12 +13,22 @@ namespace Suite.Client.Vpn.Connection
 	/// <summary>
 	/// Implements the <see cref="IConnectionHealthStatus"/> interface.
 	/// </summary>
-	internal sealed class ConnectionHealthStatus : IConnectionHealthStatus
+	internal sealed class ConnectionHealthStatus : IConnectionHealthStatus, IDisposable
 	{
 		/// <summary>
 		/// The item containing all registered handlers and actions.
 		/// </summary>
 		private readonly DisposableBag disposables = new();
+
+		/// <summary>
+		/// Follows the service's callbacks from construction on; Dispose stops following them.
+		/// </summary>
+		public ConnectionHealthStatus(ICallbackObservable callbackObservable)
+		{
+			Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+			disposables.Add(callbackObservable.GetObservable<ConnectionTrafficStateCallback>().Subscribe(OnConnectionTrafficState));
+		}
 
 		/// <summary>
 		/// The status of connection health.

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Foundation.Common;
+using Foundation.Common.Reactive;
 using Foundation.Rpc;
 using Foundation.Rpc.Client;
 using Suite.Common.Vpn;
@@ -24,6 +25,30 @@ namespace Suite.Client.Vpn.Connection
         private readonly DisposableBag _subscriptions = new DisposableBag();
 
         private ConnectionState _state;
+
+        public ConnectionService(
+            IServiceManagement serviceManagement,
+            IServiceCommunication serviceCommunication,
+            ConnectionNotifyMediator notifyMediator,
+            IConnectLocationResolver connectLocationResolver,
+            ICallbackObservable callbackObservable)
+        {
+            Foundation.Annotations.Check.NotNull(serviceManagement, nameof(serviceManagement));
+            Foundation.Annotations.Check.NotNull(serviceCommunication, nameof(serviceCommunication));
+            Foundation.Annotations.Check.NotNull(notifyMediator, nameof(notifyMediator));
+            Foundation.Annotations.Check.NotNull(connectLocationResolver, nameof(connectLocationResolver));
+            Foundation.Annotations.Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+            _serviceManagement = serviceManagement;
+            _serviceCommunication = serviceCommunication;
+            _notifyMediator = notifyMediator;
+            _connectLocationResolver = connectLocationResolver;
+
+            // The state follows the service's callbacks; failures and breaks go to the mediator.
+            _subscriptions.Add(callbackObservable.GetObservable<ConnectionStateCallback>().Subscribe(OnConnectionState));
+            _subscriptions.Add(callbackObservable.GetObservable<ConnectionBrokenCallback>().Subscribe(OnConnectionBroken));
+            _subscriptions.Add(callbackObservable.GetObservable<FailedToConnectCallback>().Subscribe(OnFailedToConnect));
+        }
         public event EventHandler<ValueEventArgs<ConnectionState>> StateChanged;
 
         public ConnectionState State

@@ -1,14 +1,16 @@
 using Foundation.Annotations;
 using Foundation.Composition;
+using Foundation.Sdk.Composition;
 using Suite.Client.Vpn.Communication;
 using Suite.Client.Vpn.Communication.Faults;
-using Suite.Client.Vpn.Rpc.Contracts;
 
 namespace Suite.Client.Vpn.Connection
 {
     /// <summary>
-    /// Represents the VPN connection component.
+    /// Represents the VPN connection component; the presentation module's scan finds it by its
+    /// part name.
     /// </summary>
+    [ExtensionModule("Suite.Client.Presentation")]
     public sealed class VpnConnectionComponent : ICompositionComponent
     {
         /// <summary>

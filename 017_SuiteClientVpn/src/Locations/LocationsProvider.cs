@@ -1,3 +1,5 @@
+using Foundation.Common.Reactive;
+using Foundation.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -13,12 +15,25 @@ namespace Suite.Client.Vpn.Locations
 	/// <summary>
 	/// Implements the <see cref="ILocationsProvider"/> interface.
 	/// </summary>
-	internal sealed class LocationsProvider : NotifyPropertyChanged, ILocationsProvider
+	internal sealed class LocationsProvider : NotifyPropertyChanged, ILocationsProvider, IDisposable
 	{
 		/// <summary>
 		/// The item containing all registered handlers and actions.
 		/// </summary>
 		private readonly DisposableBag disposables = new();
+
+		/// <summary>
+		/// Follows the service's callbacks from construction on; Dispose stops following them.
+		/// </summary>
+		public LocationsProvider(IServiceManagement serviceManagement, ICallbackObservable callbackObservable)
+		{
+			Check.NotNull(serviceManagement, nameof(serviceManagement));
+			Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+			this.serviceManagement = serviceManagement;
+
+			disposables.Add(callbackObservable.GetObservable<VpnLocationCallback>().Subscribe(OnVpnLocation));
+		}
 
 		/// <summary>
 		/// The service management.

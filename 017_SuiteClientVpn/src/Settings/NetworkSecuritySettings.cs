@@ -16,7 +16,7 @@ namespace Suite.Client.Vpn.Settings
 	/// <summary>
 	/// Provides access to network settings.
 	/// </summary>
-	internal sealed class NetworkSecuritySettings : NotifyPropertyChanged, INetworkSecuritySettings, IInitializable
+	internal sealed class NetworkSecuritySettings : NotifyPropertyChanged, INetworkSecuritySettings, IInitializable, IDisposable
 	{
 		/// <summary>
 		/// The service management.

@@ -1,3 +1,7 @@
+using System;
+using Foundation.Rpc.Client;
+using Foundation.Common.Reactive;
+using Foundation.Annotations;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Common;
 using Foundation.Rpc;
@@ -9,12 +13,22 @@ namespace Suite.Client.Vpn.Statistics
 	/// <summary>
 	/// Implements the <see cref="IActiveSessionInfoProvider"/> interface.
 	/// </summary>
-	internal sealed class ActiveSessionInfoProvider : NotifyPropertyChanged, IActiveSessionInfoProvider
+	internal sealed class ActiveSessionInfoProvider : NotifyPropertyChanged, IActiveSessionInfoProvider, IDisposable
 	{
 		/// <summary>
 		/// The item containing all registered handlers and actions.
 		/// </summary>
 		private readonly DisposableBag disposables = new();
+
+		/// <summary>
+		/// Follows the service's callbacks from construction on; Dispose stops following them.
+		/// </summary>
+		public ActiveSessionInfoProvider(ICallbackObservable callbackObservable)
+		{
+			Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+			disposables.Add(callbackObservable.GetObservable<ActiveSessionInfoCallback>().Subscribe(OnActiveSessionInfo));
+		}
 		
 		/// <summary>
 		/// The session info.

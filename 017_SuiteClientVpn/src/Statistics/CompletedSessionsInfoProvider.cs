@@ -1,3 +1,7 @@
+using System;
+using Foundation.Rpc.Client;
+using Foundation.Common.Reactive;
+using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Collections;
 using Foundation.Rpc;
@@ -9,12 +13,22 @@ namespace Suite.Client.Vpn.Statistics
 	/// <summary>
 	/// Implements the <see cref="ICompletedSessionsInfoProvider"/> interface.
 	/// </summary>
-	internal sealed class CompletedSessionsInfoProvider : ICompletedSessionsInfoProvider
+	internal sealed class CompletedSessionsInfoProvider : ICompletedSessionsInfoProvider, IDisposable
 	{
 		/// <summary>
 		/// The item containing all registered handlers and actions.
 		/// </summary>
 		private readonly DisposableBag disposables = new();
+
+		/// <summary>
+		/// Follows the service's callbacks from construction on; Dispose stops following them.
+		/// </summary>
+		public CompletedSessionsInfoProvider(ICallbackObservable callbackObservable)
+		{
+			Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+			disposables.Add(callbackObservable.GetObservable<CompletedSessionsInfoChangedCallback>().Subscribe(OnCompletedSessionsInfoChanged));
+		}
 
 		/// <summary>
 		/// The collection of completed sessions.

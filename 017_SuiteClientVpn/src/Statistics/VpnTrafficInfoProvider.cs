@@ -1,3 +1,7 @@
+using System;
+using Foundation.Rpc.Client;
+using Foundation.Common.Reactive;
+using Foundation.Annotations;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Common;
@@ -10,12 +14,22 @@ namespace Suite.Client.Vpn.Statistics
 	/// <summary>
 	/// Implements the <see cref="IVpnTrafficInfoProvider"/> interface.
 	/// </summary>
-	internal sealed class VpnTrafficInfoProvider : NotifyPropertyChanged, IVpnTrafficInfoProvider
+	internal sealed class VpnTrafficInfoProvider : NotifyPropertyChanged, IVpnTrafficInfoProvider, IDisposable
 	{
 		/// <summary>
 		/// The item containing all registered handlers and actions.
 		/// </summary>
 		private readonly DisposableBag disposables = new();
+
+		/// <summary>
+		/// Follows the service's callbacks from construction on; Dispose stops following them.
+		/// </summary>
+		public VpnTrafficInfoProvider(ICallbackObservable callbackObservable)
+		{
+			Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+			disposables.Add(callbackObservable.GetObservable<VpnTrafficCallback>().Subscribe(OnVpnTraffic));
+		}
 
 		/// <summary>
 		/// The collection of traffic info.

@@ -28,6 +28,16 @@ namespace Suite.Client.Vpn.Traffic
         /// <summary>
         /// PB.
         /// </summary>
-        PB
+        PB,
+
+        /// <summary>
+        /// Megabytes, as the rounding rule names them.
+        /// </summary>
+        Megabytes = MB,
+
+        /// <summary>
+        /// Petabytes, the largest unit chosen for a value.
+        /// </summary>
+        Petabytes = PB
     }
 }

@@ -58,6 +58,16 @@ namespace Suite.Client.Vpn.Traffic
 		}
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="TrafficValue"/> class in the unit best
+		/// suited to the number of bytes.
+		/// </summary>
+		/// <param name="bytes">The bytes.</param>
+		public TrafficValue(long bytes)
+			: this(bytes, GetBestUnit(bytes))
+		{
+		}
+
+		/// <summary>
 		/// Gets the value.
 		/// </summary>
 		public double Value => value;

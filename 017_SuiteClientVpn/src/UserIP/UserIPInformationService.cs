@@ -1,3 +1,6 @@
+using Foundation.Rpc.Client;
+using Foundation.Common.Reactive;
+using Foundation.Annotations;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Common;
@@ -5,7 +8,6 @@ using Foundation.Networking.Web;
 using Foundation.Rpc;
 using Suite.Client.Communication;
 using Suite.Client.Localization;
-using Suite.Client.Vpn.Localization;
 using Suite.Common.Vpn;
 using Suite.Common.Vpn.Communication.Callbacks;
 using Suite.Common.Vpn.Communication.Queries;
@@ -16,7 +18,7 @@ namespace Suite.Client.Vpn.UserIP
 	/// Implements <see cref="IUserIPInformationService"/> interface.
 	/// </summary>
 	[SuppressMessage("ReSharper", "InconsistentNaming")]
-	internal sealed class UserIPInformationService : IUserIPInformationService
+	internal sealed class UserIPInformationService : IUserIPInformationService, IDisposable
 	{
 		/// <summary>
 		/// The thread synchronization object.
@@ -27,6 +29,16 @@ namespace Suite.Client.Vpn.UserIP
 		/// The item containing all registered handlers and actions.
 		/// </summary>
 		private readonly DisposableBag disposables = new();
+
+		/// <summary>
+		/// Follows the service's callbacks from construction on; Dispose stops following them.
+		/// </summary>
+		public UserIPInformationService(ICallbackObservable callbackObservable)
+		{
+			Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+			disposables.Add(callbackObservable.GetObservable<IPInformationCallback>().Subscribe(OnIPInformation));
+		}
 
 		/// <summary>
 		/// The user IP information.

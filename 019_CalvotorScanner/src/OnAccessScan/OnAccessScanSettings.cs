@@ -8,6 +8,7 @@ using Foundation.Common.Data.Persistence;
 using Foundation.Common.Diagnostics;
 using Foundation.Common.Time;
 using Foundation.Composition;
+using Foundation.Logging;
 using Microsoft.Extensions.Logging;
 using Suite.Common.Scheduling;
 using Suite.Service.Scheduling;

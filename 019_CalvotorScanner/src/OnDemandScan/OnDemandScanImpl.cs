@@ -8,7 +8,6 @@ using Foundation.Common.Diagnostics;
 using Foundation.Common.Power;
 using Foundation.Common.Threading;
 using Foundation.Common.Time;
-using Foundation.Common.TypeConversion;
 using Foundation.Composition.Lifetimes;
 using Foundation.Memory;
 using Foundation.Sdk.Composition;

@@ -18,6 +18,8 @@ using Foundation.Common.Time;
 using Foundation.Composition;
 using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using UsedImplicitlyAttribute = JetBrains.Annotations.UsedImplicitlyAttribute;
 
 namespace Calvotor.Scanner.Quarantine
 {

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Calvotor.Abstractions.Scanner;
 using Foundation.Annotations;
+using Foundation.Common;
 using Foundation.Common.Extensions;
 
 namespace Calvotor.Scanner.Scanner

@@ -70,7 +70,7 @@ namespace Calvotor.Scanner.Update
         /// <summary>
         /// Initializes a new instance of the <see cref="SecurityProductStateProvider"/> class.
         /// </summary>
-        public SecurityProductStateProvider(ILogger<ValidatedNotNullAttribute> logger, IEngineConfig engineConfig, IEngineUpdater engineUpdater, ICalendarTimeService calendarTimeService,
+        public SecurityProductStateProvider(ILogger<SecurityProductStateProvider> logger, IEngineConfig engineConfig, IEngineUpdater engineUpdater, ICalendarTimeService calendarTimeService,
             IEngineInfoProvider engineInfoProvider)
         {
             Check.NotNull(logger, nameof(logger));

@@ -10,6 +10,11 @@ namespace Suite.Common.Account
     public record AuthState
     {
         /// <summary>
+        /// The key of the current authentication state among the value providers.
+        /// </summary>
+        public const string Key = nameof(AuthState);
+
+        /// <summary>
         /// Indicates unauthorized state.
         /// </summary>
         public static readonly AuthState Unauthorized = new(AuthToken.Invalid, AuthToken.Invalid, SubscriptionInfo.Unauthorized);

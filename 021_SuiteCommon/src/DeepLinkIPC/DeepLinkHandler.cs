@@ -185,10 +185,9 @@ namespace Suite.Common.DeepLinkIPC
 
             try
             {
-                // The application group identifier is passed as the server name of the client
-                // pipe.
+                // The listening pipe is on this machine.
                 using (var pipeClient = new NamedPipeClientStream(
-                    Constants.SuiteRestServer.AppGroupIdentifier,
+                    ".",
                     Constants.SuiteRestServer.PipeName,
                     PipeDirection.InOut,
                     PipeOptions.Asynchronous))

@@ -48,7 +48,7 @@ namespace Suite.Common.Tracking
         {
             // Calling again overwrites the previous value under the same property name.
             globalPropertyAppender.AddGlobalProperty(
-                EnvironmentName.PropertyNames.Environment,
+                PropertyNames.Environment,
                 environmentProvider.Environment.Name);
         }
     }

@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Annotations;
+using Foundation.Tracking.Web;
 
 namespace Suite.Common.Web
 {

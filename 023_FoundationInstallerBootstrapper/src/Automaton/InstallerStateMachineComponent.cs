@@ -16,22 +16,22 @@ namespace Foundation.Installer.Bootstrapper.Automaton
         {
             Check.NotNull(registrar, nameof(registrar));
 
-            registrar.AppendContainerScopeService<InstallerStateMachine>()
-                     .RegisterSingleton<IInstallerStateMachine, InstallerStateMachine>()
-                     .RegisterSingleton<IInstallerStateInfo, IInstallerStateSetter, InstallerStateInfo>()
-                     .AppendToSingletonCollection<InstallerState, InitializingInstallerState>()
-                     .AppendToSingletonCollection<InstallerState, StartupNotPresentInstallerState>()
-                     .AppendToSingletonCollection<InstallerState, StartupPresentInstallerState>()
-                     .AppendToSingletonCollection<InstallerState, StartupUpgradeInstallerState>()
-                     .AppendToSingletonCollection<InstallerState, ProcessingInstallerState>()
-                     .AppendToSingletonCollection<InstallerState, FinishedInstallerState>()
-                     .AppendToSingletonCollection<InstallerState, ErrorInstallerState>()
-                     .RegisterSingleton<IInitializingInstallerStateRunner, InitializingInstallerStateRunner>()
-                     .RegisterSingleton<IProcessingInstallerStateRunner, ProcessingInstallerStateRunner>()
-                     .RegisterSingleton<IStartupNotPresentInstallerStateRunner, StartupNotPresentInstallerStateRunner>()
-                     .RegisterSingleton<IStartupPresentInstallerStateRunner, StartupPresentInstallerStateRunner>()
-                     .RegisterSingleton<IStartupUpgradeInstallerStateRunner, StartupUpgradeInstallerStateRunner>()
-                     .RegisterSingletonDecorator<IApplication, StartStateMachineApplicationDecorator>();
+            registrar.AppendContainerScopeService<InstallerStateMachine>();
+            registrar.RegisterSingleton<IInstallerStateMachine, InstallerStateMachine>();
+            registrar.RegisterSingleton<IInstallerStateInfo, IInstallerStateSetter, InstallerStateInfo>();
+            registrar.AppendToSingletonCollection<InstallerState, InitializingInstallerState>();
+            registrar.AppendToSingletonCollection<InstallerState, StartupNotPresentInstallerState>();
+            registrar.AppendToSingletonCollection<InstallerState, StartupPresentInstallerState>();
+            registrar.AppendToSingletonCollection<InstallerState, StartupUpgradeInstallerState>();
+            registrar.AppendToSingletonCollection<InstallerState, ProcessingInstallerState>();
+            registrar.AppendToSingletonCollection<InstallerState, FinishedInstallerState>();
+            registrar.AppendToSingletonCollection<InstallerState, ErrorInstallerState>();
+            registrar.RegisterSingleton<IInitializingInstallerStateRunner, InitializingInstallerStateRunner>();
+            registrar.RegisterSingleton<IProcessingInstallerStateRunner, ProcessingInstallerStateRunner>();
+            registrar.RegisterSingleton<IStartupNotPresentInstallerStateRunner, StartupNotPresentInstallerStateRunner>();
+            registrar.RegisterSingleton<IStartupPresentInstallerStateRunner, StartupPresentInstallerStateRunner>();
+            registrar.RegisterSingleton<IStartupUpgradeInstallerStateRunner, StartupUpgradeInstallerStateRunner>();
+            registrar.RegisterSingletonDecorator<IApplication, StartStateMachineApplicationDecorator>();
         }
     }
 }

@@ -9,9 +9,12 @@ namespace Foundation.Installer.Bootstrapper.Automaton
     /// </summary>
     internal sealed class TornetorComponents : ICompositionComponent
     {
-        public void Register(ICompositionRegistrar registrar) => registrar.RegisterSingleton<IUninstallTornetorStateRunner, UninstallTornetorStateRunner>()
-                                                    .AppendToSingletonCollection<InstallerState, TornetorUninstallState>()
-                                                    .AppendToSingletonCollection<InstallerState, TornetorUpdateState>();
+        public void Register(ICompositionRegistrar registrar)
+        {
+            registrar.RegisterSingleton<IUninstallTornetorStateRunner, UninstallTornetorStateRunner>();
+            registrar.AppendToSingletonCollection<InstallerState, TornetorUninstallState>();
+            registrar.AppendToSingletonCollection<InstallerState, TornetorUpdateState>();
+        }
 
 
     }

@@ -13,8 +13,8 @@ namespace Foundation.Installer.Bootstrapper.Components
         {
             Check.NotNull(registrar, nameof(registrar));
 
-            registrar.RegisterSingleton<SelectableComponentFactory>()
-                     .RegisterSingleton<ISelectableComponentsCatalog, SelectableComponentsCatalog>();
+            registrar.RegisterSingleton<SelectableComponentFactory>();
+            registrar.RegisterSingleton<ISelectableComponentsCatalog, SelectableComponentsCatalog>();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Foundation.Annotations;
 using Foundation.Common;
+using Foundation.Composition;
 using Foundation.Installer.Common;
 using Foundation.Sdk;
 using Foundation.Sdk.Composition.Resources;
@@ -11,7 +12,7 @@ namespace Foundation.Installer.Bootstrapper.Headless
   /// Application used for unattended runs. It shows no UI and reports an exit code when the install
   /// reaches Finished or Error.
   /// </summary>
-  internal sealed class HeadlessApplication : IApplication
+  internal sealed class HeadlessApplication : IApplication, IInitializable, IDisposable
   {
     private readonly IInstallerStageActions _installerStageActions;
     private readonly IErrorResult _errorResult;

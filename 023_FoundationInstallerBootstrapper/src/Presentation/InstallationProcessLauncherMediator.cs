@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Common.Threading;
+using Void = Foundation.Common.Threading.Void;
 
 namespace Foundation.Installer.Bootstrapper.Presentation
 {
@@ -64,27 +65,27 @@ namespace Foundation.Installer.Bootstrapper.Presentation
         {
             // Awaits whichever task finishes first. Unwrap passes on the winner's outcome, so a
             // request, or the token's task, decides how this wait ends.
-            await Task.WhenAny(_installTcs.Task, cancellationToken.ToCancelledTask()).Unwrap().ConfigureAwait(false);
+            await Task.WhenAny(_installTcs.Task, TaskServices.ToCancelledTask(cancellationToken)).Unwrap().ConfigureAwait(false);
         }
 
         async Task IInstallSequenceRequests.WaitForUninstallRequestedAsync(CancellationToken cancellationToken)
         {
-            await Task.WhenAny(_uninstallTcs.Task, cancellationToken.ToCancelledTask()).Unwrap().ConfigureAwait(false);
+            await Task.WhenAny(_uninstallTcs.Task, TaskServices.ToCancelledTask(cancellationToken)).Unwrap().ConfigureAwait(false);
         }
 
         async Task IInstallSequenceRequests.WaitForRepairRequestedAsync(CancellationToken cancellationToken)
         {
-            await Task.WhenAny(_repairTcs.Task, cancellationToken.ToCancelledTask()).Unwrap().ConfigureAwait(false);
+            await Task.WhenAny(_repairTcs.Task, TaskServices.ToCancelledTask(cancellationToken)).Unwrap().ConfigureAwait(false);
         }
 
         async Task IInstallSequenceRequests.WaitForModifyRequestedAsync(CancellationToken cancellationToken)
         {
-            await Task.WhenAny(_modifyTcs.Task, cancellationToken.ToCancelledTask()).Unwrap().ConfigureAwait(false);
+            await Task.WhenAny(_modifyTcs.Task, TaskServices.ToCancelledTask(cancellationToken)).Unwrap().ConfigureAwait(false);
         }
 
         async Task IInstallSequenceRequests.WaitForTornetorUninstallRequestedAsync(CancellationToken cancellationToken)
         {
-            await Task.WhenAny(_uninstallTornetorTcs.Task, cancellationToken.ToCancelledTask()).Unwrap().ConfigureAwait(false);
+            await Task.WhenAny(_uninstallTornetorTcs.Task, TaskServices.ToCancelledTask(cancellationToken)).Unwrap().ConfigureAwait(false);
         }
 
 #endregion // IInstallSequenceRequests

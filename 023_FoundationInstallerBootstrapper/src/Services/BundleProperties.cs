@@ -5,8 +5,6 @@ using Foundation.Annotations;
 
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
-using ApplicationLog = Foundation.Logging.ApplicationLog;
-using LogLevel = Foundation.Logging.LogLevel;
 
 namespace Foundation.Installer.Bootstrapper.Services
 {

@@ -9,11 +9,7 @@ using Foundation.Installer.Bootstrapper.Automaton.Base;
 using Foundation.Installer.Bootstrapper.Automaton.StateRunners;
 using Foundation.Installer.Common;
 using Foundation.Installer.Common.Logging;
-using Foundation.Installer.Common.Services;
-using Foundation.Installer.Common.Utilities;
 
-using ApplicationLog = Foundation.Logging.ApplicationLog;
-using LogLevel = Foundation.Logging.LogLevel;
 
 namespace Foundation.Installer.Bootstrapper.Services
 {

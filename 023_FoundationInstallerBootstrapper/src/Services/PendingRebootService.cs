@@ -3,11 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Security;
 
-using Foundation.Installer.Common.Utilities;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Foundation.Annotations;
-using ApplicationLog = Foundation.Logging.ApplicationLog;
-using LogLevel = Foundation.Logging.LogLevel;
 using Foundation.Installer.Common;
 using Foundation.Installer.Common.Logging;
 using Microsoft.Win32;

@@ -2,7 +2,6 @@ using Foundation.Installer.Common;
 using Foundation.Installer.Common.Logging;
 using Foundation.Annotations;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using ApplicationLog = Foundation.Logging.ApplicationLog;
 
 namespace Foundation.Installer.Bootstrapper.Services
 {

@@ -2,7 +2,6 @@ using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Installer.Bootstrapper.Automaton;
 using Foundation.Installer.Bootstrapper.Automaton.StateRunners;
-using Foundation.Installer.Common.Utilities;
 
 namespace Foundation.Installer.Bootstrapper.Services
 {

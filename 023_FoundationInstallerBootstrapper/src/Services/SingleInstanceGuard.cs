@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Foundation.Annotations;
 using Foundation.Installer.Common;
-using Foundation.Installer.Common.Services;
 using Foundation.Installer.Bootstrapper.Automaton.StateRunners;
 using Foundation.Installer.Bootstrapper.Automaton.Base;
 using Foundation.Installer.Bootstrapper.Automaton;

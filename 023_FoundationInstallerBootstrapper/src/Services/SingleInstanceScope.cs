@@ -3,7 +3,6 @@ using System.Threading;
 
 using Foundation.Annotations;
 using Foundation.Installer.Common;
-using Foundation.Installer.Common.Utilities;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 using LaunchAction = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction;

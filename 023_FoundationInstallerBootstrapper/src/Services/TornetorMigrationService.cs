@@ -214,14 +214,14 @@ namespace Foundation.Installer.Bootstrapper.Services
                 {
                     _logger.Log($"User cancelled UAC elevation prompt");
                     DeleteTornetorMigrationFlag();
-                    _applicationControls.Shutdown();
+                    _applicationControls.Shutdown(0);
                     return;
                 }
                 catch (System.OperationCanceledException)
                 {
                     _logger.Log($"User cancelled UAC elevation prompt");
                     DeleteTornetorMigrationFlag();
-                    _applicationControls.Shutdown();
+                    _applicationControls.Shutdown(0);
                     return;
                 }
 

@@ -7,20 +7,11 @@ using Foundation.Composition;
 using Foundation.Errors;
 using Foundation.Installer.Common;
 using Foundation.Installer.Common.Logging;
-using Foundation.Installer.Common.Services;
-using Foundation.Installer.Common.Utilities;
-using Foundation.Installer.Interop;
-using Foundation.Installer.Resources;
-using Foundation.Installer.Services;
 using Foundation.Sdk.Presentation;
-using Foundation.Sdk.Services;
-using Foundation.Services.Throttle;
 using Foundation.Tracking;
 
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
-using ApplicationLog = Foundation.Logging.ApplicationLog;
-using LogLevel = Foundation.Logging.LogLevel;
 
 namespace Foundation.Installer.Bootstrapper.Tracking
 {

@@ -20,20 +20,20 @@ namespace Foundation.Vpn.Firewall.Collections
             }
         }
 
-        public void Add(IPAddress value)
+        public bool Add(IPAddress value)
         {
             lock (_addresses)
             {
                 // Adding an address already present leaves the set unchanged.
-                _addresses.Add(value);
+                return _addresses.Add(value);
             }
         }
 
-        public void Remove(IPAddress value)
+        public bool Remove(IPAddress value)
         {
             lock (_addresses)
             {
-                _addresses.Remove(value);
+                return _addresses.Remove(value);
             }
         }
     }

@@ -38,7 +38,7 @@ namespace Foundation.Vpn.Firewall.Collections
             Check.NotNull(address, nameof(address));
 
             // Reversed so the top-level label is the first tree level.
-            var segments = domain.Split('.').Reverse();
+            var segments = Enumerable.Reverse(domain.Split('.'));
 
             IHaveChildNodes<string, HashSet<IPAddress>> node = _domains.Root;
             foreach (var segment in segments)
@@ -60,7 +60,7 @@ namespace Foundation.Vpn.Firewall.Collections
             Check.NotNull(domain, nameof(domain));
             Check.NotNull(addresses, nameof(addresses));
 
-            var segments = domain.Split('.').Reverse();
+            var segments = Enumerable.Reverse(domain.Split('.'));
 
             IHaveChildNodes<string, HashSet<IPAddress>> node = _domains.Root;
             foreach (var segment in segments)
@@ -114,7 +114,7 @@ namespace Foundation.Vpn.Firewall.Collections
         private bool TryFindNode(string e, out ITreeNode<string, HashSet<IPAddress>> o)
         {
             // Must split the same way as Add, or lookups miss entries that were stored.
-            var segments = e.Split('.').Reverse();
+            var segments = Enumerable.Reverse(e.Split('.'));
 
             IHaveChildNodes<string, HashSet<IPAddress>> node = _domains.Root;
             foreach (var segment in segments)

@@ -2,6 +2,7 @@ using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Debugging;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Foundation.Vpn.Firewall.KillSwitch
 {

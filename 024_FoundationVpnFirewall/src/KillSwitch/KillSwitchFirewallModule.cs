@@ -9,6 +9,8 @@ using Foundation.Firewall.Modules;
 using Foundation.Firewall.Rules;
 using Foundation.Vpn.Firewall;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using CanBeNullAttribute = JetBrains.Annotations.CanBeNullAttribute;
 using NLog;
 
 namespace Foundation.Vpn.Firewall.KillSwitch

@@ -113,7 +113,7 @@ namespace Foundation.Vpn.Firewall.KillSwitch
             }
         }
 
-        private void KillSwitchProperties_EnabledChanged(object sender, ValueEventArgs<bool> e)
+        private void KillSwitchProperties_EnabledChanged(object sender, Foundation.Common.ValueEventArgs<bool> e)
         {
             Logger.Trace(CultureInfo.InvariantCulture, "{0} {1} changed: {2}", "KillSwitchProperties", "value", e.Value);
 
@@ -152,7 +152,7 @@ namespace Foundation.Vpn.Firewall.KillSwitch
         /// Only a transition to false (disconnect) acts; becoming connected does not enable the
         /// switch from this handler.
         /// </summary>
-        private void WasConnected_Changed(object sender, ValueEventArgs<Bool> e)
+        private void WasConnected_Changed(object sender, Foundation.Common.ValueEventArgs<Bool> e)
         {
             Logger.Trace(CultureInfo.InvariantCulture, "{0} {1} changed: {2}", "WasConnected", "value", e.Value);
             if (!(bool)e.Value)

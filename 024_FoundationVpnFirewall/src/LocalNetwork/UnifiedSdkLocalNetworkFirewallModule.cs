@@ -6,6 +6,7 @@ using Foundation.Firewall.Modules;
 using Foundation.Vpn.Firewall;
 using Foundation.Vpn.Networking;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using NLog;
 using UnifiedSDK.Tunnel;
 using UnifiedSDK.Tunnel.Model.Common;
@@ -101,7 +102,7 @@ namespace Foundation.Vpn.Firewall.LocalNetwork
             }
         }
 
-        private void OnIsTrafficDivertedChanged(object sender, ValueEventArgs<bool> e)
+        private void OnIsTrafficDivertedChanged(object sender, Foundation.Common.ValueEventArgs<bool> e)
         {
             Logger.Trace("Is Traffic diverted changed");
             // The flag is cached because UpdateEnabled also runs from the Enabled handler, which
@@ -110,7 +111,7 @@ namespace Foundation.Vpn.Firewall.LocalNetwork
             UpdateEnabled();
         }
 
-        private void HandleLocalNetworkEnabledChanged(object sender, ValueEventArgs<bool> e)
+        private void HandleLocalNetworkEnabledChanged(object sender, Foundation.Common.ValueEventArgs<bool> e)
         {
             Logger.Trace<string, string, bool>(
                 CultureInfo.InvariantCulture,

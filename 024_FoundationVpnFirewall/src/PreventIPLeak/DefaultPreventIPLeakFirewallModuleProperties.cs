@@ -32,7 +32,7 @@ namespace Foundation.Vpn.Firewall.PreventIPLeak
 
                 _enabled = value;
 
-                _ = EnabledChanged.SafeEmit(this, value);
+                EnabledChanged.SafeEmit(this, value);
             }
         }
     }

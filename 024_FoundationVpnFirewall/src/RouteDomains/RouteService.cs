@@ -19,7 +19,7 @@ namespace Foundation.Vpn.Firewall.RouteDomains
     /// Adds and removes host routes that send single addresses through the tunnel gateway, and
     /// remembers which addresses it added so a repeat add is skipped.
     /// </summary>
-    internal sealed class RouteService : IRouteService
+    internal sealed class RouteService : IRouteService, IDisposable
     {
         private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
 

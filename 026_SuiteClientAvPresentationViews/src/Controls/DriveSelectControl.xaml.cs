@@ -4,8 +4,6 @@ using System.Windows.Controls;
 
 using Foundation.Common.Collections;
 using Foundation.Common.Instrumentation;
-using Foundation.Common.Licensing;
-using Foundation.Common.Ui.ServiceModel;
 
 using Suite.Client.Av.Presentation.ViewModels;
 using Suite.Client.Av.Presentation.ViewModels.Tabs;

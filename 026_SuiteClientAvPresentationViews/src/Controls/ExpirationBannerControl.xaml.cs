@@ -1,8 +1,6 @@
 using System.Windows.Controls;
 
 using Foundation.Common.Instrumentation;
-using Foundation.Common.Licensing;
-using Suite.Client.ServiceModel;
 
 namespace Suite.Client.Av.Presentation.Views.Controls
 {

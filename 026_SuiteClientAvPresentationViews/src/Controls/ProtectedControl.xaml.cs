@@ -1,6 +1,4 @@
 using System.Windows;
-using Foundation.Sdk.Presentation.Theme;
-using Suite.Client.Presentation.Resources;
 using System.Windows.Controls;
 
 namespace Suite.Client.Av.Presentation.Views.Controls

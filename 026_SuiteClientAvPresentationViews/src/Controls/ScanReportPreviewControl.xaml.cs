@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Foundation.Common.Collections;
-using Foundation.Common.Ui.ServiceModel;
 
 namespace Suite.Client.Av.Presentation.Views.Controls
 {

@@ -18,16 +18,16 @@ namespace Suite.Client.Av.Presentation.Views.Converters
                 OnDemandScanType requestedScanType = (OnDemandScanType) value;
                 switch (requestedScanType)
                 {
-                    case OnDemandScanType.QuickScan:
+                    case OnDemandScanType.Quick:
                         return Resources.Security_Scanning_ScanType_QuickScan;
-                    case OnDemandScanType.FullScan:
+                    case OnDemandScanType.Full:
                         return Resources.Security_Scanning_ScanType_FullScan;
-                    case OnDemandScanType.CustomScan:
+                    case OnDemandScanType.Custom:
                         return Resources.Security_Scanning_ScanType_CustomScan;
-                    case OnDemandScanType.MalwareCleaner:
+                    case OnDemandScanType.USB:
                         // This scan type uses a literal English string rather than a localized
                         // resource, so it is not translated.
-                        return "Malware Cleaner";
+                        return "USB Scan";
                     default:
                         // An enum value outside the four listed cases throws, so adding a new scan
                         // type needs a case here.

@@ -23,11 +23,11 @@ namespace Suite.Client.Av.Presentation.Views.Converters
                 // selected-folder scans hide it.
                 switch (scanType)
                 {
-                    case OnDemandScanType.QuickScan:
-                    case OnDemandScanType.SelectedDrives:
+                    case OnDemandScanType.Quick:
+                    case OnDemandScanType.USB:
                         return Visibility.Visible;
-                    case OnDemandScanType.FullScan:
-                    case OnDemandScanType.SelectedFolders:
+                    case OnDemandScanType.Full:
+                    case OnDemandScanType.Custom:
                         return Visibility.Collapsed;
 
                     // A scan type not listed here throws, so adding a new type means adding a

@@ -5,7 +5,6 @@ using System.Windows.Markup;
 using Foundation.Sdk.Presentation.Composition;
 using Suite.Client.Av.Presentation.ViewModels;
 using Suite.Client.Av.Presentation.ViewModels.Dialogs;
-using Suite.Client.Av.Presentation.Controls;
 
 namespace Suite.Client.Av.Presentation.Views.Dialogs
 {

@@ -6,7 +6,6 @@ using Foundation.Sdk.Presentation.Composition;
 using Suite.Client.Av.Presentation.ViewModels;
 using Suite.Client.Av.Presentation.ViewModels.Usb;
 using Foundation.Sdk.Presentation.Controls;
-using Suite.Client.Av.Presentation.Controls;
 
 namespace Suite.Client.Av.Presentation.Views.Tabs
 {

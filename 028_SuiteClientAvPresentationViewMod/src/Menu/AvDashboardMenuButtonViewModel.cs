@@ -1,4 +1,7 @@
-using Av;
+using Foundation.Composition.Lifetimes;
+using Foundation.Sdk.Presentation.ViewModels.Navigation;
+using Suite.Client.Consent;
+using Suite.Client.Presentation.Workflows;
 using Suite.Client.Av.Presentation.Workflows.Home;
 using Suite.Client.Presentation.ViewModels.Menu;
 
@@ -8,6 +11,11 @@ namespace Suite.Client.Av.Presentation.ViewModels.Menu
         MenuWorkflowButtonViewModel<IAvDashboardWorkflow>,
         IAvDashboardMenuButtonViewModel
     {
+        public AvDashboardMenuButtonViewModel(IFactory<IAvDashboardWorkflow> workflowFactory, IWorkflowManager workflowManager, IRegionNavigationNotifications navigationNotifications, IUserConsentHistorian userConsentHistorian)
+            : base(workflowFactory, workflowManager, navigationNotifications, userConsentHistorian, "Menu_Dashboard_Icon", "Menu_Dashboard_ActiveIcon", "Dashboard")
+        {
+        }
+
         /// <inheritdoc />
         public override int Order => 0;
 

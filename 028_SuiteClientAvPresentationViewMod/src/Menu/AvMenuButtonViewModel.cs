@@ -2,7 +2,12 @@ namespace Suite.Client.Av.Presentation.ViewModels.Menu
 {
 	using System;
 	using System.Collections.Generic;
+	using Foundation.Annotations;
 	using Foundation.Common.Collections;
+	using Foundation.Composition.Lifetimes;
+	using Foundation.Sdk.Composition;
+	using Foundation.Sdk.Presentation.ViewModels.Navigation;
+	using Suite.Client.Presentation.Workflows;
 	using Foundation.Sdk.Presentation.ViewModels;
 	using Suite.Client.Av.Presentation.Workflows.Main;
 	using Suite.Client.Consent;
@@ -22,6 +27,39 @@ namespace Suite.Client.Av.Presentation.ViewModels.Menu
 
 		private readonly IObservableReadOnlyCollection<IMenuButtonViewModel> subButtons;
 
+		public AvMenuButtonViewModel(
+			IFactory<IAntivirusWorkflow> workflowFactory,
+			IWorkflowManager workflowManager,
+			IRegionNavigationNotifications navigationNotifications,
+			IUserConsentHistorian userConsentHistorian,
+			IAntivirusStatusInfo antivirusStatusInfo,
+			IAntivirusUpdateInfo antivirusUpdateInfo,
+			IFactory<IAvRecoverFilesMenuButtonViewModel> recoverFilesButtonFactory,
+			IFactory<IAvSettingsMenuButtonViewModel> settingsButtonFactory)
+			: base(workflowFactory, workflowManager, navigationNotifications, userConsentHistorian, "Menu_Antivirus_Icon", "Menu_Antivirus_ActiveIcon", "Antivirus")
+		{
+			Check.NotNull(antivirusStatusInfo, nameof(antivirusStatusInfo));
+			Check.NotNull(antivirusUpdateInfo, nameof(antivirusUpdateInfo));
+			Check.NotNull(recoverFilesButtonFactory, nameof(recoverFilesButtonFactory));
+			Check.NotNull(settingsButtonFactory, nameof(settingsButtonFactory));
+
+			this.antivirusStatusInfo = antivirusStatusInfo;
+			this.antivirusUpdateInfo = antivirusUpdateInfo;
+			this.userConsentHistorian = userConsentHistorian;
+
+			// The recovery and settings screens hang under this button in the menu.
+			var buttons = new ObservableList<IMenuButtonViewModel>
+			{
+				recoverFilesButtonFactory.Create(),
+				settingsButtonFactory.Create()
+			};
+			foreach (var button in buttons)
+			{
+				button.SetGroupOwner(this);
+			}
+			subButtons = buttons;
+		}
+
 		public override int Order
 		{
 			get
@@ -36,7 +74,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Menu
 			{
 				// The update-failure tooltip wins whenever the update state is not Ok, even if the
 				// engine is also not ready; otherwise the base description is shown.
-				if (antivirusUpdateInfo.UpdateState != global::Calvotor.Abstractions.Update.EngineUpdateState.Ok)
+				if (antivirusUpdateInfo.UpdateState != global::Calvotor.Abstractions.Update.EngineUpdateState.None)
 				{
 					return Suite.Client.Localization.Properties.Aura.Resources.Security_Update_DisabledTooltip;
 				}
@@ -50,9 +88,9 @@ namespace Suite.Client.Av.Presentation.ViewModels.Menu
 			{
 				// Enabled only when the engine is Ready and the update state is Ok; any other
 				// combination disables the button.
-				if (antivirusStatusInfo.EngineState == global::Calvotor.Abstractions.Engine.EngineState.Ready)
+				if (antivirusStatusInfo.EngineState == global::Calvotor.Abstractions.Engine.EngineState.Initialized)
 				{
-					return antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.Ok;
+					return antivirusUpdateInfo.UpdateState == global::Calvotor.Abstractions.Update.EngineUpdateState.None;
 				}
 				return false;
 			}

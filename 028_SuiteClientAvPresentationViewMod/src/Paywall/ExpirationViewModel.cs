@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using Av;
 using Foundation.Annotations;
 using Foundation.Auth;
 using Foundation.Sdk.Presentation.ViewModels;

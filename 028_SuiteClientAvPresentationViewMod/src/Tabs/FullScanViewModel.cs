@@ -135,15 +135,15 @@ internal sealed class FullScanViewModel : ViewModel, IFullScanViewModel
         if (_driveInstanceViewModelsList.All(drive => !drive.IsSelected))
         {
             _messageToastService.Show(
-                key: Suite.Client.Av.Presentation.ViewModels.Localization.AvViewModelRes.REQUIRE_USER_TO_SELECT_DRIVE,
-                deferredShow: true,
-                trackingKey: Suite.Client.Av.Presentation.ViewModels.Localization.AvViewModelRes.Errors);
+                AvViewModelRes.REQUIRE_USER_TO_SELECT_DRIVE,
+                true,
+                AvViewModelRes.Errors);
             return;
         }
 
         // The scan type is set on the shared settings before submitting, since the StartScan
         // workflow reads it from there.
-        _scanSettings.ScanType = OnDemandScanType.FullScan;
+        _scanSettings.ScanType = OnDemandScanType.Full;
         await _workflowDataAcceptor.SubmitAsync(WorkflowData.From(this) with {
             Action = Suite.Client.Av.Presentation.Workflows.Scan.ScanWorkflowActions.StartScan
         }).ConfigureAwait(false);

@@ -3,15 +3,11 @@ using Foundation.Common.Collections;
 using Foundation.Common.Extensions;
 using Foundation.Composition.Annotations;
 using Foundation.Composition.Extensibility;
-using Foundation.Sdk.Presentation.ComponentModel;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
-using Foundation.Sdk.Presentation.ViewModels.Performance;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
-using Foundation.Sdk.Presentation.Views;
-using Suite.Client.Av.Presentation.ViewModels.Settings;
 using Suite.Common.Av.Communication;
 
 namespace Suite.Client.Av.Presentation.ViewModels.Tabs
@@ -43,7 +39,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
             _ignoreAllCommand = new AsyncCommand(OnIgnoreAllExecuted, CanIgnoreAll);
             // Each quarantined threat gets its own item view model, and Cleanup runs on the item
             // when it leaves the projection.
-            _threats = _currentScansAggregatedInfo.QuarantinedThreats.Select(item => threatItemFactory.Create(item, workflowDataAcceptor), static vm => vm.Cleanup(), false);
+            _threats = _currentScansAggregatedInfo.QuarantinedThreats.Select(item => threatItemFactory.Create(item, workflowDataAcceptor), static vm => vm.Cleanup());
         }
 
         public string Header => Suite.Client.Localization.Properties.Aura.Resources.ScanReport_Title;
@@ -95,21 +91,21 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
         {
             // Snapshot the threats into an array first so the collection can change during removal
             // without affecting what is passed in.
-            var items = _currentScanData.QuarantinedThreats.ToArray(_currentScanData.QuarantinedThreats.Count);
+            var items = _currentScanData.QuarantinedThreats.ToArray();
             // ConfigureAwait(false) means the toast may be shown off the UI thread; the toast is
             // shown only when the quarantine reports success.
             if (await _quarantine.RemoveAsync(items).ConfigureAwait(false))
             {
-                _messageToastService.Show(Suite.Client.Localization.Properties.Aura.Resources.ScanReport_AllDeleted_Notification);
+                _messageToastService.Show(Suite.Client.Localization.Properties.Aura.Resources.ScanReport_AllDeleted_Notification, false, TrackingKeys.QUARANTINE_DELETEALL_NOTIFICATION_TOAST);
             }
         }
 
         private async System.Threading.Tasks.Task OnIgnoreAllExecuted()
         {
-            var items = _currentScanData.QuarantinedThreats.ToArray(_currentScanData.QuarantinedThreats.Count);
+            var items = _currentScanData.QuarantinedThreats.ToArray();
             if (await _quarantine.IgnoreAsync(items).ConfigureAwait(false))
             {
-                _messageToastService.Show(Suite.Client.Localization.Properties.Aura.Resources.ScanReport_AllIgnored_Notification);
+                _messageToastService.Show(Suite.Client.Localization.Properties.Aura.Resources.ScanReport_AllIgnored_Notification, false, TrackingKeys.QUARANTINE_IGNOREALL_NOTIFICATION_TOAST);
             }
         }
 

@@ -24,7 +24,6 @@ using Suite.Common.Av.Communication.Commands;
 using Suite.Common.Av.Communication.Queries;
 using Suite.Common.Av.Scan;
 using Suite.Common.Scheduling;
-using Suite.Client.Av.Presentation.ViewModels.Progress;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using static Suite.Client.Localization.LocalizedStrings.Antivirus;
 using Antivirus = Suite.Client.Localization.LocalizedStrings.Antivirus;
@@ -128,12 +127,12 @@ internal sealed class ScheduleScanViewModel : ViewModel, IScheduleScanViewModel
 
         SetNextScheduledScanDate();
 
-        // Schedule changes or completions reported by the service reload the next-run time on a
+        // Scans the service reports as started or completed reload the next-run time on a
         // thread-pool thread, off the UI thread.
         _subscriptions.Add(callbackObservable
             .GetObservable<ScanCallback>()
-            .Where(static callback => callback.Type is ScanCallbackType.ScheduleScanSettingsChanged or ScanCallbackType.ScheduleScanCompleted)
-            .Subscribe(_ => { _ = Task.Run(async () => { await ReloadScheduleInformationAsync().ConfigureAwait(false); }); }));
+            .Where(static callback => callback.Type is ScanCallbackType.Start or ScanCallbackType.Completed)
+            .Subscribe(callback => { _ = Task.Run(async () => { await ReloadScheduleInformationAsync().ConfigureAwait(false); }); }));
 
         _messageToastService = messageToastService;
 
@@ -890,7 +889,7 @@ internal sealed class ScheduleScanViewModel : ViewModel, IScheduleScanViewModel
                [.. scanLocations],
                AntivirusReason.Schedule)).ConfigureAwait(false);
 
-            _messageToastService.Show(ScheduleScanIsStarted, isPriority: false!, MessageToastIdentifiers.AvScheduledScansToast, isAutoHidden: false);
+            _messageToastService.Show(ScheduleScanIsStarted, false, MessageToastIdentifiers.AvScheduledScansToast, false);
 
             await _workflowDataAcceptor.SubmitAsync(WorkflowData.From(this) with { Action = AntivirusWorkflowActions.OpenScheduleScanTab }).ConfigureAwait(false);
 

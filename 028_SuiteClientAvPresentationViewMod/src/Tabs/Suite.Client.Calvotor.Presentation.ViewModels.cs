@@ -13,10 +13,6 @@ using System.Threading.Tasks;
 
 namespace Suite.Client.Av.Presentation.ViewModels.Tabs
 {
-    internal interface IQuickScanViewModel : ITabItemViewModel
-    {
-    }
-
     /// <summary>
     /// Tab that sets the scan type to quick scan and submits a start-scan workflow request; it also
     /// owns a scan report preview.
@@ -57,7 +53,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
         {
             // The scan type must be set before submitting, so the workflow that handles StartScan
             // reads QuickScan from the shared settings.
-            _scanSettings.ScanType = OnDemandScanType.QuickScan;
+            _scanSettings.ScanType = OnDemandScanType.Quick;
 
             // ConfigureAwait(false) means nothing after this await may touch UI-bound state.
             await _workflowDataAcceptor.SubmitAsync(WorkflowData.From(this) with

@@ -161,7 +161,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
             }
             // The state lives on the shared service, not in this view model, so other readers see
             // the change; the property notifications make the bindings re-read both state and key.
-            _totalCleanerService.TotalCleanerState = TotalCleanerState.Activated;
+            _totalCleanerService.TotalCleanerState = TotalCleanerState.Active;
             RaisePropertyChanged(nameof(TotalCleanerState));
             RaisePropertyChanged(nameof(ActivationKey));
         }
@@ -171,9 +171,9 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
             // Continue chooses the next state from the actual install status alone, without
             // rechecking activation.
             if (_totalCleanerLauncherService.IsTotalCleanerInstalled())
-                _totalCleanerService.TotalCleanerState = TotalCleanerState.Installed;
+                _totalCleanerService.TotalCleanerState = TotalCleanerState.Install;
             else
-                _totalCleanerService.TotalCleanerState = TotalCleanerState.NotStarted;
+                _totalCleanerService.TotalCleanerState = TotalCleanerState.Inactive;
             RaisePropertyChanged(nameof(TotalCleanerState));
         }
 
@@ -239,14 +239,14 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
                 // When the shared service state is already Activated, the status query and install
                 // check are skipped entirely, so a key activated earlier stays shown even if the
                 // tool is not installed; IsBusy is still cleared by the finally block.
-                if (TotalCleanerState == TotalCleanerState.Activated) return;
+                if (TotalCleanerState == TotalCleanerState.Active) return;
                 TotalCleanerStatus status = await _totalCleanerService.TotalCleanerStatus().ConfigureAwait(false);
                 // The install check below overrides the activation result: an activated but
                 // uninstalled cleaner ends up as NotStarted, so only activated and installed gives
                 // Installed.
-                _totalCleanerService.TotalCleanerState = status.IsActivated ? TotalCleanerState.Installed : TotalCleanerState.NotStarted;
+                _totalCleanerService.TotalCleanerState = status.IsActivated ? TotalCleanerState.Install : TotalCleanerState.Inactive;
                 if(!_totalCleanerLauncherService.IsTotalCleanerInstalled())
-                _totalCleanerService.TotalCleanerState = TotalCleanerState.NotStarted;
+                _totalCleanerService.TotalCleanerState = TotalCleanerState.Inactive;
                 RaisePropertyChanged(nameof(TotalCleanerState));
                 RaisePropertyChanged(nameof(ActivationKey));
             }

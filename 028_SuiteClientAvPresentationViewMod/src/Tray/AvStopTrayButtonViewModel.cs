@@ -78,8 +78,8 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tray
                         statusInfo => statusInfo.ScanState,
                         () =>
                         {
-                            if (this._statusInfo.ScanState != global::Calvotor.Abstractions.OnDemandScan.AvOnDemandScanState.InProgress ||
-                                this._statusInfo.EngineState != global::Calvotor.Abstractions.Engine.EngineState.Activated)
+                            if (this._statusInfo.ScanState != global::Calvotor.Abstractions.OnDemandScan.AvOnDemandScanState.Scanning ||
+                                this._statusInfo.EngineState != global::Calvotor.Abstractions.Engine.EngineState.Initialized)
                             {
                                 cancellationTokenSource.Cancel();
                             }
@@ -88,8 +88,8 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tray
                         statusInfo => statusInfo.EngineState,
                         () =>
                         {
-                            if (this._statusInfo.ScanState != global::Calvotor.Abstractions.OnDemandScan.AvOnDemandScanState.InProgress ||
-                                this._statusInfo.EngineState != global::Calvotor.Abstractions.Engine.EngineState.Activated)
+                            if (this._statusInfo.ScanState != global::Calvotor.Abstractions.OnDemandScan.AvOnDemandScanState.Scanning ||
+                                this._statusInfo.EngineState != global::Calvotor.Abstractions.Engine.EngineState.Initialized)
                             {
                                 cancellationTokenSource.Cancel();
                             }
@@ -105,7 +105,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tray
                                 Strings.Scan_Stop_Button_No,
                                 (TrackingKey)AvStopTrayButtonViewModel.ReliableButtonKey),
                             new Suite.Client.Presentation.ViewModels.Dialogs.CustomDialogButtonParameters(
-                                Foundation.Sdk.Presentation.ViewModels.Strings.GenericCancelButtonCaption,
+                                Strings.GenericCancelButtonCaption,
                                 (TrackingKey)AvStopTrayButtonViewModel.CancelButtonKey),
                             cancellationTokenSource.Token))
                     {

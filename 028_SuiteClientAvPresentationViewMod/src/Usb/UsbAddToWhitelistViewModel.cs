@@ -76,7 +76,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
         /// FriendlyName is raised alongside UsbName so anything bound to the base view model's name
         /// follows the typed text.
         /// </summary>
-        public string UsbName { get => _usbName; set { if (SetProperty(ref _usbName, value)) { RaisePropertyChanged(nameof(ViewModel.FriendlyName)); } } }
+        public string UsbName { get => _usbName; set { if (SetProperty(ref _usbName, value)) { RaisePropertyChanged("FriendlyName"); } } }
         public bool IsEmpty { get => _isEmpty; set { if (SetProperty(ref _isEmpty, value)) { RaisePropertyChanged(nameof(IUsbAddToWhitelistViewModel.IsEmpty)); } } }
         public bool AllUsbsWhitelisted { get => _allUsbsWhitelisted; set { if (SetProperty(ref _allUsbsWhitelisted, value)) { RaisePropertyChanged(nameof(IUsbAddToWhitelistViewModel.AllUsbsWhitelisted)); } } }
         public USBElements SelectedUsbEntity { get => _selectedUsbEntity; set { if (SetProperty(ref _selectedUsbEntity, value)) { RaisePropertyChanged(nameof(IUsbAddToWhitelistViewModel.SelectedUsbEntity)); } } }

@@ -3,7 +3,6 @@ using Calvotor.Abstractions;
 using System;
 using System.Threading.Tasks;
 using Foundation.Annotations;
-using Foundation.Bcl.Strings;
 using Foundation.Rpc.Client;
 using Suite.Client.Av;
 using Suite.Client.Av.Presentation.Workflows.USB;
@@ -173,7 +172,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                 _messageToastService.Show(
                     Resources.Toast_FailedToLoadUSBSettings,
                     true,
-                    Presentation.ViewModels.Tracking.TrackingKeys.AntivirusDroplistItemHuawei);
+                    TrackingKeys.AntivirusDroplistItemHuawei);
             }
             finally
             {
@@ -199,7 +198,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                     _messageToastService.Show(
                         Resources.Toast_FailedToSaveUSBSettings,
                         true,
-                        Presentation.ViewModels.Tracking.TrackingKeys.Av_BrowserScanner_Scanner_Type_Standard_Antivirus);
+                        TrackingKeys.Av_BrowserScanner_Scanner_Type_Standard_Antivirus);
                     return;
                 }
 
@@ -213,7 +212,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                     _messageToastService.Show(
                         Resources.Toast_NoChangesFailToSaveUSBSettings,
                         true,
-                        Presentation.ViewModels.Tracking.TrackingKeys.TrackingKeyLinkToR2Settings);
+                        TrackingKeys.TrackingKeyLinkToR2Settings);
                     return;
                 }
 
@@ -243,7 +242,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                     _messageToastService.Show(
                         Resources.Toast_FailedToSaveUSBSettings,
                         true,
-                        Presentation.ViewModels.Tracking.TrackingKeys.Av_UsbPort_Anti_Botnet_Reputation_Colona);
+                        TrackingKeys.Av_UsbPort_Anti_Botnet_Reputation_Colona);
 
                     return;
                 }
@@ -252,7 +251,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                 _messageToastService.Show(
                     Resources.Toast_SuccessfulSaveUSBSettings,
                     false,
-                    Presentation.ViewModels.Tracking.TrackingKeys.Av_UsbFeatures_SaveSuccess);
+                    TrackingKeys.Av_UsbFeatures_SaveSuccess);
             }
             catch (ServiceCommunicationException exc)
             {
@@ -261,7 +260,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                 _messageToastService.Show(
                     Resources.Toast_FailedToSaveUSBSettings,
                     true,
-                    Presentation.ViewModels.Tracking.TrackingKeys.Av_AppButton_AntiCoin_Brave);
+                    TrackingKeys.Av_AppButton_AntiCoin_Brave);
             }
             finally
             {

@@ -11,7 +11,6 @@ using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using NLog;
 using Suite.Client.Av.Presentation.ViewModels.Dialogs;
 using Suite.Client.Av.Presentation.Workflows.USB;
-using Suite.Client.Av.Presentation.Workflows.USBWhiteList;
 using Suite.Client.Localization;
 using Suite.Client.Localization.Properties.Aura;
 using Suite.Client.Presentation.ViewModels.Dialogs;
@@ -353,22 +352,22 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                     if (!this.updatingSettings)
                     {
                         var result = value ? this.messageDialogService.ShowDialog(
-                                                                    caption: Localization.Properties.Aura.Resources.ModuleName_UsbManager,
-                                                                    messageBoxText: Localization.Properties.Aura.Resources.UsbWhitelist_OnMessage,
-                                                                    trackingKey: (TrackingKey)$"{2008414798:X}",
-                                                                    customDialogYesButtonParameters: new CustomDialogButtonParameters(
+                                                                    title: Localization.Properties.Aura.Resources.ModuleName_UsbManager,
+                                                                    message: Localization.Properties.Aura.Resources.UsbWhitelist_OnMessage,
+                                                                    placement: (TrackingKey)$"{2008414798:X}",
+                                                                    defaultCommandParameters: new CustomDialogButtonParameters(
                                                                         Localization.Properties.Aura.Resources.Yes, (TrackingKey)$"{1228162278:X}"),
-                                                                              customDialogNoButtonParameters: new CustomDialogButtonParameters(
+                                                                              cancelCommandParameters: new CustomDialogButtonParameters(
                                                                                 Localization.Properties.Aura.Resources.No, (TrackingKey)$"{3904762805:X}"),
-                                                                              cancellationToken: CancellationToken.None) : this.messageDialogService.ShowDialog(
-                                        caption: Localization.Properties.Aura.Resources.ModuleName_UsbManager,
-                                        messageBoxText: Localization.Properties.Aura.Resources.UsbWhitelist_OffMessage,
-                                        trackingKey: (TrackingKey)$"{2024272750:X}",
-                                        customDialogYesButtonParameters: new CustomDialogButtonParameters(
+                                                                              showCancel: true, cancellationToken: CancellationToken.None) : this.messageDialogService.ShowDialog(
+                                        title: Localization.Properties.Aura.Resources.ModuleName_UsbManager,
+                                        message: Localization.Properties.Aura.Resources.UsbWhitelist_OffMessage,
+                                        placement: (TrackingKey)$"{2024272750:X}",
+                                        defaultCommandParameters: new CustomDialogButtonParameters(
                                                 Localization.Properties.Aura.Resources.Yes, (TrackingKey)$"{178448546:X}"),
-                                        customDialogNoButtonParameters: new CustomDialogButtonParameters(
+                                        cancelCommandParameters: new CustomDialogButtonParameters(
                                             Localization.Properties.Aura.Resources.No, (TrackingKey)$"{3396431865:X}"),
-                                        cancellationToken: CancellationToken.None);
+                                        showCancel: true, cancellationToken: CancellationToken.None);
 
                         // On "No" the setter returns before storing the value and raises no change
                         // notification. The bound control keeps its own state until something

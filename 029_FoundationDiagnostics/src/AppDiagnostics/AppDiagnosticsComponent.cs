@@ -16,7 +16,7 @@ namespace Foundation.Diagnostics.AppDiagnostics {
     public sealed class AppDiagnosticsComponent : ICompositionComponent {
         public void Register(ICompositionRegistrar registrar) {
             Check.NotNull(registrar, nameof(registrar));
-            registrar.RegisterSingleton<IFileSystem, FileSystem>();
+            registrar.RegisterSingleton<IFileSystem, System.IO.Abstractions.FileSystem>();
             registrar.RegisterSingleton<IBuildEnvironment, BuildEnvironment>();
             registrar.RegisterSingleton<IUserAccountProvider, WmiUserAccountProvider>();
             // Two SID providers are appended, the WMI one first. If consumers walk the collection

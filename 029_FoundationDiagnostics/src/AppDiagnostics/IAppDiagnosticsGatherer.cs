@@ -10,5 +10,5 @@ public interface IAppDiagnosticsGatherer
     /// Streams application diagnostics entries into the caller's backup folder as they are
     /// produced.
     /// </summary>
-    IAsyncEnumerable<FileGathererEntry> CollectAsync(IDiagnosticsBackup backup, CancellationToken token);
+    IAsyncEnumerable<FileGathererEntry> CollectAsync(IDiagnosticsBackup backup, CancellationToken token = default);
 }

@@ -59,7 +59,7 @@ namespace Foundation.Diagnostics.Gatherers
             }
 
             // An empty path is passed for this entry, unlike entries placed under a subdirectory.
-            return new FileGathererEntry(file: fileInfo, path: string.Empty);
+            return new FileGathererEntry(fileInfo, string.Empty);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Foundation.Diagnostics.Gatherers;
 /// Registered as a diagnostics gatherer; writes adapters from two independent sources into one file
 /// so their lists can be compared.
 /// </summary>
-[Compose(typeof(IDiagnosticsGatherer))]
+[Compose(typeof(IFilesGatherer))]
 [Priority(AssemblyPriorities.Diagnostics)]
 internal sealed class NetworkAdaptersGatherer : FileGathererBase
 {

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace Foundation.Diagnostics.Gatherers;
 
-[Compose(typeof(IDiagnosticsGatherer))]
+[Compose(typeof(IFilesGatherer))]
 [Priority(AssemblyPriorities.Diagnostics)]
 internal sealed class SystemInfoGatherer : FileGathererBase
 {

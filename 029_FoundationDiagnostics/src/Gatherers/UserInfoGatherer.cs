@@ -18,7 +18,7 @@ namespace Foundation.Diagnostics.Gatherers;
 /// Records device and user identity, so the resulting file contains personal data such as the
 /// user's email.
 /// </summary>
-[Compose(typeof(IDiagnosticsGatherer))]
+[Compose(typeof(IFilesGatherer))]
 [Priority(AssemblyPriorities.Diagnostics)]
 internal sealed class UserInfoGatherer : FileGathererBase
 {

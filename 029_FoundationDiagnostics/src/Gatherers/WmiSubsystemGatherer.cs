@@ -6,7 +6,6 @@ using Foundation.Common.Extensions;
 using Foundation.Composition.DependencyInjection;
 using Foundation.Diagnostics.Backup;
 using Foundation.Logging;
-using Foundation.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -15,7 +14,7 @@ namespace Foundation.Diagnostics.Gatherers;
 /// <summary>
 /// Not sealed, unlike the other gatherers.
 /// </summary>
-[Compose(typeof(IDiagnosticsGatherer))]
+[Compose(typeof(IFilesGatherer))]
 [Priority(AssemblyPriorities.Diagnostics)]
 internal class WmiSubsystemGatherer : FileGathererBase
 {

@@ -1,4 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
+using Foundation.Annotations;
 using Foundation.Diagnostics.LogsGatherers.Filters;
 using Microsoft.Extensions.Logging;
 using System.IO.Abstractions;

@@ -63,11 +63,11 @@ internal sealed class ApplicationLogFilesGatherer : LogFilesGathererBase
     {
         // Prepending runs before any enumeration so that items it adds are present when the log
         // folders are scanned.
-        await _prepender.Prepend(token: token).ConfigureAwait(false);
+        await _prepender.Prepend(token).ConfigureAwait(false);
         foreach (LogEnumerationProperty logEnumerationProperty in _logEnumerationProperties.GetLogEnumerationProperties())
         {
             foreach (IFileInfo logFile in _appLogFilesEnumerator.EnumerateAppLogFiles(
-                rootDirectoryPath: logEnumerationProperty.Path,
+                path: logEnumerationProperty.Path,
                 searchPattern: logEnumerationProperty.Pattern,
                 filter: logEnumerationProperty.Filter))
             {
@@ -95,8 +95,8 @@ internal sealed class ApplicationLogFilesGatherer : LogFilesGathererBase
                 }
 
                 yield return new FileGathererEntry(
-                    file: file,
-                    scope: logEnumerationProperty.Scope);
+                    file,
+                    logEnumerationProperty.Scope);
             }
         }
     }

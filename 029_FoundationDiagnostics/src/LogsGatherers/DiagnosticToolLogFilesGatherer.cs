@@ -1,3 +1,4 @@
+using Foundation.Annotations;
 using Foundation.Diagnostics.Backup;
 using System.IO.Abstractions;
 using System.Runtime.CompilerServices;

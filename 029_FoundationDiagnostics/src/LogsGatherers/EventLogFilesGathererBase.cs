@@ -1,5 +1,6 @@
 using System.Diagnostics.Eventing.Reader;
 using System.IO.Abstractions;
+using Foundation.Annotations;
 using Foundation.Diagnostics.Backup;
 using System.Runtime.CompilerServices;
 using System.Diagnostics.CodeAnalysis;
@@ -17,7 +18,7 @@ public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposa
   /// <summary>
   /// Static NLog logger shared by all instances.
   /// </summary>
-  private static readonly ILogger Log = NLog.LogManager.GetCurrentClassLogger();
+  private static readonly ILogger Log = global::NLog.LogManager.GetCurrentClassLogger();
   private readonly EventLogSession _eventLogSession;
   private bool _disposed;
 

@@ -17,7 +17,7 @@ namespace Suite.Installer.Cleanup.Operations
     {
         #region Properties
 
-        protected override IEnumerable<(string ServiceName, bool AllowStopFailure)> Services { get; } = new (string, bool)[]
+        protected override IEnumerable<(string name, bool stop)> Services { get; } = new (string, bool)[]
         {
             (
                 ServiceName: "AuWatchDogService",

@@ -23,7 +23,7 @@ namespace Suite.Installer.Cleanup.Operations
         {
         }
 
-        protected override IEnumerable<(ServiceController controller, bool needsToBeStopped)> FilterRunningServices(
+        protected override IEnumerable<(ServiceController controller, bool stop)> FilterRunningServices(
             IEnumerable<ServiceController> allServices)
         {
             // The true flag asks the base class to stop the service before it is deleted.

@@ -12,7 +12,7 @@ namespace Suite.Installer.Cleanup.Operations
     /// </summary>
     internal class DeleteVpnSdkServicesOperation : DeleteServiceOperationBase
     {
-        protected override IEnumerable<(string serviceName, bool needsToBeStopped)> Services { get; } =
+        protected override IEnumerable<(string name, bool stop)> Services { get; } =
             new[]
             {
                 ("Aura.Vpn.Service", true),

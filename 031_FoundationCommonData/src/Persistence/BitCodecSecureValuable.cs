@@ -25,6 +25,12 @@ namespace Foundation.Common.Data.Persistence
 
 		private static IBitCodec<T> Codec => s_codec ?? (s_codec = BitCodec.GetCodec<T>());
 
+		public BitCodecSecureValuable(IDataContainer container, String key, T defaultValue, ILogger logger)
+			: base(container, key, defaultValue, System.Collections.Generic.EqualityComparer<T>.Default)
+		{
+			m_logger = logger;
+		}
+
 		protected override Boolean TryReadValue(IDataContainer container, String key, [MaybeNullWhen(false)] out T value)
 		{
 			// A missing key or a value of another type falls through to return false.

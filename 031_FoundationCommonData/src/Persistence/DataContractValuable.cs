@@ -1,5 +1,7 @@
 using NLog;
+using System;
 using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Text;
 using Foundation.Annotations;
@@ -26,6 +28,30 @@ namespace Foundation.Common.Data.Persistence
 
             logger_ = logger;
             objectFormatterHint_ = hint;
+        }
+
+        protected override bool TryReadValue(IDataContainer container, string key, [MaybeNullWhen(false)] out T value)
+        {
+            // Reads back either form WriteValue stores: JSON as a string, anything else as bytes.
+            if (container.TryRead(key, typeof(object), out var data) && data != null)
+            {
+                try
+                {
+                    var bytes = data as byte[] ?? Encoding.UTF8.GetBytes(Convert.ToString(data, System.Globalization.CultureInfo.InvariantCulture));
+                    using (var stream = new MemoryStream(bytes))
+                    {
+                        value = ObjectFormatter.DeserializeDataContract<T>(stream, objectFormatterHint_);
+                        return value != null;
+                    }
+                }
+                catch (Exception e)
+                {
+                    logger_.Error(e, "Deserializing the {Type} from {Key} failed and is being discarded", TypeTraits.GetPrettyTypeName<T>(), key);
+                }
+            }
+
+            value = default;
+            return false;
         }
 
         protected override void WriteValue(IDataContainer container, string key, T value)

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
 using Foundation.Common.Reflection;
 using Foundation.Common.Serialization;
-using Foundation.Linq;
 
 namespace Foundation.Common.Data.Persistence
 {
@@ -16,6 +16,11 @@ namespace Foundation.Common.Data.Persistence
         public GenericValuable(IDataContainer container, string key, T defaultValue, IEqualityComparer<T> comparer) :
             base(container, key, defaultValue, comparer)
         {
+        }
+
+        protected override bool TryReadValue(IDataContainer container, string key, [MaybeNullWhen(false)] out T value)
+        {
+            return container.TryRead(key, out value);
         }
 
         /// <summary>

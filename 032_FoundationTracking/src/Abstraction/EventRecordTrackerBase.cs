@@ -1,6 +1,4 @@
 using Foundation.Annotations;
-using Foundation.Collections.Generic;
-using Foundation.Collections.Immutable;
 using Foundation.Common.Threading;
 using Foundation.Composition;
 using Microsoft.Extensions.Logging;

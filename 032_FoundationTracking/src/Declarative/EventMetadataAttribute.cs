@@ -32,6 +32,11 @@ namespace Foundation.Tracking.Declarative
         /// <param name="target">
         /// The <see cref="EventTarget"/> this event must be sent to.
         /// </param>
+        public EventMetadataAttribute(string eventName)
+            : this(eventName, string.Empty, EventTarget.NotSpecified)
+        {
+        }
+
         public EventMetadataAttribute(string eventName, string sourceName, EventTarget target)
         {
             // Null is rejected but empty strings pass, unlike the NotEmpty checks used elsewhere.

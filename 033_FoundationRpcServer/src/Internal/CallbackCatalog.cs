@@ -2,6 +2,7 @@ namespace Foundation.Rpc.Server.Internal
 {
     using System;
     using System.Collections.Concurrent;
+    using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
     using Foundation.Annotations;
     using Foundation.Common;
@@ -40,20 +41,35 @@ namespace Foundation.Rpc.Server.Internal
         public ICallbackRegistration Register<T>(Func<T> resolveAction) 
             where T : Callback
         {
-            var type = typeof(T);
+            return Register(resolveAction, CallbackRegistrationOptions.None);
+        }
 
-            // Disposing the registration removes its type from the catalog, which frees the type
-            // to be registered again.
-            var registration = new CallbackRegistration(_callbackChannel, resolveAction, () =>
+        /// <summary>
+        /// Registers a callback with <paramref name="options"/>; see <see cref="CallbackRegistrationOptions"/>.
+        /// </summary>
+        public ICallbackRegistration Register<T>(Func<T> resolveAction, CallbackRegistrationOptions options)
+            where T : Callback
+        {
+            var type = typeof(T);
+            CallbackRegistration registration = null;
+
+            // Disposing the registration removes its own entry from the catalog, which frees the
+            // type to be registered again and never removes another registration of the type.
+            registration = new CallbackRegistration(_callbackChannel, resolveAction, options, () =>
             {
-                _registry.TryRemove(type, out _);
+                ((ICollection<KeyValuePair<Type, CallbackRegistration>>)_registry).Remove(new KeyValuePair<Type, CallbackRegistration>(type, registration));
             });
 
             try
             {
+                if ((options & CallbackRegistrationOptions.MultiRegistrationMultiSend) != 0)
+                {
+                    // The newest registration answers requests for the type; older ones still send.
+                    _registry[type] = registration;
+                }
                 // A second registration of the same type is refused rather than overwriting the
-                // first, so an existing registration's dispose never removes a newer one.
-                if (!_registry.TryAdd(type, registration))
+                // first.
+                else if (!_registry.TryAdd(type, registration))
                 {
                     throw new InvalidOperationException($"Specified callback type: {type} has already been registered.");
                 }
@@ -96,17 +112,24 @@ namespace Foundation.Rpc.Server.Internal
             private readonly Action _disposeAction;
             private readonly object _syncRoot;
             private readonly Func<Callback> _resolveAction;
+            private readonly bool _retainLast;
+            private Callback? _lastSent;
 
-            public CallbackRegistration(ICallbackChannel callbackChannel, Func<Callback> resolveAction, Action disposeAction)
+            public CallbackRegistration(ICallbackChannel callbackChannel, Func<Callback> resolveAction, CallbackRegistrationOptions options, Action disposeAction)
             {
                 _syncRoot = new object();
 
                 _callbackChannel = callbackChannel;
                 _resolveAction = resolveAction;
                 _disposeAction = disposeAction;
+                _retainLast = (options & (CallbackRegistrationOptions.RetainLast | CallbackRegistrationOptions.Persistent)) != 0;
             }
 
-            public Func<Callback> ResolveAction => _resolveAction;
+            /// <summary>
+            /// A retaining registration answers with the callback it last sent, and builds one
+            /// only while it has sent none.
+            /// </summary>
+            public Func<Callback> ResolveAction => _retainLast ? ResolveRetained : _resolveAction;
 
             public void Dispose() => _disposeAction();
 
@@ -116,7 +139,22 @@ namespace Foundation.Rpc.Server.Internal
                 // the next starts.
                 lock (_syncRoot)
                 {
-                    _callbackChannel.SendCallback(ResolveAction());
+                    var callback = _resolveAction();
+
+                    if (_retainLast)
+                    {
+                        _lastSent = callback;
+                    }
+
+                    _callbackChannel.SendCallback(callback);
+                }
+            }
+
+            private Callback ResolveRetained()
+            {
+                lock (_syncRoot)
+                {
+                    return _lastSent ?? _resolveAction();
                 }
             }
         }

@@ -7,7 +7,11 @@ namespace Foundation.Rpc.Server.Internal
 
     internal sealed class CallerIdentity : ICallerIdentity, IEquatable<ICallerIdentity>
     {
-        private readonly ServiceSecurityContext _securityContext;
+        /// <summary>
+        /// Null when the binding carries no security (net.tcp without security, used off
+        /// Windows): the caller is then anonymous, with an empty id and no admin rights.
+        /// </summary>
+        private readonly ServiceSecurityContext? _securityContext;
 
         /// <summary>
         /// Id and IsAdmin are computed once on first use and cached.
@@ -18,9 +22,8 @@ namespace Foundation.Rpc.Server.Internal
         /// <summary>
         /// Constructs a new <see cref="CallerIdentity"/>
         /// </summary>
-        public CallerIdentity([NotNull] ServiceSecurityContext securityContext)
+        public CallerIdentity([CanBeNull] ServiceSecurityContext? securityContext)
         {
-            Check.NotNull(securityContext, nameof(securityContext));
             _securityContext = securityContext;
         }
 
@@ -28,14 +31,14 @@ namespace Foundation.Rpc.Server.Internal
         /// Gets the Caller Id associated with the channel
         /// </summary>
         public string Id => _id 
-                                ?? (_id = _securityContext.WindowsIdentity.User?.Value 
+                                ?? (_id = _securityContext?.WindowsIdentity.User?.Value 
                                         ?? string.Empty);
         
         /// <summary>
         /// Gets a value indicating if the user is an administrator
         /// </summary>
         public bool IsAdmin => _isAdmin ?? 
-                (bool)(_isAdmin = new WindowsPrincipal(_securityContext.WindowsIdentity)
+                (bool)(_isAdmin = _securityContext != null && new WindowsPrincipal(_securityContext.WindowsIdentity)
                                         .IsInRole(WindowsBuiltInRole.Administrator));
         
         /* These methods are important for the Caller Identity in dictionaries and other collections */

@@ -5,7 +5,6 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using Foundation.Annotations;
 using NLog;
-using Foundation.Rpc.Contracts;
 
 namespace Foundation.Rpc.Server.Internal
 {

@@ -18,8 +18,9 @@ namespace Foundation.Rpc.Server.Internal
 		{
 			Check.NotNull(communicationObject, nameof(communicationObject));
 
-			// The timeout is passed through to BeginClose.
-			return Task.Factory.FromAsync(communicationObject.BeginClose, communicationObject.EndClose, timeout, null);
+			// Closes on the thread pool with the given timeout: Mono's ServiceHost fails in
+			// BeginClose, while Close works on every runtime.
+			return Task.Run(() => communicationObject.Close(timeout));
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using Foundation.Common.Reactive;
 using Foundation.Common;
 using Foundation.Common.Collections;
 using Foundation.Common.Threading;
@@ -25,6 +26,19 @@ namespace Suite.Client.Av.Internal
         /// written by the callback thread.
         /// </summary>
         private volatile IEnumerable<ActivityItem> _lastNotificationActivities;
+
+        public Activity(IServiceManagement service, ICallbackObservable callbackObservable)
+        {
+            Foundation.Annotations.Check.NotNull(service, nameof(service));
+            Foundation.Annotations.Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+            _service = service;
+            _items = new ObservableList<ActivityItem>();
+            _lastNotificationActivities = Array.Empty<ActivityItem>();
+            _updateViewDataTaskRunner = new TaskRunner(UpdateItems);
+            _disposables = new DisposableBag(1);
+            _disposables.Add(callbackObservable.GetObservable<ActivityCallback>().Subscribe(OnActivitiesChanged));
+        }
 
         public IObservableReadOnlyCollection<ActivityItem> Items => _items;
 

@@ -22,7 +22,7 @@ namespace Suite.Client.Av.Internal {
     /// callbacks, and the driver states are re-queried each time the service connection is
     /// re-established.
     /// </summary>
-    internal sealed class AntivirusInfo : NotifyPropertyChanged, IAntivirusInfo {
+    internal sealed class AntivirusInfo : NotifyPropertyChanged, IAntivirusInfo, IDisposable {
         private readonly IServiceManagement _serviceManagement;
         private readonly DisposableBag _bag = new DisposableBag(1);
         private readonly ObservableList<EngineInfoDetailsItem> _engineInfoDetails =

@@ -1,3 +1,5 @@
+using System;
+using Foundation.Common.Reactive;
 using Calvotor.Abstractions.Engine;
 using Calvotor.Abstractions.OnDemandScan;
 using Foundation.Annotations;
@@ -10,10 +12,15 @@ namespace Suite.Client.Av.Internal {
     /// Exposes the engine and on-demand scan states. Both stay at their enum defaults until
     /// HandleStateChanged assigns them.
     /// </summary>
-    internal sealed class AntivirusStatusInfo : NotifyPropertyChanged, IAntivirusStatusInfo {
+    internal sealed class AntivirusStatusInfo : NotifyPropertyChanged, IAntivirusStatusInfo, IDisposable {
         private readonly DisposableBag _bag = new DisposableBag(1);
         private EngineState _engineState;
         private AvOnDemandScanState _scanState;
+
+        public AntivirusStatusInfo(ICallbackObservable callbackObservable) {
+            Check.NotNull(callbackObservable, nameof(callbackObservable));
+            _bag.Add(callbackObservable.GetObservable<AvStatusCallback>().Subscribe(HandleStateChanged));
+        }
 
         public EngineState EngineState {
             get => _engineState;

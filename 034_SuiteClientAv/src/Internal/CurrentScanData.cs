@@ -11,7 +11,7 @@ namespace Suite.Client.Av.Internal {
     /// Mirrors the service's latest scan snapshot as change-notifying properties for the user
     /// interface; call Initialize once before use and Dispose to stop following the service.
     /// </summary>
-    internal sealed class CurrentScanData : NotifyPropertyChanged, ICurrentScanData {
+    internal sealed class CurrentScanData : NotifyPropertyChanged, ICurrentScanData, IDisposable {
         static CurrentScanData() { }
 
         private static readonly ILogger Log = LogManager.GetCurrentClassLogger();

@@ -1,4 +1,6 @@
 namespace Suite.Client.Av.Internal {
+    using Foundation.Rpc.Client;
+    using Foundation.Common.Reactive;
     using Foundation.Annotations;
     using Foundation.Common;
     using Foundation.Common.Extensions;
@@ -12,8 +14,18 @@ namespace Suite.Client.Av.Internal {
     /// Holds the newest scan progress and threat snapshots built from service callbacks and raises
     /// a change event whenever either is replaced.
     /// </summary>
-    internal class CurrentScanInfoService : ICurrentScanInfoService {
+    internal class CurrentScanInfoService : ICurrentScanInfoService, IDisposable {
         static CurrentScanInfoService() { }
+
+        public CurrentScanInfoService(ICallbackObservable callbackObservable) {
+            Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+            this.currentScanInfo = new CurrentScanInfo();
+            this.currentScanThreats = new CurrentScanThreats();
+            this.disposables = new DisposableBag(2);
+            this.disposables.Add(callbackObservable.GetObservable<CurrentScanInfoCallback>().Subscribe(HandleCurrentScanInfoChanged));
+            this.disposables.Add(callbackObservable.GetObservable<CurrentScanThreatsCallback>().Subscribe(HandleCurrentScanThreatsChanged));
+        }
 
         private static readonly ILogger Log = LogManager.GetCurrentClassLogger();
 

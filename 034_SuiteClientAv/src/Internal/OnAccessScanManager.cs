@@ -1,3 +1,4 @@
+using Foundation.Common.Reactive;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -16,7 +17,7 @@ using LogLevel = NLog.LogLevel;
 
 namespace Suite.Client.Av.Internal;
 
-internal sealed class OnAccessScanManager : NotifyPropertyChanged, IOnAccessScanManager {
+internal sealed class OnAccessScanManager : NotifyPropertyChanged, IOnAccessScanManager, IDisposable {
   private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
 
   private readonly IServiceManagement _services;
@@ -29,6 +30,16 @@ internal sealed class OnAccessScanManager : NotifyPropertyChanged, IOnAccessScan
   private AvOnAccessScanSettingState _scanSettingState;
   private DateTimeOffset? _nextResumeTime;
   private DateTimeOffset? _scheduledResumeTime;
+
+  public OnAccessScanManager(IServiceManagement services, ICallbackObservable callbackObservable) {
+    Foundation.Annotations.Check.NotNull(services, nameof(services));
+    Foundation.Annotations.Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+    _services = services;
+    _scheduleUpdateTimer = new System.Threading.Timer(OnUpdateScheduleTimer, null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+    _disposables.Add(callbackObservable.GetObservable<OnAccessScanStateCallback>().Subscribe(HandleStateChanged));
+    _disposables.Add(callbackObservable.GetObservable<OnAccessScanPausedInfoCallback>().Subscribe(HandleScheduleChanged));
+  }
 
   public TimeSpan? ResumeTime {
     // Computed against the local clock on every read, so it is never stored and has no setter;

@@ -16,7 +16,7 @@ using Suite.Common.Scheduling;
 
 namespace Suite.Client.Av.Internal
 {
-    internal sealed class PeriodicScanSettings : NotifyPropertyChanged, IPeriodicScanSettings
+    internal sealed class PeriodicScanSettings : NotifyPropertyChanged, IPeriodicScanSettings, IDisposable
     {
         private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
 

@@ -1,3 +1,4 @@
+using Foundation.Common.Reactive;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,18 +15,21 @@ using Suite.Common.Av.Communication.Commands;
 
 namespace Suite.Client.Av.Internal
 {
-    internal sealed partial class Quarantine : NotifyPropertyChanged, IQuarantine
+    internal sealed partial class Quarantine : NotifyPropertyChanged, IQuarantine, IDisposable, IAsyncDisposable
     {
-        public Quarantine(ILogger<Quarantine> logger, IServiceManagement serviceManagement)
+        public Quarantine(ILogger<Quarantine> logger, IServiceManagement serviceManagement, ICallbackObservable callbackObservable)
         {
             this.logger = logger;
             this.serviceManagement = serviceManagement;
+            items = new ObservableList<IQuarantinedItem>();
+            itemsSource = Array.Empty<IQuarantinedItem>();
+            throttle = new TaskRunner(UpdateItems);
+            disposables = new DisposableBag(2);
 
-            // Subscriptions are made before any field other than logger and serviceManagement is
-            // set here, so callbacks may depend on state initialised in the other part of this
-            // partial class.
-            Observable<QuarantineChangedCallback>(logger, serviceManagement, OnQuarantineChanged);
-            Observable<QuarantineUpdatedDateCallback>(logger, serviceManagement, OnQuarantineUpdatedDate);
+            // Subscriptions are made last, so a callback arriving at once finds the list and the
+            // throttle in place.
+            disposables.Add(callbackObservable.GetObservable<QuarantineChangedCallback>().Subscribe(OnQuarantineChanged));
+            disposables.Add(callbackObservable.GetObservable<QuarantineUpdatedDateCallback>().Subscribe(OnQuarantineUpdatedDate));
         }
 
         public IObservableReadOnlyCollection<IQuarantinedItem> Items => items;
@@ -142,27 +146,24 @@ namespace Suite.Client.Av.Internal
         }
 
         /// <summary>
-        /// Both commands travel in one ExecuteAsync call; on success the tracking id comes from the
-        /// response, on communication failure the id is an empty string.
+        /// The item is ignored and reported in one command; when the service refuses or cannot be
+        /// reached, the exception's message is returned as the error text.
         /// </summary>
-        public async Task<(bool Success, string TrackingId)> IgnoreAndReportAsync(
+        public async Task<(bool isSuccess, string error)> IgnoreAndReportAsync(
             IQuarantinedItem item, string userNote)
         {
             try
             {
-                var response = await serviceManagement
-                    .ExecuteAsync(
-                        new QuarantineIgnoreOneCommand(item),
-                        new UploadUserNoteCommand(userNote))
+                await serviceManagement
+                    .ExecuteAsync(new QuarantineIgnoreOneAndReportCommand(item, userNote))
                     .ConfigureAwait(false);
 
-                return (true, response.TrackingId);
+                return (true, string.Empty);
             }
-            catch (ServiceCommunicationException)
+            catch (ServiceCommunicationException exception)
             {
+                return (false, exception.Message);
             }
-
-            return (false, string.Empty);
         }
 
         public async Task<bool> RemoveAllAsync()

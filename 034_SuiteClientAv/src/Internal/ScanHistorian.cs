@@ -43,8 +43,8 @@ namespace Suite.Client.Av.Internal
             // Only finish and cancel callbacks refresh the history; progress and start callbacks
             // would trigger needless queries.
             _disposable.Add(callbackObservable.GetObservable<ScanCallback>()
-                                              .Where(callback => callback.Type == ScanCallbackType.ScanFinished ||
-                                                                 callback.Type == ScanCallbackType.ScanCancelled)
+                                              .Where(callback => callback.Type == ScanCallbackType.Completed ||
+                                                                 callback.Type == ScanCallbackType.Cancel)
                                               .Subscribe(e =>
                                               {
                                                   // Runs off the callback thread so a slow service

@@ -50,6 +50,11 @@ namespace Suite.Client.Av.Internal
             }
         }
 
+        public void Schedule(OnDemandScanType scanType, TimeSpan after)
+        {
+            Schedule(scanType, Array.Empty<string>(), AntivirusReason.Schedule, after);
+        }
+
         /// <summary>
         /// Performs the same synchronous call as Schedule and returns an already completed task.
         /// </summary>

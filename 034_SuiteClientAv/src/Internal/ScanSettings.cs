@@ -24,7 +24,7 @@ namespace Suite.Client.Av.Internal
     /// field names; the shutdown, log-off and clean-after-scan options are also pushed to the
     /// background service.
     /// </summary>
-    internal sealed class ScanSettings : NotifyPropertyChanged, IScanSettings
+    internal sealed class ScanSettings : NotifyPropertyChanged, IScanSettings, IDisposable
     {
         /// <summary>
         /// Unlike the other options this one is a plain field, not persisted in the data container,
@@ -279,17 +279,17 @@ namespace Suite.Client.Av.Internal
         {
             // Every change rewrites the whole stored array from the list, e.g. adding a third
             // folder stores a new three-element array.
-            _customLocationsData.Value = _customScanLocations.ToArray(_customScanLocations.Count);
+            _customLocationsData.Value = _customScanLocations.ToArray();
         }
 
         private void UpdateFullLocationData()
         {
-            _fullLocationsData.Value = _fullScanLocations.ToArray(_fullScanLocations.Count);
+            _fullLocationsData.Value = _fullScanLocations.ToArray();
         }
 
         private void UpdateScheduleLocationsData()
         {
-            _scheduleLocationsData.Value = _scheduleScanLocations.ToArray(_scheduleScanLocations.Count);
+            _scheduleLocationsData.Value = _scheduleScanLocations.ToArray();
         }
 
         private void TryUpdateSettings()

@@ -8,22 +8,20 @@ using Foundation.Abstractions.Threading;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Rpc.Client;
-using Foundation.Security;
 using Microsoft.Extensions.Logging;
 using Suite.Common.Av.Communication;
 using Suite.Common.Av.Communication.Commands;
 using Suite.Common.Av.Communication.Queries;
-using Suite.Common.Av.Data;
 
 namespace Suite.Client.Av.Internal
 {
     /// <summary>
-    /// One shared instance serves every importer, exported both as IUsbManager and as its own type.
+    /// Exported both as IUsbManager and as its own type; the container registration makes it one
+    /// shared instance.
     /// </summary>
     [Export(typeof(IUsbManager))]
     [AutomaticDisposal]
     [Export]
-    [Shared]
     internal sealed class UsbManager : NotifyPropertyChanged, IUsbManager
     {
         private readonly IServiceManagement _serviceManagement;

@@ -1,3 +1,4 @@
+using Foundation.Common.Reactive;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -17,12 +18,21 @@ namespace Suite.Client.Av.Internal
     /// Sends exclusion changes to the protection service and exposes the list the service reports
     /// back.
     /// </summary>
-    internal sealed class Whitelist : IWhitelist
+    internal sealed class Whitelist : IWhitelist, IDisposable
     {
         private readonly IServiceManagement serviceManagement;
         private readonly DisposableBag disposeBag = new DisposableBag();
         private readonly ObservableList<WhitelistElement> elements = new ObservableList<WhitelistElement>();
         private readonly object perItemSyncRoot = new object();
+
+        public Whitelist(IServiceManagement serviceManagement, ICallbackObservable callbackObservable)
+        {
+            Check.NotNull(serviceManagement, nameof(serviceManagement));
+            Check.NotNull(callbackObservable, nameof(callbackObservable));
+
+            this.serviceManagement = serviceManagement;
+            this.disposeBag.Add(callbackObservable.GetObservable<WhitelistCallback>().Subscribe(OnWhitelistChanged));
+        }
 
         public IObservableReadOnlyCollection<WhitelistElement> Items => this.elements;
 

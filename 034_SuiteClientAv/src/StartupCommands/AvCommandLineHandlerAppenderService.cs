@@ -132,7 +132,7 @@ namespace Suite.Client.Av.StartupCommands
                     .AddText(Properties.Resources.PremiumMessage21));
             }
             // Выполняем сканирование
-            _scanScheduler.Schedule(Suite.Common.Av.OnDemandScanType.Single, e,
+            _scanScheduler.Schedule(Suite.Common.Av.OnDemandScanType.Custom, e,
                 Suite.Common.Av.AntivirusReason.SystemMenu, TimeSpan.Zero);
         }
     }

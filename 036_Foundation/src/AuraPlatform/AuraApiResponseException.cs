@@ -21,6 +21,15 @@ namespace Foundation.AuraPlatform
         {
         }
 
+        /// <summary>
+        /// The message is the server's own text, so callers can match it.
+        /// </summary>
+        public AuraApiResponseException(HttpStatusCode statusCode, string message)
+            : base(message)
+        {
+            _statusCode = statusCode;
+        }
+
         public HttpStatusCode StatusCode
         {
             get

@@ -2,8 +2,6 @@ using NLog;
 
 using Foundation.Annotations;
 using Foundation.Composition;
-using Foundation.Composition.Info;
-using Foundation.Sdk.Diagnostics.Tracing;
 using Foundation.Sdk.Composition;
 
 using static Foundation.Composition.CompositionRegistrarExtensions;

@@ -2,7 +2,6 @@ using NLog;
 
 using Foundation.Annotations;
 using Foundation.Composition;
-using Foundation.Composition.Info;
 using Foundation.Sdk.Composition;
 using Foundation.Rpc;
 using Foundation.AuraPlatform.Auth;
@@ -22,6 +21,8 @@ namespace Foundation.AuraPlatform
             // AuraAuthToken must be a known type so it can be serialized through the RPC
             // transport.
             KnownTypesHelper.RegisterType(typeof(AuraAuthToken));
+            // The signed-out token crosses the same boundary inside every unauthorized state.
+            KnownTypesHelper.RegisterType(typeof(Foundation.Auth.AuthToken));
         }
     }
 }

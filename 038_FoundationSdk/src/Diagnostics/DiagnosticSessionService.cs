@@ -104,7 +104,7 @@ namespace Foundation.Sdk.Diagnostics
             IsDiagnisticSessionEnabled = _systemContainer.Read<bool>(SystemKeys.DebugSession);
             // Called on every refresh, even when the state did not change, so the logging setting
             // is reapplied each time.
-            Logging.SetDebugLogging(DiagnosticSessionServiceName, IsDiagnisticSessionEnabled);
+            Foundation.Common.Diagnostics.Logging.SetDebugLogging(DiagnosticSessionServiceName, IsDiagnisticSessionEnabled);
         }
     }
 }

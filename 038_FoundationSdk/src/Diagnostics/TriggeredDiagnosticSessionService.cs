@@ -104,7 +104,7 @@ namespace Foundation.Sdk.Diagnostics
             IsDiagnisticSessionEnabled = _systemContainer.Read<bool>(SystemKeys.DebugSession);
             // Registers under this type's own name, so its debug-logging setting is kept apart
             // from the one made by DiagnosticSessionService.
-            Logging.SetDebugLogging(Name, IsDiagnisticSessionEnabled);
+            Foundation.Common.Diagnostics.Logging.SetDebugLogging(Name, IsDiagnisticSessionEnabled);
         }
     }
 }

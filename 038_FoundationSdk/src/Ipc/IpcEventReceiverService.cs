@@ -101,6 +101,13 @@ namespace Foundation.Sdk.Ipc
 
     public sealed class RemoteLogFlushControl : IpcEventReceiverService
     {
+        private const string FlushLogsEventName = "FlushLogs";
+
+        public RemoteLogFlushControl()
+            : base(FlushLogsEventName)
+        {
+        }
+
         /// <summary>
         /// Flushes all NLog targets on each signal. Returning true keeps the receiver listening.
         /// </summary>

@@ -11,6 +11,10 @@ namespace Foundation.Sdk.Process
     public enum Platform
     {
         Win32,
-        Win64
+        Win64,
+        X86 = Win32,
+        X64 = Win64,
+        Windows32 = Win32,
+        Windows64 = Win64,
     }
 }

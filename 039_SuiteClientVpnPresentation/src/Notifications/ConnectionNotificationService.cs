@@ -86,9 +86,8 @@ namespace Suite.Client.Vpn.Presentation.Notifications
             // system notification is shown.
             if (toast != null)
             {
-                // Passing allowDuplicates lets each repeated failure show its own toast instead of
-                // being merged with an earlier one.
-                this.messageToastService.Show(toast, allowDuplicates: true, trackingKey: ToastClasses.Notification, showCloseButton: true);
+                // Shown as an error toast with its icon.
+                this.messageToastService.Show(toast, true, ToastClasses.Notification, true);
 
                 // The in-app toast appears for every failure that has a message, but the system
                 // notification only appears when the attempt was automatic.
@@ -105,7 +104,7 @@ namespace Suite.Client.Vpn.Presentation.Notifications
 
             // Unlike failure toasts, this one has no close button and is tracked under the
             // VpnConnect class rather than Notification.
-            this.messageToastService.Show(text, allowDuplicates: true, trackingKey: ToastClasses.VpnConnect, showCloseButton: false);
+            this.messageToastService.Show(text, true, ToastClasses.VpnConnect, false);
 
             // A broken connection raises a system notification every time, with no check on
             // whether the connection was automatic.

@@ -102,8 +102,8 @@ namespace Suite.Client.Vpn.Presentation.Notifications
             // instead of adding a second notification.
             SystemNotificationHelper.Show(notificationManager
                 .CreateNotificationBuilder()
-                .AddText("Connecting to VPN server", args: null)
-                .AddText(primaryNetworkInformation.Name, args: null)
+                .AddText("Connecting to VPN server")
+                .AddText(primaryNetworkInformation.Name)
                 .SetKey("Trusted-network", "suppress-notification")
                 .AddProgressBar("vpn-connecting", null, null, null)
                 .SetAudio(null));
@@ -140,8 +140,8 @@ namespace Suite.Client.Vpn.Presentation.Notifications
                         {
                             var builder =
                             notificationManager.CreateNotificationBuilder()
-                                .AddText(primaryNetworkInformation.Name, args: null)
-                                .AddText(" is not secure", args: null)
+                                .AddText(primaryNetworkInformation.Name)
+                                .AddText(" is not secure")
                                 .SetKey("Trusted-network", "suppress-notification")
                                 .SetDuration(TimeSpan.FromMinutes(1)).
                                 AddButton("Connect to VPN server", new Dictionary<String, String>
@@ -150,7 +150,7 @@ namespace Suite.Client.Vpn.Presentation.Notifications
                                 }, new SystemNotificationButtonSettings
                                 {
                                     ActivationType =
-                                    SystemNotificationButtonAfterActivationType.BackgroundActivationPolicy
+                                    SystemNotificationButtonAfterActivationType.PendingUpdate
                                 });
 
                             SystemNotificationHelper.Show(builder.AddButton("Dismiss", new Dictionary<String, String>(), new SystemNotificationButtonSettings

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using Foundation.Common.Comparables;
 using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.ViewModels;
 

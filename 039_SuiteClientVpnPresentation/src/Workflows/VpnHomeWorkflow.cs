@@ -1,6 +1,5 @@
 using Foundation.Annotations;
 using Foundation.Composition;
-using Foundation.Composition.Components;
 using Foundation.Composition.Lifetimes;
 using Suite.Client.Presentation.Workflows.Dashboard;
 

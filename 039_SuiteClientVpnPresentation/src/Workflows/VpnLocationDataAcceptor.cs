@@ -3,7 +3,6 @@ using Suite.Client.Vpn.Connection;
 using System;
 using System.Threading.Tasks;
 using Foundation.Common;
-using Foundation.Composition.Components;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 
 namespace Suite.Client.Vpn.Presentation.Workflows

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 
 using Foundation.Annotations;
-using Foundation.Common.Linq;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Suite.Client.Presentation.ViewModels.Header;
 

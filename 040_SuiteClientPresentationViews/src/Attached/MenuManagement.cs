@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Windows;
 
 using Foundation.Annotations;
-using Foundation.Common.Linq;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using NLog;
 using Suite.Client.Presentation.ViewModels.Menu;

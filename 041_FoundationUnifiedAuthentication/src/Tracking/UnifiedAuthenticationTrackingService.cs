@@ -14,7 +14,7 @@ namespace Foundation.UnifiedAuthentication.Tracking
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using Backend.UserApi.Responses;
+    using global::Backend.UserApi.Responses;
     using UnifiedSDK.Core.Model.Extensions;
     using UnifiedSDK.Tunnel.Model.Exceptions;
     using UnifiedSDK.Tunnel.Model.Extensions;

@@ -14,7 +14,6 @@ namespace Foundation.UnifiedAuthentication.Vpn
 
 	using Common;
 	using Common.Reactive;
-	using Common.Rpc;
 	using Common.Rpc.Authentication.Vpn;
 
 	using Foundation.Annotations;

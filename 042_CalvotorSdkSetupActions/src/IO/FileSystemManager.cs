@@ -72,6 +72,34 @@ namespace Calvotor.Sdk.Setup.Actions.IO
             return true;
         }
 
+        /// <summary>
+        /// Returns false when the folder could not be removed and, with ignoreException, its removal
+        /// has been scheduled for reboot. Without ignoreException the error throws.
+        /// </summary>
+        public bool DeleteFolder(string path, bool ignoreException)
+        {
+            _logger.Log("Removing folder {0} ...", path);
+            try
+            {
+                _longPathHelper.DeleteFolder(path);
+            }
+            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or AggregateException)
+            {
+                _restartManagerLogger.LogWhoIsLockingFolder(path);
+
+                if (!ignoreException)
+                {
+                    throw;
+                }
+
+                _logger.Log("Folder {0} was not removed since it's busy. Scheduling removal upon restart ...", path);
+                ScheduleRemoveFolderAfterReboot(path);
+                return false;
+            }
+
+            return true;
+        }
+
         private void ScheduleRemovePathAfterReboot(string path)
         {
             // A null destination with DelayUntilReboot marks the path for deletion at the next

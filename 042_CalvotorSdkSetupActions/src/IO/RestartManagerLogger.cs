@@ -6,6 +6,8 @@ using WixSharp;
 
 namespace Calvotor.Sdk.Setup.Actions.IO
 {
+    using Environment = System.Environment;
+
     /// <summary>
     /// Writes to the setup log which processes hold a file or folder open; lookup failures are
     /// logged, not rethrown.

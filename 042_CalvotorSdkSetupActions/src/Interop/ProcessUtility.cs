@@ -6,6 +6,8 @@ using System.Security.Principal;
 
 namespace Calvotor.Sdk.Setup.Actions.Interop
 {
+    using Process = System.Diagnostics.Process;
+
     /// <summary>
     /// Helpers for finding the parent of a process and the account it runs under.
     /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Foundation.Annotations;
+using Foundation.Common.Data;
 using Foundation.Common.Reactive;
 
 namespace Foundation.ServiceDiscovery.Configuration
@@ -15,6 +16,18 @@ namespace Foundation.ServiceDiscovery.Configuration
             Check.NotNull(discoverer, nameof(discoverer));
 
             return discoverer.GetObservable(_ => { });
+        }
+
+        /// <summary>
+        /// A holder of the discovered entity: the default configuration until the first value is
+        /// discovered, then each value the discoverer gives.
+        /// </summary>
+        public static SynchronousValueHolder<TEntity> ToValueHolder<TEntity>(this IServiceConfigurationDiscoverer<TEntity> discoverer)
+        {
+            Check.NotNull(discoverer, nameof(discoverer));
+
+            var observable = discoverer.GetObservable();
+            return new SynchronousValueHolder<TEntity>(() => observable.GetNextAsync(), observable.Subscribe, discoverer.DefaultConfiguration);
         }
     }
 

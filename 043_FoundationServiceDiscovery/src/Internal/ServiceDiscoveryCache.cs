@@ -120,13 +120,14 @@ namespace Foundation.ServiceDiscovery.Internal
 
             private SerializableRawSection(SerializationInfo serializationInfo, StreamingContext streamingContext)
             {
-                var sectionName = serializationInfo.GetString("cl");
+                // The names are those GetObjectData writes.
+                var sectionName = serializationInfo.GetString(nameof(this.SectionKey));
                 // An empty or missing name becomes SectionKey.None instead of failing to parse.
                 this.ck = string.IsNullOrEmpty(sectionName) ? SectionKey.None : SectionKey.ToSectionKey(sectionName);
 
-                this.cl = (SectionMetadata)serializationInfo.GetValue("cm", typeof(SectionMetadata));
-                this.cm = (SectionCustomData)serializationInfo.GetValue("cn", typeof(SectionCustomData));
-                this.cn = new ReadOnlyMemory<byte>((byte[])serializationInfo.GetValue("co", typeof(byte[])));
+                this.cl = (SectionMetadata)serializationInfo.GetValue(nameof(this.Metadata), typeof(SectionMetadata));
+                this.cm = (SectionCustomData)serializationInfo.GetValue(nameof(this.CustomData), typeof(SectionCustomData));
+                this.cn = new ReadOnlyMemory<byte>((byte[])serializationInfo.GetValue(nameof(this.Value), typeof(byte[])));
             }
 
             public SectionKey SectionKey

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Foundation.Common.TypeExtensions;
 using Windows.UI.Notifications;
 
 namespace Foundation.SystemNotifications.Windows10

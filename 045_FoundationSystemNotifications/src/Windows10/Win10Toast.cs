@@ -5,6 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using Foundation.Annotations;
 using Windows.UI.Notifications;
+using static Foundation.SystemNotifications.Windows10.Win10ToastHelper;
 
 namespace Foundation.SystemNotifications.Windows10
 {

@@ -6,7 +6,7 @@ using Foundation.Annotations;
 using Foundation.SystemNotifications.Base;
 using Microsoft.Toolkit.Uwp.Notifications;
 using ToastNotification = Windows.UI.Notifications.ToastNotification;
-using NotificationData = Foundation.SystemNotifications.Base.NotificationData;
+using NotificationData = Foundation.SystemNotifications.NotificationData;
 
 namespace Foundation.SystemNotifications.Windows10
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Microsoft.Toolkit.Uwp.Notifications;
-using NotificationData = Foundation.SystemNotifications.Base.NotificationData;
+using NotificationData = Foundation.SystemNotifications.NotificationData;
 using Windows.UI.Notifications;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Foundation.Common.TypeExtensions;
 using Windows.Data.Xml.Dom;
 
 namespace Foundation.SystemNotifications.Windows7

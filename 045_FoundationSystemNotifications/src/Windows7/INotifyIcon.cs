@@ -1,7 +1,5 @@
 using System;
-using Foundation.Common.TypeExtensions;
 using Foundation.Common;
-using Windows.Foundation.Metadata;
 
 namespace Foundation.SystemNotifications.Windows7
 {

@@ -189,7 +189,7 @@ namespace Suite.Diagnostics.Presentation.ViewModels
                 Path.GetDirectoryName(filePath),
                 Path.GetFileName(filePath),
                 Path.GetExtension(filePath),
-                FileDialogFilter.Add("Archives", "zip").Result);
+                FileDialogFilter.Add("Archives", "*.zip").Result);
 
             // Nothing happens when the user cancels the save dialog, and no shutdown approver is
             // registered.

@@ -30,10 +30,9 @@ namespace Suite.Client.Account
             _identityService = identityService;
 
             _authStateValueProvider = valueProviderCatalog.Get<AuthState>(nameof(AuthState));
-            _authTokenValueProvider = valueProviderCatalog.Get<IAuthToken>(nameof(IAuthToken));
-            // Each holder is looked up by the type name as key, so the premium flag lives under
-            // the key of Bool.
-            _isPremiumValueProvider = valueProviderCatalog.Get<Bool>(nameof(Bool));
+            // Looked up under the keys the suite component registers them with.
+            _authTokenValueProvider = valueProviderCatalog.Get<IAuthToken>("AuthToken");
+            _isPremiumValueProvider = valueProviderCatalog.Get<Bool>("IsPremium");
         }
 
         public void Initialize()

@@ -1,5 +1,4 @@
 using Foundation.Annotations;
-using Foundation.Common.Diagnostics.Logging;
 using Foundation.Composition;
 using Suite.Common;
 

@@ -1,7 +1,6 @@
 using Foundation.Annotations;
 using Foundation.Auth;
 using Foundation.Common;
-using Foundation.Common.Diagnostics.Logging;
 using Foundation.Composition;
 
 namespace Suite.Client.Account

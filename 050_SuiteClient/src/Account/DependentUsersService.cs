@@ -7,6 +7,8 @@ using System.Collections.Immutable;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Foundation.Annotations;
+using Foundation.AuraPlatform.Auth;
+using DependentUser = Suite.Common.Account.DependentUser;
 using Foundation.Common;
 using Foundation.Common.Threading;
 using Foundation.Composition;
@@ -21,7 +23,8 @@ namespace Suite.Client.Account
     /// Exported both as the service and as a container-scope service, so Initialize runs when the
     /// scope starts and event wiring is deferred until then.
     /// </summary>
-    [Export(typeof(IDependentUsersService), typeof(IContainerScopeService))]
+    [Export(typeof(IDependentUsersService))]
+    [Export(typeof(IContainerScopeService))]
     internal sealed class DependentUsersService : IDependentUsersService, IContainerScopeService, IDisposable, IAsyncDisposable
     {
         private readonly IAuthStateService _authStateService;
@@ -31,7 +34,7 @@ namespace Suite.Client.Account
         private readonly ITaskQueueOwnershipToken _taskQueueOwner;
         private readonly DisposableBag _disposableBag = new DisposableBag(1);
 
-        private EventHandler<ValueEventArgs<(IReadOnlyCollection<DependentUser>, bool)>> _dependentUsersChangedEvent;
+        private EventHandler<ValueEventArgs<(IReadOnlyCollection<DependentUser> DependentUsers, bool IsFusion)>> _dependentUsersChangedEvent;
 
         private IReadOnlyCollection<DependentUser> _dependentUsers;
         private bool _isFusion;
@@ -59,7 +62,7 @@ namespace Suite.Client.Account
             _disposableBag.Add(_communicationInvalidatedActions.RegisterRootAction(OnCommunicationInvalidated));
         }
 
-        public event EventHandler<ValueEventArgs<(IReadOnlyCollection<DependentUser> dependentUsers, bool isFusion)>> DependentUsersChanged
+        public event EventHandler<ValueEventArgs<(IReadOnlyCollection<DependentUser> DependentUsers, bool IsFusion)>> DependentUsersChanged
         {
             add => _dependentUsersChangedEvent += value;
             remove => _dependentUsersChangedEvent -= value;
@@ -138,7 +141,7 @@ namespace Suite.Client.Account
                 DependentUsers = dependentUsers;
                 IsFusion = isFusion;
                 // Raised from the refresh task rather than the caller's thread.
-                _dependentUsersChangedEvent?.Invoke(this, new ValueEventArgs<(IReadOnlyCollection<DependentUser>, bool)>((DependentUsers, IsFusion)));
+                _dependentUsersChangedEvent?.Invoke(this, new ValueEventArgs<(IReadOnlyCollection<DependentUser> DependentUsers, bool IsFusion)>((DependentUsers, IsFusion)));
             }
         }
 

@@ -4,6 +4,7 @@ namespace Suite.Client.Account
     using System.Threading.Tasks;
     using Common;
     using Common.Communication.Callbacks;
+    using Foundation.Annotations;
     using Foundation.Common;
     using Foundation.Common.Data;
     using Foundation.Common.Reactive;
@@ -26,6 +27,20 @@ namespace Suite.Client.Account
         private SuiteEnvironment environment;
         private EventHandler environmentChanged;
 
+        public SuiteEnvironmentService(IInitializationRoutines initializationRoutines, ICallbackObservable callbackObservable, IValueProviderCatalog valueProviderCatalog)
+        {
+            Check.NotNull(initializationRoutines, nameof(initializationRoutines));
+            Check.NotNull(callbackObservable, nameof(callbackObservable));
+            Check.NotNull(valueProviderCatalog, nameof(valueProviderCatalog));
+
+            this.initializationRoutines = initializationRoutines;
+            this.callbackObservable = callbackObservable;
+            this.suiteEnvironmentTestProvider = valueProviderCatalog.Get<Bool>(Foundation.Sdk.SdkValueProvider.IsTestEnvironment);
+            this.signalRObservable = callbackObservable.GetObservable<SuiteEnvironmentCallback>();
+            this.disposableBag = new DisposableBag(1);
+            this.disposableBag.Add(this.signalRObservable.Subscribe(OnSuiteEnvironmentCallback));
+        }
+
         public event EventHandler EnvironmentChanged
         {
             add { this.environmentChanged += value; }
@@ -46,7 +61,7 @@ namespace Suite.Client.Account
                     this.environment = value;
                     // The flag is updated before listeners are notified, so handlers of
                     // EnvironmentChanged see a test flag that matches Environment.
-                    this.suiteEnvironmentTestProvider.TrySetValue(value == SuiteEnvironment.Test);
+                    this.suiteEnvironmentTestProvider.TrySetValue(new Bool(value == SuiteEnvironment.Test));
                     this.environmentChanged.SafeInvoke(this, EventArgs.Empty);
                 }
             }

@@ -48,10 +48,9 @@ namespace Suite.Client.Account
     public interface IDependentUsersService
     {
         /// <summary>
-        /// Each notification carries the whole current collection together with a flag marking
-        /// whether it comes from the initial setup rather than a later change.
+        /// Each notification carries the whole current collection together with the fusion flag.
         /// </summary>
-        event EventHandler<ValueEventArgs<(IReadOnlyCollection<Suite.Common.Account.DependentUser> DependentUsers, bool IsInitialSetup)>> DependentUsersChanged;
+        event EventHandler<ValueEventArgs<(IReadOnlyCollection<Suite.Common.Account.DependentUser> DependentUsers, bool IsFusion)>> DependentUsersChanged;
         System.Collections.Generic.IReadOnlyCollection<Suite.Common.Account.DependentUser> DependentUsers { get; }
         bool IsFusion { get; }
         System.Threading.Tasks.Task<Suite.Common.Account.DependentUserProfile> GetDependentUserProfile(string dependentUserId);

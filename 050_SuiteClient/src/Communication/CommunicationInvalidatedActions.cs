@@ -8,6 +8,7 @@ using Foundation.Diagnostics;
 using Foundation.Rpc.Client;
 using Foundation.Rpc.Client.Communication;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -87,11 +87,11 @@ namespace Suite.Client.Debugging
             _logger.Trace(CultureInfo.InvariantCulture, $"Registering {nameof(EnsureQuirksInfo)} as initialization callback.");
             // Runs the first refresh on the thread pool and hands its task to the initialization
             // routines, so startup can await it without blocking this call.
-            _ = _initializationRoutines.RegisterInitializationRoutine(Task.Run(EnsureQuirksInfo));
+            _initializationRoutines.RegisterInitializationRoutine(Task.Run(EnsureQuirksInfo));
 
             // Repeats the same refresh each time communication is invalidated, so the service side
             // is queried again after a reconnect.
-            _ = _disposables.Add(_communicationInvalidatedActions.RegisterRootAction(EnsureQuirksInfo));
+            _disposables.Add(_communicationInvalidatedActions.RegisterRootAction(EnsureQuirksInfo));
         }
 
         async Task EnsureQuirksInfo()

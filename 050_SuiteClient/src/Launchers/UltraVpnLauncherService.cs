@@ -6,6 +6,7 @@ using Foundation.Common;
 using Foundation.Common.Process;
 using NLog;
 using Suite.Client.Account;
+using Suite.Client.Properties;
 
 #nullable enable
 

@@ -2,7 +2,6 @@ using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
-using Foundation.Common.Notification;
 using Foundation.Rpc.Client;
 using Suite.Client.Communication;
 using Suite.Common.Communication.Commands;

@@ -4,6 +4,7 @@ using App.Common.Sdk.Tracking.Gpr;
 using App.Common.Sdk.Tracking.Heap;
 using Foundation.Composition;
 using Foundation.Annotations;
+using Foundation.Tracking.Web;
 using Suite.Client.Tracking.AuraPlatform;
 using Suite.Client.Tracking.Gpr;
 using Suite.Client.Tracking.Heap;

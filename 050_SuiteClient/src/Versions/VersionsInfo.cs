@@ -1,14 +1,11 @@
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Collections;
-using Foundation.Common.Communication;
 using Foundation.Common.Reactive;
 using Foundation.Rpc.Client;
-using Foundation.Rpc.Streams;
 using Suite.Client.Communication;
 using Suite.Common.Communication;
 using Suite.Common.Communication.Callbacks;
-using Suite.Common.Reactive;
 using System;
 using System.Threading.Tasks;
 

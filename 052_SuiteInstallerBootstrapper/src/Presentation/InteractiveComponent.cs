@@ -2,7 +2,6 @@ using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Composition;
 using Foundation.Installer.Bootstrapper.Presentation.Dialogs;
-using Foundation.Installer.UI.Presentation;
 using Foundation.Sdk;
 using Foundation.Sdk.Presentation;
 using Suite.Installer.Bootstrapper.Presentation.Tracking;

@@ -2,7 +2,6 @@
 
 using System;
 using System.CodeDom.Compiler;
-using Foundation.Common.Application;
 
 namespace Suite.Installer.Bootstrapper.ServiceDiscovery
 {

@@ -2,7 +2,7 @@ using Foundation.Annotations;
 using Foundation.Installer.Common;
 using Foundation.Installer.Common.Logging;
 using System;
-using Suite.Common.ExternalLinks;
+using static Suite.Common.ExternalLinks;
 
 namespace Suite.Installer.Bootstrapper.Services
 {

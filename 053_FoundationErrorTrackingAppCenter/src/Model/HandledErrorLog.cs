@@ -10,6 +10,7 @@ namespace Foundation.ErrorTracking.AppCenter.Model
     internal class HandledErrorLog : Log
     {
         internal const string JsonIdentifier = "handledError";
+        internal const string Type = JsonIdentifier;
 
         private readonly ExceptionDto _exception;
         private readonly string _architecture;

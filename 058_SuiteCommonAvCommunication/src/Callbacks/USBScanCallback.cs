@@ -1,5 +1,4 @@
 using Foundation.Rpc;
-using Suite.Common.Av.Packages.USBScanner;
 using System.Runtime.Serialization;
 
 namespace Suite.Common.Av.Communication.Callbacks

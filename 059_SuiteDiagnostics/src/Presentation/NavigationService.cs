@@ -12,6 +12,11 @@ internal sealed class NavigationService : ExclusiveRegionPresenter, INavigationS
 {
     private readonly Stack<IViewModel> historystack = new();
 
+    public NavigationService(IRegionLeasing regionLeasing, IRegionRegistrationEvents regionRegistrationEvents)
+        : base(regionLeasing, regionRegistrationEvents, PresentationRegions.Main)
+    {
+    }
+
     #region Implementation of INavigationService
 
     public void Navigate<TViewModel>() where TViewModel : class, IViewModel

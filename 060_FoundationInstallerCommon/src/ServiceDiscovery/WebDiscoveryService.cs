@@ -68,7 +68,7 @@ namespace Foundation.Installer.Common.ServiceDiscovery
 
             // Each API version maps to its own endpoint, so sections are sent in one request per
             // version rather than all together.
-            var sectionGroups = sections.GroupBy(p => _serviceDiscoveryApiVersionProvider.GetApiVersion(p));
+            var sectionGroups = sections.GroupBy(p => _serviceDiscoveryApiVersionProvider.GetApiVersion(SectionKey.ToSectionKey(p)));
 
             var responses = new Dictionary<ServiceDiscoveryApiVersion, JObject>();
 
@@ -155,8 +155,8 @@ namespace Foundation.Installer.Common.ServiceDiscovery
         [NotNull]
         private string BuildQuery(ServiceDiscoveryApiVersion apiVersion, string vl)
         {
-            // V1Ext maps to the v2 path; every other version uses v1.
-            var endpoint = apiVersion == ServiceDiscoveryApiVersion.V1Ext ? "v2/sdapi" : "v1/sdapi";
+            // V2 maps to the v2 path; every other version uses v1.
+            var endpoint = apiVersion == ServiceDiscoveryApiVersion.V2 ? "v2/sdapi" : "v1/sdapi";
 
             // Channel, hash and package are always sent empty; brand, product and version are
             // inserted without URL-encoding.

@@ -3,6 +3,7 @@ using System.Text;
 using Foundation.Annotations;
 using Foundation.Common.Threading;
 using Foundation.Installer.Common.Logging;
+using Foundation.Tracking;
 
 namespace Foundation.Installer.Common.Tracking;
 

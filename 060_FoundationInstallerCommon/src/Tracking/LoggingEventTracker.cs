@@ -1,5 +1,6 @@
 using Foundation.Annotations;
 using Foundation.Installer.Common.Logging;
+using Foundation.Tracking;
 using Newtonsoft.Json.Linq;
 
 namespace Foundation.Installer.Common.Tracking;

@@ -1,5 +1,6 @@
 using Foundation.Annotations;
 using Foundation.Installer.Common.Logging;
+using Foundation.Tracking;
 using System.Net.Http;
 
 namespace Foundation.Installer.Common.Tracking;

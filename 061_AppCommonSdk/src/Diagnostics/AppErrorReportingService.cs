@@ -49,6 +49,16 @@ namespace App.Common.Sdk.Diagnostics
             ExceptionPolicy.Teardown();
         }
 
+        /// <summary>
+        /// Reports each handled exception as an app_error event and flushes at once, since an
+        /// error may be the last thing the process does.
+        /// </summary>
+        private void PreviewException(ExceptionInfo exceptionInfo)
+        {
+            _metaEventTracker.Track(exceptionInfo.CreateAppError());
+            _eventTracker.FlushAsync().ContinueWith(t => Log.Error(t.Exception, "Flushing the error report failed."), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
         private void AppendExceptionInfo(object? e, PreviewExceptionEventArgs o)
         {
             // The null-conditional is redundant after the constructor check but keeps this event

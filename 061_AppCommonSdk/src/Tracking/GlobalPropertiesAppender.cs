@@ -4,6 +4,7 @@ using Foundation.Sdk;
 using Foundation.Tracking.Distribution.Events;
 
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Foundation.Common.Data;
 
 #nullable enable

@@ -7,6 +7,7 @@ using Foundation.ServiceDiscovery.Configuration;
 using Foundation.Tracking.Distribution.Events;
 
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System;
 using System.Collections.Generic;
 

@@ -4,6 +4,7 @@ using Foundation.Composition;
 using Foundation.Tracking.Distribution.Events;
 
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System;
 using Foundation.Common.Data;
 

@@ -29,12 +29,12 @@ namespace Foundation.Composition.Lifetimes
                     "Can't find registration for node " + compositionNode.Path + " and service type " + typeof(TService).Name + ".");
             }
 
-            // A transient service gets no unload hook through a lifetime strategy, so a child
-            // container made for it would never be disposed.
-            if (registration.Lifetime == CompositionLifetime.Transient)
+            // Only transient registrations are copied into the child container below; a singleton
+            // stays shared from the parent, where the explicit dependencies could not reach it.
+            if (registration.Lifetime == CompositionLifetime.Singleton)
             {
                 throw new InvalidOperationException(
-                    "Transient service type " + typeof(TService).Name + " of node " + compositionNode.Path + " can't be resolved via GetInstance(). Use new() instead.");
+                    "Singleton service type " + typeof(TService).Name + " of node " + compositionNode.Path + " can't be resolved via GetInstance(). Use new() instead.");
             }
 
             // Named after the service type, so the child container's name says which service it

@@ -74,7 +74,9 @@ namespace Suite.Client.Presentation.DeepLink
 
             try
             {
-                if (deepLink.StartsWith("malectron:///connect"))
+                // Every link of the program's scheme is dispatched below: connect, install,
+                // activate and connectExtension.
+                if (deepLink.StartsWith("malectron:///"))
                 {
                     var protocol = "malectron:///connect/";
                     if (deepLink.StartsWith(protocol))
@@ -137,17 +139,17 @@ namespace Suite.Client.Presentation.DeepLink
                     _messageDialogService.ShowDialog(
                         Resources.DeepLinkSignedDialog_Title,
                         string.Format(CultureInfo.CurrentCulture, Resources.DeepLinkSignedDialog_SubTitle, email),
-                        Suite.Client.Presentation.ViewModels.Dialogs.TrackingKey.DEEP_LINK_CHANGE_ACCOUNT_WARNING_MODAL_DISPLAYED,
-                        new CustomDialogButtonParameters(Resources.DeepLinkSignedDialog_Confirm, Suite.Client.Presentation.ViewModels.Dialogs.TrackingKey.DEEP_LINK_CHANGE_ACCOUNT_CONFIRMATION_DISPLAYED));
+                        TrackingKeys.DEEP_LINK_CHANGE_ACCOUNT_WARNING_MODAL_DISPLAYED,
+                        new CustomDialogButtonParameters(Resources.DeepLinkSignedDialog_Confirm, TrackingKeys.DEEP_LINK_CHANGE_ACCOUNT_CONFIRMATION_DISPLAYED));
                 }
                 else
                 {
                     if (_messageDialogService.ShowDialog(
                         Resources.DeepLinkSignOutDialog_Title,
                         string.Format(CultureInfo.CurrentCulture, Resources.DeepLinkSigOutDialog_SubTitle, email),
-                        Suite.Client.Presentation.ViewModels.Dialogs.TrackingKey.DEEP_LINK_CHANGE_ACCOUNT_WARNING_MODAL_DISPLAYED,
-                        new CustomDialogButtonParameters(Resources.DeepLinkSignOutDialog_Confirm, Suite.Client.Presentation.ViewModels.Dialogs.TrackingKey.DEEP_LINK_CHANGE_ACCOUNT_CONFIRMATION_DISPLAYED),
-                        new CustomDialogButtonParameters(Resources.DeepLinkSignOutDialog_Cancel, Suite.Client.Presentation.ViewModels.Dialogs.TrackingKey.DEEP_LINK_CHANGE_ACCOUNT_CANCEL)))
+                        TrackingKeys.DEEP_LINK_CHANGE_ACCOUNT_WARNING_MODAL_DISPLAYED,
+                        new CustomDialogButtonParameters(Resources.DeepLinkSignOutDialog_Confirm, TrackingKeys.DEEP_LINK_CHANGE_ACCOUNT_CONFIRMATION_DISPLAYED),
+                        new CustomDialogButtonParameters(Resources.DeepLinkSignOutDialog_Cancel, TrackingKeys.DEEP_LINK_CHANGE_ACCOUNT_CANCEL)))
                     {
                         await _authControlService.SignOutAsync().ConfigureAwait(false);
                         await WaitOnlineAuthentication(email);

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
-using Foundation.Composition.Tasks;
 using Foundation.Sdk.Presentation.Window;
 using Suite.Client.Settings;
 

@@ -1,5 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Threading.Tasks;
 using Foundation.Annotations;
+using Foundation.Sdk;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.Window;
 using Suite.Client.StartupCommands;
@@ -27,6 +29,20 @@ namespace Suite.Client.Presentation.StartupCommands
 
             _windowControls = windowControls;
             _dispatcherScheduler = dispatcherScheduler;
+        }
+
+        /// <summary>
+        /// A second start of the program brings the running one's window to the front; the
+        /// startup command line needs nothing from this handler.
+        /// </summary>
+        public Task Handle(CommandLineSource source, RawCommandLine commandLine)
+        {
+            if (source == CommandLineSource.SecondInstance)
+            {
+                _dispatcherScheduler.Invoke(_windowControls.ShowAndActivate);
+            }
+
+            return Task.CompletedTask;
         }
     }
 }

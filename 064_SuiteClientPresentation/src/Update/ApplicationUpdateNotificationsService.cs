@@ -9,6 +9,7 @@ using Foundation.SystemNotifications;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.Window;
 using Foundation.Update;
+using Suite.Client.Presentation.Properties;
 using Suite.Client.Settings;
 using Suite.Client.Update;
 

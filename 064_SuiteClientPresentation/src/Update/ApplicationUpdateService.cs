@@ -5,6 +5,7 @@ using Foundation.Composition;
 using Foundation.Rpc.Client;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Foundation.Update;
+using Suite.Client.Presentation.Properties;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Common.Communication.Callbacks;
 

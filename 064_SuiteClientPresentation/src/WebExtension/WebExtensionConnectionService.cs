@@ -3,6 +3,7 @@ using Foundation.Common.Threading;
 using Newtonsoft.Json;
 using NLog;
 using Suite.Client.Account;
+using Suite.Common.Account;
 using Suite.Client.Localization.Properties.Aura;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.ViewModels.Toasts;

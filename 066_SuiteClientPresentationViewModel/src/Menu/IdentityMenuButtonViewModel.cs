@@ -3,6 +3,10 @@ using Suite.Client.Account;
 using Suite.Client.Localization;
 using Suite.Client.Presentation.Workflows.Identity;
 using Suite.Client.Presentation.ViewModels.Properties;
+using Foundation.Composition.Lifetimes;
+using Foundation.Sdk.Presentation.ViewModels.Navigation;
+using Suite.Client.Consent;
+using Suite.Client.Presentation.Workflows;
 
 namespace Suite.Client.Presentation.ViewModels.Menu
 {
@@ -12,6 +16,20 @@ namespace Suite.Client.Presentation.ViewModels.Menu
     /// </summary>
     public class IdentityMenuButtonViewModel : MenuWorkflowButtonViewModel<IIdentityWorkflow>, IIdentityMenuButtonViewModel
     {
+        public IdentityMenuButtonViewModel(
+            IFactory<IIdentityWorkflow> workflowFactory,
+            IWorkflowManager workflowManager,
+            IRegionNavigationNotifications navigationNotifications,
+            IUserConsentHistorian userConsentHistorian,
+            ICohortDependantFeatures cohortDependantFeatures)
+            : base(workflowFactory, workflowManager, navigationNotifications, userConsentHistorian, "MenuIdentityIcon", "MenuIdentityActiveIcon", Resources.Identity)
+        {
+            _cohortDependantFeatures = Foundation.Annotations.Check.NotNull(cohortDependantFeatures, nameof(cohortDependantFeatures));
+            // Availability follows the identity feature from the start and on every change.
+            _cohortDependantFeatures.PropertyChanged += OnCohortFeaturesPropertyChanged;
+            UpdateAvailability();
+        }
+
         public override int Order => 4;
 
         private void OnCohortFeaturesPropertyChanged(object sender, PropertyChangedEventArgs args)

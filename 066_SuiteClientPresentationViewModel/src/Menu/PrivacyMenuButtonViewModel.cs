@@ -2,11 +2,30 @@ using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Suite.Client.Account;
 using Suite.Client.Presentation.Workflows.Privacy;
 using System.ComponentModel;
+using Foundation.Composition.Lifetimes;
+using Foundation.Sdk.Presentation.ViewModels.Navigation;
+using Suite.Client.Consent;
+using Suite.Client.Presentation.Workflows;
+using Suite.Client.Presentation.ViewModels.Properties;
 
 namespace Suite.Client.Presentation.ViewModels.Menu
 {
     public class PrivacyMenuButtonViewModel : MenuWorkflowButtonViewModel<IPrivacyWorkflow>, IPrivacyMenuButtonViewModel
     {
+        public PrivacyMenuButtonViewModel(
+            IFactory<IPrivacyWorkflow> workflowFactory,
+            IWorkflowManager workflowManager,
+            IRegionNavigationNotifications navigationNotifications,
+            IUserConsentHistorian userConsentHistorian,
+            ICohortDependantFeatures cohortDependantFeatures)
+            : base(workflowFactory, workflowManager, navigationNotifications, userConsentHistorian, "MenuPrivacyIcon", "MenuPrivacyActiveIcon", Resources.Privacy)
+        {
+            this.cohortDependantFeatures = Foundation.Annotations.Check.NotNull(cohortDependantFeatures, nameof(cohortDependantFeatures));
+            // Availability follows the VPN feature from the start and on every change.
+            ((INotifyPropertyChanged)this.cohortDependantFeatures).PropertyChanged += this.CohortManager_PropertyChanged;
+            this.UpdateAvailability();
+        }
+
         /// <summary>
         /// Order places this button among the menu buttons; lower values come first and also decide
         /// a group's owner.

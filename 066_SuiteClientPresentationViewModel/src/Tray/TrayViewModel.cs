@@ -4,7 +4,6 @@ using System.Linq;
 using Foundation.Annotations;
 using Foundation.Common.Collections;
 using Foundation.Sdk.Composition;
-using Foundation.Sdk.Presentation.Display.Indicators;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.Window;

@@ -12,7 +12,6 @@ using NLog;
 namespace Foundation.SystemInstallation.Msi {
 	[PublicAPI]
 	[Export(typeof(IMsiPackageVersionResolver))]
-	[MustUseReturnValue]
 	[ThreadSafe]
 	internal class MsiPackageVersionResolver : IMsiPackageVersionResolver {
 		private static readonly ILogger _log = LogManager.GetCurrentClassLogger();

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using SharedAttribute = System.Composition.SharedAttribute;
 using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Common;

@@ -24,14 +24,14 @@ namespace Foundation.SystemInstallation.Msi
             [NotNull] IMsiServiceStateProvider serviceStateProvider)
         {
             Check.NotNull(
-                obj: processRunner,
-                argumentName: nameof(processRunner));
+                value: processRunner,
+                parameterName: nameof(processRunner));
             Check.NotNull(
-                obj: serviceStateProvider,
-                argumentName: nameof(serviceStateProvider));
+                value: serviceStateProvider,
+                parameterName: nameof(serviceStateProvider));
             Check.NotNull(
-                obj: logger,
-                argumentName: nameof(logger));
+                value: logger,
+                parameterName: nameof(logger));
             m_processRunner = processRunner;
             m_serviceStateProvider = serviceStateProvider;
             m_logger = logger;

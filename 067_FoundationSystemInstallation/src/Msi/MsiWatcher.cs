@@ -36,14 +36,14 @@ namespace Foundation.SystemInstallation.Msi
             [NotNull] IEnumerable<IMsiWatcherDriver> drivers)
         {
             Check.NotNull(
-                obj: logger,
-                argumentName: nameof(logger));
+                value: logger,
+                parameterName: nameof(logger));
             Check.NotNull(
-                obj: packageDetector,
-                argumentName: nameof(packageDetector));
+                value: packageDetector,
+                parameterName: nameof(packageDetector));
             Check.NotNull(
-                obj: drivers,
-                argumentName: nameof(drivers));
+                value: drivers,
+                parameterName: nameof(drivers));
             m_logger = logger;
             m_packageDetector = packageDetector;
             m_drivers = new LinkedList<IMsiWatcherDriver>(collection: drivers);

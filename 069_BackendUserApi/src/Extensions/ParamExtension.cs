@@ -8,7 +8,6 @@ using System.Text;
 using Backend.UserApi.Attributes;
 using Backend.UserApi.Constants;
 using Backend.UserApi.Misc;
-using Backend.UserApi.Model.Backend;
 using Backend.UserApi.Model.Wireguard;
 using Backend.UserApi.Parameters;
 using JetBrains.Annotations;

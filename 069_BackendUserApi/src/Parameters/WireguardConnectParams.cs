@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using Backend.UserApi.Mappers;
 
@@ -45,6 +46,21 @@ namespace Backend.UserApi.Parameters
             UserName = userName;
             Password = pswd;
             ResolvedServerAddress = ipaddress;
+        }
+
+        /// <summary>
+        /// Overload for callers that hold the server as a URI; its authority (host and port) is the
+        /// server address.
+        /// </summary>
+        public WireguardConnectParams(
+            Uri server,
+            string accessToken,
+            string userName,
+            string pswd,
+            string publicKey
+        )
+            : this(server.Authority, accessToken, userName, pswd, publicKey)
+        {
         }
 
         public string AccessToken { get; }

@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using Backend.UserApi.Mappers;
 
@@ -24,6 +25,21 @@ namespace Backend.UserApi.Parameters
             Password = pswd;
             SessionId = sessionId;
             ResolvedServerAddress = resolvedServerAddress;
+        }
+
+        /// <summary>
+        /// Overload for callers that hold the server as a URI and no resolved address; the URI's
+        /// authority (host and port) is the server address.
+        /// </summary>
+        public WireguardSessionParams(
+            Uri server,
+            string accessToken,
+            string userName,
+            string pswd,
+            string sessionId
+        )
+            : this(server.Authority, accessToken, userName, pswd, sessionId, null)
+        {
         }
 
         public string AccessToken { get; }

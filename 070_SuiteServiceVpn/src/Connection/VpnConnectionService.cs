@@ -48,6 +48,9 @@ namespace Suite.Service.Vpn.Connection
             }
 
             _vpnConnected = vpnConnected;
+            _vpnLocation = valueProviderCatalog.Get<string>(SettingKeys.VpnSettingKeys.VpnLocation);
+            _wasConnectedManually = valueProviderCatalog.Get<Bool>(ValueIds.VpnWasConnectedManuallyValueId);
+            _recentLocations = valueProviderCatalog.Get<List<string>>(SettingKeys.VpnSettingKeys.RecentLocationsKey);
 
             // Subscribed for the lifetime of the service; Dispose removes this handler, so a
             // service that is not disposed stays reachable from the state source.
@@ -66,6 +69,13 @@ namespace Suite.Service.Vpn.Connection
             // Set only after the connect command completes; if it throws, the flag keeps its
             // previous value.
             _vpnConnected.TrySetValue(Bool.True);
+            RememberLocation(location);
+
+            // A connect the user asked for is what the automatic connect repeats later.
+            if (IsManual(reason))
+            {
+                _wasConnectedManually.TrySetValue(Bool.True);
+            }
         }
 
         public async Task DisconnectAsync(Reason reason)
@@ -73,6 +83,11 @@ namespace Suite.Service.Vpn.Connection
             // Cleared before disconnecting, so the intent reads as disconnected even if the
             // disconnect command later fails.
             _vpnConnected.TrySetValue(Bool.False);
+
+            if (IsManual(reason))
+            {
+                _wasConnectedManually.TrySetValue(Bool.False);
+            }
 
             await _vpnDisconnectCommand
                 .DisconnectAsync(reason)
@@ -82,6 +97,27 @@ namespace Suite.Service.Vpn.Connection
         public void Dispose()
         {
             _vpnStateInfo.StateChanged -= OnVpnStateChanged;
+        }
+
+        /// <summary>
+        /// The location connected to becomes the chosen one and heads the recent locations; the
+        /// recommended location is not listed.
+        /// </summary>
+        private void RememberLocation(string location)
+        {
+            _vpnLocation.TrySetValue(location);
+
+            if (location != SettingKeys.VpnSettings.LocationRecommended)
+            {
+                var recentLocations = new List<string> { location };
+                recentLocations.AddRange((_recentLocations.Value ?? new List<string>()).Where(x => x != location).Take(RecentLocationsCount - 1));
+                _recentLocations.TrySetValue(recentLocations);
+            }
+        }
+
+        private static bool IsManual(Reason reason)
+        {
+            return reason.Trigger is Reason.ReasonTrigger.User or Reason.ReasonTrigger.Ui or Reason.ReasonTrigger.UserRequestedFromUI or Reason.ReasonTrigger.Interactive;
         }
 
         private async Task<string> GetProtocolAsync()
@@ -108,5 +144,10 @@ namespace Suite.Service.Vpn.Connection
 
 
         private readonly IValuable<Bool> _vpnConnected;
+        private readonly IValueProvider<string> _vpnLocation;
+        private readonly IValueProvider<Bool> _wasConnectedManually;
+        private readonly IValueProvider<List<string>> _recentLocations;
+
+        private const int RecentLocationsCount = 5;
     }
 }

@@ -7,6 +7,6 @@ namespace Suite.Service.Vpn.Features
         /// <summary>
         /// The key string equals the field name, so renaming the field changes the flag key.
         /// </summary>
-        public static readonly FeatureKey VpnConnectFailedReport = new FeatureKey(nameof(VpnConnectFailedReport));
+        public static readonly FeatureKey VpnConnectFailedReport = FeatureKey.ToFeatureKey(nameof(VpnConnectFailedReport));
     }
 }

@@ -52,7 +52,7 @@ namespace Suite.Service.Vpn.Reporting
                 return;
 
             // The flag is read per event, so toggling it takes effect without resubscribing.
-            if (!_featureManager.IsFeatureEnabled(VpnFeatures.VpnConnectFailedReport))
+            if (!_featureManager.IsFeatureEnabled(Features.VpnFeatures.VpnConnectFailedReport))
                 return;
 
             // The returned task is not awaited, so the handler returns at once and a failing

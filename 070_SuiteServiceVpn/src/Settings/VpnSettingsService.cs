@@ -14,7 +14,7 @@ namespace Suite.Service.Vpn.Settings
     /// </summary>
     internal sealed class VpnSettingsService : IVpnSettingsService, IInitializable, IDisposable
     {
-        private const string SecureWirelessConnectionsKey = "SECURE_WIRELESS_CONNECTIONS_KEY";
+        private const string SecureWirelessConnectionsKey = SuiteValueProvider.SecureWirelessConnections;
 
         private readonly IAutoConnectPropertiesProvider _autoConnectPropertiesProvider;
         private readonly IValuable<Bool> _secureWirelessConnectionsValuable;

@@ -72,7 +72,7 @@ namespace Suite.Service.Vpn.Statistics
                 var (networkName, isSecure, isWifiConnection, isConnected) = GetConnectionInfo(networkInterface);
                 _sessionInfo = new VpnSessionInfo
                 {
-                    ConnectionType = isWifiConnection ? InternetConnectionType.Wireless : InternetConnectionType.Wired,
+                    ConnectionType = isWifiConnection ? InternetConnectionType.WiFi : InternetConnectionType.Ethernet,
                     NetworkName = networkName,
                     StartTime = _owner._calendarTimeService.GetCurrent()
                 };

@@ -7,5 +7,13 @@ namespace Calvotor.Aura.Communicator.Communication
     {
         None = 0,
         Critical = 1,
+        /// <summary>
+        /// Scan calls, told apart in test builds.
+        /// </summary>
+        ScanFile = 2,
+        /// <summary>
+        /// The engine's control calls, whose hang is reported as an error.
+        /// </summary>
+        ControlApi = Critical,
     }
 }

@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Calvotor.Aura.Communicator.Communication.Models;
-using Calvotor.Aura.Communicator.Diagnostics;
-using Calvotor.Aura.Information;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Threading;

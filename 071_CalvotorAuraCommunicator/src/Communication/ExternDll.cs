@@ -16,6 +16,6 @@ namespace Calvotor.Aura.Communicator.Communication
         /// </summary>
         public const string LiveUpdateDll = "AuLiveUpdateDLL.dll";
 
-        public const string DriverCommunication = "Av.Sdk.OnAccess.DriverCommunication.dll";
+        public const string DriverCommunication = "Calvotor.Sdk.OnAccess.DriverCommunication.dll";
     }
 }

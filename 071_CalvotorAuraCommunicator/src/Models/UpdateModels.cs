@@ -11,6 +11,13 @@ namespace Calvotor.Aura.Communicator.Models
         DbUpdate = 2,
         PatchUpdate = 3,
         DbPatchUpdate = 4,
+
+        // The same codes under the names the engine updater uses.
+        Unmodified = None,
+        Failure = Error,
+        PrepackChange = DbUpdate,
+        PackageOutdated = PatchUpdate,
+        Downloaded = DbPatchUpdate,
     }
 
     /// <summary>
@@ -22,5 +29,13 @@ namespace Calvotor.Aura.Communicator.Models
         DbUpdate = 0,
         PatchUpdate = 1,
         DbPatchUpdate = 2,
+
+        // The same merges under the names the update merger and engine updater use.
+        Db = DbUpdate,
+        Patch = PatchUpdate,
+        DbPatch = DbPatchUpdate,
+        Basic = DbUpdate,
+        Format = PatchUpdate,
+        Standard = DbPatchUpdate,
     }
 }

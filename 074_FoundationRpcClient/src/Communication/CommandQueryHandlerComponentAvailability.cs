@@ -23,7 +23,7 @@ namespace Foundation.Rpc.Client.Communication
 		private readonly ITaskQueue _taskQueue;
 		private readonly ITaskQueueOwnershipToken _taskQueueToken;
 		private readonly HashSet<string> _registeredComponents;
-		private readonly IObservable<RegisteredCommandQueryComponentsCallback> _registeredCommandQueryComponentsObservable;
+		private readonly IObservable<RegisteredCommandQueryComponentsChangedCallback> _registeredCommandQueryComponentsObservable;
 		private EventHandler? _componentsChanged;
 
 		public CommandQueryHandlerComponentAvailability(IServiceCommunication serviceCommunication,
@@ -38,7 +38,7 @@ namespace Foundation.Rpc.Client.Communication
 			_taskQueue = TaskQueueFactory.CreateWithLogging(nameof(CommandQueryHandlerComponentAvailability), out _taskQueueToken);
 
 			_registeredComponents = new HashSet<string>();
-			_registeredCommandQueryComponentsObservable = callbackObservable.GetObservable<RegisteredCommandQueryComponentsCallback>();
+			_registeredCommandQueryComponentsObservable = callbackObservable.GetObservable<RegisteredCommandQueryComponentsChangedCallback>();
 			// Subscribed in the constructor, so callbacks arriving before Initialize still update
 			// the set.
 			_registeredComponentsSubscription =
@@ -110,7 +110,7 @@ namespace Foundation.Rpc.Client.Communication
 				.Enqueue(OnCommunicationDropped);
 		}
 
-		private void HandleRegisteredCommandQueryComponentsChanged(RegisteredCommandQueryComponentsCallback callback)
+		private void HandleRegisteredCommandQueryComponentsChanged(RegisteredCommandQueryComponentsChangedCallback callback)
 		{
 			_taskQueue.WithOperationName("HandleRegisteredCommandQueryComponentsChanged")
 				.Enqueue(() =>

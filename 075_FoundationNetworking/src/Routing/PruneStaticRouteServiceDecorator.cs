@@ -4,7 +4,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Annotations;
-using Foundation.Assertions;
 using Foundation.Common;
 using Foundation.Common.Data.Persistence;
 using Foundation.Common.Networking;

@@ -49,7 +49,7 @@ namespace Foundation.Networking.Web
         /// <summary>
         /// Represents the base IP information endpoint.
         /// </summary>
-        private readonly Uri BaseIpInfoUri = new Uri(HostName);
+        private readonly Uri BaseIpInfoUri = new Uri(Uri.UriSchemeHttps + Uri.SchemeDelimiter + HostName + "/");
 
         /// <summary>
         ///   Represents the managed <see cref="TaskJointExt{T}"/> instance for <see cref="GetIPInformationAsync"/>.

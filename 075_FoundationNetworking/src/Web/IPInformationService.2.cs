@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;

@@ -13,6 +13,12 @@ namespace Suite.Service.Av.Reporting.Feedback
   {
     private readonly HttpStatusCode _statusCode;
 
+    public AmazonS3ApiResponseException(HttpStatusCode statusCode, string responseBody)
+      : base(Format(statusCode, responseBody))
+    {
+      _statusCode = statusCode;
+    }
+
     protected AmazonS3ApiResponseException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     {

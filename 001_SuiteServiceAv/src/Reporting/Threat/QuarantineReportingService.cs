@@ -10,6 +10,7 @@ using Foundation.Common.Threading;
 using Foundation.Composition;
 using Foundation.Tracking;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Calvotor.Abstractions;
 using Calvotor.Abstractions.Quarantine;
 using Suite.Service.Av.Internal;

@@ -8,7 +8,7 @@ namespace Suite.Diagnostics.Services.Repair
 	/// <summary>
 	/// Offers a fix while the reboot-required service reports true; fixing clears the markers.
 	/// </summary>
-	internal sealed class RebootRequiredFix : NotifyPropertyChanged, IRebootRequiredFix
+	internal sealed class RebootRequiredFix : NotifyPropertyChanged, IRebootRequiredFix, IInitializable, IDisposable
 	{
 		private readonly IRebootRequiredService rebootRequiredService;
 		private bool canFix;

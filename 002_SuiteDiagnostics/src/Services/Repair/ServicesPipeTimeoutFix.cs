@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
 using Foundation.Common;
+using Foundation.Composition;
 using Suite.Identity;
 
 namespace Suite.Diagnostics.Services.Repair
@@ -16,7 +18,7 @@ namespace Suite.Diagnostics.Services.Repair
     /// keeps CanFix current by listening for changes.
     /// </summary>
     [Export(typeof(IServicesPipeTimeoutFix))]
-    internal sealed class ServicesPipeTimeoutFix : NotifyPropertyChanged, IServicesPipeTimeoutFix
+    internal sealed class ServicesPipeTimeoutFix : NotifyPropertyChanged, IServicesPipeTimeoutFix, IInitializable, IDisposable
     {
         private readonly IServicesPipeTimeoutService _servicesPipeTimeoutService;
         private bool _canFix;

@@ -18,6 +18,27 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
         /// <summary>
         /// The scan history tab.
         /// </summary>
-        ScanHistory
+        ScanHistory,
+
+        /// <summary>
+        /// The scan report tab, as the dashboard and report preview name it.
+        /// </summary>
+        Scans = ScanReport,
+
+        /// <summary>
+        /// The scan report tab, as the report preview names it.
+        /// </summary>
+        Report = ScanReport,
+
+        /// <summary>
+        /// The scan history tab, as the dashboard names it.
+        /// </summary>
+        Monitoring = ScanHistory,
+
+        /// <summary>
+        /// The tab opened when the total cleaner is not offered: the scan report, first of the
+        /// remaining tabs.
+        /// </summary>
+        AutoCleaner = ScanReport
     }
 }

@@ -26,6 +26,11 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
         /// </summary>
         bool IsEmpty { get; set; }
 
+        /// <summary>
+        /// Set when every connected device is already trusted.
+        /// </summary>
+        bool AllUsbsWhitelisted { get; set; }
+
         IPresentationCommand BackCommand { get; }
 
         IPresentationCommand AddToWhitelistCommand { get; }

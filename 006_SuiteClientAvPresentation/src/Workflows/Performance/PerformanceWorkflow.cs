@@ -1,15 +1,12 @@
 using System.Threading.Tasks;
-using Calvotor.Abstractions.TotalScan;
 using Foundation.Annotations;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Suite.Client.Account;
-using Suite.Client.Av.Presentation.ContentItemModels;
 using Suite.Client.Av.Presentation.ViewModels;
 using Suite.Client.Av.Presentation.ViewModels.Tabs;
-using Suite.Client.Av.Presentation.ViewModels.TotalScan;
 using Suite.Client.Presentation.Workflows;
 
 namespace Suite.Client.Av.Presentation.Workflows.Performance

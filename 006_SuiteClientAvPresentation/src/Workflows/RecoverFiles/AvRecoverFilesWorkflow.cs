@@ -62,7 +62,7 @@ namespace Suite.Client.Av.Presentation.Workflows.RecoverFiles
             // re-routes; OnExit must remove this handler or the status object keeps the workflow
             // alive.
             statusInfo.PropertyChanged += HandleStatusInfoPropertyChanged;
-            await taskQueue.WithOperationName(TARFVMVVWWFXHDYVGDT.HY2EHcDEwhKZHGNNLa(388242788)).EnqueueSafe(() => GoTo(WorkflowData.Empty)).ConfigureAwait(false);
+            await taskQueue.WithOperationName(TARFVMVVWWFXHDYVGDT.HY2EHcDEwhKZHGNNLa(388242788)).EnqueueSafe(_ => GoTo(WorkflowData.Empty)).ConfigureAwait(false);
         }
         protected override void OnExit()
         {
@@ -82,7 +82,7 @@ namespace Suite.Client.Av.Presentation.Workflows.RecoverFiles
             var workflowData = data as WorkflowData;
             if (workflowData != null)
             {
-                await taskQueue.WithOperationName(TARFVMVVWWFXHDYVGDT.HY2EHcDEwhKZHGNNLa(388211307)).EnqueueSafe(() => GoTo(workflowData)).ConfigureAwait(false);
+                await taskQueue.WithOperationName(TARFVMVVWWFXHDYVGDT.HY2EHcDEwhKZHGNNLa(388211307)).EnqueueSafe(_ => GoTo(workflowData)).ConfigureAwait(false);
             }
         }
 
@@ -92,8 +92,8 @@ namespace Suite.Client.Av.Presentation.Workflows.RecoverFiles
         /// </summary>
         private bool IsTreateExist()
         {
-            var isScanning = statusInfo.EngineState == EngineState.DatabaseOpened
-                && statusInfo.ScanState is AvOnDemandScanState.Running or AvOnDemandScanState.Paused;
+            var isScanning = statusInfo.EngineState == EngineState.Initialized
+                && statusInfo.ScanState is AvOnDemandScanState.Scanning or AvOnDemandScanState.Paused;
             return isScanning;
         }
 

@@ -64,12 +64,12 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
 
             AvOnDemandScanState scanState = _statusInfo.ScanState;
 
-            bool scanStateInProgressOrStarting = (scanState == AvOnDemandScanState.InProgress ||
-                   scanState == AvOnDemandScanState.Starting);
+            bool scanStateInProgressOrStarting = (scanState == AvOnDemandScanState.Scanning ||
+                   scanState == AvOnDemandScanState.Scanning);
 
             // The progress page is shown only when a scan is starting or in progress and the
             // engine is running; in any other state the workflow exits at once.
-            if (scanStateInProgressOrStarting && _statusInfo.EngineState == EngineState.Running)
+            if (scanStateInProgressOrStarting && _statusInfo.EngineState == EngineState.Initialized)
             {
                 Navigator.Navigate<IScanProgressViewModel>(dependencies);
             }
@@ -101,7 +101,7 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
             await base.OnSubmitAsync(data).ConfigureAwait(false);
 
             // StartScan is not handled here, so it and any unknown action do nothing beyond the
-            // base submit.
+            // base submit; a result page's submission ends the workflow.
             if (data is WorkflowData workflowData)
             {
                 if (workflowData.Action == ScanWorkflowActions.StopScan)
@@ -115,6 +115,11 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
                 else if (workflowData.Action == ScanWorkflowActions.PauseScan)
                 {
                     await _scanControls.PauseScanAsync(AntivirusReason.UI).ConfigureAwait(false);
+                }
+                // A result page submits without an action once the user is done with it.
+                else if (workflowData.Sender is IScanResultNoThreatsViewModel or IScanResultThreatsViewModel)
+                {
+                    Navigator.ExitWorkflow();
                 }
             }
         }

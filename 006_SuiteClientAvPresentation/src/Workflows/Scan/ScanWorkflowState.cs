@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Specialized;
-using Calvotor.Abstractions.Communication;
 using Foundation.Annotations;
 using Foundation.Composition;
 using Microsoft.Extensions.Logging;
@@ -108,9 +107,9 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
 
         private void HandleScanCanceled(object sender, ScanEventArgs e)
         {
-            // Live updates go through the same events but are not on-demand scans, so they leave
-            // the state alone.
-            if (e.ScanType != ScanType.LiveUpdate)
+            // On-access scans go through the same events but are not on-demand scans, so they
+            // leave the state alone.
+            if (e.ScanType != ScanType.OnAccess)
             {
                 Reset();
             }
@@ -118,7 +117,7 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
 
         private void HandleScanStarted(object sender, ScanEventArgs e)
         {
-            if (e.ScanType != ScanType.LiveUpdate)
+            if (e.ScanType != ScanType.OnAccess)
             {
                 Reset();
             }
@@ -127,7 +126,7 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
         private void HandleScanCompleted(object sender, CompletedScanEventArgs e)
         {
             _logger.LogTrace(nameof(HandleScanCompleted), nameof(e.ScanType), e.ScanType);
-            if (e.ScanType != ScanType.LiveUpdate)
+            if (e.ScanType != ScanType.OnAccess)
             {
                 // Both flags are reset even with zero threats, so a clean scan still shows its
                 // result and asks for attention.

@@ -3,7 +3,6 @@ using Foundation.Common;
 using Foundation.Annotations;
 using Foundation.Common.Power;
 
-using Suite.Service.Account.Auth.Impl;
 
 namespace Suite.Service.Account.Auth
 {

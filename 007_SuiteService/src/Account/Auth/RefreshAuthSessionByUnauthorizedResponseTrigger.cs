@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using Foundation.Tracking.Web;
 using Suite.Common.Web;
 
 namespace Suite.Service.Account.Auth

@@ -14,7 +14,6 @@ using System.Net;
 using System.Security;
 using System.Threading.Tasks;
 using static Foundation.Annotations.Check;
-using static Foundation.Common.SystemExtensions;
 using static System.Threading.Tasks.ValueTask;
 using static Suite.Common.Account.AuthStateExtensions;
 
@@ -116,7 +115,7 @@ internal sealed class SuiteAuthService : ISuiteAuthService
         }
 
         // Return an authorized option, premium preferred
-        var result = allAuthStates.Where(x => IsAuthorized(x)).OrderBy(x => x.Subscription.IsPremium).LastOrDefault() ?? AuthState.Unauthorized;
+        var result = allAuthStates.Where(x => x.IsAuthorized()).OrderBy(x => x.Subscription.IsPremium).LastOrDefault() ?? AuthState.Unauthorized;
 
         _logger.LogTrace(nameof(SuiteAuthService), nameof(GetAuthStateAsync), "result", result);
         return result;

@@ -11,6 +11,7 @@ using Foundation.Annotations;
 using Foundation.Auth;
 using Foundation.AuraPlatform;
 using Foundation.AuraPlatform.Auth.Elite;
+using Foundation.AuraPlatform.Auth.Exceptions;
 using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
@@ -72,7 +73,7 @@ namespace Suite.Service.Account.Auth
             this.deviceService = deviceService;
             tokenDetailsProvider_ = tokenDetailsProvider;
             clientScopeDataContainer = clientScopeStorageCatalog.GetClientScopeDataContainer(clientIdentity);
-            isTestEnvironmentProvider = valueProviderCatalog.Get<Bool>(KnownValueProviders.IsTestEnvironment);
+            isTestEnvironmentProvider = valueProviderCatalog.Get<Bool>(Foundation.Sdk.SdkValueProvider.IsTestEnvironment);
             this.refreshAuthSessionTriggers = refreshAuthSessionTriggers;
             userAliasProcessor_ = userAliasProcessor;
             credentialManager_ = credentialManager;
@@ -357,7 +358,7 @@ namespace Suite.Service.Account.Auth
 
             // The shared test-environment flag is set only for the Test environment; every other
             // environment clears it.
-            _ = isTestEnvironmentProvider.TrySetValue(suiteEnvironment == SuiteEnvironment.Test);
+            _ = isTestEnvironmentProvider.TrySetValue(new Bool(suiteEnvironment == SuiteEnvironment.Test));
         }
 
         private void RefreshAuthSessionTriggered(object? sender, RefreshAuthSessionTriggerEventArgs e)
@@ -468,7 +469,7 @@ namespace Suite.Service.Account.Auth
         {
             log.Trace(nameof(TryGetPhase1SessionState));
 
-            var phase1Token = await phase1Session.GetPhase1Token(PlatformEnvironment.Instance);
+            var phase1Token = await phase1Session.GetPhase1Token(environmentControl_.Environment.Name);
 
             if (phase1Token != null)
             {
@@ -478,17 +479,19 @@ namespace Suite.Service.Account.Auth
 
                     var sessionTokens = phase1Session.GetStatusTokens(eliteStatus);
 
-                    // A restored phase-1 session is treated as an active premium subscription with
-                    // an open-ended term, because no billing data is read here.
+                    // A restored phase-1 session takes its subscription state and term from the
+                    // billing list, as a signed-in account does.
+                    var (_, _, billingInfo) = await CreateSubscriptionInfoAsync(sessionTokens.AccessToken).ConfigureAwait(false);
+
                     var subscriptionInfo = new SubscriptionInfo
                     {
                         Email = eliteStatus.Login,
                         Name = string.Empty,
-                        IsActive = true,
-                        IsPremium = true,
-                        SubscriptionTermStart = DateTime.MinValue,
-                        SubscriptionTermEnd = DateTime.MaxValue,
-                        SubscriptionTermRenews = true,
+                        IsActive = billingInfo.IsActive,
+                        IsPremium = billingInfo.IsPremium,
+                        SubscriptionTermStart = billingInfo.SubscriptionTermStart,
+                        SubscriptionTermEnd = billingInfo.SubscriptionTermEnd,
+                        SubscriptionTermRenews = billingInfo.SubscriptionTermRenews,
                         PlanName = string.Empty,
                         Partners = []
                     };
@@ -731,10 +734,10 @@ namespace Suite.Service.Account.Auth
                 {
                     Email = email,
                     Name = subscription.Name,
-                    IsActive = true,
-                    IsPremium = true,
+                    IsActive = subscription.IsActive,
+                    IsPremium = subscription.IsActive,
                     SubscriptionTermStart = subscription.TermStart,
-                    SubscriptionTermEnd = DateTime.MaxValue,
+                    SubscriptionTermEnd = subscription.TermEnd,
                     SubscriptionTermRenews = subscription.TermRenews,
                     PlanName = string.Empty,
                     Partners = partners
@@ -765,7 +768,7 @@ namespace Suite.Service.Account.Auth
                 Email = email,
                 Name = string.Empty,
                 IsActive = accountInfo.Subscription.IsActive,
-                IsPremium = true,
+                IsPremium = accountInfo.Subscription.IsActive,
                 IsOneTimePayment = accountInfo.OneTimePayment,
                 SubscriptionTermStart = DateTime.MinValue,
                 SubscriptionTermEnd = accountInfo.Subscription.TermEnd,

@@ -15,8 +15,8 @@ namespace Suite.Service.AuraPlatform.Auth {
 
         private static readonly Dictionary<string, string> ApiKeysLookup =
             new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) {
-                [SuiteEnvironment.Development.Name] = "DEVELOPMENT_API_KEY_PLACEHOLDER",
-                [SuiteEnvironment.Production.Name]  = "PRODUCTION_API_KEY_PLACEHOLDER"
+                [SuiteEnvironment.Test.Name] = "DEVELOPMENT_API_KEY_PLACEHOLDER",
+                [SuiteEnvironment.Default.Name] = "PRODUCTION_API_KEY_PLACEHOLDER"
             };
 
         /* - Private Instance Data - */
@@ -51,7 +51,7 @@ namespace Suite.Service.AuraPlatform.Auth {
         private string GetDefaultApiKey() {
             var environment = _environmentProvider.Environment;
             // An environment name missing from the lookup throws KeyNotFoundException; matching
-            // ignores case, so "production" and "Production" find the same key.
+            // ignores case, so "default" and "Default" find the same key.
             return ApiKeysLookup[environment.Name];
         }
     }

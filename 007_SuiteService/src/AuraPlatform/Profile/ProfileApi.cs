@@ -70,8 +70,7 @@ internal sealed class ProfileApi : AuraApiBase, IProfileApi
             // A null result means the body could not be turned into a ProfileResponse; that case
             // is reported as a ProfileApiException instead of returning null.
             return responseDeserializable ??
-                throw new ProfileApiException(
-                    resId: nameof(Res.Profile_ResponseDeserializationFailed));
+                throw new ProfileApiException("The profile response could not be deserialized.");
         }
         catch (AuraApiException e)
         {

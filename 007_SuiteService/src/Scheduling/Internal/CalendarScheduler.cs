@@ -9,6 +9,7 @@ using Foundation.Sdk.Composition;
 using Foundation.Common;
 using Foundation.Common.Reactive;
 using Foundation.Common.Threading;
+using ITimer = Foundation.Common.Threading.ITimer;
 using Foundation.Common.Time;
 using NLog;
 using Suite.Common.Scheduling;

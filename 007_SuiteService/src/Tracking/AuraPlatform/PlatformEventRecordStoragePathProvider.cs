@@ -3,6 +3,7 @@ using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Sdk;
 using Suite.Common.AuraPlatform.Events;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.Tracking.AuraPlatform
 {

@@ -3,6 +3,7 @@ using App.Common.Sdk.Tracking.Gpr;
 using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Sdk;
+using System.ComponentModel.Composition;
 
 namespace Suite.Service.Tracking.Gpr
 {

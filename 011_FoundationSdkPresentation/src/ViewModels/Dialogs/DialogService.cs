@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
@@ -28,6 +29,15 @@ namespace Foundation.Sdk.Presentation.ViewModels.Dialogs
         private bool mDisposing;
 
         #endregion
+
+        public DialogService(IRegionLeasing regionLeasing, IRegionRegistrationEvents regionRegistrationEvents, IUIThreadScheduler uiThreadScheduler, DialogServiceParameters parameters)
+            : base(regionLeasing, regionRegistrationEvents, Check.NotNull(parameters, nameof(parameters)).DialogRegion)
+        {
+            mUIThreadScheduler = Check.NotNull(uiThreadScheduler, nameof(uiThreadScheduler));
+            mRegionRegistrationEvents = regionRegistrationEvents;
+            mDialogStack = new List<DialogInfo>();
+        }
+
         #region IDialogService Members
 
         public bool ShowDialog<T>(T viewModel, CancellationToken cancellationToken = default(CancellationToken)) where T : class, IDialogViewModel

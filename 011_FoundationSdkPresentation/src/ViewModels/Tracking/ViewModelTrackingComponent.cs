@@ -17,8 +17,8 @@ namespace Foundation.Sdk.Presentation.ViewModels.Tracking
             registrar.AppendToSingletonCollection<IContainerScopeService, ViewModelReportingService>();
             // One registrar instance serves as both the registrar and the catalog, so definitions
             // registered through it can be read back from the catalog.
-            registrar.RegisterSingleton<IViewModelTrackingDefinitionRegistrar, IViewModelTrackingDefinitionCatalog, ViewModelTrackingDefinitionRegistrar>(overrideExisting: false);
-            registrar.RegisterSingleton<IViewActionEventTracker, ViewActionEventTracker>(overrideExisting: false);
+            registrar.RegisterSingleton<IViewModelTrackingDefinitionRegistrar, IViewModelTrackingDefinitionCatalog, ViewModelTrackingDefinitionRegistrar>(canOverrideRegistration: false);
+            registrar.RegisterSingleton<IViewActionEventTracker, ViewActionEventTracker>(canOverrideRegistration: false);
         }
 
         #endregion

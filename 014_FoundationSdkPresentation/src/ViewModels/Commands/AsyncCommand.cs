@@ -32,6 +32,18 @@ namespace Foundation.Sdk.Presentation.ViewModels.Commands
       CanExecuteFunc = canExecuteFunc;
     }
 
+    /// <summary>
+    /// For work and a predicate that take no command parameter.
+    /// </summary>
+    public AsyncCommand(Func<Task> taskFactory,
+      Func<bool>? canExecuteFunc = null)
+      : this(_ => taskFactory(),
+        canExecuteFunc == null ? null : _ => canExecuteFunc())
+    {
+      Check.NotNull(taskFactory,
+        nameof(taskFactory));
+    }
+
     /// <inheritdoc />
     public event EventHandler CanExecuteChanged
     {

@@ -27,6 +27,18 @@ namespace Foundation.Sdk.Presentation.ViewModels.Commands
       CanExecuteFunc = canExecuteFunc;
     }
 
+    /// <summary>
+    /// For an action and a predicate that take no command parameter.
+    /// </summary>
+    public DelegateCommand(Action executeAction,
+      Func<bool>? canExecuteFunc = null)
+      : this(_ => executeAction(),
+        canExecuteFunc == null ? null : _ => canExecuteFunc())
+    {
+      Check.NotNull(executeAction,
+        nameof(executeAction));
+    }
+
     /// <inheritdoc />
     public event EventHandler CanExecuteChanged
     {

@@ -33,7 +33,7 @@ namespace Suite.Common.Features.Entitlements
             m_subscriptions = new DisposableBag(1);
             m_tokenDetailsProvider = tokenDetailsProvider;
             // Falls back to Unauthorized when the catalog has no stored value.
-            m_authStateValueProvider = valueProviderCatalog.Get(AuthValueKeys.AuthenticationState, AuthState.Unauthorized);
+            m_authStateValueProvider = valueProviderCatalog.Get(AuthState.Key, AuthState.Unauthorized);
 
             // If the provider cannot be observed, no subscription is made and ConditionsChanged
             // never fires.

@@ -51,7 +51,7 @@ namespace Foundation.Installer.Bootstrapper.Presentation.Services
             if (e.Action == PlanAction.Install && !(_task?.GetAwaiter().GetResult() ?? true) && !_wellKnownDialogs.ShowIntegrityWarningDialog())
             {
                 e.Cancel = true;
-                _applicationControls.Shutdown();
+                _applicationControls.Shutdown(0);
             }
         }
     }

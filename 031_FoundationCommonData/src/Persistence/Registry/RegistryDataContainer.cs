@@ -24,6 +24,8 @@ namespace Foundation.Common.Data.Persistence.Registry
     {
         private static readonly ILogger s_log = LogManager.GetCurrentClassLogger();
 
+        private const string DataContainerScheme = "registry";
+
         private readonly IRegistryWatchPool _registryWatchPool;
         private readonly RefCountEventSubscriber _eventSubscriber;
 

@@ -49,6 +49,13 @@ namespace Foundation.AuraPlatform.Antivirus
         }
 
         /// <inheritdoc />
+        public AntivirusApiResponseException(HttpStatusCode statusCode, string message, Exception innerException)
+            : base(FormatMessage(statusCode, message), innerException)
+        {
+            _statusCode = statusCode;
+        }
+
+        /// <inheritdoc />
         public HttpStatusCode StatusCode => _statusCode;
 
         /// <summary>

@@ -74,11 +74,11 @@ internal sealed class AuthApiDecorator : IAuthApi
 
     public Task<IAccountInfo> ConfirmEmailAsync(string userAlias)
     {
-        return ResolveAuthApi().RefreshTokensAsync(SessionTokens.Invalid);
+        return ResolveAuthApi().ConfirmEmailAsync(userAlias);
     }
 
     public Task<IAccountInfo> RefreshTokensAsync(SessionTokens sessionTokens)
     {
-        return ResolveAuthApi().RefreshTokensAsync(SessionTokens.Invalid);
+        return ResolveAuthApi().RefreshTokensAsync(sessionTokens);
     }
 }

@@ -59,6 +59,18 @@ namespace Foundation.Sdk.Composition.Modularity
 			_compositor = compositor;
 		}
 
+		/// <summary>
+		/// The form without a locator and compositor: services are looked up through the parent's
+		/// locator, and the compositor is the one of the nearest loaded ancestor.
+		/// </summary>
+		protected internal LoadableModule(
+			Microsoft.Extensions.Logging.ILogger<LoadableModule<TRoot>> logger,
+			IApplicationModule parent,
+			params IModuleBehavior[] behaviors)
+			: this(logger, parent, new ModuleServiceLocator(parent, Array.Empty<IModuleServiceLocator>()), ResolveCompositor(Check.NotNull(parent, nameof(parent))), behaviors)
+		{
+		}
+
 		public abstract string Name { get; }
 
 		public TService GetService<TService>() where TService : class

@@ -26,7 +26,7 @@ namespace Foundation.Sdk.Composition.Modularity
         /// <summary>
         /// Invariant culture keeps the name the same whatever the current culture.
         /// </summary>
-        public string Name => string.Format(CultureInfo.InvariantCulture, Resources.ApplicationModules_RootName_Format, compositionNode.Path);
+        public string Name => string.Format(CultureInfo.InvariantCulture, Properties.Strings.ApplicationModules_RootName_Format, compositionNode.Path);
 
         public IApplicationModule Parent => this;
 

@@ -26,7 +26,7 @@ namespace Foundation.ServiceDiscovery.Internal.Attribution
             // nothing and the exception reaches the caller.
             foreach (var section in response.Sections)
             {
-                section.CustomData.SetSource(nameof(Internal.Web.DistributionApiClient));
+                section.CustomData.SetSource(nameof(Internal.Web.WebConfigurationDistributionApi));
             }
 
             return response;

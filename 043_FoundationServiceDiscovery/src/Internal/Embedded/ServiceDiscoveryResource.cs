@@ -1,6 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
+using System.Linq;
 using Foundation.Annotations;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -53,7 +54,11 @@ namespace Foundation.ServiceDiscovery.Internal.Embedded
             {
                 Check.NotNull(sectionKey, nameof(sectionKey));
 
-                if (Sections.TryGetValue(sectionKey.SectionName, out EmbeddedSection embeddedSection))
+                // The table is keyed by generated names; a section is found by its metadata key,
+                // which is its name on the wire.
+                var embeddedSection = Sections.Values.FirstOrDefault(section => string.Equals(section.Metadata.Key, sectionKey.SectionName, StringComparison.OrdinalIgnoreCase));
+
+                if (embeddedSection != null)
                 {
                     var metadata = JObject.Parse(embeddedSection.Metadata.Token).ToObject<SectionMetadata>();
 

@@ -136,7 +136,7 @@ namespace Foundation.ServiceDiscovery.Internal.Web
         {
             // Handlers run on the task queue in arrival order, so a token, address or diversion
             // change is applied after earlier ones and never on the notifying thread.
-            _queue.Enqueue(_queue.WithOperationName(nameof(HandleTrafficDivertedChanged)), async () =>
+            _queue.WithOperationName(nameof(HandleTrafficDivertedChanged)).Enqueue(async () =>
             {
                 // The reset takes the same lock as InvokeAsync, so it waits for any request in
                 // progress to finish.
@@ -149,12 +149,12 @@ namespace Foundation.ServiceDiscovery.Internal.Web
 
         private void HandleBaseEndpointValueChanged(object sender, ValueEventArgs<Uri> e)
         {
-            _queue.Enqueue(_queue.WithOperationName(nameof(HandleBaseEndpointValueChanged)), () => _httpChannel.UpdateBaseAddress(e.Value));
+            _queue.WithOperationName(nameof(HandleBaseEndpointValueChanged)).Enqueue(() => _httpChannel.UpdateBaseAddress(e.Value));
         }
 
         private void HandleLastAccessTokenChanged(object sender, ValueEventArgs<IAuthToken> e)
         {
-            _queue.Enqueue(_queue.WithOperationName(nameof(HandleLastAccessTokenChanged)), () => _httpChannel.UpdateParameters(CreateChannelParameters(e.Value)));
+            _queue.WithOperationName(nameof(HandleLastAccessTokenChanged)).Enqueue(() => _httpChannel.UpdateParameters(CreateChannelParameters(e.Value)));
         }
 
         private ChannelParameters CreateChannelParameters(IAuthToken accessToken)

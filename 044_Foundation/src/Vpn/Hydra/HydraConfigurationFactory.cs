@@ -147,7 +147,7 @@ internal sealed class HydraConfigurationFactory : IHydraConfigurationFactory
 
         // Duplicate section names throw here. The two Add calls below also throw if a discovered
         // section is named like a built-in variable.
-        var items = discoverReferencesResult.ToDictionary(x => x.SectionKey.SectionName, x => x.ToJsonObject());
+        var items = discoverReferencesResult.ToDictionary(x => x.SectionKey.SectionName, x => (JToken)x.ToJsonObject());
 
         // Add some build in variables
         items.Add(HydraTemplate.Variables.DeviceHash, new JValue(this.ProductInstance.DeviceHash.Value));

@@ -340,7 +340,7 @@ namespace Foundation.Vpn.Hydra
 			}
 		}
 
-		private void OnSocketClosed(object sender, UnifiedSDK.Tunnel.Model.Common.ValueEventArgs<UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Common.SocketInfo> e)
+		private void OnSocketClosed(object sender, UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Common.ValueEventArgs<UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Common.SocketInfo> e)
 		{
 		    // SDK socket info is converted to the local SocketInfo so the same value is used as
 		    // dictionary key and for the firewall rule.
@@ -350,7 +350,7 @@ namespace Foundation.Vpn.Hydra
             _firewallRules.ForbidSocket(info);
 		}
 
-		private void OnSocketCreated(object sender, UnifiedSDK.Tunnel.Model.Common.ValueEventArgs<UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Common.SocketInfo> e)
+		private void OnSocketCreated(object sender, UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Common.ValueEventArgs<UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Common.SocketInfo> e)
 		{
 			SocketInfo info = new SocketInfo(e.Value.LocalAddress, e.Value.RemoteAddress, e.Value.ProtocolType);
 

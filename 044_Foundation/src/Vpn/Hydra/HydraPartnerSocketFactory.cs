@@ -1,6 +1,7 @@
 using System.Net.Sockets;
 using Foundation.Common;
 using Foundation.Common.Interop;
+using Foundation.ExtProc.Hydra;
 using NLog;
 using UnifiedSDK.Tunnel.Model.Tunnel;
 
@@ -10,7 +11,7 @@ namespace Foundation.Vpn.Hydra
     /// Hands out sockets that the tunnel creates as protected, so their traffic is not routed back
     /// into the tunnel itself.
     /// </summary>
-    internal class HydraPartnerSocketFactory: Networking.Sockets.ISocketFactory
+    internal class HydraPartnerSocketFactory: Foundation.Networking.Sockets.ISocketFactory
     { 
         private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
         private readonly ITunnelProvider _tunnel;

@@ -13,7 +13,7 @@ namespace Foundation.Vpn.Hydra
     internal class HydraPartnerTunnelParameters: IStartHydraTunnelParameters
     {
         #region Private Variables
-        private HydraConfiguration _hydraConfiguration;
+        private UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Config.HydraConfiguration _hydraConfiguration;
         private string _certificate;
         private IEnumerable<ProxyServer> _proxyServers;
         private AdapterConfiguration _adapterConfig;
@@ -29,7 +29,7 @@ namespace Foundation.Vpn.Hydra
 
         #region Properties
 
-        public HydraConfiguration HydraConfiguration { get => _hydraConfiguration; set => _hydraConfiguration = value; }
+        public UnifiedSDK.Tunnel.Model.Tunnel.Hydra.Config.HydraConfiguration HydraConfiguration { get => _hydraConfiguration; set => _hydraConfiguration = value; }
         public string Certificate { get => _certificate; set => _certificate = value; }
         public IEnumerable<ProxyServer> ProxyServers { get => _proxyServers; set => _proxyServers = value; }
         public AdapterConfiguration AdapterConfig { get => _adapterConfig; set => _adapterConfig = value; }

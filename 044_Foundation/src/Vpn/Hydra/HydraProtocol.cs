@@ -16,7 +16,6 @@ using Foundation.Sdk.Features;
 using Foundation.Vpn.Hydra;
 using Foundation.Vpn.Identity;
 using Foundation.Vpn.Networking;
-using Foundation.Vpn.NodeDiscovery;
 using Foundation.Vpn.Reporting;
 using Foundation.UnifiedAuthentication.Vpn;
 
@@ -32,7 +31,7 @@ namespace Foundation.Vpn.Hydra
     /// Prepares a connection attempt: builds the configuration and authorization string, resolves
     /// and enables the adapter, sets up the tunnel device, and starts the host.
     /// </summary>
-    internal class HydraProtocol : IVpnProtocol
+    internal partial class HydraProtocol : IVpnProtocol
     {
         public const string ProtocolName = "hydra";
         private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();

@@ -36,7 +36,7 @@ internal record WorkflowData
 	/// <summary>
 	/// The only public way to attach a sender; a null view model fails the check in SenderData.
 	/// </summary>
-	public static WorkflowData From(IViewModel sender) => new(new(sender));
+	public static WorkflowData From(IViewModel sender) => new(new SenderData(sender));
 }
 
 internal static class WorkflowActions

@@ -20,5 +20,13 @@ public enum ActionType
     [EnumMember]
     Renew,
     [EnumMember]
-    Launch
+    Launch,
+    [EnumMember]
+    StartGuiAutoStart,
+    [EnumMember]
+    ReportFalseDetection,
+
+    // The same actions under the names the service's handler uses.
+    OpenGui = Launch,
+    OpenAccount = Renew
 };

@@ -7,6 +7,7 @@ using Foundation.ServiceDiscovery.Configuration;
 using Foundation.Tracking.Gpr.Abstraction;
 
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System;
 using System.Threading.Tasks;
 

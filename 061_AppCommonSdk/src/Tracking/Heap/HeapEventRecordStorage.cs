@@ -1,5 +1,6 @@
 using Foundation.Tracking.Abstraction;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Microsoft.Extensions.Logging;
 using Foundation.Tracking.Heap.Abstraction;
 using System.IO.Abstractions;

@@ -17,10 +17,10 @@ public sealed class HeapTrackingComponent : HeapTrackingComponentBase
         // The plain file storage is registered first so the decorator below has an instance to
         // wrap.
         registrar.RegisterSingleton<IHeapEventRecordStorage, HeapEventRecordStorage>();
-        // insertBefore places the save optimizer in front, so consumers of the storage interface
-        // receive the decorated one.
+        // The decorator is registered last, so it stands in front and consumers of the storage
+        // interface receive the decorated one.
         registrar.RegisterSingletonDecorator
-            <IHeapEventRecordStorage, HeapEventRecordStorageSaveOptimizer>(insertBefore: true);
+            <IHeapEventRecordStorage, HeapEventRecordStorageSaveOptimizer>();
 
         registrar.RegisterSingleton<IHeapUserIdProvider, HeapUserIdProvider>();
     }

@@ -3,6 +3,7 @@ using Foundation.Auth;
 using Foundation.Common.Data;
 using Foundation.Tracking.Heap.Abstraction;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System;
 
 #nullable enable

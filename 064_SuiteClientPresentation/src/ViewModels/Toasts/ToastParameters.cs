@@ -1,5 +1,6 @@
 using System;
 using Foundation.Annotations;
+using JetBrains.Annotations;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Annotations;
 using Foundation.Common.Threading;
-using Foundation.Common.Timing;
 using Foundation.Sdk.Composition;
 using Foundation.Composition;
 using Foundation.Composition.Lifetimes;
@@ -31,6 +30,21 @@ namespace Suite.Client.Presentation.ViewModels.Toasts
         private readonly IUIThreadScheduler uiThreadScheduler;
         private readonly ITaskQueue taskQueue;
         private readonly ITaskQueueOwnershipToken taskQueueOwnership;
+
+        /// <summary>
+        /// Toasts go to the toast region one at a time, in the order they are shown.
+        /// </summary>
+        public ToastService(IRegionLeasing regionLeasing, IRegionRegistrationEvents regionRegistrationEvents,
+            IFactory<IToastViewModel> toastViewModelFactory, IUIThreadScheduler uiThreadScheduler)
+            : base(regionLeasing, regionRegistrationEvents, PresentationRegions.Toast)
+        {
+            Check.NotNull(toastViewModelFactory, nameof(toastViewModelFactory));
+            Check.NotNull(uiThreadScheduler, nameof(uiThreadScheduler));
+
+            this.toastViewModelFactory = toastViewModelFactory;
+            this.uiThreadScheduler = uiThreadScheduler;
+            taskQueue = TaskQueueFactory.CreateWithLogging("Toasts", out taskQueueOwnership);
+        }
 
         public void Show(ToastParameters parameters)
         {

@@ -13,7 +13,19 @@ namespace Suite.Client.Presentation.ViewModels.Tray
         /// </summary>
         Alert,
         Success,
-        AlertSuccess
+        AlertSuccess,
+        InternetOff,
+
+        /// <summary>
+        /// The names the tray view model and the tray icon give the same states: no state to show
+        /// (the normal icon), an error, an indicator such as work in progress, or both.
+        /// </summary>
+        Default = Normal,
+        Completed = Normal,
+        Error = Alert,
+        Indicator = Success,
+        Progress = Success,
+        ErrorAndIndicator = AlertSuccess
     }
 
     public interface ITrayViewModel : IViewModel

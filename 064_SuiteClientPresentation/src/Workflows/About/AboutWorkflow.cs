@@ -1,11 +1,8 @@
 using System.Threading.Tasks;
-using Foundation.Common.Input;
-using Foundation.Common.Notifications;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Presentation.Extensions;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
-using Foundation.Sdk.Presentation.Wpf.Helpers;
 using Suite.Client.Presentation.ViewModels;
 
 namespace Suite.Client.Presentation.Workflows.About

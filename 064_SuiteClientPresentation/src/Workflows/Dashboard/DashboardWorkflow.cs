@@ -1,13 +1,10 @@
 using System.Threading.Tasks;
 using Foundation.Annotations;
 using Foundation.Rpc.Client;
-using Foundation.Common.Notifications;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Presentation.Extensions;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
-using Foundation.Sdk.Presentation.Wpf.Helpers;
-using Foundation.Sdk.Presentation.ViewModels.Localization;
 using Suite.Client.Account;
 using Suite.Client.Presentation.ViewModels;
 

@@ -169,9 +169,9 @@ namespace Suite.Client.Presentation.Workflows.Main
 					case IVerificationCodeViewModel _:
 						// Returning from forgot-password or code verification opens login with an
 						// empty email rather than the last submitted one.
-						using (var loginData = new LoginData(string.Empty))
+						using (var emptyLoginData = new LoginData(string.Empty))
 						{
-							this.Navigator.Navigate<ILoginViewModel>(ExplicitDependency.From(loginData));
+							this.Navigator.Navigate<ILoginViewModel>(ExplicitDependency.From(emptyLoginData));
 						}
 						return;
 				}

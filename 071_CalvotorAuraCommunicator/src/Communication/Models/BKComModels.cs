@@ -35,6 +35,35 @@ namespace Calvotor.Aura.Communicator.Communication.Models
         /// </summary>
         SkipScanPaused = 88,
         SkipFileDisposition,
+
+        // On-access verdicts of the scan engine, after the on-demand codes.
+        Ok,
+        Denied,
+        Analyzed,
+        Skipped,
+        Ignored,
+        TimeoutReached,
+        FileFormatNotSupported,
+        InsufficientDiskSpace,
+        LowBattery,
+        EcsTimeout,
+        QuarantineFailure,
+        PdmFailure,
+        CloudInternetProblem,
+
+        // The same codes under the names the scanner instances use.
+        ETR_Success = Success,
+        ETR_GenericFailure = ScanFailed,
+        ETR_Quarantined = SkipFileDisposition,
+        ETR_FileExcluded = SkipExtension,
+        ETR_TimeoutReached = TimeoutReached,
+        ETR_FileFormatNotSupported = FileFormatNotSupported,
+        ETR_InsufficientDiskSpace = InsufficientDiskSpace,
+        ETR_LowBattery = LowBattery,
+        ETR_ECS_Timeout = EcsTimeout,
+        ETR_QuarantineFailure = QuarantineFailure,
+        ETR_PdmFailure = PdmFailure,
+        ETR_CloudInternetProblem = CloudInternetProblem,
     }
 
     public enum ScanInitializeStatus : int
@@ -45,7 +74,8 @@ namespace Calvotor.Aura.Communicator.Communication.Models
         DBPathNotFound,
         Exception,
         ScanDllLoadingFailed,
-        ScanDllFunRefFailed
+        ScanDllFunRefFailed,
+        INITIALIZE_SUCCESS = Success
     }
 
     public enum ScanDeInitializeStatus : int
@@ -54,14 +84,19 @@ namespace Calvotor.Aura.Communicator.Communication.Models
         Failed,
         Exception,
         ScanDllNotLoaded,
-        ScanDllFunRefNotFound
+        ScanDllFunRefNotFound,
+        ALLOW_UNLOAD_SUCCESS = Success
     }
 
     public enum ScannerCallType : int
     {
         NormalCall,
         CreateCall,
-        ExecuteCall
+        ExecuteCall,
+        Own = NormalCall,
+        ScheduledOnDemand = NormalCall,
+        ImmediateScan = CreateCall,
+        DeferScanOnClose = ExecuteCall
     }
 
     /// <summary>
@@ -98,7 +133,11 @@ namespace Calvotor.Aura.Communicator.Communication.Models
     public enum ScannerType : int
     {
         OnAccess,
-        OnDemand
+        OnDemand,
+        /// <summary>
+        /// A background scan, skipped rather than held while scanning is paused.
+        /// </summary>
+        Idle
     }
 
     internal enum RealTimeSnoozeTimer : int
@@ -162,6 +201,16 @@ namespace Calvotor.Aura.Communicator.Communication.Models
         /// ScannerNotInitialized is returned when the ransom scanner has not been initialized.
         /// </summary>
         ScannerNotInitialized = 4,
+
+        // The same codes under the names the ransomware scanners use.
+        None = Undetected,
+        NotDetected = Undetected,
+        NeedTerminate = TerminateOnly,
+        Suspicious = TerminateOnly,
+        NeedQuarantine = TerminateWithQuarantine,
+        Detected = TerminateWithQuarantine,
+        NeedRealtimeCheck = ProcessInjection,
+        ToolFailed = ScannerNotInitialized,
     }
 
     /// <summary>
@@ -172,13 +221,10 @@ namespace Calvotor.Aura.Communicator.Communication.Models
     {
         FExecute = 0x0001,
         FNewFile = 0x000D,
-        CCreate = 0x0015
-    }
-
-    public enum USBScanActionStatus : int
-    {
-        USBScanManual,
-        USBScanAuto
+        CCreate = 0x0015,
+        Execute = FExecute,
+        Write = FNewFile,
+        Create = CCreate
     }
 
     /// <summary>

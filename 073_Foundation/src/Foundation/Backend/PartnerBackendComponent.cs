@@ -20,6 +20,7 @@ namespace Foundation.Backend
             registrar.RegisterSingleton<IPartnerApiClientConfiguration, PartnerApiClientConfiguration>();
             registrar.RegisterSingleton<IUnifiedSdkApiClient, UnifiedSdkApiClient>();
             registrar.RegisterSingleton<ILocalConfigurationLoader, LocalConfigurationLoader>();
+            registrar.AppendToSingletonCollection<IContainerScopeService, UnifiedSdkModuleBootstrapper>();
         }
     }
 }

@@ -4,6 +4,7 @@ using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Rpc.Server;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Suite.Common.Communication;
 using Suite.Common.Communication.Callbacks;
 using ISecurityProductStateProvider = Calvotor.Abstractions.Update.ISecurityProductStateProvider;

@@ -5,6 +5,7 @@ using Foundation.Common;
 using Foundation.Composition;
 using Foundation.Rpc.Server;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Suite.Common.Av.Communication.Callbacks;
 
 namespace Suite.Service.Av.Communication.Handlers.Callbacks

@@ -3,7 +3,6 @@ using Foundation.Annotations;
 using Foundation.Common.Extensions;
 using Foundation.Rpc.Server;
 using Suite.Common.Av.Communication.Commands;
-using Suite.Service.Av.Quarantine;
 using Suite.Service.Communication.Handlers.Commands;
 
 namespace Suite.Service.Av.Communication.Handlers.Commands

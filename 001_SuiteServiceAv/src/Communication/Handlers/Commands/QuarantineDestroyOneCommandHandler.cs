@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Foundation.Annotations;
 using Foundation.Rpc.Server;
 using Suite.Common.Av.Communication.Commands;
-using Suite.Service.Av.Quarantine;
 using Suite.Service.Communication.Handlers.Commands;
 
 namespace Suite.Service.Av.Communication.Handlers.Commands

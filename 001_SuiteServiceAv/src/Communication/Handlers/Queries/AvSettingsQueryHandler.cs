@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Suite.Common.Av.Communication.Queries;
 using Suite.Service.Av.History;
-using Suite.Service.Av.Security;
 using Suite.Service.Av.Settings;
 using Foundation.Annotations;
 using Foundation.Composition;

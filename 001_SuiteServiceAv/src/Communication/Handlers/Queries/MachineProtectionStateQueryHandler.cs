@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Suite.Common.Av.Avpa;
 using Suite.Common.Av.Communication.Queries;
 using Suite.Service.Av.History;
 using Calvotor.Aura;
-using AuraPlatform.Avpa;
 using Calvotor.Common;
 using Suite.Common.Av;
 using Foundation.Annotations;

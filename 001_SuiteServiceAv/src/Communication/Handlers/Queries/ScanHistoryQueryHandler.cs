@@ -6,13 +6,11 @@ using Suite.Common.Av;
 using Suite.Common.Av.Communication.Queries;
 using Suite.Service.Av.History;
 using Calvotor.Aura;
-using AuraPlatform.Avpa;
 using Calvotor.Common;
 using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Rpc;
 using Foundation.Rpc.Server;
-using Suite.Service.Av.AvPackages;
 using Suite.Service.Av.Settings;
 
 namespace Suite.Service.Av.Communication.Handlers.Queries;
@@ -66,7 +64,7 @@ internal sealed class ScanHistoryQueryHandler : Handler<Query, ScanHistoryQuery>
                 FilesScannedCount = filesScannedCount,
                 LastManualScanDate = lastManualScan?.EndTime ?? DateTimeOffset.MinValue,
                 LastScanDate = lastScan?.EndTime ?? DateTimeOffset.MinValue,
-                IsScheduledScan = lastScan?.ActionMetadata.Reason.Name == AvActionMetadata.ReasonStr.Scheduled
+                IsScheduledScan = lastScan?.ActionMetadata.Reason.Name == AntivirusReason.Schedule.Name
             }
         );
     }

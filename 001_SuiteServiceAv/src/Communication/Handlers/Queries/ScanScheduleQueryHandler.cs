@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication.Queries;
 using Suite.Common.Scheduling;
-using Suite.Service.Av.Schedule;
 using Suite.Service.Scheduling;
 using Foundation.Annotations;
 using Foundation.Composition;

@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using Suite.Common.Av.Communication;
 using Suite.Common.Av.Communication.Queries;
-using Suite.Common.Av.Drives;
-using Suite.Service.Av.Security;
 using Foundation.Annotations;
 using Foundation.Composition;
 using Foundation.Rpc;

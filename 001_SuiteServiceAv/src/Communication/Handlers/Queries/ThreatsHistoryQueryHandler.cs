@@ -16,7 +16,7 @@ namespace Suite.Service.Av.Communication.Handlers.Queries
     /// Answers the threats history query with one entry per threat, taken from every scan type's
     /// history and newest scan first.
     /// </summary>
-    internal sealed class ThreatsHistoryQueryHandler : Handler<Query, ThreatsHistoryQuery>
+    internal sealed class ThreatsHistoryQueryHandler : Handler<Query, ThreatsHistoryQuery>, IQueryHandler
     {
         private readonly IScanHistorian _scanHistorian;
         private readonly IEnumerable<ScanType> _scanTypes;

@@ -9,7 +9,7 @@ namespace Suite.Service.Av.Communication.Handlers.Queries
     /// <summary>
     /// Reports how many attached USB drives are unfiltered, as counted by the USB manager.
     /// </summary>
-    internal class UnfilteredAttachedUsbsCountQueryHandler : Handler<Query, UnfilteredAttachedUSBQuery>
+    internal class UnfilteredAttachedUsbsCountQueryHandler : Handler<Query, UnfilteredAttachedUSBQuery>, IQueryHandler
     {
         private readonly IUsbManager _usbManager;
 

@@ -10,7 +10,7 @@ namespace Suite.Service.Av.Communication.Handlers.Queries
     /// Returns the USB settings as read from the engine on every query, with no caching in this
     /// handler.
     /// </summary>
-    internal sealed class UsbManagerQueryHandler : Handler<Query, UsbManagerQuery>
+    internal sealed class UsbManagerQueryHandler : Handler<Query, UsbManagerQuery>, IQueryHandler
     {
         private readonly IUsbManager _usbManager;
 

@@ -10,7 +10,7 @@ namespace Suite.Service.Av.Communication.Handlers.Queries
     /// Returns the USB whitelist read from the engine, so each query reflects the engine's current
     /// state.
     /// </summary>
-    internal sealed class WhitelistedUsbQueryHandler : Handler<Query, WhitelistedUsbQuery>
+    internal sealed class WhitelistedUsbQueryHandler : Handler<Query, WhitelistedUsbQuery>, IQueryHandler
     {
         private readonly IUsbManager _usbManager;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-namespace Foundation.PriveTia.Antivirus
+namespace Foundation.AuraPlatform.Antivirus
 {
 	public sealed record UploadFileInfo : IEquatable<UploadFileInfo>
 	{

@@ -1,9 +1,9 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Av.Torverex.Scanner.OnlineScan;
+using Calvotor.Aura.Scanner.OnlineScan;
 
-namespace Av.Torverex.Scanner
+namespace Calvotor.Aura.Scanner
 {
 	/// <summary>
 	/// Runs a local scan on the given scanner instance and checks detections online. The

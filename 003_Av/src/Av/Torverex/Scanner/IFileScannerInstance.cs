@@ -1,8 +1,8 @@
 using System;
 using System.Threading;
-using Av.Torverex.Communicator.Communication.Models;
+using Calvotor.Aura.Communicator.Communication.Models;
 
-namespace Av.Torverex.Scanner
+namespace Calvotor.Aura.Scanner
 {
 	/// <summary>
 	/// A scan engine instance that raises ThreatDetected while ScanFile runs, so subscribe before

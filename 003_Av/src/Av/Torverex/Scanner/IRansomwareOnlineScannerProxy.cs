@@ -1,10 +1,10 @@
 using System;
 using System.Threading;
-using Av.Torverex.Communicator.Communication.Models;
-using Av.Torverex.Scanner.OnAccessScan;
-using Av.Torverex.Scanner.OnlineScan;
+using Calvotor.Aura.Communicator.Communication.Models;
+using Calvotor.Aura.Scanner.OnAccessScan;
+using Calvotor.Aura.Scanner.OnlineScan;
 
-namespace Av.Torverex.Scanner
+namespace Calvotor.Aura.Scanner
 {
 	/// <summary>
 	/// Starts a ransomware scan that is checked online. The outcome so far comes back through

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Calvotor.Abstractions;
 
-namespace Av.Torverex.Scanner
+namespace Calvotor.Aura.Scanner
 {
 	/// <summary>
 	/// Receives the threat id together with the file and every malware matched in it. The malware

@@ -12,7 +12,6 @@ using Foundation.Common;
 using Foundation.Common.IO;
 using Microsoft.Extensions.Logging;
 using Foundation.Tracking;
-using Calvotor.Aura.Scanner.Abstractions;
 using Calvotor.Aura.Scanner.Tracking;
 
 namespace Calvotor.Aura.Scanner;
@@ -186,9 +185,8 @@ internal abstract class FileScannerInstanceBase : ScannerInstanceBase, IFileScan
             return;
         }
 
-        // SafeInvoke is used so that the handler's subscribers cannot change the scan result, and
-        // its return value is discarded.
-        _ = ThreatDetected.SafeInvoke(this, new ThreatDetectedEventArgs(
+        // SafeInvoke is used so that the handler's subscribers cannot change the scan result.
+        ThreatDetected.SafeInvoke(this, new ThreatDetectedEventArgs(
             e.FilePath,
             e.MalwareName,
             e.DetectionSource.ToString(),

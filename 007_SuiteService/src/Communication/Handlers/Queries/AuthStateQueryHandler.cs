@@ -34,7 +34,7 @@ namespace Suite.Service.Communication.Handlers.Queries
             }
             catch (AuthApiException e)
             {
-                throw FaultFactory.CreateFaultException(e.Message, new AuthFault());
+                throw FaultFactory.CreateFaultException(nameof(AuthStateQueryHandler), e.Message, new AuthFault());
             }
         }
     }

@@ -13,14 +13,14 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// Answers a delete-account query with the account status the backend returns after deletion,
     /// or the empty status when it reports failure.
     /// </summary>
-    internal sealed class EliteDeleteAccountQueryHandler : Handler<Query, EliteDeleteAccountQuery>
+    internal sealed class EliteDeleteAccountQueryHandler : Handler<Query, EliteDeleteAccountQuery>, IQueryHandler
     {
         public EliteDeleteAccountQueryHandler(IEliteBackend eliteBackend)
         {
             _eliteBackend = Check.NotNull(eliteBackend, nameof(eliteBackend));
         }
 
-        public async override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public async Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             // Ensure longer running tasks won't affect the caller and vice versa
             var result = await Task.Run(GetElitedeleteAccount);

@@ -9,14 +9,14 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// <summary>
     /// Returns the device hash from the backend, computed on a worker thread.
     /// </summary>
-    internal sealed class EliteDeviceHashQueryHandler : Handler<Query, EliteDeviceHashQuery>
+    internal sealed class EliteDeviceHashQueryHandler : Handler<Query, EliteDeviceHashQuery>, IQueryHandler
     {
         public EliteDeviceHashQueryHandler(IEliteBackend eliteBackend)
         {
             _eliteBackend = eliteBackend;
         }
 
-        public async override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public async Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             // Ensure longer running tasks won't affect the caller and vice versa
             string hash = await Task.Run(GetDeviceHash).ConfigureAwait(false);

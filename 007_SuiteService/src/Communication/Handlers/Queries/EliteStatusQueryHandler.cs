@@ -12,14 +12,14 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// <summary>
     /// Reports the current account status, or the empty status when the backend reports failure.
     /// </summary>
-    internal sealed class EliteStatusQueryHandler : Handler<Query, EliteStatusQuery>
+    internal sealed class EliteStatusQueryHandler : Handler<Query, EliteStatusQuery>, IQueryHandler
     {
         public EliteStatusQueryHandler(IEliteBackend eliteBackend)
         {
             _eliteBackend = Check.NotNull(eliteBackend, nameof(eliteBackend));
         }
 
-        public async override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public async Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             // Ensure longer running tasks won't affect the caller and vice versa
             var result = await Task.Run(GetElitestatus);

@@ -13,14 +13,14 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// Serves both identity enrollment and identity status checks, chosen by the query's IsEnroll
     /// flag.
     /// </summary>
-    internal sealed class IdentityStatusQueryHandler : Handler<Query, IdentityStatusQuery>
+    internal sealed class IdentityStatusQueryHandler : Handler<Query, IdentityStatusQuery>, IQueryHandler
     {
         public IdentityStatusQueryHandler(IEliteBackend eliteBackend)
         {
             _eliteBackend = Check.NotNull(eliteBackend, nameof(eliteBackend));
         }
 
-        public async override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public async Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             IdentityStatusQuery identitystatusQuery = AsHandleable(query);
 

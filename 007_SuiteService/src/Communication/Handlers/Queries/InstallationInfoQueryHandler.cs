@@ -10,14 +10,14 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// <summary>
     /// Reports when the product was installed and last updated, as read from the installation info.
     /// </summary>
-    internal sealed class InstallationInfoQueryHandler : Handler<Query, InstallationInfoQuery>
+    internal sealed class InstallationInfoQueryHandler : Handler<Query, InstallationInfoQuery>, IQueryHandler
     {
         public InstallationInfoQueryHandler(IInstallationInfo installationInfo)
         {
             _installationInfo = Check.NotNull(installationInfo, nameof(installationInfo));
         }
 
-        public override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             var infoResponse = new InstallationInfoResponse()
             {

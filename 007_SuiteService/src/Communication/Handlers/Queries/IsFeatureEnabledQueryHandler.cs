@@ -13,7 +13,7 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// Answers feature-flag queries and pushes every later flag change to the client through the
     /// callback channel.
     /// </summary>
-    internal sealed class IsFeatureEnabledQueryHandler : Handler<Query, IsFeatureEnabledQuery>, IDisposable
+    internal sealed class IsFeatureEnabledQueryHandler : Handler<Query, IsFeatureEnabledQuery>, IQueryHandler, IDisposable
     {
         public IsFeatureEnabledQueryHandler(IFeatureManager featureManager, ICallbackChannel callbackChannel)
         {
@@ -27,7 +27,7 @@ namespace Suite.Service.Communication.Handlers.Queries
             _featureManager.FeatureChanged += _featureManagerFeatureChanged;
         }
 
-        public override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             var isFeatureEnabledQuery = AsHandleable(query);
             var value = _featureManager.IsFeatureEnabled(isFeatureEnabledQuery.FeatureKey);

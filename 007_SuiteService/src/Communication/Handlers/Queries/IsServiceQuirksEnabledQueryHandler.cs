@@ -9,9 +9,9 @@ namespace Suite.Service.Communication.Handlers.Queries
     /// <summary>
     /// Reports whether the process-wide quirks debugging switch is on when the query arrives.
     /// </summary>
-    internal sealed class IsServiceQuirksEnabledQueryHandler : Handler<Query, IsServiceQuirksEnabledQuery>
+    internal sealed class IsServiceQuirksEnabledQueryHandler : Handler<Query, IsServiceQuirksEnabledQuery>, IQueryHandler
     {
-        public override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             IsServiceQuirksEnabledResponse response = new IsServiceQuirksEnabledResponse(Quirks.Instance.IsEnabled);
             return Task.FromResult<Response>(response);

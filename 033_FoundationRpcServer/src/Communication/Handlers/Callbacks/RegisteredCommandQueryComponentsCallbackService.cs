@@ -46,9 +46,9 @@ namespace Foundation.Rpc.Server.Communication.Handlers.Callbacks
             _callbackRegistration.Send();
         }
 
-        private RegisteredCommandQueryComponentsCallback RegisteredCommandQueryComponentsCallbackFactory()
+        private RegisteredCommandQueryComponentsChangedCallback RegisteredCommandQueryComponentsCallbackFactory()
         {
-            return new RegisteredCommandQueryComponentsCallback
+            return new RegisteredCommandQueryComponentsChangedCallback
             {
                 RegisteredComponents = _commandQueryComponentRegistry.RegisteredComponents.ToArray()
             };

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading.Tasks;
-using Command = Foundation.Rpc.Communication.Command;
+using Command = Foundation.Rpc.Command;
 
 namespace Foundation.Rpc.Server.Communication.Handlers.Commands
 {
@@ -51,7 +51,7 @@ namespace Foundation.Rpc.Server.Communication.Handlers.Commands
 
             Logger.Trace(CultureInfo.InvariantCulture, "Command:{0}", typedCommand.CallbackType.FullName);
 
-            Func<Rpc.Communication.Callback> callbackResolver = null;
+            Func<Rpc.Callback> callbackResolver = null;
 
             // The lookup and the parking share the lock with the registration handler. A
             // registration arriving between them would otherwise miss the newly parked caller
@@ -86,7 +86,7 @@ namespace Foundation.Rpc.Server.Communication.Handlers.Commands
         private void HandleCallbackRegistrationEvent(object sender, ValueEventArgs<Type> eventArgs)
         {
             HashSet<ICallerIdentity> callerIdentSet;
-            Func<Rpc.Communication.Callback> callbackResolver = null;
+            Func<Rpc.Callback> callbackResolver = null;
 
             // A group is removed only when a resolver is also available. If the event fires before
             // the resolver is retrievable, the callers stay parked for a later event.

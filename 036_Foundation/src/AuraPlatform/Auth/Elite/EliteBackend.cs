@@ -215,6 +215,102 @@ namespace Foundation.AuraPlatform.Auth.Elite
             return Tuple.Create<bool, string>(false, String.Empty);
         }
 
+        public unsafe Tuple<bool, EliteStatus> Login(string email, string password)
+        {
+            Console.WriteLine("EliteBackend::Login");
+            var mEmail = BuildNulTerminatedUtf8Array(email);
+            var mPassword = BuildNulTerminatedUtf8Array(password);
+            var output = Enumerable.Repeat<byte>(0, 4096).ToArray();
+            int result;
+            fixed (byte* emailPtr = mEmail)
+            fixed (byte* passwordPtr = mPassword)
+            fixed (byte* ptr = output)
+            {
+                result = UnsafeNativeMethods.EliteLogin((char*)emailPtr, (char*)passwordPtr, (char*)ptr, 4096);
+            }
+            return ConvertEliteStatusOutputToResult(result, output);
+        }
+
+        public unsafe Tuple<bool, EliteStatus> ConfirmEmail(string code)
+        {
+            Console.WriteLine("EliteBackend::ConfirmEmail");
+            var mCode = BuildNulTerminatedUtf8Array(code);
+            var output = Enumerable.Repeat<byte>(0, 4096).ToArray();
+            int result;
+            fixed (byte* codePtr = mCode)
+            fixed (byte* ptr = output)
+            {
+                result = UnsafeNativeMethods.EliteConfirmEmail((char*)codePtr, (char*)ptr, 4096);
+            }
+            return ConvertEliteStatusOutputToResult(result, output);
+        }
+
+        public unsafe Tuple<bool, EliteStatus> TokenRefresh(string refreshToken)
+        {
+            Console.WriteLine("EliteBackend::TokenRefresh");
+            var mRefreshToken = BuildNulTerminatedUtf8Array(refreshToken);
+            var output = Enumerable.Repeat<byte>(0, 4096).ToArray();
+            int result;
+            fixed (byte* tokenPtr = mRefreshToken)
+            fixed (byte* ptr = output)
+            {
+                result = UnsafeNativeMethods.EliteTokenRefresh((char*)tokenPtr, (char*)ptr, 4096);
+            }
+            return ConvertEliteStatusOutputToResult(result, output);
+        }
+
+        public unsafe Tuple<bool, EliteStatus> ElitePhase1Migration(string refreshToken)
+        {
+            Console.WriteLine("EliteBackend::ElitePhase1Migration");
+            var mRefreshToken = BuildNulTerminatedUtf8Array(refreshToken);
+            var output = Enumerable.Repeat<byte>(0, 4096).ToArray();
+            int result;
+            fixed (byte* tokenPtr = mRefreshToken)
+            fixed (byte* ptr = output)
+            {
+                result = UnsafeNativeMethods.ElitePhase1Migration((char*)tokenPtr, (char*)ptr, 4096);
+            }
+            return ConvertEliteStatusOutputToResult(result, output);
+        }
+
+        public unsafe bool ActivateBySharedLicense(string email, string password)
+        {
+            Console.WriteLine("EliteBackend::ActivateBySharedLicense");
+            var mEmail = BuildNulTerminatedUtf8Array(email);
+            var mPassword = BuildNulTerminatedUtf8Array(password);
+            int result;
+            fixed (byte* emailPtr = mEmail)
+            fixed (byte* passwordPtr = mPassword)
+            {
+                result = UnsafeNativeMethods.EliteActivateBySharedLicense((char*)emailPtr, (char*)passwordPtr);
+            }
+            return result == 0;
+        }
+
+        public unsafe Tuple<bool, string> IdentityEnroll(string firstName, string lastName, string email)
+        {
+            Console.WriteLine("EliteBackend::IdentityEnroll");
+            var mFirstName = BuildNulTerminatedUtf8Array(firstName);
+            var mLastName = BuildNulTerminatedUtf8Array(lastName);
+            var mEmail = BuildNulTerminatedUtf8Array(email);
+            var output = Enumerable.Repeat<byte>(0, 4096).ToArray();
+            int result;
+            fixed (byte* firstNamePtr = mFirstName)
+            fixed (byte* lastNamePtr = mLastName)
+            fixed (byte* emailPtr = mEmail)
+            fixed (byte* ptr = output)
+            {
+                result = UnsafeNativeMethods.EliteIdentityEnroll((char*)firstNamePtr, (char*)lastNamePtr, (char*)emailPtr, (char*)ptr, 4096);
+            }
+            if (result == 0)
+            {
+                var status = Encoding.UTF8.GetString(output).TrimEnd('\0');
+                return Tuple.Create<bool, string>(true, status);
+            }
+            Console.WriteLine("EliteBackend::IdentityEnroll -> ELITE_ERROR");
+            return Tuple.Create<bool, string>(false, String.Empty);
+        }
+
         public unsafe Tuple<bool, EliteStatus> DeleteAccount()
         {
             Console.WriteLine("EliteBackend::DeleteAccount");

@@ -10,7 +10,6 @@ using Foundation.Common.Data;
 using Foundation.Sdk.Composition;
 using Foundation.Sdk.Features;
 using Foundation.Sdk.Features.Toggling;
-using Foundation.Sdk.Diagnostics.Channels;
 using Foundation.Auth;
 using Foundation.AuraPlatform.Auth;
 

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Antivirus.Dto;
+namespace Foundation.AuraPlatform.Antivirus.Dto;
 
 [DataContract]
 public sealed record OnlineScanRequest

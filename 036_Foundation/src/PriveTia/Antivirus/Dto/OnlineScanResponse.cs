@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Antivirus.Dto;
+namespace Foundation.AuraPlatform.Antivirus.Dto;
 
 /// <summary>
 /// The data contract serializer skips constructors and initializers, so any key absent from a

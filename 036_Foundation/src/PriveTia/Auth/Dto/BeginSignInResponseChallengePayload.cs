@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Auth.Dto;
+namespace Foundation.AuraPlatform.Auth.Dto;
 
 /// <summary>
 /// Server challenge for the first sign-in step; all three members must be present or

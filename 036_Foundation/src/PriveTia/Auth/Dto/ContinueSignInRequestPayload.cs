@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Auth.Dto;
+namespace Foundation.AuraPlatform.Auth.Dto;
 
 /// <summary>
 /// Carries the client's proof answering the server challenge.

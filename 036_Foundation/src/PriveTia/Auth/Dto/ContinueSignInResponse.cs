@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Auth.Dto;
+namespace Foundation.AuraPlatform.Auth.Dto;
 
 /// <summary>
 /// Result of the second step; deserialization fails if metadata or session is absent.

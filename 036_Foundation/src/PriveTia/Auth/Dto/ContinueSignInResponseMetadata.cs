@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Auth.Dto;
+namespace Foundation.AuraPlatform.Auth.Dto;
 
 /// <summary>
 /// Server proof returned after the client proof; it is required on read.

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace Foundation.PriveTia.Auth.Dto;
+namespace Foundation.AuraPlatform.Auth.Dto;
 
 /// <summary>
 /// Tokens issued on success; both must be present or deserialization fails.

@@ -113,6 +113,20 @@ namespace Foundation.ServiceDiscovery.Internal.Web.Reporting
             this.eventTracker.Track(response);
         }
 
+        /// <summary>
+        /// A response event carrying the request's values and the time since the report began.
+        /// </summary>
+        private SdApiResponse CreateResponse()
+        {
+            var response = new SdApiResponse();
+            CopyApiEventValues(this.apiEvent, response);
+            // The response carries its own content (the response body), not the request's.
+            response.ContentMetadata = new Dictionary<string, object>();
+            response.DurationMilliseconds = (long)this.sw.Elapsed.TotalMilliseconds;
+
+            return response;
+        }
+
         private static void StripRecordStoresForReporting(Newtonsoft.Json.Linq.JToken e)
         {
             // ToArray takes a snapshot of the matches first, because removing properties while the

@@ -6,6 +6,7 @@ using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Suite.Installer.Bootstrapper.Services;
 using Aura = Suite.Installer.Bootstrapper.Properties.Aura;
+using ApplyRestart = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ApplyRestart;
 
 namespace Suite.Installer.Bootstrapper.Presentation.ViewModels.Implementation;
 

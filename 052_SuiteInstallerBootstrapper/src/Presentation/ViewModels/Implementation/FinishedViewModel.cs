@@ -1,4 +1,5 @@
 using Aura = Suite.Installer.Bootstrapper.Properties.Aura;
+using ApplyRestart = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ApplyRestart;
 using Suite.Installer.Bootstrapper.Services;
 using System;
 using JetBrains.Annotations;

@@ -14,6 +14,8 @@ using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Suite.Installer.Bootstrapper.Presentation.Workflows;
 using Suite.Installer.Bootstrapper.Services.IncompatibleSoftware;
 using Aura = Suite.Installer.Bootstrapper.Properties.Aura;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using UsedImplicitlyAttribute = JetBrains.Annotations.UsedImplicitlyAttribute;
 
 namespace Suite.Installer.Bootstrapper.Presentation.ViewModels.Implementation;
 

@@ -5,6 +5,8 @@ using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.ViewModels;
 
 using Aura = Suite.Installer.Bootstrapper.Properties.Aura;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using UsedImplicitlyAttribute = JetBrains.Annotations.UsedImplicitlyAttribute;
 
 
 namespace Suite.Installer.Bootstrapper.Presentation.ViewModels.Implementation

@@ -3,6 +3,8 @@ using Foundation.Annotations;
 using Foundation.Installer.Bootstrapper;
 
 using Aura = Suite.Installer.Bootstrapper.Properties.Aura;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using UsedImplicitlyAttribute = JetBrains.Annotations.UsedImplicitlyAttribute;
 
 
 namespace Suite.Installer.Bootstrapper.Presentation.ViewModels.Implementation

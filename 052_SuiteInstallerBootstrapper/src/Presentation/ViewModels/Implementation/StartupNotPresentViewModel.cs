@@ -8,6 +8,8 @@ using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Suite.Installer.Bootstrapper.Presentation.Workflows;
 using Suite.Installer.Bootstrapper.Services;
 using Foundation.Installer.Common;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using UsedImplicitlyAttribute = JetBrains.Annotations.UsedImplicitlyAttribute;
 
 namespace Suite.Installer.Bootstrapper.Presentation.ViewModels.Implementation;
 

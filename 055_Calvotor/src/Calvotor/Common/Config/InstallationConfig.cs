@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Calvotor.Common.Architecture;
 using Calvotor.Common.Communication;
 using Foundation.Annotations;
 using Microsoft.Win32;

@@ -24,6 +24,14 @@ public sealed class LoginData : IWorkflowOwnedData, IDisposable
 		_password = password;
 	}
 
+	/// <summary>
+	/// Login data with the email only, to prefill the login page; the password is empty.
+	/// </summary>
+	public LoginData(string email)
+		: this(email, new SecureString())
+	{
+	}
+
 	public string Email => _email;
 
 	public SecureString Password => _password;

@@ -7,10 +7,11 @@ using Foundation.ServiceDiscovery.Configuration;
 
 using JetBrains.Annotations;
 
-using Foundation.Promotions.Configuration.ServiceDiscovery.Promotions;
-
 namespace Foundation.Promotions.Configuration.ServiceDiscovery.Update
 {
+    // Inside the namespace, so the discovered types win over those of Foundation.Promotions.
+    using Foundation.Promotions.Configuration.ServiceDiscovery.Promotions;
+
     /// <summary>
     /// Record equality is by value, so two walls parsed from identical configuration compare equal.
     /// </summary>

@@ -35,7 +35,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Callbacks
             Check.NotNull(callbackRegistrar, nameof(callbackRegistrar));
             Check.NotNull(featureManager, nameof(featureManager));
             m_FeatureManager = featureManager;
-            m_VpnLocation = valueProviderCatalog.Get<string>(Common.VpnSettingKeys.VpnLocation);
+            m_VpnLocation = valueProviderCatalog.Get<string>(SettingKeys.VpnSettingKeys.VpnLocation);
             m_CallbackRegistration = callbackRegistrar.Register(CreateVpnLocationCallback);
             m_DisposableBag.Add(m_CallbackRegistration);
             // Some providers may not support observation; in that case only feature changes
@@ -77,7 +77,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Callbacks
             if (!m_FeatureManager.IsFeatureEnabled(Foundation.Vpn.VpnFeatures.SelectLocations)) {
                 return "";
             }
-            if (m_VpnLocation.Value == Common.VpnSettings.LocationRecommended) {
+            if (m_VpnLocation.Value == SettingKeys.VpnSettings.LocationRecommended) {
                 return "";
             }
             return m_VpnLocation.Value;

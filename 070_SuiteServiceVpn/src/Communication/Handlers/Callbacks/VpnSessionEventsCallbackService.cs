@@ -53,7 +53,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Callbacks
             // rather than the exception.
             this.callbackChannel.SendCallback(new FailedToConnectCallback
             {
-                ConnectionReason = o.ConnectionReason,
+                ConnectionReason = o.Reason,
                 FaultType = ConnectionErrorHelper.GetConnectionFailedStateByException(o.Exception)
             });
         }

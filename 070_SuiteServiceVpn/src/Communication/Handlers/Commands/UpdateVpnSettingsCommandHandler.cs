@@ -12,7 +12,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Commands
     /// <summary>
     /// Handler for the <see cref="UpdateVpnSettingsCommand"/>
     /// </summary>
-    internal sealed class UpdateVpnSettingsCommandHandler : Handler<Command, UpdateVpnSettingsCommand>
+    internal sealed class UpdateVpnSettingsCommandHandler : Handler<Command, UpdateVpnSettingsCommand>, ICommandHandler
     {
         private readonly IVpnSettingsService _vpnSettingsService;
 
@@ -28,7 +28,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Commands
         }
 
         /// <inheritdoc />
-        public override async Task HandleAsync(Command command, ICallerIdentity callerIdentity)
+        public async Task HandleAsync(Command command, ICallerIdentity callerIdentity)
         {
             var updateVpnSettingsCommand = AsHandleable(command);
 

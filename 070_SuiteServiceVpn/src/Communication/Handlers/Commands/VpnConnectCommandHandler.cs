@@ -17,7 +17,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Commands
     /// <summary>
     /// Handler for the <see cref="VpnConnectCommand"/>
     /// </summary>
-    internal sealed class VpnConnectCommandHandler : Handler<Command, VpnConnectCommand>
+    internal sealed class VpnConnectCommandHandler : Handler<Command, VpnConnectCommand>, ICommandHandler
     {
         private readonly IVpnConnectionService _vpnConnectionService;
 
@@ -32,7 +32,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Commands
         }
 
         /// <inheritdoc />
-        public override async Task HandleAsync(Command command, ICallerIdentity callerIdentity)
+        public async Task HandleAsync(Command command, ICallerIdentity callerIdentity)
         {
             var vpnConnectCommand = AsHandleable(command);
             await ConnectAsync(vpnConnectCommand.Location, vpnConnectCommand.Reason)

@@ -12,7 +12,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Commands
     /// <summary>
     /// Handler for the <see cref="VpnDisconnectCommand"/>.
     /// </summary>
-    internal sealed class VpnDisconnectCommandHandler : Handler<Command, VpnDisconnectCommand>
+    internal sealed class VpnDisconnectCommandHandler : Handler<Command, VpnDisconnectCommand>, ICommandHandler
     {
         private readonly IVpnConnectionService _vpnConnectionService;
 
@@ -29,7 +29,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Commands
         }
 
         /// <inheritdoc />
-        public override async Task HandleAsync(Command command, ICallerIdentity callerIdentity)
+        public async Task HandleAsync(Command command, ICallerIdentity callerIdentity)
         {
             var vpnDisconnectCommand = AsHandleable(command);
             // The reason from the command is forwarded unchanged, and any exception from the

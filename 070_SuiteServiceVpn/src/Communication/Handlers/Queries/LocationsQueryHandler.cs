@@ -12,7 +12,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Queries
     /// <summary>
     /// Handler for the <see cref="LocationsQuery"/>
     /// </summary>
-    internal sealed class LocationsQueryHandler : Handler<Query, LocationsQuery>
+    internal sealed class LocationsQueryHandler : Handler<Query, LocationsQuery>, IQueryHandler
     {
         private readonly IVpnLocationProvider _locationProvider;
 
@@ -29,7 +29,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Queries
         }
 
         /// <inheritdoc />
-        public override async Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public async Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             // The provider's result is passed through as is, so whatever collection it returns,
             // including an empty one, reaches the client unchanged.

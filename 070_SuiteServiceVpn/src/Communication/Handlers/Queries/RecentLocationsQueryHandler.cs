@@ -15,7 +15,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Queries
     /// <summary>
     /// Returns the list of recent VPN locations.
     /// </summary>
-    internal sealed class RecentLocationsQueryHandler : Handler<Query, RecentLocationsQuery>
+    internal sealed class RecentLocationsQueryHandler : Handler<Query, RecentLocationsQuery>, IQueryHandler
     {
         private readonly IValueProvider<List<string>> _recentLocationsValueProvider;
 
@@ -32,7 +32,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Queries
         }
 
         /// <inheritdoc />
-        public override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             // Each stored string becomes one VpnLocation in the same order as the stored list; an
             // empty list yields an empty response, while a null list would throw here.

@@ -12,7 +12,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Queries
     /// <summary>
     /// Returns the current VPN settings.
     /// </summary>
-    internal sealed class VpnSettingsQueryHandler : Handler<Query, VpnSettingsQuery>
+    internal sealed class VpnSettingsQueryHandler : Handler<Query, VpnSettingsQuery>, IQueryHandler
     {
         private readonly IVpnSettingsService _vpnSettingsService;
 
@@ -29,7 +29,7 @@ namespace Suite.Service.Vpn.Communication.Handlers.Queries
         }
 
         /// <inheritdoc />
-        public override Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
+        public Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)
         {
             // The setting is read at request time, so the response shows the value as it stands
             // when the query arrives, including changes made by the update command.

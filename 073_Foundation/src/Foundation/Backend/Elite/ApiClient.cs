@@ -5,15 +5,13 @@ using System.Threading.Tasks;
 using Foundation.Annotations;
 using Foundation.Backend.Antiblocking;
 using Foundation.Backend.Common;
-using Foundation.Common.Rpc;
 using Foundation.Common.Rpc.Authentication.Vpn;
-using Foundation.Common.Rpc.CustomerWhitelabel;
-using Foundation.Common.Rpc.ServiceDiscovery;
 using Foundation.Common.Rpc.Subscription;
 using Foundation.Common.Web;
 using Foundation.ServiceDiscovery.Configuration.Gpr;
 using Foundation.UnifiedApi;
 using JetBrains.Annotations;
+using CanBeNullAttribute = JetBrains.Annotations.CanBeNullAttribute;
 
 namespace Foundation.Backend.Elite
 {

@@ -6,7 +6,7 @@ using Calvotor.Abstractions.Quarantine;
 using Foundation.Annotations;
 using Foundation.Composition;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
     /// <summary>
     /// Keeps the file names of quarantined ransomware items so on-access scanning can refuse to

@@ -1,7 +1,7 @@
 using System;
 using System.IO.Abstractions;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
     /// <summary>
     /// Immutable event data pairing a scanned file with its result; neither value is checked for

@@ -1,4 +1,4 @@
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Membership test for paths that are blocked from executing.

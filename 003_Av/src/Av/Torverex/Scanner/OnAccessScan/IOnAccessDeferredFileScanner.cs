@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Queues a file for later scanning. Results come back both through FileScanCompleted and

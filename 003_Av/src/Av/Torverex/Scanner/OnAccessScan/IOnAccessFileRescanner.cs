@@ -1,7 +1,7 @@
 using System;
 using Foundation.Common;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Collects files and raises RescanFile for each one once it should be scanned again.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Scans a file synchronously on the calling thread.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Scans running processes for ransomware. It reports the process to stop or quarantine through

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Tracks which files are in immediate or deferred scanning and their result handling. Every

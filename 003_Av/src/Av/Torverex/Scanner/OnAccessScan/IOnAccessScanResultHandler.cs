@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	internal interface IOnAccessScanResultHandler
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Thread counts and timeouts for on-access scanning. The online timeouts are separate for

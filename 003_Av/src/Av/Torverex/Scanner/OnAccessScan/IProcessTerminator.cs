@@ -1,4 +1,4 @@
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	internal interface IProcessTerminator
 	{

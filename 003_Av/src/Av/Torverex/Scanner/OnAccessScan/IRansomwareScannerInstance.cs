@@ -1,7 +1,7 @@
 using System;
-using Av.Torverex.Communicator.Communication.Models;
+using Calvotor.Aura.Communicator.Communication.Models;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Ransomware engine instance that raises ThreatDetected during ScanProcessForRansomware.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Av.Torverex.Scanner.OnAccessScan
+namespace Calvotor.Aura.Scanner.OnAccessScan
 {
 	/// <summary>
 	/// Runs an action with a time limit so a stuck call does not block its caller indefinitely.

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace Av.Torverex.Scanner.OnDemandScan
+namespace Calvotor.Aura.Scanner.OnDemandScan
 {
 	internal interface IOnDemandScanResultHandler
 	{

@@ -1,4 +1,4 @@
-namespace Av.Torverex.Scanner.OnDemandScan
+namespace Calvotor.Aura.Scanner.OnDemandScan
 {
 	public interface IOnDemandScannerParameters
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace Av.Torverex.Scanner.OnDemandScan
+namespace Calvotor.Aura.Scanner.OnDemandScan
 {
 	/// <summary>
 	/// Timeout for online lookups made during on-demand scans.

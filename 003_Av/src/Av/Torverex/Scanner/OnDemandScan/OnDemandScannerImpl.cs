@@ -9,8 +9,8 @@ using System.IO;
 using System.IO.Abstractions;
 using Calvotor.Abstractions;
 using Calvotor.Abstractions.Scanner;
-using Av.Torverex.Communicator.Communication.Models;
-using Av.Torverex.Scanner.OnlineScan;
+using Calvotor.Aura.Communicator.Communication.Models;
+using Calvotor.Aura.Scanner.OnlineScan;
 using Calvotor.Scanner.OnDemandScan;
 using Calvotor.Scanner.OnDemandScan.CatalogCollection;
 using Foundation.Annotations;
@@ -23,7 +23,7 @@ using Foundation.Sdk.Composition;
 using Microsoft.Extensions.Logging;
 using Void = Foundation.Common.Threading.Void;
 
-namespace Av.Torverex.Scanner.OnDemandScan;
+namespace Calvotor.Aura.Scanner.OnDemandScan;
 
 internal sealed class OnDemandScannerImpl
     : Calvotor.Scanner.OnDemandScan.IOnDemandScanner, Calvotor.Abstractions.Scanner.IScannerEventsSource, IDisposable
@@ -126,7 +126,7 @@ internal sealed class OnDemandScannerImpl
         Check.NotNull(onlineScanner, nameof(onlineScanner));
         Check.NotNull(fileOnlineScannerProxy, nameof(fileOnlineScannerProxy));
         _parameters = parameters;
-        _scan = scannerFactory.CreateScan(ScannerType.OnDemand, this);
+        _scan = scannerFactory.CreateScan(Calvotor.Abstractions.Scanner.ScannerType.OnDemand, this);
         _scannerContext = new ScannerContext(_scan.Id, OnThreatDetected);
         _fileSystem = fileSystem;
         _threadAffinityManager = threadAffinityManager;
@@ -509,7 +509,7 @@ internal sealed class OnDemandScannerImpl
         }
         // A timeout of -1 waits without limit until an item arrives, the collection ends (false),
         // or the token is cancelled.
-        return ScanItemsCollection.TryTakeFile(ref filename, -1, cancellationToken);
+        return ScanItemsCollection.TryTakeFile(out filename, -1, cancellationToken);
     }
 
     private bool RepeatScanNeeded(string filename)

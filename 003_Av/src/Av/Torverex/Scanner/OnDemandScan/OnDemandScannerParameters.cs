@@ -1,7 +1,6 @@
-using Calvotor.Scanner.Configuration;
 using Foundation.Common.Processor;
 
-namespace Av.Torverex.Scanner.OnDemandScan
+namespace Calvotor.Aura.Scanner.OnDemandScan
 {
     internal sealed class OnDemandScannerParameters : IOnDemandScannerParameters
     {

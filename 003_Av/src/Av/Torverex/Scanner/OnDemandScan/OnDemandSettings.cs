@@ -1,15 +1,10 @@
 using System;
-using Av.Torverex.Scanner.AutoUpdate;
-using Calvotor.Scanner.AutoUpdate;
-using Calvotor.Scanner.Configuration;
-using Calvotor.Scanner.Core;
-using Foundation.TorverexPlatform;
+using Foundation.AuraPlatform;
 using Foundation.Common.Debugging;
-using Foundation.Common.Timing;
 using Foundation.Networking;
 using Microsoft.Extensions.Logging;
 
-namespace Av.Torverex.Scanner.OnDemandScan
+namespace Calvotor.Aura.Scanner.OnDemandScan
 {
     internal class OnDemandSettings : IOnDemandSettings
     {

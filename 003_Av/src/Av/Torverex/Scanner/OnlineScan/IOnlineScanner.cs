@@ -1,9 +1,9 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Av.Torverex.Communicator.Communication.Models;
+using Calvotor.Aura.Communicator.Communication.Models;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Cloud reputation lookup by file hash, plus a PE hash and file type. Requests carry a

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
-using Foundation.TorverexPlatform.Antivirus.Dto;
+using Foundation.AuraPlatform.Antivirus.Dto;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Caches online answers keyed by MD5 hash. The out value may be null when the lookup returns

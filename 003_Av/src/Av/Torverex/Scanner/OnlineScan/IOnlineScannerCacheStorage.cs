@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Persists cache records and restores them between runs.

@@ -1,4 +1,4 @@
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	internal interface IOnlineScannerCacheStoragePathProvider
 	{

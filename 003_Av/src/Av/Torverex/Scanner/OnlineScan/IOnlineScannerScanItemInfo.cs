@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Pooled state for one hash in the online queue. Initialize sets it up for reuse, and

@@ -1,6 +1,6 @@
 using System;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Online mode, cache lifetimes and batch size limits. Unknown verdicts use their own cache

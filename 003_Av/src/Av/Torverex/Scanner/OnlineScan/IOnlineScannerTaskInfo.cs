@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Holds one waiter's timeout and its cancellation registration, and disposes them together.

@@ -1,4 +1,4 @@
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// Ordered lowest to highest, so Realtime is the most urgent.

@@ -6,12 +6,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Annotations;
-using Foundation.TorverexPlatform.Antivirus.Dto;
+using Foundation.AuraPlatform.Antivirus.Dto;
 using Foundation.Common.Extensions;
 using Foundation.Common.Time;
 using Foundation.Composition;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
     /// <summary>
     ///     Cache to avoid excessive communication with our cloud service.

@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using Foundation.TorverexPlatform.Antivirus.Dto;
+using Foundation.AuraPlatform.Antivirus.Dto;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
     /// <summary>
     ///     Item stored in <see cref="IOnlineScannerCache" />.

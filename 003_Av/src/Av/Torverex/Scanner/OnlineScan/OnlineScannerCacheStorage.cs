@@ -10,7 +10,7 @@ using Foundation.Composition;
 using Foundation.Logging;
 using Microsoft.Extensions.Logging;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
     /// <summary>
     ///     Storage for the cache of <see cref="IOnlineScannerCache" />. Synchronously writes to file or restores from file.

@@ -3,7 +3,7 @@ using Calvotor.Common.Config;
 using Foundation.Annotations;
 using Foundation.Common.Data;
 
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
     /// <summary>
     ///     <see cref="IOnlineScannerCacheStoragePathProvider" />

@@ -1,4 +1,4 @@
-namespace Av.Torverex.Scanner.OnlineScan
+namespace Calvotor.Aura.Scanner.OnlineScan
 {
 	/// <summary>
 	/// OffEmulateOn is a separate mode that is neither On nor Off.

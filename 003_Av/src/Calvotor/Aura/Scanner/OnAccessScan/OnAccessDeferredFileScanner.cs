@@ -1,10 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Calvotor.Aura.Communicator.Streaming;
 using Calvotor.Aura.Scanner.OnlineScan;
-using Calvotor.Scanner.Models.Scans;
-using Calvotor.Scanner.Models.Workers;
 using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Diagnostics;

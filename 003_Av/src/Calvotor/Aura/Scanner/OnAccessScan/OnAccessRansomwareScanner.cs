@@ -11,9 +11,7 @@ using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Composition;
 using Microsoft.Extensions.Logging;
 using Calvotor.Aura.Communicator.Communication.Models;
-using Calvotor.Aura.Communicator.MicroScanner;
 using Calvotor.Aura.Scanner.OnlineScan;
-using Calvotor.Aura.Scanner.Scanner;
 using Calvotor.Scanner.Scanner;
 
 namespace Calvotor.Aura.Scanner.OnAccessScan {

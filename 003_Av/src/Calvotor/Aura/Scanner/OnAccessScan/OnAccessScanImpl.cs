@@ -21,7 +21,6 @@ using Foundation.Common.Diagnostics;
 using Foundation.Common.IO;
 using Foundation.Common.Threading;
 using Foundation.Composition.Lifetimes;
-using Foundation.Sdk.ComponentModel;
 using Foundation.Sdk.Composition;
 using Microsoft.Extensions.Logging;
 using Nito.AsyncEx;
@@ -32,7 +31,8 @@ namespace Calvotor.Aura.Scanner.OnAccessScan;
 internal sealed class OnAccessScanImpl :
     IOnAccessScanStateProvider,
     IOnAccessScanControls,
-    IScannerEventsSource
+    IScannerEventsSource,
+    IRansomwareScannerEvents
 {
     private readonly ILogger _logger;
 
@@ -140,7 +140,7 @@ internal sealed class OnAccessScanImpl :
         _immediateFileScannerFactory = onAccessImmediateFileScannerFactory;
         _ransomwareScannerFactory = onAccessRansomwareScannerFactory;
         _fileRescannerFactory = onAccessFileRescannerFactory;
-        _scanner = scannerFactory.CreateScan(ScannerType.OnAccessMirror, this);
+        _scanner = scannerFactory.CreateScan(Calvotor.Abstractions.Scanner.ScannerType.OnAccessMirror, this);
         _scannerContext = new ScannerContext(_scanner.Id, ThreatDetectedHandler);
         _scanResultHandler = scanResultHandler;
         _whitelist = new Lazy<IWhitelistProvider>(() => whitelistProviderFactory.Create(
@@ -157,7 +157,7 @@ internal sealed class OnAccessScanImpl :
 
     public event EventHandler? StateChanged;
 
-    public event EventHandler<ThreatDetectedEventArgs>? ThreatDetected;
+    public event EventHandler<Calvotor.Abstractions.Scanner.ThreatDetectedEventArgs>? ThreatDetected;
 
     public event EventHandler<ProcessTerminatedEventArgs>? ProcessTerminated;
 
@@ -882,7 +882,7 @@ internal sealed class OnAccessScanImpl :
     private void ThreatDetectedHandler(Guid scanId, AvFileInfo fileInfo,
         IReadOnlyCollection<AvMalwareInfo> malwareInfos)
     {
-        ThreatDetected.SafeInvoke(this, new ThreatDetectedEventArgs(scanId, fileInfo, malwareInfos));
+        ThreatDetected.SafeInvoke(this, new Calvotor.Abstractions.Scanner.ThreatDetectedEventArgs(scanId, fileInfo, malwareInfos));
     }
 
     private void ScanCompleteProcess(FileScanResultEventArgs e)

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.ComponentModel;
 using Microsoft.Extensions.Logging;
 using Foundation.Annotations;
-using Calvotor.Scanner.AntiRansomware;
 using Foundation.Common.Diagnostics;
 using Foundation.Common.Process;
 

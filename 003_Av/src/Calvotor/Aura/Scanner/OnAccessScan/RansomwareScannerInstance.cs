@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using Calvotor.Aura.Communicator.Communication.Models;
-using Calvotor.Aura.Communicator.Communication.Models.Converters;
 using Calvotor.Aura.Communicator.Services;
 using Calvotor.Aura.Scanner;
 using Foundation.Annotations;

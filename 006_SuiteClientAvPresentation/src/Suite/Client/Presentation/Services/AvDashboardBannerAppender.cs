@@ -65,7 +65,7 @@ namespace Suite.Client.Presentation.Services
         {
             switch (antivirusStatusInfo.ScanState)
             {
-                case AvOnDemandScanState.Running:
+                case AvOnDemandScanState.Scanning:
                 case AvOnDemandScanState.Paused:
                     LeaseDashboardBanner();
                     break;

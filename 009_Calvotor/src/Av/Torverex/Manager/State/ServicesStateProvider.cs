@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
-using Av.Torverex.Manager.NsaLib;
+using Calvotor.Aura.Manager.NsaLib;
 using Calvotor.Common;
 using Foundation.Annotations;
 using Foundation.Common;
@@ -11,8 +11,9 @@ using Foundation.Interop.Service;
 using Foundation.Service;
 using JetBrains.Annotations;
 using NLog;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
-namespace Av.Torverex.Manager.State
+namespace Calvotor.Aura.Manager.State
 {
     /// <summary>
     /// Observes the relevant, well-known system services for changes in

@@ -131,6 +131,12 @@ namespace Calvotor.Aura.Manager.State
                     {
                         // ignored
                     }
+                    catch (NotImplementedException)
+                    {
+                        // Mono has no service control manager: nothing there can stop the
+                        // driver's service, so it counts as running.
+                        return ServiceState.Running;
+                    }
                 }
             }
 

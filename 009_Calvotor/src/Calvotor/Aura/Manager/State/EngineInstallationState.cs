@@ -7,6 +7,12 @@ namespace Calvotor.Aura.Manager.State
 		/// Distinct from NotInstalled: the engine is present but its version cannot be used.
 		/// </summary>
 		IncompatibleVersion,
-		Installed
+		Installed,
+		/// <summary>
+		/// Not yet worked out.
+		/// </summary>
+		Unknown,
+		Uninstalled = NotInstalled,
+		Registered = Installed
 	}
 }

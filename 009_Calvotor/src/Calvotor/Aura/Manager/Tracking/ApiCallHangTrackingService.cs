@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Calvotor.Aura.Communicator.Communication;
-using Calvotor.Aura.Manager.Diagnostics;
 
 using Foundation.Annotations;
 using Foundation.Common.Extensions;

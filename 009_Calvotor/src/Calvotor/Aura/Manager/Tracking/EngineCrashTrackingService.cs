@@ -141,7 +141,7 @@ internal class EngineCrashTrackingService : IContainerScopeService, IDisposable,
     private void ValidateEngineCrashed()
     {	
         // Nothing is tracked while the engine's installation state is unknown.
-        if (_engineInstallationProvider.InstallationState == InstallationState.Unknown)
+        if (_engineInstallationProvider.InstallationState == EngineInstallationState.Unknown)
         {
             return;
         }

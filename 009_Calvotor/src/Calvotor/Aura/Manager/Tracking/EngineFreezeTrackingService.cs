@@ -37,7 +37,7 @@ namespace Calvotor.Aura.Manager.Tracking
 
             this.registryDataContainerFactory = registryDataContainerFactory;
             this.eventTracker = eventTracker;
-            this.taskQueue = TaskQueueFactory.CreateWithLogging(nameof(HttpEnableTrackingService), out this.taskQueueOwnershipToken);
+            this.taskQueue = TaskQueueFactory.CreateWithLogging(nameof(EngineFreezeTrackingService), out this.taskQueueOwnershipToken);
         }
 
         #endregion

@@ -2,7 +2,6 @@ using Calvotor.Abstractions.Update;
 using Calvotor.Aura.Manager.Update.EngineUpdater;
 using Calvotor.Aura.Manager.Update.PackageUpdater;
 using Calvotor.PackageManager;
-using Calvotor.PackageManager.References.Aura;
 
 using Foundation.Annotations;
 using Foundation.Common;
@@ -216,7 +215,7 @@ namespace Calvotor.Aura.Manager.Update
             // Set before UpdateStarted so that handlers already see the Checking or Updating
             // state; every exit path below resets it before raising its own event.
             IsUpdating = true;
-            UpdateStarted.SafeInvoke(this, updateReason);
+            UpdateStarted.SafeEmit(this, updateReason);
 
             try
             {
@@ -237,20 +236,20 @@ namespace Calvotor.Aura.Manager.Update
             catch (OperationCanceledException)
             {
                 IsUpdating = false;
-                UpdateCanceled.SafeInvoke(this, updateReason);
+                UpdateCanceled.SafeEmit(this, updateReason);
             }
             catch (PackageManagerException e)
             {
                 logger.LogError(e, "Exception occured when downloading package '{PackageName}' for update.",
                     Calvotor.Aura.Agent.PackageInfo.CorePackageName);
                 IsUpdating = false;
-                UpdateFailed.SafeInvoke(this, updateReason);
+                UpdateFailed.SafeEmit(this, updateReason);
             }
             catch (Exception e)
             {
                 logger.LogError(e, "Exception occured when UPDATING '{PackageName}'.", Calvotor.Aura.Agent.PackageInfo.CorePackageName);
                 IsUpdating = false;
-                UpdateFailed.SafeInvoke(this, updateReason);
+                UpdateFailed.SafeEmit(this, updateReason);
 
                 e.ReportException();
             }

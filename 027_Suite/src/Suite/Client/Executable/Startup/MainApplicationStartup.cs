@@ -28,22 +28,24 @@ namespace Suite.Client.Executable.Startup
 
         public async Task ExecuteAsync(string[] args)
         {
-            Logger.Info("Another instance is already running");
             // A null scope means this process did not get the single-instance scope, so it must
             // hand off and exit. The scope stays open until this method returns, including the
             // shutdown steps in the finally block.
             await using var scope = await _singleInstanceGuard.TryOpenSingleInstanceScopeAsync("MainApplication").ConfigureAwait(false);
             if (scope is null)
             {
+                Logger.Info("Another instance is already running");
                 if (args.Length > 0)
                 {
                     // Only the first argument is passed on as the link; any further arguments are
                     // ignored.
                     await DeepLinkHandler.HandleLinkWithClient(args[0]);
                 }
+                else
+                {
+                    Logger.Error("Cannot process deep link, no args.");
+                }
 
-                Logger.Error("Cannot process deep link, no args.");
-                
                 return;
             }
 

@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Foundation.Annotations;
 using Foundation.ServiceDiscovery;
+using Foundation.ServiceDiscovery.Internal;
 using NLog;
 
 namespace Foundation.Backend.UnifiedSdk.PartnerApiConfiguration

@@ -2,7 +2,7 @@ using System;
 using Foundation.SystemInstallation.Msi;
 using Suite.Identity;
 
-namespace Av.Torverex.Manager.Update.PackageUpdater
+namespace Calvotor.Aura.Manager.Update.PackageUpdater
 {
     internal class DriverPackageInfoProvider : PackageInfoProviderBase, IDriverPackageInfoProvider
     {

@@ -5,7 +5,7 @@ using System.Linq;
 using Calvotor.PackageManager;
 using Foundation.Annotations;
 
-namespace Av.Torverex.Manager.Update.PackageUpdater
+namespace Calvotor.Aura.Manager.Update.PackageUpdater
 {
     internal sealed class InstalledPackagesProvider : IInstalledPackagesProvider
     {
@@ -25,7 +25,7 @@ namespace Av.Torverex.Manager.Update.PackageUpdater
         {
             Check.NotEmpty(package, nameof(package));
 
-            if (package == TorverexPackageUpdateProfile.EnginePackageName)
+            if (package == Calvotor.Aura.Agent.PackageInfo.CorePackageName)
             {
                 if (!enginePackageInfoProvider.TryGetVersion(out version)) version = new Version(0, 0);
                 return true;
@@ -37,7 +37,7 @@ namespace Av.Torverex.Manager.Update.PackageUpdater
         {
             Check.NotEmpty(package, nameof(package));
 
-            if (package == TorverexPackageUpdateProfile.EnginePackageName) return;
+            if (package == Calvotor.Aura.Agent.PackageInfo.CorePackageName) return;
             decoratee.SetInstalledPackageVersion(package, version);
         }
 

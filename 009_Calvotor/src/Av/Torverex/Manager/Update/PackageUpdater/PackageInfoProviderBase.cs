@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using Foundation.Annotations;
 using Foundation.SystemInstallation.Msi;
 
-namespace Av.Torverex.Manager.Update.PackageUpdater
+namespace Calvotor.Aura.Manager.Update.PackageUpdater
 {
     internal abstract class PackageInfoProviderBase : IPackageInfoProvider
     {

@@ -2,14 +2,14 @@ using System;
 using Microsoft.Extensions.Logging;
 using System.Threading;
 using System.Threading.Tasks;
-using Av.Torverex.Manager.State;
+using Calvotor.Aura.Manager.State;
 using Calvotor.PackageManager;
 using Foundation.Annotations;
 using Foundation.Networking;
 
-namespace Av.Torverex.Manager.Update.PackageUpdater
+namespace Calvotor.Aura.Manager.Update.PackageUpdater
 {
-    internal sealed class TorverexPackageUpdater : ITorverexPackageUpdater
+    internal sealed class AuraPackageUpdater : IAuraPackageUpdater
     {
         private const uint MaxAttempts = 10;
 
@@ -18,13 +18,13 @@ namespace Av.Torverex.Manager.Update.PackageUpdater
         private readonly INetworkConnectivityProvider networkConnectivityProvider;
         private readonly IPackageManager packageManager;
         private readonly IEngineInstallationProvider engineInstallationProvider;
-        private readonly ITorverexPackageInstallationErrorManager packageInstallationErrorManager;
+        private readonly IAuraPackageInstallationErrorManager packageInstallationErrorManager;
         private uint retryCount;
 
-        public TorverexPackageUpdater(ILogger<TorverexPackageUpdater> logger, IPackageManager packageManager,
+        public AuraPackageUpdater(ILogger<AuraPackageUpdater> logger, IPackageManager packageManager,
             IInstalledPackagesProvider installedPackagesProvider, INetworkConnectivityProvider networkConnectivityProvider,
             IEngineInstallationProvider engineInstallationProvider,
-            ITorverexPackageInstallationErrorManager packageInstallationErrorManager)
+            IAuraPackageInstallationErrorManager packageInstallationErrorManager)
         {
             Check.NotNull(logger, nameof(logger));
             Check.NotNull(packageManager, nameof(packageManager));

@@ -4,14 +4,14 @@ using Calvotor.PackageManager;
 using Foundation.Annotations;
 using Foundation.Sdk.Process;
 
-namespace Av.Torverex.Manager.Update.PackageUpdater
+namespace Calvotor.Aura.Manager.Update.PackageUpdater
 {
-    internal sealed class TorverexPackageUrlSource : IPackageUrlsSource
+    internal sealed class AuraPackageUrlSource : IPackageUrlsSource
     {
         private readonly Uri uri;
         private static readonly string ConfigUrlOverride = "";
 
-        public TorverexPackageUrlSource(IPlatformResolver platformResolver)
+        public AuraPackageUrlSource(IPlatformResolver platformResolver)
         {
             Check.NotNull(platformResolver, nameof(platformResolver));
             string platformName;

@@ -12,6 +12,7 @@ using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Threading;
 using Microsoft.Extensions.Logging;
+using Void = Foundation.Common.Threading.Void;
 
 
 namespace Calvotor.Aura.Manager.Update.EngineUpdater
@@ -19,7 +20,7 @@ namespace Calvotor.Aura.Manager.Update.EngineUpdater
     /// <summary>
     /// A class for updating the Aura engine in the background while the Aura engine is running.
     /// </summary>
-    class AuraEngineUpdater : IAuraEngineUpdater
+    class AuraEngineUpdater : IAuraEngineUpdater, IAuraEngineUpdaterSwitch
     {
         private static readonly TimeSpan InstallTimeSpan = TimeSpan.FromMinutes(90);
 

@@ -9,10 +9,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Calvotor.Aura.Manager.Engine;
 using Calvotor.Aura.Manager.State;
+using Calvotor.Common.Config;
 using Calvotor.PackageManager;
+using Foundation.Annotations;
 using Foundation.Common.Diagnostics;
 using Foundation.Common.Process;
 using Foundation.Diagnostics.Launcher;
+using Foundation.Networking;
 using Foundation.SystemInstallation.Msi;
 using Suite.Identity;
 using IProcess = Foundation.Common.Process.IProcess;
@@ -29,6 +32,21 @@ namespace Calvotor.Aura.Manager.Update.PackageUpdater
         private readonly IMsiServiceStateProvider _msiServiceStateProvider;
         private readonly IAuraPackageInstallationErrorManager _auraPackageInstallationErrorManager;
         private readonly IDiagnosticsLauncher _diagnosticsLauncher;
+
+        public AuraPackageInstaller(IFileSystem fileSystem, INetworkConnectivityProvider networkConnectivityProvider,
+            ILocationsProvider locationsProvider, IEngineInstallationProvider engineInstallationProvider, IProcessManager processManager,
+            IEngineContractProvider engineContractProvider, IMsiServiceStateProvider msiServiceStateProvider,
+            IAuraPackageInstallationErrorManager auraPackageInstallationErrorManager, IDiagnosticsLauncher diagnosticsLauncher)
+            : base(Calvotor.Aura.Agent.PackageInfo.CorePackageName, Check.NotNull(locationsProvider, nameof(locationsProvider)).DownloadsFolder,
+                fileSystem, networkConnectivityProvider)
+        {
+            _engineInstallationProvider = Check.NotNull(engineInstallationProvider, nameof(engineInstallationProvider));
+            _processManager = Check.NotNull(processManager, nameof(processManager));
+            _engineContractProvider = Check.NotNull(engineContractProvider, nameof(engineContractProvider));
+            _msiServiceStateProvider = Check.NotNull(msiServiceStateProvider, nameof(msiServiceStateProvider));
+            _auraPackageInstallationErrorManager = Check.NotNull(auraPackageInstallationErrorManager, nameof(auraPackageInstallationErrorManager));
+            _diagnosticsLauncher = Check.NotNull(diagnosticsLauncher, nameof(diagnosticsLauncher));
+        }
 
         /// <summary>
         /// Installs only when the engine is absent or its state unknown, and the package major

@@ -11,6 +11,7 @@ using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Foundation.Vpn;
 using JetBrains.Annotations;
+using UsedImplicitlyAttribute = JetBrains.Annotations.UsedImplicitlyAttribute;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.Workflows;
@@ -67,7 +68,7 @@ internal sealed class VpnDetailsViewModel : ViewModel, IVpnDetailsViewModel
         _openHistoryCommand         = new DelegateCommand(OnOpenHistory);
         _openLocationsCommand       = new DelegateCommand(OnOpenLocations);
         // The dialog texts and tracking key are fixed, so every use shows the same explanation.
-        _learnMoreCommand           = new DelegateCommand(() => _detailsDialogPresenter.ShowDialog(TrackingKeys.UsaSecureVpnDetails, Strings.UsaSecureVpnDetailsTitle, Strings.UsaSecureVpnDetailsContents));
+        _learnMoreCommand           = new DelegateCommand(() => _detailsDialogPresenter.ShowDialog(TrackingKeys.UsaSecureVpnDetails, Strings.UsaSecureVpnDetailsTitle, Strings.UsaSecureVpnDetailsContents, null));
     }
 
     public bool IsEnabled

@@ -5,10 +5,10 @@ using Foundation.Sdk.Presentation.ViewModels;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.ViewModels.Menu;
-using Suite.Client.Suite;
 using Suite.Client.Vpn.Presentation.Workflows;
-using Suite.Common.Platform;
-using Suite.Common.Vpn.Client;
+using Foundation.Sdk.Presentation.ViewModels.Navigation;
+using Suite.Client.Consent;
+using Suite.Client.Presentation.Workflows;
 
 namespace Suite.Client.Vpn.Presentation.ViewModels
 {
@@ -20,6 +20,11 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
         MenuWorkflowButtonViewModel<IVpnWorkflow>,
         IVpnMenuButtonViewModel
     {
+        public VpnMenuButtonViewModel(IFactory<IVpnWorkflow> workflowFactory, IWorkflowManager workflowManager, IRegionNavigationNotifications navigationNotifications, IUserConsentHistorian userConsentHistorian)
+            : base(workflowFactory, workflowManager, navigationNotifications, userConsentHistorian, "Menu_Vpn_Icon", "Menu_Vpn_ActiveIcon", "VPN")
+        {
+        }
+
         /// <summary>
         /// Position of this entry within its menu group.
         /// </summary>

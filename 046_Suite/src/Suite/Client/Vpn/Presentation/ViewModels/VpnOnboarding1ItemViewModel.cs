@@ -1,7 +1,6 @@
 using Foundation.Sdk.Presentation.ViewModels;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Client.Vpn.Presentation.Workflows;
-using Suite.Common.Vpn.Client;
 
 namespace Suite.Client.Vpn.Presentation.ViewModels
 {

@@ -1,7 +1,6 @@
 using Foundation.Annotations;
 using Foundation.Sdk.Presentation.Composition;
 using Foundation.Sdk.Presentation.ViewModels;
-using Suite.Client.Vpn.Notification;
 using Suite.Common;
 using Suite.Common.Vpn;
 using Suite.Common.Vpn.Statistics;
@@ -30,25 +29,25 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
         public InternetConnectionType ConnectionType
         {
             get => mConnectionType;
-            private set => SetProperty(ref mConnectionType, value, propertyChangedEventName: nameof(ConnectionType));
+            private set => SetProperty(ref mConnectionType, value, propertyName: nameof(ConnectionType));
         }
 
         public string NetworkName
         {
             get => mNetworkName;
-            private set => SetProperty(ref mNetworkName, value, propertyChangedEventName: nameof(NetworkName));
+            private set => SetProperty(ref mNetworkName, value, propertyName: nameof(NetworkName));
         }
 
         public System.TimeSpan Duration
         {
             get => mDuration;
-            private set => SetProperty(ref mDuration, value, propertyChangedEventName: nameof(Duration));
+            private set => SetProperty(ref mDuration, value, propertyName: nameof(Duration));
         }
 
         public System.DateTimeOffset? EndTime
         {
             get => mEndTime;
-            private set => SetProperty(ref mEndTime, value, propertyChangedEventName: nameof(EndTime));
+            private set => SetProperty(ref mEndTime, value, propertyName: nameof(EndTime));
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using Foundation.Annotations;
 using Foundation.Common.Collections;
 using Foundation.Sdk.Presentation.ViewModels;
-using Foundation.Sdk.Presentation.ViewModels.Patterns;
 using Suite.Client.Vpn.Statistics;
 using Suite.Common;
 using Suite.Common.Vpn.Statistics;
@@ -40,7 +39,7 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
             mActiveSessionInfoProvider = activeSessionInfoProvider;
             // Item view models are created and disposed by the projection, so the active-session
             // reference is tracked in the two callbacks below.
-            Sessions = mObservableSessions.Select(CreateSessionItem, DisposeSessionItem, true);
+            Sessions = mObservableSessions.Select(CreateSessionItem, DisposeSessionItem);
             TrafficViewModel = trafficViewModel;
         }
 

@@ -6,7 +6,6 @@ using Foundation.Composition.Extensibility;
 using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.Composition;
-using Foundation.Sdk.Presentation.ViewModels.Patterns;
 using Suite.Client.Presentation.ViewModels;
 
 namespace Suite.Client.Vpn.Presentation.ViewModels

@@ -1,0 +1,16 @@
+using Foundation.Tracking.Abstraction;
+
+namespace Foundation.Tracking.AuraPlatform.Abstraction
+{
+    public interface IPlatformEventRecordTracker : IEventRecordTracker
+    {
+    }
+
+    public interface IPlatformEventBackendApi : IBackendApi
+    {
+    }
+
+    public interface IPlatformEventRecordStorage : IEventRecordStorage
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Suite.Installer.Cleanup.Operations
+{
+    /// <summary>
+    /// One step of the cleanup.
+    /// </summary>
+    public interface IOperation
+    {
+        string OperationName { get; }
+
+        void Execute();
+    }
+}

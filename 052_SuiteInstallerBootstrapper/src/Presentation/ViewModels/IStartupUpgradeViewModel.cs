@@ -1,0 +1,9 @@
+using Foundation.Sdk.Presentation.ViewModels.Commands;
+using Foundation.Sdk.Presentation.ViewModels;
+
+namespace Suite.Installer.Bootstrapper.Presentation.ViewModels;
+
+public interface IStartupUpgradeViewModel : IViewModel
+{
+    IPresentationCommand InstallCommand { get; }
+}

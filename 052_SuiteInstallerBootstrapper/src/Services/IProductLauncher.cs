@@ -1,0 +1,10 @@
+namespace Suite.Installer.Bootstrapper.Services
+{
+    internal interface IProductLauncher
+    {
+        /// <summary>
+        /// Starts the installed product's application.
+        /// </summary>
+        void Launch();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation.Installer.Common.Logging
+{
+    public interface ILogFilePathProvider
+    {
+        string LogFilePath { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using Foundation.Tracking;
+
+namespace Foundation.Installer.Common.Tracking
+{
+    /// <summary>
+    /// Writes events to the installer log.
+    /// </summary>
+    public interface ILoggingEventTracker : IEventTracker
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Foundation.Common.Networking
+{
+    /// <summary>
+    /// The kind of virtual adapter a tunnel runs on.
+    /// </summary>
+    public enum NetworkAdapterType
+    {
+        TunTap,
+        WinTun
+    }
+}

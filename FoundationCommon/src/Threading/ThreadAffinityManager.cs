@@ -1,0 +1,60 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Foundation.Common.Processor;
+
+namespace Foundation.Common.Threading
+{
+    /// <summary>
+    /// Restricts threads to CPU sets of one efficiency class through SetThreadSelectedCpuSets.
+    /// </summary>
+    public sealed class ThreadAffinityManager : IThreadAffinityManager
+    {
+        public IThreadAffinity SetCurrentThreadAffinity(EfficiencyClass efficiencyClass)
+        {
+            var cpuSets = CpuSets.All;
+            if (!ProcessorInfo.IsHybrid)
+            {
+                return new ThreadAffinity(false);
+            }
+
+            var target = efficiencyClass == EfficiencyClass.Performance
+                ? cpuSets.Max(cpuSet => cpuSet.EfficiencyClass)
+                : cpuSets.Min(cpuSet => cpuSet.EfficiencyClass);
+            var ids = cpuSets.Where(cpuSet => cpuSet.EfficiencyClass == target).Select(cpuSet => cpuSet.Id).ToArray();
+            if (!SetThreadSelectedCpuSets(GetCurrentThread(), ids, ids.Length))
+            {
+                throw new Win32Exception(Marshal.GetLastWin32Error());
+            }
+
+            return new ThreadAffinity(true);
+        }
+
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr GetCurrentThread();
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool SetThreadSelectedCpuSets(IntPtr thread, int[]? cpuSetIds, int cpuSetIdCount);
+
+        private sealed class ThreadAffinity : IThreadAffinity
+        {
+            private bool _restricted;
+
+            public ThreadAffinity(bool restricted)
+            {
+                _restricted = restricted;
+            }
+
+            public void Dispose()
+            {
+                if (_restricted)
+                {
+                    _restricted = false;
+                    SetThreadSelectedCpuSets(GetCurrentThread(), null, 0);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Suite.Installer.Cleanup.FileSystem
+{
+    public enum PathRemoveResult
+    {
+        Removed,
+        NotFound,
+        FailedToRemove,
+    }
+}

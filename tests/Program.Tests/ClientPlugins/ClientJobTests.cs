@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Foundation.Common;
+using Foundation.Common.Data.Persistence;
+using Foundation.Rpc.Client;
+using Foundation.Sdk.Presentation.Dialogs;
+using Foundation.Sdk.Presentation.ViewModels;
+using Foundation.Sdk.Presentation.ViewModels.Dialogs;
+using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
+using Foundation.Sdk.Presentation.ViewModels.Tracking;
+using Foundation.Vpn;
+using Microsoft.Extensions.Logging.Abstractions;
+using Suite.Client.Av;
+using Suite.Client.Av.Internal;
+using Suite.Client.Av.Presentation.ViewModels;
+using Suite.Client.Av.Presentation.ViewModels.Dialogs;
+using Suite.Client.Av.Presentation.Workflows.Main;
+using Suite.Client.Av.Presentation.Workflows.RecoverFiles;
+using Suite.Client.Presentation.ViewModels.Toasts;
+using Suite.Client.Vpn.Connection;
+using Suite.Client.Vpn.Locations;
+using Suite.Client.Vpn.Presentation.ViewModels;
+using Suite.Client.Vpn.Presentation.Workflows;
+using Suite.Common.Av;
+using Suite.Common.Av.Communication;
+using Suite.Common.Av.Communication.Callbacks;
+using Suite.Common.Av.Communication.Commands;
+using Suite.Common.Vpn.Communication.Callbacks;
+using Suite.Common.Vpn.Communication.Commands;
+using Suite.Common.Vpn.Communication.Queries;
+using Xunit;
+
+namespace Program.Tests.ClientPlugins
+{
+    /// <summary>
+    /// The antivirus scan, the quarantine and the VPN connection, driven through their view
+    /// models and workflows without a window, against the commands, queries and callbacks the
+    /// service exchanges with the client's proxies.
+    /// </summary>
+    public sealed class ClientJobTests
+    {
+        [Fact]
+        public async Task ScanPageStartsQuickScanOnServiceAndHostsTheRunningScan()
+        {
+            var service = new ServiceStandIn();
+            var region = new RegionStandIn();
+            using var scanControls = new ScanControls(service, service);
+            var settings = new ScanSettings(new MemoryDataContainer(), service, new NoInvalidationActions());
+            var workflow = new AntivirusWorkflow(region, new AuthStateStandIn(isPremium: true), scanControls, settings, new AntivirusStatusInfo(service), new CallingThreadScheduler());
+            await workflow.RunAsync();
+
+            var scanPage = new ScanTypeViewModel(settings, new NoDialogs(), workflow);
+            scanPage.ScanType = OnDemandScanType.Full;
+            scanPage.ScanType = OnDemandScanType.Quick;
+            scanPage.RunScanCommand.Execute(null);
+
+            await Wait.UntilAsync(() => region.Navigated.LastOrDefault() == typeof(IScanHostViewModel));
+            var start = Assert.IsType<StartScanCommand>(Assert.Single(service.Executed));
+            Assert.Equal(OnDemandScanType.Quick, start.ScanType);
+            Assert.Empty(start.ScanPaths);
+            Assert.Equal(AntivirusReason.UI, start.Reason);
+
+            // The service's answer comes back as a callback and reaches the client's scan events.
+            CompletedScanEventArgs completed = null;
+            scanControls.Completed += (sender, e) => completed = e;
+            service.Push(new ScanCallback { Type = ScanCallbackType.Completed, ScanType = ScanType.Quick, Reason = AntivirusReason.UI });
+            Assert.NotNull(completed);
+            Assert.Empty(completed.Threats);
+        }
+
+        [Fact]
+        public async Task ScanIsNotOfferedWithoutPremiumSubscription()
+        {
+            var service = new ServiceStandIn();
+            var region = new RegionStandIn();
+            using var scanControls = new ScanControls(service, service);
+            var settings = new ScanSettings(new MemoryDataContainer(), service, new NoInvalidationActions());
+            var workflow = new AntivirusWorkflow(region, new AuthStateStandIn(isPremium: false), scanControls, settings, new AntivirusStatusInfo(service), new CallingThreadScheduler());
+
+            await workflow.RunAsync();
+
+            Assert.Equal(WorkflowState.Exited, workflow.State);
+            Assert.Empty(region.Navigated);
+            Assert.Empty(service.Executed);
+        }
+
+        [Fact]
+        public async Task QuarantineListsTheServiceItemsAndDeleteAllEmptiesItOnTheService()
+        {
+            var service = new ServiceStandIn();
+            var toasts = new ToastRecorder();
+            using var quarantine = new Quarantine(NullLogger<Quarantine>.Instance, service, service);
+            var workflow = new AvRecoverFilesWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new AntivirusStatusInfo(service), new CallingThreadScheduler(), NullLogger<AvRecoverFilesWorkflow>.Instance);
+            await workflow.RunAsync();
+            var page = new QuarantineViewModel(quarantine, NewItemFactory(quarantine, toasts), toasts, workflow, new CallingThreadScheduler());
+            page.Initialize();
+
+            service.Push(new QuarantineChangedCallback { Items = new IQuarantinedItem[] { new QuarantinedFile(@"C:\Users\a\a.exe", 1), new QuarantinedFile(@"C:\Users\a\b.exe", 2) } });
+            await Wait.UntilAsync(() => page.Quarantined.Count == 2);
+            Assert.Contains(page.Quarantined, item => item.Name == "Test.Threat");
+
+            page.DeleteAllCommand.Execute(null);
+
+            await Wait.UntilAsync(() => toasts.Messages.Count == 1);
+            Assert.IsType<QuarantineDestroyAllCommand>(Assert.Single(service.Executed));
+        }
+
+        [Fact]
+        public async Task QuarantineDeleteAllShowsNothingWhenServiceIsUnreachable()
+        {
+            var service = new ServiceStandIn { IsReachable = false };
+            var toasts = new ToastRecorder();
+            using var quarantine = new Quarantine(NullLogger<Quarantine>.Instance, service, service);
+            var page = new QuarantineViewModel(quarantine, NewItemFactory(quarantine, toasts), toasts, new AvRecoverFilesWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new AntivirusStatusInfo(service), new CallingThreadScheduler(), NullLogger<AvRecoverFilesWorkflow>.Instance), new CallingThreadScheduler());
+
+            Assert.False(await quarantine.RemoveAllAsync());
+            page.DeleteAllCommand.Execute(null);
+            await Task.Delay(200);
+
+            Assert.Empty(toasts.Messages);
+            Assert.Empty(service.Executed);
+        }
+
+        [Fact]
+        public async Task ChoosingVpnLocationConnectsOnServiceAndFollowsItsConnectionState()
+        {
+            var service = new ServiceStandIn
+            {
+                Answer = query => query is LocationsQuery
+                    ? new LocationsResponse { Locations = new[] { new VpnLocation("DE"), new VpnLocation("USNY") } }
+                    : throw new ServiceCommunicationException("Not answered by this test.")
+            };
+            var locationsProvider = new LocationsProvider(service, service);
+            using var connection = new ConnectionService(service, new CommunicationStandIn(), new ConnectionNotifyMediator(), new ConnectLocationResolver(locationsProvider), service);
+            var workflow = new VpnWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new CallingThreadScheduler(), new VpnLocationDataAcceptor(connection, connection));
+            await workflow.RunAsync();
+            var page = new VpnLocationsViewModel(locationsProvider, workflow, connection);
+            page.Initialize();
+            await Wait.UntilAsync(() => page.Locations.Count == 2);
+
+            page.Locations.Single(location => location.Code == "DE").ConnectCommand.Execute(null);
+
+            await Wait.UntilAsync(() => service.Executed.OfType<VpnConnectCommand>().Any());
+            var connect = service.Executed.OfType<VpnConnectCommand>().Single();
+            Assert.Equal("DE", connect.Location);
+            Assert.Equal(Reason.ReasonTrigger.User, connect.Reason.Trigger);
+
+            service.Push(new ConnectionStateCallback { ConnectionState = Suite.Common.Vpn.ConnectionState.Connected });
+            Assert.Equal(ConnectionState.Connected, connection.State);
+            await Wait.UntilAsync(() => page.IsConnected);
+        }
+
+        private static QuarantineItemViewModelFactory NewItemFactory(IQuarantine quarantine, ToastRecorder toasts) =>
+            new QuarantineItemViewModelFactory(quarantine, new NoFactory<IIgnoreThreatConfirmationDialogViewModel>(), new NoDialogService(), toasts, new NoThreatDetails());
+
+        private sealed class ToastRecorder : IMessageToastService
+        {
+            public List<string> Messages { get; } = new List<string>();
+
+            public void Show(string message, bool isError, TrackingKey placement, bool showIcon = false)
+            {
+                lock (Messages)
+                {
+                    Messages.Add(message);
+                }
+            }
+        }
+
+        private sealed class NoDialogs : ISystemDialogFactory
+        {
+            public IBrowseForFolderDialog CreateBrowseForFolder(string title, string initialDirectory, bool canCreateNewFolder) => throw new InvalidOperationException("No dialog is opened here.");
+
+            public IOpenFileDialog CreateOpenFile(string title, string initialDirectory, string defaultFileName, string defaultExtension, IEnumerable<FileDialogFilter> filters, bool canMultiSelect) => throw new InvalidOperationException("No dialog is opened here.");
+
+            public IOpenFileDialog CreateSystemOpenFileFolderDialog(string title) => throw new InvalidOperationException("No dialog is opened here.");
+
+            public ISaveFileDialog CreateSaveFile(string title, string initialDirectory, string defaultFileName, string defaultExtension, IEnumerable<FileDialogFilter> filters) => throw new InvalidOperationException("No dialog is opened here.");
+        }
+
+        private sealed class NoDialogService : IDialogService
+        {
+            public bool ShowDialog<T>(T viewModel, CancellationToken cancellationToken = default) where T : class, IDialogViewModel => throw new InvalidOperationException("No dialog is opened here.");
+        }
+
+        private sealed class NoThreatDetails : ICustomThreatDetailsDialogPresenter
+        {
+            public bool ShowDialog(CustomThreatDetailsDialogParameters parameters) => throw new InvalidOperationException("No dialog is opened here.");
+        }
+
+        private sealed class NoFactory<T> : Foundation.Composition.Lifetimes.IFactory<T> where T : class
+        {
+            public T Create(Foundation.Composition.Lifetimes.ILifetimeStrategy<T> lifetimeStrategy, params Foundation.Composition.Lifetimes.ExplicitDependency[] dependencies) => throw new InvalidOperationException("Nothing is created here.");
+        }
+
+        private sealed class CommunicationStandIn : IServiceCommunication
+        {
+            public event EventHandler Establish;
+
+            public event EventHandler<DropEventArgs> Drop;
+
+            public bool IsEstablished => true;
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Immutable;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using Calvotor.Abstractions.OnDemandScan;
+using Calvotor.Abstractions.Quarantine;
+using Calvotor.Abstractions.Whitelist;
+using Foundation.Composition;
+using Xunit;
+
+namespace Program.Tests.Engine
+{
+    [CollectionDefinition(Name)]
+    public sealed class EngineCollection : ICollectionFixture<EngineFixture>
+    {
+        public const string Name = "Engine";
+    }
+
+    /// <summary>
+    /// The engine's jobs on a folder holding the antivirus test file and a clean file: the
+    /// on-demand scan, the quarantine and its restore, and the on-access verdict.
+    /// </summary>
+    [Collection(EngineCollection.Name)]
+    public sealed class EngineTests : IDisposable
+    {
+        /// <summary>
+        /// The standard antivirus test file's content.
+        /// </summary>
+        private const string Eicar = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
+
+        // The driver's file access kinds (TypeOfCall) and the callback's answers (ScanResult).
+        private const uint Create = 0x0015;
+        private const int AccessGranted = 0;
+        private const int AccessDenied = 1;
+
+        private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(1);
+
+        private readonly EngineFixture _engine;
+        private readonly string _folder;
+        private readonly string _testFile;
+        private readonly string _cleanFile;
+
+        public EngineTests(EngineFixture engine)
+        {
+            _engine = engine;
+            _folder = Path.Combine(engine.Folder, Path.GetRandomFileName());
+            Directory.CreateDirectory(_folder);
+            _testFile = Path.Combine(_folder, "eicar.com");
+            _cleanFile = Path.Combine(_folder, "clean.txt");
+            File.WriteAllText(_testFile, Eicar);
+            File.WriteAllText(_cleanFile, "nothing to see here");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task ScanReportsTheTestFileQuarantinesItAndItsRestoreWhitelistsIt()
+        {
+            var events = _engine.Container.GetInstance<IOnDemandScanEvents>();
+            var completed = new TaskCompletionSource<OnDemandScanDetailsEventArgs>();
+            EventHandler<OnDemandScanDetailsEventArgs> onCompleted = (_, e) => completed.TrySetResult(e);
+            events.Completed += onCompleted;
+            try
+            {
+                await _engine.Container.GetInstance<IOnDemandScanControls>().StartAsync(ImmutableList.Create(_folder));
+                Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(Timeout)));
+                var scan = await completed.Task;
+
+                Assert.Equal(2, scan.Scanned);
+                Assert.Equal(1, scan.Threats);
+            }
+            finally
+            {
+                events.Completed -= onCompleted;
+            }
+
+            var quarantine = _engine.Container.GetInstance<IQuarantineContents>();
+            EngineFixture.WaitFor(() => quarantine.Items.Any(x => x.File.Name == _testFile));
+            var item = quarantine.Items.Single(x => x.File.Name == _testFile);
+            Assert.False(File.Exists(_testFile));
+            Assert.True(File.Exists(_cleanFile));
+
+            _engine.Container.GetInstance<IQuarantineControls>().Revert(new[] { item.Id });
+            EngineFixture.WaitFor(() => File.Exists(_testFile) && quarantine.Items.All(x => x.Id != item.Id));
+
+            Assert.Equal(Eicar, File.ReadAllText(_testFile));
+            Assert.Contains(_engine.Container.GetInstance<IWhitelistContents>().Contents, x => x.Pattern == _testFile && x.Type == WhitelistItemType.File);
+        }
+
+        [Fact]
+        public void OnAccessOpeningOfTheTestFileIsDeniedAndOfACleanFileGranted()
+        {
+            Assert.Equal(AccessDenied, DriverRaiseNotification(_testFile, "/usr/bin/cat", 4242, Create));
+            Assert.Equal(AccessGranted, DriverRaiseNotification(_cleanFile, "/usr/bin/cat", 4242, Create));
+        }
+
+        /// <summary>
+        /// The on-access driver stand-in's entry for a file access it sees.
+        /// </summary>
+        [DllImport("Calvotor.Sdk.OnAccess.DriverCommunication.dll", CharSet = CharSet.Unicode)]
+        private static extern int DriverRaiseNotification(string fileName, string processName, uint processId, uint callType);
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Threading.Tasks;
+using Foundation.Installer.Bootstrapper;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using Xunit;
+
+namespace Program.Tests.Installer
+{
+    public class InstallerStateMachineTests
+    {
+        [Fact]
+        public async Task NotInstalledProductIsInstalled()
+        {
+            var machine = new InstallerMachine(LaunchAction.Install, installed: false);
+
+            Assert.Equal(InstallerStage.Finished, await machine.RunAsync());
+            Assert.Equal(new[] { InstallerStage.Initializing, InstallerStage.StartupNotPresent, InstallerStage.Processing, InstallerStage.Finished }, machine.Stages.ToArray());
+            Assert.Equal(new[] { LaunchAction.Install }, machine.PlannedActions);
+            Assert.True(machine.Applied);
+        }
+
+        [Fact]
+        public async Task OlderRelatedBundleIsUpgraded()
+        {
+            var machine = new InstallerMachine(LaunchAction.Install, installed: false, relatedBundleVersion: new Version(3, 5, 0));
+
+            Assert.Equal(InstallerStage.Finished, await machine.RunAsync());
+            Assert.Equal(new[] { InstallerStage.Initializing, InstallerStage.StartupUpgrade, InstallerStage.Processing, InstallerStage.Finished }, machine.Stages.ToArray());
+            Assert.Equal(new[] { LaunchAction.Install }, machine.PlannedActions);
+        }
+
+        [Fact]
+        public async Task InstalledProductIsUninstalledWhenAsked()
+        {
+            var machine = new InstallerMachine(LaunchAction.Uninstall, installed: true);
+
+            Assert.Equal(InstallerStage.Finished, await machine.RunAsync());
+            Assert.Equal(new[] { InstallerStage.Initializing, InstallerStage.StartupPresent, InstallerStage.Processing, InstallerStage.Finished }, machine.Stages.ToArray());
+            Assert.Equal(new[] { LaunchAction.Uninstall }, machine.PlannedActions);
+        }
+    }
+}

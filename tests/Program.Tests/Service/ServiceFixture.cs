@@ -1,0 +1,199 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Foundation.Common.Data;
+using Foundation.Common.Extensions;
+using Foundation.Composition;
+using Foundation.Composition.SimpleInjector;
+using Foundation.Logging.NLog;
+using Foundation.Rpc.Client;
+using Foundation.Sdk;
+using Foundation.Sdk.Composition;
+using Suite.Common;
+using Xunit;
+
+namespace Program.Tests.Service
+{
+    /// <summary>
+    /// The service as the README starts it (mono-service Suite.Service.exe), its RPC host on a free
+    /// loopback port, its platform addresses pointed at the platform backend stand-in, and a client
+    /// composed of the client's RPC classes.
+    /// </summary>
+    public sealed class ServiceFixture : IDisposable
+    {
+        public const string UnpaidEmail = "unpaid@example.com";
+        public const string UnpaidPassword = "unpaid-password";
+
+        private readonly string _folder = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly string _lockFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".lock");
+        private readonly Process _backend;
+        private readonly Process _service;
+
+        public ServiceFixture()
+        {
+            BackendUrl = new Uri(string.Format("http://127.0.0.1:{0}/", FreePort()));
+            _backend = Start("mono", string.Format("PlatformBackendServer.exe --port {0} --user {1}:{2}", BackendUrl.Port, UnpaidEmail, UnpaidPassword), null, null);
+            WaitForPort(BackendUrl.Port);
+
+            var rpcPort = FreePort();
+            _service = Start("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile), rpcPort.ToString(), BackendUrl.AbsoluteUri);
+            WaitForPort(rpcPort);
+
+            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", rpcPort.ToString());
+            Client = new SimpleInjectorCompositor().Create("Client")
+                .AddComponent<NLogComponent>()
+                .AddComponent<RpcCommonComponent>()
+                .AddComponent<ServiceRpcClientComponent>()
+                .AddComponent(ReflectionModule.All("Suite.Service.exe", "Transport"))
+                .AddComponent(CompositionComponent.Create(registrar =>
+                    registrar.RegisterInstance<IProductInstance>(new ServiceProductInstance(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe"))))))
+                .Build();
+        }
+
+        public Uri BackendUrl { get; }
+
+        public ICompositionContainer Client { get; }
+
+        public IServiceManagement Service => Client.GetInstance<IServiceManagement>();
+
+        public ICallbackObservable Callbacks => Client.GetInstance<ICallbackObservable>();
+
+        public void Dispose()
+        {
+            Client.Dispose();
+
+            // SIGTERM is mono-service's stop: the service unloads its plugins and closes its host.
+            using (var kill = Process.Start("kill", "-TERM " + _service.Id))
+            {
+                kill.WaitForExit();
+            }
+
+            if (!_service.WaitForExit(60000))
+            {
+                _service.Kill();
+            }
+
+            _backend.StandardInput.Close();
+            if (!_backend.WaitForExit(10000))
+            {
+                _backend.Kill();
+            }
+
+            File.Delete(_lockFile);
+        }
+
+        /// <summary>
+        /// Posts to the stand-in's own test route, the only way an account becomes paid.
+        /// </summary>
+        public async Task SetPaidAsync(string email, bool paid)
+        {
+            using var http = new HttpClient();
+            var body = paid
+                ? "{\"active\":true,\"expires\":" + DateTimeOffset.UtcNow.AddDays(30).ToUnixTimeSeconds() + "}"
+                : "{\"active\":false}";
+            using var response = await http.PostAsync(new Uri(BackendUrl, "test/users/" + email + "/subscription"), new StringContent(body)).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
+        }
+
+        private Process Start(string fileName, string arguments, string? rpcPort, string? backendUrl)
+        {
+            var startInfo = new ProcessStartInfo(fileName, arguments)
+            {
+                WorkingDirectory = _folder,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            if (rpcPort != null)
+            {
+                startInfo.EnvironmentVariables["SUITE_RPC_PORT"] = rpcPort;
+            }
+
+            if (backendUrl != null)
+            {
+                startInfo.EnvironmentVariables["PlatformBackendUrl"] = backendUrl;
+            }
+
+            var process = Process.Start(startInfo);
+            process.OutputDataReceived += (_, _) => { };
+            process.ErrorDataReceived += (_, _) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static void WaitForPort(int port)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(120);
+            while (DateTime.UtcNow < deadline)
+            {
+                try
+                {
+                    using var client = new TcpClient();
+                    client.Connect(IPAddress.Loopback, port);
+                    return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+
+            throw new TimeoutException("Nothing listens on port " + port);
+        }
+
+        /// <summary>
+        /// The client's RPC composition with its built-in interceptors.
+        /// </summary>
+        private sealed class ServiceRpcClientComponent : RpcClientComponent
+        {
+        }
+
+        /// <summary>
+        /// The product as the service sees it: the RPC address carries the product's name and the
+        /// version of the service's own assembly.
+        /// </summary>
+        private sealed class ServiceProductInstance : SuiteStaticProductInfo, IProductInstance
+        {
+            public ServiceProductInstance(Assembly serviceAssembly)
+            {
+                Version = serviceAssembly.GetProductVersionShort();
+            }
+
+            public string FullImageName => string.Empty;
+            public string DisplayName => string.Empty;
+            public string ProductName => string.Empty;
+            public string AlternativeCanonicalName => string.Empty;
+            public string Brand => string.Empty;
+            public string AlternativeBrand => string.Empty;
+            public Version Version { get; }
+            public int Release => 0;
+            public string PackageId => string.Empty;
+            public IValueProvider<string> Channel => ValueProvider.Create(string.Empty);
+            public IValueProvider<string> ServiceDiscoveryChannel => ValueProvider.Create(string.Empty);
+            public IValueProvider<string> DeviceHash => ValueProvider.Create(string.Empty);
+            public bool IsTestBuild => true;
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public sealed class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+        public const string Name = "Service";
+    }
+}
