@@ -43,6 +43,9 @@ namespace Foundation.Composition.SimpleInjector
             /// <summary>The item types of the collections appended to here; an unverified container does not list them yet.</summary>
             private readonly HashSet<Type> _collections = new HashSet<Type>();
 
+            /// <summary>One singleton per implementation type, however many services and collections it is registered for.</summary>
+            private readonly Dictionary<Type, Registration> _singletons = new Dictionary<Type, Registration>();
+
             public Container(SimpleInjectorCompositor compositor, string path, CompositionContainerBase? parent,
                 ICompositionRegistrationFilter? filter, IReadOnlyList<IRegistration> registrations, CompositionContainerOptions options)
                 : base(compositor, path, parent, filter, registrations, options)
@@ -157,6 +160,22 @@ namespace Foundation.Composition.SimpleInjector
                 return array;
             }
 
+            private Registration CreateRegistration(Type implementationType, CompositionLifetime lifetime)
+            {
+                if (lifetime != CompositionLifetime.Singleton)
+                {
+                    return Lifestyle.Transient.CreateRegistration(implementationType, _container);
+                }
+
+                if (!_singletons.TryGetValue(implementationType, out var producer))
+                {
+                    producer = Lifestyle.Singleton.CreateRegistration(implementationType, _container);
+                    _singletons.Add(implementationType, producer);
+                }
+
+                return producer;
+            }
+
             private static Lifestyle ToLifestyle(CompositionLifetime lifetime)
             {
                 return lifetime == CompositionLifetime.Singleton ? Lifestyle.Singleton : Lifestyle.Transient;
@@ -174,7 +193,7 @@ namespace Foundation.Composition.SimpleInjector
                     return;
                 }
 
-                var producer = ToLifestyle(registration.Lifetime).CreateRegistration(registration.ImplementationType, _container);
+                var producer = CreateRegistration(registration.ImplementationType, registration.Lifetime);
                 foreach (var serviceType in registration.ServiceTypes)
                 {
                     _container.AddRegistration(serviceType, producer);
@@ -208,7 +227,7 @@ namespace Foundation.Composition.SimpleInjector
             void ICompositionRegistrationVisitor.Visit(CollectionTypeRegistration registration)
             {
                 _collections.Add(registration.ServiceType);
-                _container.Collection.Append(registration.ServiceType, registration.ImplementationType, ToLifestyle(registration.Lifetime));
+                _container.Collection.Append(registration.ServiceType, CreateRegistration(registration.ImplementationType, registration.Lifetime));
             }
 
             void ICompositionRegistrationVisitor.Visit(CollectionInstanceRegistration registration)

@@ -40,5 +40,30 @@ namespace Program.Tests.Composition
             Assert.Same(clock, child.GetInstance<IAlarm>().Clock);
             Assert.False(container.IsRegistered<IAlarm>());
         }
+
+        public interface IScoped { }
+
+        public sealed class Scoped : IScoped, IContainerScopeService
+        {
+            public int Initialized { get; private set; }
+
+            public void Initialize() => Initialized++;
+        }
+
+        [Fact]
+        public void SingletonRegisteredForServiceAndScopeCollectionIsOneInstance()
+        {
+            using var container = new SimpleInjectorCompositor().Create("Root")
+                .AddComponent(CompositionComponent.Create(registrar =>
+                {
+                    registrar.RegisterSingleton<IScoped, Scoped>();
+                    registrar.AppendContainerScopeService<Scoped>();
+                }))
+                .Build();
+
+            var scoped = (Scoped)container.GetInstance<IScoped>();
+            Assert.Same(scoped, container.GetAllInstances<IContainerScopeService>().Single());
+            Assert.Equal(1, scoped.Initialized);
+        }
     }
 }

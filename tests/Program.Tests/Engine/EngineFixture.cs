@@ -32,6 +32,8 @@ using Foundation.Sdk.Diagnostics;
 using Foundation.Sdk.Features;
 using Foundation.Sdk.Process;
 using Foundation.Tracking;
+using Foundation.Update;
+using Foundation.Tracking.Distribution.Events;
 using Microsoft.Win32;
 using Suite.Common.Av.Configuration;
 using Suite.Common.Scheduling;
@@ -125,12 +127,13 @@ namespace Program.Tests.Engine
                 registrar.RegisterSingleton<IMemoryManager, MemoryManager>();
                 registrar.RegisterSingleton<IThreadAffinityManager, ThreadAffinityManager>();
                 registrar.RegisterSingleton<IProcessManager, ProcessManager>();
+                registrar.RegisterSingleton<ISystemBootTimeProvider, SystemBootTimeProvider>();
                 registrar.RegisterSingleton<IPlatformResolver, PlatformResolver>();
                 registrar.RegisterTransient<IPreventSleepTask, Awake>();
                 registrar.RegisterSingleton<ICalendarScheduler, NoSchedule>();
                 registrar.RegisterSingleton<IFeatureManager, AllFeatures>();
-                registrar.RegisterSingleton<IProductInstance, Product>();
-                registrar.RegisterSingleton<IMetaEventTracker, IEventTracker, NoTracking>();
+                registrar.RegisterSingleton<IProductInstance, IInstallationInfo, Product>();
+                registrar.RegisterSingleton<IMetaEventTracker, IEventTracker, IGlobalPropertyAppender, NoTracking>();
                 registrar.RegisterSingleton<IDiagnosticsLauncher, NoDiagnostics>();
                 registrar.RegisterSingleton<IAntivirusApi, NoPlatform>();
                 registrar.RegisterSingleton<IAuthTokenExpirationChecker, NoPlatform>();
@@ -178,8 +181,11 @@ namespace Program.Tests.Engine
             public bool IsFeatureEnabled(FeatureKey featureKey) => featureKey == AvFeatureKeys.Av;
         }
 
-        private sealed class Product : IProductInstance
+        private sealed class Product : IProductInstance, IInstallationInfo
         {
+            public DateTimeOffset InstallationTime { get; } = DateTimeOffset.Now;
+            public DateTimeOffset LastUpdateTime => InstallationTime;
+
             public string PrimaryCanonicalName => "Calvotor";
             public string PartnerApiCarrierID => string.Empty;
             public string FullImageName => typeof(Product).Assembly.Location;
@@ -197,8 +203,12 @@ namespace Program.Tests.Engine
             public bool IsTestBuild => true;
         }
 
-        private sealed class NoTracking : IMetaEventTracker, IEventTracker
+        private sealed class NoTracking : IMetaEventTracker, IEventTracker, IGlobalPropertyAppender
         {
+            public void AddGlobalProperty(string name, object value)
+            {
+            }
+
             public void Track(EventMetadata eventMetadata, IReadOnlyDictionary<string, object> payload)
             {
             }
