@@ -28,6 +28,11 @@ namespace Foundation.Auth
         /// <summary>
         /// No cohort: the same value as Unknown.
         /// </summary>
-        None = Unknown
+        None = Unknown,
+
+        /// <summary>
+        /// A free user, in no paid cohort: the same value as Unknown.
+        /// </summary>
+        Free = Unknown
     }
 }

@@ -26,6 +26,26 @@ namespace Suite.Common.Vpn
 		[EnumMember]
 		Canceled,
 		[EnumMember]
-		VpnFailure
+		VpnFailure,
+		/// <summary>
+		/// The service's names: a cancelled attempt, a failed connection, and the tunnel adapter's
+		/// faults (AdapterError covers a driver not installed, outdated or failing).
+		/// </summary>
+		[EnumMember]
+		UserCanceled = Canceled,
+		[EnumMember]
+		ConnectionFailed = VpnFailure,
+		[EnumMember]
+		VpnAdapterNotInstalled = AdapterError,
+		[EnumMember]
+		VpnAdapterOutdated = AdapterError,
+		[EnumMember]
+		VpnAdapterMalfunction = AdapterError,
+		[EnumMember]
+		VpnAdapterIpNotObtained = AdapterError,
+		[EnumMember]
+		VpnAdapterNotFound = AdapterRemoved,
+		[EnumMember]
+		VpnAdapterUnknownError = AdapterError
 	}
 }

@@ -16,6 +16,12 @@ namespace Suite.Common
         /// <value>The name of the product.</value>
         public string PrimaryCanonicalName => "Suite";
 
+        /// <summary>
+        ///     Gets the carrier the product is known by at the partner VPN backend; no part names
+        ///     another, so it is the canonical name in lower case.
+        /// </summary>
+        public string PartnerApiCarrierID => "suite";
+
         #endregion
     }
 }

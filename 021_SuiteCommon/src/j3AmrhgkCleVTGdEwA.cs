@@ -60,7 +60,15 @@ namespace Suite.Common.Account
    public enum IdentityState
    {
       Open,
-      Activate
+      Activate,
+      /// <summary>
+      /// Not known yet: neither the link is opened nor activation offered.
+      /// </summary>
+      NotEnrolled,
+      /// <summary>
+      /// The client's name for Open: protection is active and the link is opened.
+      /// </summary>
+      Active = Open
    }
 
    
@@ -151,6 +159,16 @@ namespace Suite.Common.EnvironmentInfo
 
       
       Suite.Common.EnvironmentInfo.DeviceType DeviceType
+      {
+         get;
+      }
+
+      System.PlatformID Platform
+      {
+         get;
+      }
+
+      System.OperatingSystem OperatingSystem
       {
          get;
       }

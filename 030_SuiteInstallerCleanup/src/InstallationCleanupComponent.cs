@@ -75,6 +75,7 @@ namespace Suite.Installer.Cleanup
                 e.AddComponent(CompositionComponent.Create(x =>
                 {
                     var dummyValueProvider = new ValueProviderCatalog();
+                    x.RegisterInstance<IValueProviderCatalog>(dummyValueProvider);
                     x.RegisterSingleton<IProductInstance, SuiteProductInstance>();
                     // This catalog keeps user and system data in one in-memory container, so
                     // nothing stored through it outlives the process.

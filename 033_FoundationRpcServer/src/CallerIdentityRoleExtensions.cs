@@ -7,7 +7,8 @@ namespace Foundation.Rpc.Server
         private static readonly ICallerIdentityRoleService RoleService = new CallerIdentityRoleService();
 
         /// <summary>
-        /// Whether the caller runs as an administrator; an anonymous caller never does.
+        /// Whether the caller runs as an administrator. A caller the transport gives no identity
+        /// is never one on Windows; off Windows it counts as the user the service runs as.
         /// </summary>
         public static bool IsAdmin(this ICallerIdentity callerIdentity)
         {

@@ -52,9 +52,8 @@ namespace Foundation.Rpc.Server
 		{
 			// A type implementing several handler interfaces appears in several arrays and is
 			// registered once per array it appears in.
-			return GetType().Assembly
-				.GetTypes()
-				.Where(type => typeof(T).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
+			return LoadableTypes.Of(GetType().Assembly)
+				.Where(type => type.IsAssignableTo(typeof(T)) && type.IsClass && !type.IsAbstract)
 				.ToArray();
 		}
 

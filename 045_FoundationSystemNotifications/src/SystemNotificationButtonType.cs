@@ -12,6 +12,11 @@ namespace Foundation.SystemNotifications
         /// <summary>
         /// Closes the notification.
         /// </summary>
-        Dismiss
+        Dismiss,
+        /// <summary>
+        /// An activating button the app gives its own meaning; built as <see cref="Normal"/>, so it
+        /// activates with its arguments and the notification's.
+        /// </summary>
+        CustomInputButton
     }
 }

@@ -10,6 +10,9 @@ namespace Suite.Common.Av.Communication
 		/// </summary>
 		USBScanManual = 0,
 		USBScanAuto = 1,
-		USBAttached = 2
+		USBAttached = 2,
+		USBScanCancel = 3,
+		Error = 4,
+		Blocked = 5
 	}
 }

@@ -16,6 +16,10 @@ namespace Suite.Common.Av.Communication
 		/// <summary>
 		/// Item in whitelist is a file extension.
 		/// </summary>
-		Extension = 2
+		Extension = 2,
+		/// <summary>
+		/// Item in whitelist is a web link.
+		/// </summary>
+		Weblink = 3
 	}
 }

@@ -22,4 +22,16 @@ namespace Foundation.Common
         /// </summary>
         public T OldValue { get; }
     }
+
+    /// <summary>
+    /// Creates instances of <see cref="ValueChangedEventArgs{T}"/>.
+    /// </summary>
+    public static class ValueChangedEventArgs
+    {
+        /// <summary>
+        /// Creates a new <see cref="ValueChangedEventArgs{T}"/> for a change from
+        /// <paramref name="oldValue"/> to <paramref name="newValue"/>.
+        /// </summary>
+        public static ValueChangedEventArgs<T> ChangeTo<T>(this T oldValue, T newValue) => new ValueChangedEventArgs<T>(oldValue, newValue);
+    }
 }

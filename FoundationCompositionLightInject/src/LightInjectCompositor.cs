@@ -44,6 +44,19 @@ namespace Foundation.Composition.LightInject
             }
         }
 
+        /// <summary>Registrations come only from the components, so no assembly is scanned for composition roots.</summary>
+        private sealed class NoAssemblyScanning : global::LightInject.IAssemblyScanner
+        {
+            public void Scan(Assembly assembly, global::LightInject.IServiceRegistry serviceRegistry, Func<ILifetime> lifetime,
+                Func<Type, Type, bool> shouldRegister, Func<Type, Type, string> serviceNameProvider)
+            {
+            }
+
+            public void Scan(Assembly assembly, global::LightInject.IServiceRegistry serviceRegistry)
+            {
+            }
+        }
+
         private sealed class Container : CompositionContainerBase, ICompositionRegistrationVisitor
         {
             private static readonly MethodInfo RegisterFactoryMethod = typeof(Container).GetMethod(nameof(RegisterFactory), BindingFlags.NonPublic | BindingFlags.Instance)!;
@@ -56,12 +69,20 @@ namespace Foundation.Composition.LightInject
             /// <summary>The names of each collection's items, in the order they were appended.</summary>
             private readonly Dictionary<Type, List<string>> _collections = new Dictionary<Type, List<string>>();
 
+            /// <summary>One singleton per implementation type, however many services and collections it is registered for: the name of its registration.</summary>
+            private readonly Dictionary<Type, string> _singletons = new Dictionary<Type, string>();
+
             private int _nameCounter;
 
             public Container(LightInjectCompositor compositor, string path, CompositionContainerBase? parent,
                 ICompositionRegistrationFilter? filter, IReadOnlyList<IRegistration> registrations, CompositionContainerOptions options)
                 : base(compositor, path, parent, filter, registrations, options)
             {
+                _container.AssemblyScanner = new NoAssemblyScanning();
+                // What the container creates and asks to be initialized is initialized once, as it is created.
+                _container.Initialize(
+                    registration => registration.ImplementingType != null && typeof(IInitializable).IsAssignableFrom(registration.ImplementingType),
+                    (_, instance) => ((IInitializable)instance).Initialize());
                 _container.RegisterFallback(CanResolveUnregistered, ResolveUnregistered);
 
                 foreach (var registration in BuiltInRegistrations.Concat(registrations))
@@ -203,7 +224,9 @@ namespace Foundation.Composition.LightInject
                 var constructor = type.GetConstructors().OrderByDescending(candidate => candidate.GetParameters().Length).FirstOrDefault()
                                   ?? throw new CompositionException($"No public constructor to create {type}.");
                 var arguments = constructor.GetParameters().Select(parameter => GetInstance(parameter.ParameterType)).ToArray();
-                return constructor.Invoke(arguments);
+                var instance = constructor.Invoke(arguments);
+                (instance as IInitializable)?.Initialize();
+                return instance;
             }
 
             private static bool IsConcrete(Type type)
@@ -258,10 +281,29 @@ namespace Foundation.Composition.LightInject
                 _container.Register(factory => (TService)creator(factory), name, lifetime);
             }
 
+            /// <summary>Registers the implementation under its own name, once per type for a singleton.</summary>
+            private string RegisterImplementation(Type implementationType, CompositionLifetime lifetime)
+            {
+                if (lifetime == CompositionLifetime.Singleton && _singletons.TryGetValue(implementationType, out var name))
+                {
+                    return name;
+                }
+
+                name = NextName();
+                _container.Register(implementationType, implementationType, name, ToLifetime(lifetime));
+                if (lifetime == CompositionLifetime.Singleton)
+                {
+                    _singletons.Add(implementationType, name);
+                }
+
+                return name;
+            }
+
             void ICompositionRegistrationVisitor.Visit(TypeRegistration registration)
             {
                 var lifetime = registration.Lifetime;
-                if (registration.ImplementationType.ContainsGenericParameters || registration.ServiceTypes.Count == 1)
+                if (registration.ImplementationType.ContainsGenericParameters
+                    || (registration.ServiceTypes.Count == 1 && lifetime != CompositionLifetime.Singleton))
                 {
                     foreach (var serviceType in registration.ServiceTypes)
                     {
@@ -272,11 +314,10 @@ namespace Foundation.Composition.LightInject
                     return;
                 }
 
-                // Several service types share one instance of the implementation: it is registered
-                // once under its own name, and each service type resolves that registration.
-                var implementationName = NextName();
+                // Several service types, and a singleton's other registrations, share one instance of the
+                // implementation: it is registered under its own name, and each service type resolves that registration.
                 var implementationType = registration.ImplementationType;
-                _container.Register(implementationType, implementationType, implementationName, ToLifetime(lifetime));
+                var implementationName = RegisterImplementation(implementationType, lifetime);
                 foreach (var serviceType in registration.ServiceTypes)
                 {
                     RegisterFactoryFor(serviceType, factory => factory.GetInstance(implementationType, implementationName), null, string.Empty);
@@ -310,7 +351,17 @@ namespace Foundation.Composition.LightInject
             void ICompositionRegistrationVisitor.Visit(CollectionTypeRegistration registration)
             {
                 var name = NextName();
-                _container.Register(registration.ServiceType, registration.ImplementationType, name, ToLifetime(registration.Lifetime));
+                var implementationType = registration.ImplementationType;
+                if (registration.Lifetime == CompositionLifetime.Singleton && !implementationType.ContainsGenericParameters)
+                {
+                    var implementationName = RegisterImplementation(implementationType, registration.Lifetime);
+                    RegisterFactoryFor(registration.ServiceType, factory => factory.GetInstance(implementationType, implementationName), null, name);
+                }
+                else
+                {
+                    _container.Register(registration.ServiceType, implementationType, name, ToLifetime(registration.Lifetime));
+                }
+
                 AddCollectionItem(registration.ServiceType, name);
             }
 

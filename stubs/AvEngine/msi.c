@@ -21,7 +21,7 @@
 #define ERROR_UNKNOWN_PRODUCT 1605
 #define ERROR_UNKNOWN_PROPERTY 1608
 
-#define PRODUCTS_KEY "localmachine/software/microsoft/windows/currentversion/installer/userdata/s-1-5-18/products"
+#define PRODUCTS_KEY "LocalMachine/software/microsoft/windows/currentversion/installer/userdata/s-1-5-18/products"
 
 /* The packed form of a product code: the first three groups reversed, each later byte's digits swapped. */
 static int PackProductCode(const char *productCode, char packed[33])

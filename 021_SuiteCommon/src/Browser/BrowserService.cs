@@ -43,7 +43,7 @@ namespace Suite.Common.Browser
                     // that handler's argument template.
                     if (FileAssociations.TryQueryAssociationHandler(".htm", out var executable, out var arguments, out var commandString))
                     {
-                        var substitutedArguments = CommandLineParameters.Substitute(arguments, url);
+                        var substitutedArguments = CommandLineParameters.Substitute(arguments, url.ToString());
 
                         // Starts the browser in the current user's session rather than the
                         // service's own.

@@ -37,7 +37,7 @@ namespace Suite.Common.Composition
             // The child is built from the parent catalog and registered as overridable, so the
             // module sees its own catalog in place of the parent's.
             m_valueProviderCatalog = ValueProviderCatalog.CreateChild(valueProviderCatalog);
-            registrar.RegisterInstance<IValueProviderCatalog>(m_valueProviderCatalog, asOverridable: true);
+            registrar.RegisterInstance<IValueProviderCatalog>(m_valueProviderCatalog, canOverrideRegistration: true);
         }
 
         protected override Task OnUnloadInternalAsync()

@@ -1,4 +1,3 @@
-using Foundation.Common.Data.IO;
 using Foundation.Common.Data.Persistence;
 using Foundation.Common.Data.Persistence.Registry;
 using Foundation.Common.Diagnostics;

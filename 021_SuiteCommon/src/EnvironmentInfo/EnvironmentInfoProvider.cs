@@ -17,6 +17,7 @@ namespace Suite.Common.EnvironmentInfo
         private readonly string m_os;
         private readonly string m_machineName;
         private readonly DeviceType m_deviceType;
+        private readonly OperatingSystem m_operatingSystem;
 
         /// <summary>
         /// Constructor
@@ -32,6 +33,7 @@ namespace Suite.Common.EnvironmentInfo
             // A lid means laptop and no lid means desktop; Unknown is used only when the power
             // query throws.
             m_deviceType = IsolatedGetOrDefault(() => new PowerCapabilities().LidPresent ? DeviceType.Laptop : DeviceType.Desktop, DeviceType.Unknown);
+            m_operatingSystem = Environment.OSVersion;
         }
         /// <inheritdoc/>
         public string OsVersion => m_osVersion;
@@ -44,6 +46,12 @@ namespace Suite.Common.EnvironmentInfo
 
         /// <inheritdoc/>
         public DeviceType DeviceType => m_deviceType;
+
+        /// <inheritdoc/>
+        public PlatformID Platform => m_operatingSystem.Platform;
+
+        /// <inheritdoc/>
+        public OperatingSystem OperatingSystem => m_operatingSystem;
         /// <summary>
         /// Swallows every exception from the getter and returns the default in its place.
         /// </summary>

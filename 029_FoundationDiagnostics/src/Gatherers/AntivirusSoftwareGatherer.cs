@@ -17,10 +17,11 @@ namespace Foundation.Diagnostics.Gatherers
     {
         /// <summary>
         /// SecurityCenter2 is the WMI namespace where Windows Security Center lists registered
-        /// antivirus products.
+        /// antivirus products. Made on use, not in the type initializer, which would throw where
+        /// WMI is missing (Mono).
         /// </summary>
-        private static readonly ManagementScope _managementScope = new("root\\SecurityCenter2");
-        private static readonly SelectQuery _query = new("AntiVirusProduct");
+        private static ManagementScope _managementScope => new("root\\SecurityCenter2");
+        private static SelectQuery _query => new("AntiVirusProduct");
 
         public AntivirusSoftwareGatherer(IFileSystem fileSystem) : base(fileSystem)
         {

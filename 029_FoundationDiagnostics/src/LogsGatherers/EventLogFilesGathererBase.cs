@@ -19,7 +19,11 @@ public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposa
   /// Static NLog logger shared by all instances.
   /// </summary>
   private static readonly ILogger Log = global::NLog.LogManager.GetCurrentClassLogger();
-  private readonly EventLogSession _eventLogSession;
+  /// <summary>
+  /// The <see cref="EventLogSession"/>, held by its interface so that this type loads where the
+  /// event log reader is missing (Mono); made at the first export.
+  /// </summary>
+  private IDisposable? _eventLogSession;
   private bool _disposed;
 
   /// <summary>
@@ -27,8 +31,6 @@ public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposa
   /// </summary>
   protected EventLogFilesGathererBase(IFileSystem fileSystem) : base(fileSystem)
   {
-    // One session is reused for every export and released in Dispose.
-    _eventLogSession = new EventLogSession();
   }
 
   /// <summary>
@@ -74,7 +76,7 @@ public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposa
     {
       // Writes the log with its rendered messages straight into the backup directory, overwriting
       // nothing beyond the target path.
-      _eventLogSession.ExportLogAndMessages(eventLogName, PathType.LogName, EventLogQuery, backupEntryPath);
+      ExportLogAndMessages(eventLogName, backupEntryPath);
     }
     catch (Exception ex)
     {
@@ -87,6 +89,17 @@ public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposa
     // Success depends on the file existing, so a file left by an earlier run counts even if this
     // export failed.
     return file is not null && file.Exists;
+  }
+
+  /// <summary>
+  /// One session is made at the first export, reused for every other and released in Dispose. Kept
+  /// apart so that only this method needs the event log reader, and fails where it is missing.
+  /// </summary>
+  [MethodImpl(MethodImplOptions.NoInlining)]
+  private void ExportLogAndMessages(string eventLogName, string backupEntryPath)
+  {
+    var session = (EventLogSession)(_eventLogSession ??= new EventLogSession());
+    session.ExportLogAndMessages(eventLogName, PathType.LogName, EventLogQuery, backupEntryPath);
   }
 
   /// <summary>
@@ -103,7 +116,7 @@ public abstract class EventLogFilesGathererBase : LogFilesGathererBase, IDisposa
 
     if (disposing)
     {
-      _eventLogSession.Dispose();
+      _eventLogSession?.Dispose();
     }
 
     _disposed = true;

@@ -9,7 +9,8 @@ namespace Foundation.Rpc.Server.Internal
     {
         /// <summary>
         /// Null when the binding carries no security (net.tcp without security, used off
-        /// Windows): the caller is then anonymous, with an empty id and no admin rights.
+        /// Windows): the caller then has an empty id and, off Windows, counts as the user the
+        /// service runs as (the endpoint listens on the loopback address only).
         /// </summary>
         private readonly ServiceSecurityContext? _securityContext;
 
@@ -38,8 +39,12 @@ namespace Foundation.Rpc.Server.Internal
         /// Gets a value indicating if the user is an administrator
         /// </summary>
         public bool IsAdmin => _isAdmin ?? 
-                (bool)(_isAdmin = _securityContext != null && new WindowsPrincipal(_securityContext.WindowsIdentity)
-                                        .IsInRole(WindowsBuiltInRole.Administrator));
+                (bool)(_isAdmin = _securityContext != null
+                                      ? new WindowsPrincipal(_securityContext.WindowsIdentity)
+                                          .IsInRole(WindowsBuiltInRole.Administrator)
+                                      : Environment.OSVersion.Platform != PlatformID.Win32NT
+                                        && new WindowsPrincipal(WindowsIdentity.GetCurrent())
+                                          .IsInRole(WindowsBuiltInRole.Administrator));
         
         /* These methods are important for the Caller Identity in dictionaries and other collections */
 

@@ -13,6 +13,10 @@ namespace Suite.Common.Av.Communication.Callbacks
 		Pause = 2,
 		Resume = 3,
 		Cancel = 4,
-		Completed = 5
+		Completed = 5,
+		Started = Start,
+		Paused = Pause,
+		Resumed = Resume,
+		Canceled = Cancel
 	}
 }

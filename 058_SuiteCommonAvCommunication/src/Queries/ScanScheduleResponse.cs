@@ -12,6 +12,9 @@ public sealed class ScanScheduleResponse : Response
     [DataMember]
     public ICollection<ScheduleRule> Schedule { get; init; }
 
+    [DataMember]
+    public int Count { get; init; }
+
     /// <summary>
     /// Starts as an empty array so an unset schedule is empty instead of null.
     /// </summary>

@@ -127,9 +127,9 @@ namespace Foundation.Installer.Common.Tracking
             // The caller's dictionary is wrapped, not copied, so later changes to it show through.
             // A null payload becomes an empty one.
             var readOnlyPayload = new ReadOnlyDictionary<string, object>(payload ?? new Dictionary<string, object>(0));
-            // This calls the read-only overload, not itself, because the argument type is
-            // ReadOnlyDictionary. Changing this call could create endless recursion.
-            Track(tracker, eventName, readOnlyPayload);
+            // This calls the read-only overload by its full name: unqualified, the call would bind to
+            // this method (a ReadOnlyDictionary is an IDictionary) and recurse endlessly.
+            Foundation.Tracking.EventTrackerExtensions.Track(tracker, eventName, readOnlyPayload);
         }
     }
 }

@@ -73,7 +73,18 @@ namespace Foundation.SystemInstallation.Msi
                 ThrowIfDisposed ();
                 // The kernel provider must be enabled before Source is processed, otherwise no
                 // process events arrive.
-                m_TraceEventSession.EnableKernelProvider (KernelTraceEventParser.Keywords.Process, KernelTraceEventParser.Keywords.None);
+                try
+                {
+                    m_TraceEventSession.EnableKernelProvider (KernelTraceEventParser.Keywords.Process, KernelTraceEventParser.Keywords.None);
+                }
+                catch (DllNotFoundException ex)
+                {
+                    // No ETW where it runs (ntdll/advapi32 missing, as under Mono): reported as a
+                    // failed driver, so the watcher moves to its next one.
+                    m_Logger.LogError (ex, "Trace session unavailable - suspending activities");
+                    DriverFailed.SafeInvoke (this, EventArgs.Empty);
+                    return;
+                }
                 // The handler is attached before the worker starts so no stop events are missed
                 // once Process begins.
                 m_TraceEventSession.Source.Kernel.ProcessStop += OnProcessStop;
@@ -92,8 +103,14 @@ namespace Foundation.SystemInstallation.Msi
                 }
                 m_Disposed = true;
                 // Disposing the session ends the blocking Process call on the worker, which is
-                // what lets Join return.
-                m_TraceEventSession.Dispose ();
+                // what lets Join return. Without ETW (advapi32 missing) there is no session to stop.
+                try
+                {
+                    m_TraceEventSession.Dispose ();
+                }
+                catch (DllNotFoundException)
+                {
+                }
                 if (m_Started)
                 {
                     // customary and appropriate use of Join to wait for thread termination.

@@ -70,9 +70,9 @@ namespace Foundation.Rpc.Client.Internal
 
 		private static IEnumerable<KeyValuePair<Type, Type>> LoadCustomFaultExceptions(IEnumerable<Assembly> lookupAssemblies)
 		{
-			// GetExportedTypes throws for dynamic assemblies and when a type cannot be loaded,
-			// which aborts the whole scan.
-			var exceptionTypes = lookupAssemblies.SelectMany(assembly => assembly.GetExportedTypes()).Where(type => typeof(ServiceFaultException).IsAssignableFrom(type));
+			// GetExportedTypes throws for dynamic assemblies, which aborts the whole scan; types
+			// that cannot be loaded (WPF under Mono) are skipped.
+			var exceptionTypes = lookupAssemblies.SelectMany(assembly => LoadableTypes.Of(assembly, exportedOnly: true)).Where(type => type.IsAssignableTo(typeof(ServiceFaultException)));
 
 			foreach (var exceptionType in exceptionTypes)
 			{

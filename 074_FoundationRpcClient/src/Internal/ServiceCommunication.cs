@@ -106,7 +106,17 @@ namespace Foundation.Rpc.Client.Internal
                 try
                 {
                     ((ICommandQueryChannel)channel).UnsubscribeFromEvents();
-                    communicationObject.Close();
+
+                    // Mono's service end never answers the close of a duplex session, so there a
+                    // close could only wait out its timeout: the channel is aborted instead.
+                    if (MonoRuntime.IsRunning)
+                    {
+                        communicationObject.Abort();
+                    }
+                    else
+                    {
+                        communicationObject.Close();
+                    }
                 }
                 catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
                 {

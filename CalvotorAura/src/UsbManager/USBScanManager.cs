@@ -79,7 +79,16 @@ namespace Calvotor.Aura.UsbManager
                 }
 
                 _usbScanService.USBScanReceived -= OnUSBScanReceived;
-                _usbScanService.UninitializeUSBMonitoringAsync().GetAwaiter().GetResult();
+                try
+                {
+                    _usbScanService.UninitializeUSBMonitoringAsync().GetAwaiter().GetResult();
+                }
+                catch (InvalidOperationException e)
+                {
+                    // The engine was closed first, and its monitoring ended with it.
+                    _logger.LogDebug(e, "USB monitoring ended with the engine");
+                }
+
                 _monitoring = null;
                 State = USBMonitorStatus.Stopped;
             }

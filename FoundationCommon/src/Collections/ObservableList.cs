@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -7,7 +8,8 @@ using Foundation.Annotations;
 namespace Foundation.Common.Collections
 {
     /// <summary>
-    /// A list that reports changes of its contents, and can replace or extend them in one step.
+    /// A list that reports changes of its contents, and can replace or extend them in one step. Each
+    /// change, with its notices, is made under a lock of <see cref="SyncRoot"/>.
     /// </summary>
     /// <typeparam name="T">The type of the items.</typeparam>
     public class ObservableList<T> : ObservableCollection<T>, IObservableReadOnlyCollection<T>
@@ -19,6 +21,9 @@ namespace Foundation.Common.Collections
         {
         }
 
+        /// <inheritdoc />
+        public object SyncRoot => ((ICollection)this).SyncRoot;
+
         /// <summary>
         /// Replaces the contents with <paramref name="items"/> and raises a single reset notification.
         /// </summary>
@@ -26,13 +31,16 @@ namespace Foundation.Common.Collections
         {
             Check.NotNull(items, nameof(items));
 
-            CheckReentrancy();
-            var snapshot = new List<T>(items);
-            Items.Clear();
-            foreach (var item in snapshot)
-                Items.Add(item);
+            lock (SyncRoot)
+            {
+                CheckReentrancy();
+                var snapshot = new List<T>(items);
+                Items.Clear();
+                foreach (var item in snapshot)
+                    Items.Add(item);
 
-            RaiseReset();
+                RaiseReset();
+            }
         }
 
         /// <summary>
@@ -42,16 +50,54 @@ namespace Foundation.Common.Collections
         {
             Check.NotNull(items, nameof(items));
 
-            CheckReentrancy();
-            var added = false;
-            foreach (var item in new List<T>(items))
+            lock (SyncRoot)
             {
-                Items.Add(item);
-                added = true;
-            }
+                CheckReentrancy();
+                var added = false;
+                foreach (var item in new List<T>(items))
+                {
+                    Items.Add(item);
+                    added = true;
+                }
 
-            if (added)
-                RaiseReset();
+                if (added)
+                    RaiseReset();
+            }
+        }
+
+        /// <inheritdoc />
+        protected override void InsertItem(int index, T item)
+        {
+            lock (SyncRoot)
+                base.InsertItem(index, item);
+        }
+
+        /// <inheritdoc />
+        protected override void RemoveItem(int index)
+        {
+            lock (SyncRoot)
+                base.RemoveItem(index);
+        }
+
+        /// <inheritdoc />
+        protected override void SetItem(int index, T item)
+        {
+            lock (SyncRoot)
+                base.SetItem(index, item);
+        }
+
+        /// <inheritdoc />
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            lock (SyncRoot)
+                base.MoveItem(oldIndex, newIndex);
+        }
+
+        /// <inheritdoc />
+        protected override void ClearItems()
+        {
+            lock (SyncRoot)
+                base.ClearItems();
         }
 
         private void RaiseReset()

@@ -12,21 +12,24 @@ namespace Foundation.Common.Collections
     /// </summary>
     /// <typeparam name="TIn">The type of the source items.</typeparam>
     /// <typeparam name="TOut">The type of the made items.</typeparam>
-    public sealed class TransformingObservableList<TIn, TOut> : ObservableList<TOut>, IDisposable
+    public sealed class TransformingObservableList<TIn, TOut> : ObservableList<TOut>, IDisposable, INotifyDisposed
     {
         private readonly IObservableReadOnlyCollection<TIn> _source;
         private readonly Func<TIn, TOut> _selector;
         private readonly Action<TIn, TOut> _onRemoved;
         private readonly List<TIn> _sourceItems;
+        private readonly bool _disposeSource;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="TransformingObservableList{TIn, TOut}"/> class
-        /// holding an item for each item the source holds now.
+        /// holding an item for each item the source holds now. With <paramref name="disposeSource"/>,
+        /// the list owns its source and disposes it (when disposable) along with itself.
         /// </summary>
         public TransformingObservableList(
             [NotNull] IObservableReadOnlyCollection<TIn> source,
             [NotNull] Func<TIn, TOut> selector,
-            [NotNull] Action<TIn, TOut> onRemoved)
+            [NotNull] Action<TIn, TOut> onRemoved,
+            bool disposeSource = false)
         {
             Check.NotNull(source, nameof(source));
             Check.NotNull(selector, nameof(selector));
@@ -36,18 +39,29 @@ namespace Foundation.Common.Collections
             _selector = selector;
             _onRemoved = onRemoved;
             _sourceItems = new List<TIn>();
+            _disposeSource = disposeSource;
 
             Rebuild();
             _source.CollectionChanged += OnSourceCollectionChanged;
         }
 
+        /// <inheritdoc />
+        public event EventHandler? Disposed;
+
         /// <summary>
-        /// Stops following the source and lets go of every made item through <c>onRemoved</c>.
+        /// Stops following the source and lets go of every made item through <c>onRemoved</c>, then
+        /// disposes an owned source and raises <see cref="Disposed"/>.
         /// </summary>
         public void Dispose()
         {
             _source.CollectionChanged -= OnSourceCollectionChanged;
             RemoveAll();
+            if (_disposeSource)
+            {
+                (_source as IDisposable)?.Dispose();
+            }
+
+            Disposed?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

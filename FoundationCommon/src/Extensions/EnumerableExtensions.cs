@@ -35,6 +35,33 @@ namespace Foundation.Common.Extensions
         }
 
         /// <summary>
+        /// Copies the sequence, expected to hold <paramref name="count"/> items, into an array.
+        /// </summary>
+        public static T[] ToArray<T>([NotNull] this IEnumerable<T> source, int count)
+        {
+            Check.NotNull(source, nameof(source));
+
+            var array = new T[count];
+            var length = 0;
+            foreach (var item in source)
+            {
+                if (length == array.Length)
+                {
+                    Array.Resize(ref array, Math.Max(4, array.Length * 2));
+                }
+
+                array[length++] = item;
+            }
+
+            if (length != array.Length)
+            {
+                Array.Resize(ref array, length);
+            }
+
+            return array;
+        }
+
+        /// <summary>
         /// Copies the sequence into a read-only list.
         /// </summary>
         public static IReadOnlyList<T> ToReadOnlyList<T>([NotNull] this IEnumerable<T> source)

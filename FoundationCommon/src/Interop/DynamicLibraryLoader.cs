@@ -23,10 +23,20 @@ namespace Foundation.Common.Interop
 
         protected abstract string LibraryPath { get; }
 
+        /// <summary>
+        /// Off Windows there is no LoadLibraryEx: nothing is loaded here, the runtime resolves the
+        /// DllImports by name, and disposing the result does nothing.
+        /// </summary>
         /// <exception cref="Win32Exception">The library cannot be loaded.</exception>
         public IDisposable Load()
         {
             var path = LibraryPath;
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                _logger.LogDebug("Not loading {path}: its imports resolve by name on this system", path);
+                return Disposable.Create(() => { });
+            }
+
             _logger.LogDebug("Loading {path}", path);
 
             IntPtr module;

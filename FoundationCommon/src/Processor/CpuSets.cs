@@ -49,6 +49,7 @@ namespace Foundation.Common.Processor
                         {
                             cpuSets.Add(new CpuSet(
                                 id: Marshal.ReadInt32(buffer, offset + 8),
+                                logicalProcessorIndex: Marshal.ReadByte(buffer, offset + 14),
                                 coreIndex: Marshal.ReadByte(buffer, offset + 15),
                                 efficiencyClass: Marshal.ReadByte(buffer, offset + 18)));
                         }
@@ -75,14 +76,18 @@ namespace Foundation.Common.Processor
 
         internal readonly struct CpuSet
         {
-            public CpuSet(int id, byte coreIndex, byte efficiencyClass)
+            public CpuSet(int id, byte logicalProcessorIndex, byte coreIndex, byte efficiencyClass)
             {
                 Id = id;
+                LogicalProcessorIndex = logicalProcessorIndex;
                 CoreIndex = coreIndex;
                 EfficiencyClass = efficiencyClass;
             }
 
             public int Id { get; }
+
+            /// <summary>The processor's index within its group (SYSTEM_CPU_SET_INFORMATION.LogicalProcessorIndex).</summary>
+            public byte LogicalProcessorIndex { get; }
 
             public byte CoreIndex { get; }
 

@@ -16,19 +16,21 @@ namespace Foundation.Common.Threading
             var cpuSets = CpuSets.All;
             if (!ProcessorInfo.IsHybrid)
             {
-                return new ThreadAffinity(false);
+                return new ThreadAffinity(false, 0);
             }
 
             var target = efficiencyClass == EfficiencyClass.Performance
                 ? cpuSets.Max(cpuSet => cpuSet.EfficiencyClass)
                 : cpuSets.Min(cpuSet => cpuSet.EfficiencyClass);
-            var ids = cpuSets.Where(cpuSet => cpuSet.EfficiencyClass == target).Select(cpuSet => cpuSet.Id).ToArray();
+            var chosen = cpuSets.Where(cpuSet => cpuSet.EfficiencyClass == target).ToArray();
+            var ids = chosen.Select(cpuSet => cpuSet.Id).ToArray();
             if (!SetThreadSelectedCpuSets(GetCurrentThread(), ids, ids.Length))
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
 
-            return new ThreadAffinity(true);
+            var mask = chosen.Aggregate(0UL, (bits, cpuSet) => bits | (1UL << cpuSet.LogicalProcessorIndex));
+            return new ThreadAffinity(true, mask);
         }
 
         [DllImport("kernel32.dll")]
@@ -42,10 +44,22 @@ namespace Foundation.Common.Threading
         {
             private bool _restricted;
 
-            public ThreadAffinity(bool restricted)
+            public ThreadAffinity(bool restricted, ulong affinityMask)
             {
                 _restricted = restricted;
+                IsEnabled = restricted;
+                AffinityMask = affinityMask;
+                ManagedThreadId = Environment.CurrentManagedThreadId;
+                NativeThreadId = AppDomain.GetCurrentThreadId();
             }
+
+            public bool IsEnabled { get; }
+
+            public ulong AffinityMask { get; }
+
+            public int ManagedThreadId { get; }
+
+            public int NativeThreadId { get; }
 
             public void Dispose()
             {

@@ -123,7 +123,10 @@ namespace Program.Tests.Engine
                 registrar.RegisterSingleton<IRegistryDataContainerFactory, RegistryDataContainerFactory>();
                 registrar.RegisterSingleton<IRegistryKeyFactory, RegistryKeyFactory>();
                 registrar.RegisterSingleton<IRegistryWatchPool, RegistryWatchPool>();
-                registrar.RegisterSingleton<IValueProviderCatalog, ValueProviderCatalog>();
+                // The signed-out token under the key the service gives it.
+                var values = new ValueProviderCatalog();
+                values.Register<IAuthToken>("AuthToken", Valuable.Create<IAuthToken>(AuthToken.Invalid));
+                registrar.RegisterInstance<IValueProviderCatalog>(values);
                 registrar.RegisterSingleton<IMemoryManager, MemoryManager>();
                 registrar.RegisterSingleton<IThreadAffinityManager, ThreadAffinityManager>();
                 registrar.RegisterSingleton<IProcessManager, ProcessManager>();
@@ -185,6 +188,7 @@ namespace Program.Tests.Engine
         {
             public DateTimeOffset InstallationTime { get; } = DateTimeOffset.Now;
             public DateTimeOffset LastUpdateTime => InstallationTime;
+            public DateTimeOffset LastInstallTime => InstallationTime;
 
             public string PrimaryCanonicalName => "Calvotor";
             public string PartnerApiCarrierID => string.Empty;

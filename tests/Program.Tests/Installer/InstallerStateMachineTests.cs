@@ -38,5 +38,15 @@ namespace Program.Tests.Installer
             Assert.Equal(new[] { InstallerStage.Initializing, InstallerStage.StartupPresent, InstallerStage.Processing, InstallerStage.Finished }, machine.Stages.ToArray());
             Assert.Equal(new[] { LaunchAction.Uninstall }, machine.PlannedActions);
         }
+
+        [Fact]
+        public async Task InstalledProductIsRepairedWhenAsked()
+        {
+            var machine = new InstallerMachine(LaunchAction.Repair, installed: true);
+
+            Assert.Equal(InstallerStage.Finished, await machine.RunAsync());
+            Assert.Equal(new[] { InstallerStage.Initializing, InstallerStage.StartupPresent, InstallerStage.Processing, InstallerStage.Finished }, machine.Stages.ToArray());
+            Assert.Equal(new[] { LaunchAction.Repair }, machine.PlannedActions);
+        }
     }
 }

@@ -10,7 +10,7 @@ using Foundation.Common.Diagnostics;
 namespace Foundation.Common.Data.Persistence.Registry
 {
     #nullable enable
-    public sealed class RegistryDataContainerFactory : IRegistryDataContainerFactory
+    public sealed class RegistryDataContainerFactory : IRegistryDataContainerFactory, IDisposable
     {
         private readonly IRegistryKeyFactory _registryKeyFactory;
         private readonly IRegistryWatchPool _registryWatchPool;

@@ -15,7 +15,7 @@ using NLog;
 
 namespace Foundation.Common.Data.Persistence.Registry;
 
-public sealed partial class RegistryWatchPool : IRegistryWatchPool
+public sealed partial class RegistryWatchPool : IRegistryWatchPool, IDisposable
 {
  private readonly Thread _watchPool;
 

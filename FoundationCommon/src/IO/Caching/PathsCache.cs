@@ -52,6 +52,7 @@ namespace Foundation.Common.IO.Caching
 
             var names = new List<string>();
             var unc = path.StartsWith(@"\\", StringComparison.Ordinal);
+            var rooted = !unc && Array.IndexOf(Separators, path[0]) >= 0;
             foreach (var name in path.Split(Separators, StringSplitOptions.RemoveEmptyEntries))
             {
                 names.Add(name);
@@ -61,6 +62,11 @@ namespace Foundation.Common.IO.Caching
             {
                 // Rejoined with one separator, "\\server" keeps its leading separators in its name.
                 names[0] = @"\\" + names[0];
+            }
+            else if (rooted && names.Count > 0)
+            {
+                // Likewise a path from the root, such as "/tmp" on Unix, keeps its root in its first name.
+                names[0] = path[0] + names[0];
             }
 
             lock (_sync)

@@ -7,7 +7,7 @@ namespace Suite.Common.ServiceDiscovery
     /// Sections listed in versionedSections use V2. Any other section, including one added later,
     /// gets V1 until it is listed here.
     /// </summary>
-    internal sealed class SuiteServiceDiscoveryApiVersionProvider : IServiceDiscoveryApiVersionProvider
+    public sealed class SuiteServiceDiscoveryApiVersionProvider : IServiceDiscoveryApiVersionProvider
     {
         private readonly HashSet<SectionKey> versionedSections;
         public SuiteServiceDiscoveryApiVersionProvider()

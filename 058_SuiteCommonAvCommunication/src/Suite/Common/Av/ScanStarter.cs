@@ -24,7 +24,17 @@ namespace Suite.Common.Av
 		/// <summary>
 		/// USB scan.
 		/// </summary>
-		USB = 4
+		USB = 4,
+		/// <summary>
+		/// Advanced system scan.
+		/// </summary>
+		Advanced = 5,
+		/// <summary>
+		/// The service's names for the quick, custom and USB scans.
+		/// </summary>
+		Fast = Quick,
+		CustomScan = Custom,
+		UsbDriveScan = USB
 	}
 
 	/// <summary>
@@ -74,6 +84,15 @@ namespace Suite.Common.Av
 		/// <summary>
 		/// USB scan.
 		/// </summary>
-		USB = 4
+		USB = 4,
+		/// <summary>
+		/// The service's scan types. Each has its own value: the scan history keeps one record per
+		/// value.
+		/// </summary>
+		Fast = 5,
+		Advanced = 6,
+		Memory = 7,
+		SandBox = 8,
+		Behavioral = 9
 	}
 }

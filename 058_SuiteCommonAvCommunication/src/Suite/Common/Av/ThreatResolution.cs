@@ -17,5 +17,9 @@ namespace Suite.Common.Av
 		Quarantined,
 		Removed,
 		Wiped,
+		/// <summary>
+		/// Moved to quarantine.
+		/// </summary>
+		Moved = Quarantined,
 	}
 }

@@ -106,7 +106,7 @@ namespace Calvotor.Aura.Scanner.OnlineScan
             this.onlineScannerCache = onlineScannerCache;
             this.settings = settings;
             this.onlineScannerScanItemInfoFactory = onlineScannerScanItemInfoFactory;
-            this.authTokenProvider = valueProviderCatalog.Get<IAuthToken>();
+            this.authTokenProvider = valueProviderCatalog.Get<IAuthToken>("AuthToken");
             this.authTokenExpirationChecker = authTokenExpirationChecker;
             this.networkConnectivityProvider = networkConnectivityProvider;
 

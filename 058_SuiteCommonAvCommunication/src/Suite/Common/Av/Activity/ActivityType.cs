@@ -11,5 +11,15 @@ namespace Suite.Common.Av.Activity
 		Deleted,
 		Restored,
 		ProcessTerminated,
+		Revert,
+		None,
+		/// <summary>
+		/// The service's names for a found threat, a quarantined or restored item and a
+		/// terminated ransomware process.
+		/// </summary>
+		OnDemandScan = Found,
+		Quarantine = Quarantined,
+		Restore = Restored,
+		Ransomware = ProcessTerminated,
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Threading.Tasks;
 using Calvotor.PackageManager;
 using Foundation.Annotations;
@@ -9,7 +10,12 @@ namespace Calvotor.Aura.Manager.Update.PackageUpdater
     internal sealed class AuraPackageUrlSource : IPackageUrlsSource
     {
         private readonly Uri uri;
-        private static readonly string ConfigUrlOverride = "";
+        /// <summary>
+        /// The app setting AvPackageConfigUrl, or else the environment variable of that name, points
+        /// the package list at another server.
+        /// </summary>
+        private static readonly string ConfigUrlOverride =
+            ConfigurationManager.AppSettings["AvPackageConfigUrl"] ?? Environment.GetEnvironmentVariable("AvPackageConfigUrl") ?? "";
 
         public AuraPackageUrlSource(IPlatformResolver platformResolver)
         {
