@@ -6,6 +6,7 @@ using Foundation.Logging;
 using Foundation.Sdk.Composition;
 using Foundation.Sdk.Presentation.Threading;
 using Foundation.SystemNotifications;
+using Suite.Client.Av.Presentation.Properties;
 using Suite.Client.Av.Presentation.Workflows.Main;
 using Suite.Client.Av.Presentation.Workflows.RecoverFiles;
 using Suite.Client.Presentation.ViewModels.Toasts;

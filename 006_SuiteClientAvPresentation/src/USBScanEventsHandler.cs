@@ -10,6 +10,7 @@ using Foundation.Sdk.Presentation.Threading;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.SystemNotifications;
 using Microsoft.Extensions.Logging;
+using Suite.Client.Av.Presentation.Properties;
 using Suite.Client.Av.Presentation.Workflows.Main;
 using Suite.Client.Communication;
 using Suite.Client.Presentation.Workflows;

@@ -3,7 +3,7 @@ namespace Suite.Service
     /// <summary>
     /// Names the service and its plugins share.
     /// </summary>
-    internal static class Constants
+    public static class Constants
     {
         /// <summary>
         /// The antivirus plugin module's name.

@@ -17,9 +17,10 @@ namespace Suite.Service
             Check.NotNull(registryDataContainerFactory, nameof(registryDataContainerFactory));
             Check.NotNull(productInfo, nameof(productInfo));
 
-            // Container name is the product's canonical name plus ".Service", formatted
-            // invariantly so the name does not vary with culture.
-            string dataContainerName = string.Format(CultureInfo.InvariantCulture, @"{0}.Service", productInfo.PrimaryCanonicalName);
+            // Container name is the product's canonical name plus ".Service", in the machine's
+            // software key (the factory's "Hive:SubKey" form), formatted invariantly so the name
+            // does not vary with culture.
+            string dataContainerName = string.Format(CultureInfo.InvariantCulture, @"LocalMachine:Software\{0}.Service", productInfo.PrimaryCanonicalName);
             m_dataContainer = registryDataContainerFactory.Open(dataContainerName);
         }
 

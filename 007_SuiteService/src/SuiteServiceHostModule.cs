@@ -6,6 +6,7 @@ using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
 using Foundation.Common.Diagnostics;
+using Foundation.Common.Time;
 using Foundation.Common.Web;
 using Foundation.Composition;
 using Foundation.Diagnostics.Launcher;
@@ -124,6 +125,12 @@ namespace Suite.Service
             _valueProviderRegistrar.Register<AuthState>(Definitions.AuthStateValue, Valuable.Create(AuthState.Unauthorized));
             _valueProviderRegistrar.Register<Bool>(SdkValueProvider.IsTestEnvironment, Valuable.Create(Bool.False));
             _valueProviderRegistrar.Register<Bool>(ValueKeys.Connectivity.TrafficDiverted, Valuable.Create(Bool.False));
+            // Read by the tracking's user type property; nothing here tells employees apart.
+            _valueProviderRegistrar.Register<Bool>("IsEmployee", Valuable.Create(Bool.False));
+            // Read by the Heap application id; configuration may send non-test builds to production.
+            _valueProviderRegistrar.Register<Bool>("UseProductionHeapAppId", Valuable.Create(Bool.False));
+            // Read by the event tracking's backend addresses; no experiment overrides here.
+            _valueProviderRegistrar.Register<Bool>("IsExperimentOverridesAvailable", Valuable.Create(Bool.False));
 
             registrar.AppendContainerScopeService<ClientStartupOnLoadService>();
             registrar.RegisterSingleton<IClientLauncherService, ClientLauncherService>();
@@ -137,6 +144,7 @@ namespace Suite.Service
             registrar.AppendToSingletonCollection<IDiagnosticSessionStateProvider, TriggeredDiagnosticSessionService>();
             registrar.AppendContainerScopeService<RemoteLogFlushControl>();
 
+            registrar.RegisterSingleton<ICalendarTimeService, SystemCalendarTimeService>();
             registrar.RegisterSingleton<ICalendarScheduler, CalendarScheduler>();
             registrar.RegisterSingleton<ScheduleTimetable>();
             registrar.RegisterSingleton<ScheduleExecutionHistory>();

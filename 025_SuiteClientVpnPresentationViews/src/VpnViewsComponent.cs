@@ -7,7 +7,7 @@ using Foundation.Sdk.Presentation.Composition;
 
 namespace Suite.Client.Vpn.Presentation.Views {
 	
-	[ExtensionModule("Suite.Client.Presentation")]
+	[ExtensionModule("Vpn")]
 	public sealed class VpnViewsComponent : ViewsComponent {
 		protected override void OnRegister(ICompositionRegistrar registrar) {
 			// Both resources join the shared IModuleResource collection, so other modules'

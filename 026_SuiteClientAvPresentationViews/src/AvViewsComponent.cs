@@ -12,7 +12,7 @@ namespace Suite.Client.Av.Presentation.Views
     /// <summary>
     /// AvViewsComponent definition
     /// </summary>
-    [ExtensionModule("Suite.Client.Presentation")]
+    [ExtensionModule("Av")]
     public sealed class AvViewsComponent : ViewsComponent
     {
         #region Methods

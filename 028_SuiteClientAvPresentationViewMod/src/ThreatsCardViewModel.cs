@@ -8,6 +8,7 @@ using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using JetBrains.Annotations;
 using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+using Suite.Client.Av.Presentation.Properties;
 using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.Workflows;
 

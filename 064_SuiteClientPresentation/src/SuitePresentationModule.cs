@@ -52,10 +52,10 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
     public override string Name => "Suite.Client.Presentation";
 
     /// <summary>
-    /// The client's parts and plugins are built into the program itself, so the scans search its
-    /// own file.
+    /// The client's screens and its antivirus and VPN plugins are the DLLs beside the program
+    /// (Suite.Client.Presentation, Suite.Client.Av, Suite.Client.Vpn).
     /// </summary>
-    private static string ClientAssemblyPattern => System.IO.Path.GetFileName(typeof(SuitePresentationModule).Assembly.Location);
+    private const string ClientAssemblyPattern = "Suite.Client.*.dll";
 
     /// <inheritdoc />
     protected override IEnumerable<ICompositionComponent> Components
@@ -108,8 +108,10 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
             yield return new WorkflowsComponent();
             yield return new PresentationServicesComponent();
 
-            // Reflections: the suite's views and view models, then the antivirus and VPN plugins,
-            // each found by the tag on its components.
+            // Reflections: the plugins' components carry this module's name; one scan finds each
+            // of them once. Then the suite's views and view models, and the antivirus and VPN
+            // views, each found by the tag on its component.
+            yield return ReflectionModule.All(ClientAssemblyPattern, this.Name);
             yield return ReflectionModule.All(ClientAssemblyPattern, "Suite.Presentation");
             yield return ReflectionModule.All(ClientAssemblyPattern, "Av");
             yield return ReflectionModule.All(ClientAssemblyPattern, "Vpn");

@@ -11,5 +11,13 @@ public enum SecurityState
 
     Snoozed = 2,
 
-    Expired = 3
+    Expired = 3,
+
+    // The names the service's Security Center status uses: protection monitored, not monitored,
+    // and the product reported as absent while real-time scanning is off.
+    Monitored = On,
+
+    Unmonitored = Off,
+
+    NotPresent = Off
 }

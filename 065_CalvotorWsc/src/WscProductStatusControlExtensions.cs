@@ -22,5 +22,15 @@ namespace Calvotor.Wsc
             // exactly one status.
             statusControl.SetStatus(new[] { status });
         }
+
+        /// <summary>
+        /// Sets the status of the control to several values, sent in order.
+        /// </summary>
+        public static void SetStatus(this IWscProductStatusControl statusControl, params SecurityState[] status)
+        {
+            Check.NotNull(statusControl);
+
+            statusControl.SetStatus(status);
+        }
     }
 }

@@ -15,7 +15,6 @@ using static Foundation.Sdk.Presentation.ViewModels.NotifyCollectionChangedExten
 using static Foundation.Sdk.Presentation.ViewModels.ObservableReadOnlyCollectionExtensions;
 using static Foundation.Sdk.Composition.FactoryExtensions;
 using static Foundation.Sdk.Composition.ObservableCollectionExtensions;
-using static Foundation.Common.Collections.ObservableCollectionExtensions;
 
 namespace Suite.Client.Presentation.ViewModels
 {

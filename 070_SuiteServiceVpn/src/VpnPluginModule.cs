@@ -4,6 +4,8 @@ using Foundation.Annotations;
 using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
+using Foundation.Common.Partner;
+using Foundation.UnifiedAuthentication.State;
 using Foundation.Composition;
 using Foundation.Sdk.Composition.Modularity;
 using Foundation.Vpn;
@@ -51,7 +53,12 @@ namespace Suite.Service.Vpn
 				valueProviderCatalog.Register<Bool>( Constants.Settings.SecureUnsafeHotspots, secureUnsafeHotspots );
 				valueProviderCatalog.Register<Bool>( Constants.Settings.IsSecuredHotspotsNotification, container.CreateValuable( Constants.Settings.IsSecuredHotspotsNotification, Bool.False ) );
 				valueProviderCatalog.Register<string>( SettingKeys.VpnSettingKeys.VpnLocation, container.CreateValuable( SettingKeys.VpnSettingKeys.VpnLocation, SettingKeys.VpnSettings.LocationRecommended ) );
-				valueProviderCatalog.Register<List<string>>( SettingKeys.VpnSettingKeys.RecentLocationsKey, container.CreateValuable( SettingKeys.VpnSettingKeys.RecentLocationsKey, new List<string>() ) );
+				valueProviderCatalog.Register<List<string>>( SettingKeys.VpnSettingKeys.RecentLocationsKey, container.CreateDataContractValuable( SettingKeys.VpnSettingKeys.RecentLocationsKey, new List<string>() ) );
+				// The partner backend's own HTTP handler stays off; the partner sessions' access tokens
+				// start empty and are set on sign-in to the partner backend.
+				valueProviderCatalog.Register<Bool>( "partnersdkApi-useCustomHttpClientHandler", Valuable.Create( Bool.False ) );
+				valueProviderCatalog.Register<string?>( CommonPartnerValues.ACCESS_TOKEN, Valuable.Create<string?>( null ) );
+				valueProviderCatalog.Register<string?>( UnifiedSDPartnerValues.ACCESS_TOKEN, Valuable.Create<string?>( null ) );
 
 				yield return CompositionComponent.Create( registrar =>
 				{
@@ -62,9 +69,18 @@ namespace Suite.Service.Vpn
 				yield return new Foundation.Backend.PartnerBackendComponent();
 				yield return new Foundation.UnifiedAuthentication.UnifiedAuthenticationComponent();
 				yield return new Foundation.UnifiedAuthentication.State.UnifiedAuthenticationStateComponent();
+				// The tunnel's firewall: the NetFilter driver, the firewall over it and the VPN's modules
+				// (kill switch, IP leak prevention, bypass and route lists), before the VPN session.
+				yield return new Foundation.Firewall.NetFilter.NetFilterSdkComponent();
+				yield return new Foundation.Firewall.FirewallComponent();
+				yield return new Foundation.Vpn.Firewall.VpnFirewallComponent( valueProviderCatalog );
 				yield return new Foundation.Vpn.Service.VpnServiceComponent();
 				yield return new Foundation.Vpn.WireGuard.WireGuardComponent();
 
+				// The public address lookups, and the user's address they give as the VPN connects and
+				// disconnects.
+				yield return new Foundation.Networking.Web.WebNetworkingComponent();
+				yield return CompositionComponent.Create( registrar => registrar.RegisterSingleton<Foundation.Vpn.UserIP.IUserIPInformationService, Foundation.Vpn.UserIP.UserIPInformationService>() );
 				yield return new Communication.VpnCommunicationComponent();
 				yield return new Reporting.VpnServiceTrackingComponent();
 				yield return CompositionComponent.Create( registrar =>

@@ -70,14 +70,26 @@ namespace Foundation.Networking
         {
             // Releases the COM object created in Initialize; the discarded result is the remaining
             // reference count.
-            _ = Marshal.ReleaseComObject(mNetworkListManager);
+            if (mNetworkListManager != null)
+            {
+                _ = Marshal.ReleaseComObject(mNetworkListManager);
+            }
         }
 
         public void Initialize()
         {
             // The manager is created here, not in the constructor, so Initialize must run before
             // IsConnected or Dispose is used.
-            mNetworkListManager = new NETWORKLIST.NetworkListManagerClass();
+            // Where COM is not to be had (Mono), the network interfaces answer instead.
+            try
+            {
+                mNetworkListManager = new NETWORKLIST.NetworkListManagerClass();
+            }
+            catch (Exception exception) when (exception is DllNotFoundException or COMException)
+            {
+                Logger.Warn(exception, "The network list manager is not available; the network interfaces are asked instead.");
+            }
+
             // Seeding the cached state means the first later read raises an event only if the
             // state really differs from this snapshot.
             mIsConnected = (Bool)QueryIsConnected();
@@ -138,7 +150,7 @@ namespace Foundation.Networking
         {
             try
             {
-                return mNetworkListManager.IsConnected;
+                return mNetworkListManager?.IsConnected ?? System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
             }
             catch (Exception exception) when (exception is COMException or UnauthorizedAccessException)
             {

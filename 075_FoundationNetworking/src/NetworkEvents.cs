@@ -36,8 +36,15 @@ namespace Foundation.Networking
         public NetworkEvents()
         {
             // The COM manager is created at construction, unlike NetworkConnectivityProvider,
-            // which waits for Initialize.
-            mNetworkListManager = new NETWORKLIST.NetworkListManagerClass();
+            // which waits for Initialize. Where COM is not to be had (Mono), no change is reported.
+            try
+            {
+                mNetworkListManager = new NETWORKLIST.NetworkListManagerClass();
+            }
+            catch (DllNotFoundException exception)
+            {
+                Logger.Warn(exception, "The network list manager is not available; connectivity changes are not reported.");
+            }
         }
 
         /// <summary>

@@ -72,10 +72,11 @@ namespace Foundation.Networking
                 .RegisterSingleton<IInternetAvailabilityChecker, DnsProbeInternetConnectionCheckingStrategy,
                     DnsProbeInternetConnectionCheckingStrategy>();
 
-            // Version 6.1 is Windows 7 and Windows Server 2008 R2; only there is the internet
-            // check wrapped in the fallback decorator, so other versions use the awareness-service
-            // strategy directly.
-            if (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 1)
+            // Version 6.1 is Windows 7 and Windows Server 2008 R2; there, and off Windows (where
+            // there is no network awareness service), the internet check is wrapped in the
+            // fallback decorator, so other versions use the awareness-service strategy directly.
+            if ((Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 1)
+                || Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
                 // The decorator must be registered after the strategy it wraps; moving it above
                 // the base registration leaves it nothing to decorate.

@@ -118,15 +118,6 @@ namespace Foundation.Composition.LightInject
                 }
             }
 
-            public override IEnumerable<object> GetAllInstances(Type serviceType)
-            {
-                Check.NotNull(serviceType, nameof(serviceType));
-                var own = OwnInstances(serviceType);
-                return own.Count > 0 || !ParentOffersCollection(serviceType)
-                    ? own
-                    : ParentContainer!.GetAllInstances(serviceType);
-            }
-
             public override bool IsRegistered(Type serviceType)
             {
                 Check.NotNull(serviceType, nameof(serviceType));
@@ -159,7 +150,7 @@ namespace Foundation.Composition.LightInject
                 }
             }
 
-            private IReadOnlyList<object> OwnInstances(Type serviceType)
+            protected override IReadOnlyList<object> OwnInstances(Type serviceType)
             {
                 if (!_collections.TryGetValue(serviceType, out var names))
                 {
@@ -174,11 +165,6 @@ namespace Foundation.Composition.LightInject
                 {
                     throw new CompositionException(exception.Message, exception);
                 }
-            }
-
-            private bool ParentOffersCollection(Type serviceType)
-            {
-                return ParentContainer != null && ParentOffers(typeof(IEnumerable<>).MakeGenericType(serviceType));
             }
 
             private IEnumerable<Type> ParentCollectionTypes()
@@ -233,18 +219,6 @@ namespace Foundation.Composition.LightInject
             {
                 return type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters
                        && !typeof(Delegate).IsAssignableFrom(type) && type != typeof(string);
-            }
-
-            private static object CastCollection(Type itemType, IEnumerable<object> items)
-            {
-                var list = items.ToList();
-                var array = Array.CreateInstance(itemType, list.Count);
-                for (var index = 0; index < list.Count; index++)
-                {
-                    array.SetValue(list[index], index);
-                }
-
-                return array;
             }
 
             private static ILifetime? ToLifetime(CompositionLifetime lifetime)

@@ -84,15 +84,6 @@ namespace Foundation.Composition.SimpleInjector
                 }
             }
 
-            public override IEnumerable<object> GetAllInstances(Type serviceType)
-            {
-                Check.NotNull(serviceType, nameof(serviceType));
-                var own = OwnInstances(serviceType);
-                return own.Count > 0 || !ParentOffersCollection(serviceType)
-                    ? own
-                    : ParentContainer!.GetAllInstances(serviceType);
-            }
-
             public override bool IsRegistered(Type serviceType)
             {
                 Check.NotNull(serviceType, nameof(serviceType));
@@ -111,16 +102,11 @@ namespace Foundation.Composition.SimpleInjector
                 _container.Dispose();
             }
 
-            private IReadOnlyList<object> OwnInstances(Type serviceType)
+            protected override IReadOnlyList<object> OwnInstances(Type serviceType)
             {
                 return _collections.Contains(serviceType)
                     ? _container.GetAllInstances(serviceType).ToList()
                     : (IReadOnlyList<object>)Array.Empty<object>();
-            }
-
-            private bool ParentOffersCollection(Type serviceType)
-            {
-                return ParentContainer != null && ParentOffers(typeof(IEnumerable<>).MakeGenericType(serviceType));
             }
 
             private void ResolveFromParent(object sender, UnregisteredTypeEventArgs e)
@@ -146,18 +132,6 @@ namespace Foundation.Composition.SimpleInjector
                 {
                     e.Register(() => ParentContainer.GetInstance(serviceType));
                 }
-            }
-
-            private static object CastCollection(Type itemType, IEnumerable<object> items)
-            {
-                var array = Array.CreateInstance(itemType, items.Count());
-                var index = 0;
-                foreach (var item in items)
-                {
-                    array.SetValue(item, index++);
-                }
-
-                return array;
             }
 
             private Registration CreateRegistration(Type implementationType, CompositionLifetime lifetime)

@@ -64,9 +64,9 @@ namespace Suite.Service.Av.History
         private static Dictionary<ScanType, ScanTypeHistorian> CreateHistorians(IScanEvents scanEvents, ICalendarTimeService calendarTimeService, IScanHistoryPersisterFactory scanHistoryPersisterFactory)
         {
             var dictionary = new Dictionary<ScanType, ScanTypeHistorian>();
-            // Enum.GetValues returns each defined value once; duplicate names with equal values
-            // would make dictionary.Add throw.
-            foreach (ScanType scanType in Enum.GetValues(typeof(ScanType)).OfType<ScanType>())
+            // Enum.GetValues returns a value once per name; names sharing a value (Memory is
+            // OnAccess) share one historian, so each value is taken once.
+            foreach (ScanType scanType in Enum.GetValues(typeof(ScanType)).OfType<ScanType>().Distinct())
             {
                 IScanHistoryPersister persister = scanHistoryPersisterFactory.GetPersister(scanType);
 
@@ -78,7 +78,7 @@ namespace Suite.Service.Av.History
         public bool DeleteHistoryItems(IEnumerable<ThreatItemInfo> scanInfos)
         {
             // Grupuję elementy z komunikacji po polu ScanType
-            foreach (ScanType scanType in Enum.GetValues(typeof(ScanType)).OfType<ScanType>())
+            foreach (ScanType scanType in Enum.GetValues(typeof(ScanType)).OfType<ScanType>().Distinct())
             {
                 // Wyodrębniam elementy dla danego ScanType
                 var items = scanInfos.Where(x => x.ScannerType == scanType).ToList();

@@ -2,6 +2,7 @@ using System.Collections.Immutable;
 using System.Linq;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication;
+using DriveInfo = Suite.Common.Av.Communication.DriveInfo;
 
 namespace Suite.Service.Av.Internal
 {

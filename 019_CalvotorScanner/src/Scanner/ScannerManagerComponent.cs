@@ -10,7 +10,7 @@ namespace Calvotor.Scanner.Scanner
             // One ScannerManager instance serves both the catalog and the factory interfaces.
             registrar.RegisterSingleton<IScannerCatalog, IScannerFactory, ScannerManager>();
             // Every IScannerFactory registration is wrapped by ScannerAggregatorSupplier.
-            registrar.RegisterSingletonDecorator<IScannerFactory, ScannerAggregatorSupplier>(decoratesAllImplementations: true);
+            registrar.RegisterSingletonDecorator<IScannerFactory, ScannerAggregatorSupplier>();
 
             registrar.RegisterSingleton<IScannerEvents, IScannerAggregatorControl, ScannerAggregator>();
             registrar.RegisterSingleton<IThreatIdGenerator, ThreatIdGenerator>();

@@ -11,5 +11,14 @@ public enum EngineState
 
     Initialized,
 
-    Uninitializing
+    Uninitializing,
+
+    // The names the engine's and the service's callers use for the stable states.
+    Running = Initialized,
+
+    Operational = Initialized,
+
+    Started = Initialized,
+
+    Disabled = Uninitialized
 }

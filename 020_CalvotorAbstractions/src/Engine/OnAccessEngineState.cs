@@ -8,5 +8,12 @@ public enum OnAccessEngineState
 
     Initialized,
 
-    Uninitializing
+    Uninitializing,
+
+    // The names the engine's callers use for the initialized (logged-in) engine.
+    Ready = Initialized,
+
+    Running = Initialized,
+
+    RunningOutsideScanScope = Initialized
 }

@@ -1,8 +1,10 @@
+using System.Runtime.Serialization;
 using j3AmrhgkCleVTGdEwA;
 
 namespace Calvotor.Abstractions.OnAccessScan;
 
 [Serializable]
+[DataContract]
 public record AvOnAccessScanPausedInfo
 {
 	/// <summary>
@@ -10,13 +12,21 @@ public record AvOnAccessScanPausedInfo
 	/// </summary>
 	public static readonly AvOnAccessScanPausedInfo Empty;
 
+	[DataMember]
 	public DateTimeOffset PausedAt { get; init; }
 
+	[DataMember]
 	public DateTimeOffset ResumeAt { get; init; }
 
 	public AvOnAccessScanPausedInfo()
 	{
 		TKW1L3mlUyvXmg29jA.BHFHGJKKHMOPEFEGOJPLKNMNNFBEBMLDHOKG();
+	}
+
+	public void Deconstruct(out DateTimeOffset pausedAt, out DateTimeOffset resumeAt)
+	{
+		pausedAt = PausedAt;
+		resumeAt = ResumeAt;
 	}
 
 	static AvOnAccessScanPausedInfo()

@@ -9,5 +9,17 @@ public enum AvOnAccessScanSettingState
 
     Disabled,
 
-    Paused
+    Paused,
+
+    // The names the engine's callers use for the stored settings.
+    Enable = Enabled,
+
+    Disable = Disabled,
+
+    Pause = Paused,
+
+    // Transitions the service's Security Center handler checks for.
+    Enabling,
+
+    Disabling
 }

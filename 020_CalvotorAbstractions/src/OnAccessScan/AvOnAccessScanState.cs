@@ -11,5 +11,8 @@ public enum AvOnAccessScanState
 
     Enabled,
 
-    Disabling
+    Disabling,
+
+    // The name the engine's on-access watcher uses for the enabled scan.
+    Protecting = Enabled
 }

@@ -9,5 +9,16 @@ public enum AvOnDemandScanState
 
     Scanning,
 
-    Paused
+    Paused,
+
+    // The names the engine's and the service's callers use.
+    NotRunning = Inactive,
+
+    Completed = Inactive,
+
+    Running = Scanning,
+
+    PausedApplication = Paused,
+
+    Stopping
 }

@@ -7,5 +7,13 @@ public enum ScannerType
 {
     OnDemand,
 
-    OnAccess
+    OnAccess,
+
+    // The engine's on-access scanner (a mirror of the driver's accesses), named RealTime by the
+    // service, and the proactive protection scanner.
+    OnAccessMirror,
+
+    ProactiveProtection,
+
+    RealTime = OnAccessMirror
 }

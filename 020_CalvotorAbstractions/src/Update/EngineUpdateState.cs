@@ -11,5 +11,16 @@ public enum EngineUpdateState
 
     Installing,
 
-    Updating
+    Updating,
+
+    // The names the engine's callers use for the same steps.
+    Idle = None,
+
+    Ready = None,
+
+    Checking = Downloading,
+
+    Verifying = Installing,
+
+    Loading = Updating
 }

@@ -10,5 +10,17 @@ public enum WhitelistItemType
 
     Suffix,
 
-    Exact
+    Exact,
+
+    // The names the engine's and the service's callers use: a folder or path matches by its start,
+    // an extension by the end, a file as a whole; a web link is kept apart from paths.
+    Path = Prefix,
+
+    Folder = Prefix,
+
+    Extension = Suffix,
+
+    File = Exact,
+
+    Weblink
 }

@@ -17,7 +17,7 @@ namespace Suite.Common.Diagnostics
             {
                 using (var containerFactory = new RegistryDataContainerFactory(new RegistryKeyFactory(), diagnosticsPool))
                 {
-                    if (containerFactory.TryOpen(Ksqb2U3tl4wwhm2Ww77.RuTEsWvJPcMy6jLO3I4("</Q1V;AG>b@QYT<OD94\\ZM;^0><^:LK>f>-K\\Wbh1jZW|f9kP") + new SuiteStaticProductInfo().PrimaryCanonicalName, true, out var diagnosticContainer))
+                    if (TryOpen(containerFactory, Ksqb2U3tl4wwhm2Ww77.RuTEsWvJPcMy6jLO3I4("</Q1V;AG>b@QYT<OD94\\ZM;^0><^:LK>f>-K\\Wbh1jZW|f9kP") + new SuiteStaticProductInfo().PrimaryCanonicalName, out var diagnosticContainer))
                         using (diagnosticContainer)
                         {
                             // Both sessions read their settings from the same open container, so
@@ -32,6 +32,23 @@ namespace Suite.Common.Diagnostics
                     // Reached only when the container could not be opened.
                     Logging.InitLogging();
                 }
+            }
+        }
+
+        /// <summary>
+        /// A key whose hive the factory does not know (the key's text is left as the decryptor
+        /// gives it) counts as not opened.
+        /// </summary>
+        private static bool TryOpen(RegistryDataContainerFactory containerFactory, string key, out IRegistryDataContainer? container)
+        {
+            try
+            {
+                return containerFactory.TryOpen(key, true, out container);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                container = null;
+                return false;
             }
         }
     }

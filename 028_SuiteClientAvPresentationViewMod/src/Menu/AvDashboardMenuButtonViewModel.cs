@@ -2,6 +2,7 @@ using Foundation.Composition.Lifetimes;
 using Foundation.Sdk.Presentation.ViewModels.Navigation;
 using Suite.Client.Consent;
 using Suite.Client.Presentation.Workflows;
+using Suite.Client.Av.Presentation.Properties;
 using Suite.Client.Av.Presentation.Workflows.Home;
 using Suite.Client.Presentation.ViewModels.Menu;
 

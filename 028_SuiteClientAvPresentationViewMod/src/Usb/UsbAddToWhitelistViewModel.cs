@@ -132,7 +132,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
             catch (ServiceCommunicationException ex)
             {
                 Log.Error(ex, "Service USB: Failed to Update list of attached USB devices");
-                _messageToastService.Show(Resources.Toast_FailedToLoadUSBDevices, isClosable: true);
+                _messageToastService.Show(Resources.Toast_FailedToLoadUSBDevices, isError: true);
             }
         }
 

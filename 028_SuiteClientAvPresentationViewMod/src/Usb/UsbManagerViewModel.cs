@@ -161,7 +161,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
             catch (ServiceCommunicationException exception)
             {
                 Logger.Error(exception, $"{3632826 ^ 0x376dd2:X}");
-                messageToastService.Show(Resources.Toast_FailedToLoadUSBSettings, isNotification: true);
+                messageToastService.Show(Resources.Toast_FailedToLoadUSBSettings, isError: true);
             }
         }
 
@@ -289,7 +289,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
             catch (ServiceCommunicationException exception)
             {
                 Logger.Error(exception, $"{871340417:X}");
-                messageToastService.Show(Resources.Toast_FailedToOpenUSBFeatures, isNotification: true);
+                messageToastService.Show(Resources.Toast_FailedToOpenUSBFeatures, isError: true);
             }
         }
 
@@ -305,7 +305,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
             catch (ServiceCommunicationException exception)
             {
                 Logger.Error(exception, $"{2161820815:X}");
-                messageToastService.Show(Resources.Toast_FailedToOpenUSBWhitelist, isNotification: true);
+                messageToastService.Show(Resources.Toast_FailedToOpenUSBWhitelist, isError: true);
             }
         }
 

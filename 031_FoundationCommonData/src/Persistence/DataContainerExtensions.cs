@@ -151,7 +151,7 @@ namespace Foundation.Common.Data.Persistence
                     break;
                 case TypeCode.Object:
                     var type = typeof(T);
-                    if (TypeTraits.IsByteArray(type) || TypeTraits.IsWellKnownSystemType(type))
+                    if (TypeTraits.IsByteArray(type) || type == typeof(string[]) || TypeTraits.IsWellKnownSystemType(type))
                     {
                         container.Write(key, data);
                     }
@@ -421,7 +421,7 @@ namespace Foundation.Common.Data.Persistence
                 default:
                     return new GenericValuable<T>(container, key, defaultValue, comparer);
                 case TypeCode.Object:
-                    if (TypeTraits.IsByteArray(type) || TypeTraits.IsWellKnownSystemType(type))
+                    if (TypeTraits.IsByteArray(type) || type == typeof(string[]) || TypeTraits.IsWellKnownSystemType(type))
                     {
                         return new GenericValuable<T>(container, key, defaultValue, comparer);
                     }

@@ -51,8 +51,8 @@ namespace Foundation.Sdk.Composition
 				{
 					Logger.Trace(CultureInfo.InvariantCulture, "Enumerating: '{0}'", file);
 
-					var exportedTypes = Assembly.ReflectionOnlyLoadFrom(file).GetExportedTypes()
-						.Where(type => compositionComponentType.IsAssignableFrom(type))
+					var exportedTypes = GetExportedTypes(Assembly.ReflectionOnlyLoadFrom(file))
+						.Where(type => IsAssignableFrom(compositionComponentType, type))
 
 							// Using LINQ and Expression trees would be nicer, but I get a lot of "type may not loaded" error messages
 							// when the type is loaded reflectively. A simple enough workaround it to resolve the attribute-type first
@@ -82,6 +82,39 @@ namespace Foundation.Sdk.Composition
 			finally
 			{
 				AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= OnReflectionOnlyAssemblyResolve;
+			}
+		}
+
+		/// <summary>
+		/// The assembly's exported types. Where some of them cannot be loaded because their
+		/// signatures name an assembly the runtime lacks (WPF's, under Mono), the others.
+		/// </summary>
+		private static IEnumerable<Type> GetExportedTypes(Assembly assembly)
+		{
+			try
+			{
+				return assembly.GetExportedTypes();
+			}
+			catch (ReflectionTypeLoadException exception)
+			{
+				Logger.Debug(CultureInfo.InvariantCulture, "Some types of '{0}' could not be loaded: {1}", assembly.FullName, exception.LoaderExceptions.FirstOrDefault()?.Message);
+				return exception.Types.Where(type => type != null);
+			}
+		}
+
+		/// <summary>
+		/// A type whose base cannot be loaded (it names an assembly the runtime lacks) is no
+		/// component.
+		/// </summary>
+		private static bool IsAssignableFrom(Type baseType, Type type)
+		{
+			try
+			{
+				return baseType.IsAssignableFrom(type);
+			}
+			catch (Exception exception) when (exception is TypeLoadException || exception is FileNotFoundException)
+			{
+				return false;
 			}
 		}
 

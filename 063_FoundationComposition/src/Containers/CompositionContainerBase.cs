@@ -57,7 +57,18 @@ namespace Foundation.Composition.Containers
 
         public abstract object GetInstance(Type serviceType);
 
-        public abstract IEnumerable<object> GetAllInstances(Type serviceType);
+        /// <summary>The container's own collection when it has one, else the parent's.</summary>
+        public IEnumerable<object> GetAllInstances(Type serviceType)
+        {
+            Check.NotNull(serviceType, nameof(serviceType));
+            var own = OwnInstances(serviceType);
+            return own.Count > 0 || !ParentOffersCollection(serviceType)
+                ? own
+                : ParentContainer!.GetAllInstances(serviceType);
+        }
+
+        /// <summary>The items this container itself holds for the collection of serviceType.</summary>
+        protected abstract IReadOnlyList<object> OwnInstances(Type serviceType);
 
         public abstract bool IsRegistered(Type serviceType);
 
@@ -73,6 +84,24 @@ namespace Foundation.Composition.Containers
 
             var registration = ParentContainer.FindRegistration(serviceType);
             return registration == null || _parentRegistrationFilter == null || _parentRegistrationFilter.Filter(registration);
+        }
+
+        protected bool ParentOffersCollection(Type serviceType)
+        {
+            return ParentContainer != null && ParentOffers(typeof(IEnumerable<>).MakeGenericType(serviceType));
+        }
+
+        /// <summary>The items as an array of the item type, the form a collection is injected in.</summary>
+        protected static object CastCollection(Type itemType, IEnumerable<object> items)
+        {
+            var list = items.ToList();
+            var array = Array.CreateInstance(itemType, list.Count);
+            for (var index = 0; index < list.Count; index++)
+            {
+                array.SetValue(list[index], index);
+            }
+
+            return array;
         }
 
         private ICompositionRegistration? FindRegistration(Type serviceType)

@@ -30,6 +30,9 @@ namespace Foundation.Networking.Internet {
 						Logger.Error(e);
 					} catch (UnauthorizedAccessException e) {
 						Logger.Error(e);
+					} catch (DllNotFoundException e) {
+						// No network awareness service (Mono off Windows): the fallback probe answers.
+						Logger.Warn(e);
 					} catch (InvalidCastException e) {
 						Logger.Error(e, CultureInfo.InvariantCulture, "Checking internet connectivity is failed (try {0})", i);
 					}

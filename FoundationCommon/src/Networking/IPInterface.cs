@@ -18,11 +18,21 @@ namespace Foundation.Common.Networking
 
         /// <summary>
         /// Every row of the table for the family; <see cref="AddressFamily.Unspecified"/> gives
-        /// the rows of both IPv4 and IPv6.
+        /// the rows of both IPv4 and IPv6. A system without the IP helper (Mono off Windows) has no
+        /// rows.
         /// </summary>
         public static IPInterfaceRow[] EnumIPInterfaceTable(AddressFamily family)
         {
-            IpHelperNative.Check(IpHelperNative.GetIpInterfaceTable((ushort)family, out var table));
+            IntPtr table;
+            try
+            {
+                IpHelperNative.Check(IpHelperNative.GetIpInterfaceTable((ushort)family, out table));
+            }
+            catch (DllNotFoundException)
+            {
+                return Array.Empty<IPInterfaceRow>();
+            }
+
             return Array.ConvertAll(IpHelperNative.ReadTable<IpHelperNative.MIB_IPINTERFACE_ROW>(table, 8), row => new IPInterfaceRow(row));
         }
 

@@ -31,11 +31,23 @@ namespace Foundation.Common.Networking
 
         /// <summary>
         /// Registers through the given native call; a failed call frees the context and throws.
+        /// Where the system has no IP helper (Mono off Windows), the handle stays unregistered and
+        /// no notification comes.
         /// </summary>
         internal static MibNotificationHandle Register(Registration register, System.Net.Sockets.AddressFamily family, IpHelperNative.ChangeCallback callback, object context, bool initialNotification)
         {
             var result = new MibNotificationHandle(context, callback);
-            var error = register((ushort)family, result.Callback, result.Context, initialNotification, out var notificationHandle);
+            int error;
+            IntPtr notificationHandle;
+            try
+            {
+                error = register((ushort)family, result.Callback, result.Context, initialNotification, out notificationHandle);
+            }
+            catch (Exception exception) when (exception is DllNotFoundException || exception is EntryPointNotFoundException)
+            {
+                return result;
+            }
+
             if (error != IpHelperNative.NO_ERROR)
             {
                 result.Dispose();

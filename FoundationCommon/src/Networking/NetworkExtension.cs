@@ -14,7 +14,8 @@ namespace Foundation.Common.Networking
             IPAddress.TryParse(ConfigurationManager.AppSettings["DefaultDnsAddress"], out var address) ? address : IPAddress.Loopback;
 
         /// <summary>
-        /// The interface the default route goes through; false when there is no such route.
+        /// The interface the default route goes through; false when there is no such route, or no
+        /// IP helper to ask (Mono off Windows).
         /// </summary>
         public static bool TryGetPrimaryNetworkInterfaceIndex(out NetworkInterfaceIndex index)
         {
@@ -23,7 +24,7 @@ namespace Foundation.Common.Networking
                 index = RoutingTable.GetBestInterfaceForAddress(IPAddress.Any);
                 return index != NetworkInterfaceIndex.Unknown;
             }
-            catch (NetworkInformationException)
+            catch (System.Exception exception) when (exception is NetworkInformationException || exception is System.DllNotFoundException)
             {
                 index = NetworkInterfaceIndex.Unknown;
                 return false;

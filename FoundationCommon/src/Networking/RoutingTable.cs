@@ -21,11 +21,20 @@ namespace Foundation.Common.Networking
 
         /// <summary>
         /// Every route of the family; <see cref="AddressFamily.Unspecified"/> gives IPv4 and IPv6
-        /// routes.
+        /// routes. A system without the IP helper (Mono off Windows) has none.
         /// </summary>
         public static IPForwardRow[] EnumIPForwardTable(AddressFamily family)
         {
-            IpHelperNative.Check(IpHelperNative.GetIpForwardTable2((ushort)family, out var table));
+            IntPtr table;
+            try
+            {
+                IpHelperNative.Check(IpHelperNative.GetIpForwardTable2((ushort)family, out table));
+            }
+            catch (DllNotFoundException)
+            {
+                return Array.Empty<IPForwardRow>();
+            }
+
             return Array.ConvertAll(IpHelperNative.ReadTable<IpHelperNative.MIB_IPFORWARD_ROW2>(table, 8), row => new IPForwardRow(row));
         }
 

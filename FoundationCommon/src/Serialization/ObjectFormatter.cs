@@ -144,9 +144,10 @@ namespace Foundation.Common.Serialization
 
         private static bool IsDataContract(Type type)
         {
-            // Serializable types that serialize themselves (ISerializable) are data contracts too.
+            // Serializable types (arrays and lists among them) are data contracts too: the data
+            // contract serializers write their fields, or what ISerializable types write.
             return type.IsDefined(typeof(DataContractAttribute), false) || type.IsDefined(typeof(CollectionDataContractAttribute), false)
-                   || (type.IsSerializable && typeof(ISerializable).IsAssignableFrom(type));
+                   || type.IsSerializable;
         }
 
         private static StreamFormatType SerializeDataContract(object? value, Type type, Stream stream, ObjectFormatterHint hint)

@@ -1,39 +1,75 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Runtime.Serialization;
 using System.Security;
 using System.Threading.Tasks;
 using Castle.DynamicProxy;
+using Foundation.Auth;
 using Foundation.Common;
-using Foundation.Composition;
-using Foundation.Rpc.Client.Communication;
+using Foundation.Common.Security;
+using Foundation.Common.Serialization;
 using Foundation.Sdk.Composition.Modularity;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Foundation.Tracking;
 using Microsoft.Extensions.Logging.Abstractions;
-using Program.Tests.Service;
 using Suite.Client.Account;
 using Suite.Client.Communication;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Common.Account;
+using Suite.Common.Communication.Callbacks;
+using Suite.Common.Communication.Commands;
+using Suite.Common.Communication.Queries;
 
 namespace Program.Tests.Client
 {
     /// <summary>
-    /// The client's account services as its account component joins them, talking to the running
-    /// service through the client's RPC classes.
+    /// The client's account services as its account component joins them, over the client's RPC
+    /// classes, and the service stand-in answering as the service's account does for the one user
+    /// it holds: a sign-in comes back as an auth state callback, the profile as the answer to the
+    /// profile query.
     /// </summary>
     internal sealed class ClientAccount : IDisposable
     {
-        public ClientAccount(ServiceFixture service)
+        public const string Email = "user@example.com";
+        public const string Password = "user-password";
+
+        public static readonly ProfileInfo Profile = new ProfileInfo { FirstName = "Ada", LastName = "Byron" };
+
+        private readonly IssuedToken _accessToken = new IssuedToken("access-" + Guid.NewGuid());
+        private AuthState _state = AuthState.Unauthorized;
+
+        public ClientAccount(ServiceStandIn service)
         {
+            service.OnCommand = command =>
+            {
+                if (command is SignInCommand signIn)
+                {
+                    _state = IsUsersPassword(signIn) && string.Equals(signIn.Email, Email, StringComparison.OrdinalIgnoreCase)
+                        ? new AuthState(_accessToken, new IssuedToken("refresh"), new SubscriptionInfo { Email = Email })
+                        : AuthState.Unauthorized;
+                    service.Push(new AuthStateCallback(_state, _state.IsAuthorized() ? Reason.Empty : AuthStateReason.InvalidCredentials));
+                }
+                else if (command is SignOutCommand)
+                {
+                    _state = AuthState.Unauthorized;
+                    service.Push(new AuthStateCallback(_state, Reason.Empty));
+                }
+            };
+            service.Answer = query => query switch
+            {
+                AuthStateQuery => new AuthStateResponse(_state),
+                ProfileInfoQuery profile => new ProfileInfoResponse(_accessToken.Equals(profile.AccessToken) ? Profile : ProfileInfo.Empty),
+                _ => throw new InvalidOperationException("No answer for " + query.GetType().Name)
+            };
+
             var initialization = new InitializationRoutines();
-            Invalidated = new CommunicationInvalidatedActions(service.Client.GetInstance<ICommandQueryHandlerComponentAvailability>());
+            Invalidated = new CommunicationInvalidatedActions(service.Availability);
             Auth = new AuthControlService(NullLogger<AuthControlService>.Instance, service.Service, initialization,
                 new PluginInitializationRoutines(), Invalidated, new ChannelInvalidationRoutines(), service.Callbacks);
             Auth.Initialize();
-            // The client's first auth state is the service's, asked for at start, as the shell
-            // waits for it before it shows a page.
+            // The client's first auth state is the service's, asked for at start.
             initialization.WaitForInitializationAsync().GetAwaiter().GetResult();
         }
 
@@ -41,7 +77,7 @@ namespace Program.Tests.Client
 
         public AuthControlService Auth { get; }
 
-        public Task<AuthState> NextAuthStateAsync(Func<AuthState, bool> condition, TimeSpan timeout)
+        public Task<AuthState> NextAuthStateAsync(Func<AuthState, bool> condition)
         {
             var changed = new TaskCompletionSource<AuthState>(TaskCreationOptions.RunContinuationsAsynchronously);
             EventHandler<ValueEventArgs<AuthStateChangedData>> handler = null!;
@@ -54,10 +90,7 @@ namespace Program.Tests.Client
                 }
             };
             Auth.AuthStateChanged += handler;
-
-            return Task.WhenAny(changed.Task, Task.Delay(timeout)).ContinueWith(finished => finished.Result == changed.Task
-                ? changed.Task.Result
-                : throw new TimeoutException("The auth state did not change within " + timeout), TaskScheduler.Default);
+            return Wait.ForAsync(changed.Task);
         }
 
         public void Dispose()
@@ -77,6 +110,45 @@ namespace Program.Tests.Client
         /// A dependency the tested path never calls: every call fails.
         /// </summary>
         public static T Unused<T>() where T : class => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<T>();
+
+        /// <summary>
+        /// The password comes protected, as the service's sign-in handler exposes it.
+        /// </summary>
+        private static bool IsUsersPassword(SignInCommand signIn)
+        {
+            using (ObjectProtector.ExposeBytes(signIn.Password, out var bytes))
+            using (var password = SecureStringSerializer.Deserialize(bytes))
+            {
+                return new NetworkCredential(string.Empty, password).Password == Password;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A token the stand-in issues, in place of the platform's.
+    /// </summary>
+    [Serializable]
+    internal sealed class IssuedToken : IAuthToken, ISerializable
+    {
+        public IssuedToken(string value)
+        {
+            Value = value;
+        }
+
+        private IssuedToken(SerializationInfo info, StreamingContext context)
+        {
+            Value = info.GetString(nameof(Value));
+        }
+
+        public string Value { get; }
+
+        public bool Equals(IAuthToken? other) => other is IssuedToken token && token.Value == Value;
+
+        public override bool Equals(object? obj) => obj is IAuthToken token && Equals(token);
+
+        public override int GetHashCode() => Value.GetHashCode();
+
+        public void GetObjectData(SerializationInfo info, StreamingContext context) => info.AddValue(nameof(Value), Value);
     }
 
     /// <summary>
@@ -109,6 +181,38 @@ namespace Program.Tests.Client
             {
                 Events.Add(instance);
             }
+        }
+    }
+
+    internal static class Wait
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
+        /// <summary>
+        /// Calls and callbacks finish on pool threads; this waits for their effect.
+        /// </summary>
+        public static async Task UntilAsync(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow + Timeout;
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                {
+                    throw new TimeoutException("The expected state was not reached.");
+                }
+
+                await Task.Delay(20).ConfigureAwait(false);
+            }
+        }
+
+        public static async Task<T> ForAsync<T>(Task<T> task)
+        {
+            if (await Task.WhenAny(task, Task.Delay(Timeout)).ConfigureAwait(false) != task)
+            {
+                throw new TimeoutException("Nothing came within " + Timeout);
+            }
+
+            return await task.ConfigureAwait(false);
         }
     }
 }

@@ -7,7 +7,6 @@ using Foundation.Composition.Lifetimes;
 using Foundation.Rpc.Client;
 using Foundation.Sdk.Presentation.ViewModels;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
-using Program.Tests.Service;
 using Suite.Client.Account;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Common.Account;
@@ -18,21 +17,19 @@ namespace Program.Tests.Client
 {
     /// <summary>
     /// The dashboard's view model: the cards and states the plugins add through their catalogs,
-    /// and the signed-in user's name from the profile the client asks the running service for.
+    /// and the signed-in user's name from the profile the client asks the service for.
     /// </summary>
-    [Collection(ServiceCollection.Name)]
-    public sealed class DashboardTests
+    [Collection(RpcCollection.Name)]
+    public sealed class DashboardTests : IDisposable
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(1);
-
-        private readonly ServiceFixture _service;
+        private readonly ServiceStandIn _service = new ServiceStandIn(typeof(IssuedToken));
         private readonly PluginCatalog<IFactory<IDashboardCardViewModel>> _cards = new PluginCatalog<IFactory<IDashboardCardViewModel>>();
         private readonly PluginCatalog<IFactory<IDashboardStateViewModel>> _states = new PluginCatalog<IFactory<IDashboardStateViewModel>>();
         private readonly PluginCatalog<IFactory<IDashboardBannerViewModel>> _banners = new PluginCatalog<IFactory<IDashboardBannerViewModel>>();
 
-        public DashboardTests(ServiceFixture service)
+        public void Dispose()
         {
-            _service = service;
+            _service.Dispose();
         }
 
         [Fact]
@@ -77,28 +74,15 @@ namespace Program.Tests.Client
         {
             using var account = new ClientAccount(_service);
             var dashboard = Dashboard(account, out var profiles);
+            Assert.Equal(ProfileInfo.Empty, profiles.ProfileInfo);
 
-            var signedIn = account.NextAuthStateAsync(state => state.IsAuthorized(), Timeout);
-            await account.Auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
-            var authState = await signedIn.ConfigureAwait(false);
-            try
-            {
-                // The same query the profile service sends on the sign-in, straight to the service.
-                var profile = (await _service.Service.RequestAsync<ProfileInfoResponse>(new ProfileInfoQuery(authState.AccessToken)).ConfigureAwait(false)).ProfileInfo;
+            var signedIn = account.NextAuthStateAsync(state => state.IsAuthorized());
+            await account.Auth.SignInAsync(ClientAccount.Email, ClientAccount.Secure(ClientAccount.Password)).ConfigureAwait(false);
+            await signedIn.ConfigureAwait(false);
 
-                var deadline = DateTime.UtcNow + Timeout;
-                while (profiles.ProfileInfo != profile && DateTime.UtcNow < deadline)
-                {
-                    await Task.Delay(50).ConfigureAwait(false);
-                }
-
-                Assert.Equal(profile, profiles.ProfileInfo);
-                Assert.Equal(profile.FirstName, dashboard.UserName);
-            }
-            finally
-            {
-                await account.Auth.SignOutAsync().ConfigureAwait(false);
-            }
+            // The profile service asks for the profile with the new access token.
+            await Wait.UntilAsync(() => profiles.ProfileInfo == ClientAccount.Profile).ConfigureAwait(false);
+            Assert.Equal(ClientAccount.Profile.FirstName, dashboard.UserName);
         }
 
         /// <summary>

@@ -3,12 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Foundation.Sdk.Presentation.ViewModels.Commands;
 using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
-using Program.Tests.Service;
 using Suite.Client.Account;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Client.Presentation.Workflows.Main.Login;
 using Suite.Common.Account;
 using Suite.Common.Browser;
+using Suite.Common.Communication.Commands;
 using Xunit;
 using AuraResources = Suite.Client.Localization.Properties.Aura.Resources;
 
@@ -16,65 +16,54 @@ namespace Program.Tests.Client
 {
     /// <summary>
     /// The login page's view model, submitting to the main workflow's login acceptor, which signs
-    /// in through the client's auth service against the running service.
+    /// in through the client's auth service; the service's answer comes back as the auth state of
+    /// the client's auth state service.
     /// </summary>
-    [Collection(ServiceCollection.Name)]
+    [Collection(RpcCollection.Name)]
     public sealed class SignInTests
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(1);
-
-        private readonly ServiceFixture _service;
-
-        public SignInTests(ServiceFixture service)
-        {
-            _service = service;
-        }
-
         [Fact]
         public async Task SigningInOnTheLoginPageAuthorizesTheClient()
         {
-            using var account = new ClientAccount(_service);
+            using var service = new ServiceStandIn(typeof(IssuedToken));
+            using var account = new ClientAccount(service);
             var toasts = new RecordingToasts();
             var tracker = new RecordingTracker();
             var login = LoginPage(account, toasts, tracker);
 
-            var signedIn = account.NextAuthStateAsync(state => state.IsAuthorized(), Timeout);
-            login.Email = ServiceFixture.UnpaidEmail;
-            login.Password = ClientAccount.Secure(ServiceFixture.UnpaidPassword);
+            var signedIn = account.NextAuthStateAsync(state => state.IsAuthorized());
+            login.Email = ClientAccount.Email;
+            login.Password = ClientAccount.Secure(ClientAccount.Password);
             ((IPresentationCommand)login.SignInCommand).Execute(null);
 
             var state = await signedIn.ConfigureAwait(false);
-            try
-            {
-                Assert.Equal(ServiceFixture.UnpaidEmail, state.Subscription.Email, StringComparer.OrdinalIgnoreCase);
-                Assert.True(account.Auth.AuthState.IsAuthorized());
-                // The attempt and its outcome are tracked; no error is shown.
-                await WaitForAsync(() => tracker.Events.Count == 2).ConfigureAwait(false);
-                Assert.DoesNotContain(toasts.Shown, toast => toast.IsError);
-            }
-            finally
-            {
-                var signedOut = account.NextAuthStateAsync(s => !s.IsAuthorized(), Timeout);
-                await account.Auth.SignOutAsync().ConfigureAwait(false);
-                await signedOut.ConfigureAwait(false);
-            }
+            Assert.Equal(ClientAccount.Email, Assert.Single(service.ExecutedOf<SignInCommand>()).Email);
+            Assert.Equal(ClientAccount.Email, state.Subscription.Email);
+            IAuthStateService authState = account.Auth;
+            Assert.True(authState.AuthState.IsAuthorized());
+            // The attempt and its outcome are tracked; no error is shown.
+            await Wait.UntilAsync(() => tracker.Events.Count == 2).ConfigureAwait(false);
+            Assert.Empty(toasts.Shown);
+
+            var signedOut = account.NextAuthStateAsync(s => !s.IsAuthorized());
+            await account.Auth.SignOutAsync().ConfigureAwait(false);
+            await signedOut.ConfigureAwait(false);
+            Assert.False(authState.AuthState.IsAuthorized());
         }
 
         [Fact]
         public async Task AWrongPasswordShowsTheLoginError()
         {
-            using var account = new ClientAccount(_service);
+            using var service = new ServiceStandIn(typeof(IssuedToken));
+            using var account = new ClientAccount(service);
             var toasts = new RecordingToasts();
             var login = LoginPage(account, toasts, new RecordingTracker());
 
-            var refused = account.NextAuthStateAsync(state => !state.IsAuthorized(), Timeout);
-            login.Email = ServiceFixture.UnpaidEmail;
+            login.Email = ClientAccount.Email;
             login.Password = ClientAccount.Secure("not-the-password");
             ((IPresentationCommand)login.SignInCommand).Execute(null);
 
-            await refused.ConfigureAwait(false);
-            await WaitForAsync(() => toasts.Shown.Count > 0).ConfigureAwait(false);
-
+            await Wait.UntilAsync(() => toasts.Shown.Count > 0).ConfigureAwait(false);
             Assert.False(account.Auth.AuthState.IsAuthorized());
             Assert.Equal((AuraResources.Login_Notification_LoginWrongPasswordError, true), toasts.Shown.Single());
         }
@@ -82,7 +71,8 @@ namespace Program.Tests.Client
         [Fact]
         public void SignInIsUnavailableUntilAValidEmailAndAPasswordAreEntered()
         {
-            using var account = new ClientAccount(_service);
+            using var service = new ServiceStandIn(typeof(IssuedToken));
+            using var account = new ClientAccount(service);
             var login = LoginPage(account, new RecordingToasts(), new RecordingTracker());
 
             Assert.False(login.SignInCommand.CanExecute(null));
@@ -91,7 +81,7 @@ namespace Program.Tests.Client
             login.Password = ClientAccount.Secure("secret");
             Assert.False(login.SignInCommand.CanExecute(null));
 
-            login.Email = ServiceFixture.UnpaidEmail;
+            login.Email = ClientAccount.Email;
             Assert.True(login.SignInCommand.CanExecute(null));
         }
 
@@ -106,20 +96,6 @@ namespace Program.Tests.Client
                 ClientAccount.Unused<IExternalUrlsSource>(), ClientAccount.Unused<IBrowserService>(), new EmailValidationService());
             login.Initialize();
             return login;
-        }
-
-        private static async Task WaitForAsync(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow + Timeout;
-            while (!condition())
-            {
-                if (DateTime.UtcNow > deadline)
-                {
-                    throw new TimeoutException("The condition did not hold within " + Timeout);
-                }
-
-                await Task.Delay(50).ConfigureAwait(false);
-            }
         }
 
         /// <summary>

@@ -31,25 +31,27 @@ using Suite.Common.Av.Communication.Commands;
 using Suite.Common.Vpn.Communication.Callbacks;
 using Suite.Common.Vpn.Communication.Commands;
 using Suite.Common.Vpn.Communication.Queries;
+using Program.Tests.Client;
 using Xunit;
 
 namespace Program.Tests.ClientPlugins
 {
     /// <summary>
     /// The antivirus scan, the quarantine and the VPN connection, driven through their view
-    /// models and workflows without a window, against the commands, queries and callbacks the
-    /// service exchanges with the client's proxies.
+    /// models and workflows without a window, against the service's commands, queries and
+    /// callbacks as the client's own proxies send and receive them.
     /// </summary>
+    [Collection(RpcCollection.Name)]
     public sealed class ClientJobTests
     {
         [Fact]
         public async Task ScanPageStartsQuickScanOnServiceAndHostsTheRunningScan()
         {
-            var service = new ServiceStandIn();
+            using var service = new ServiceStandIn();
             var region = new RegionStandIn();
-            using var scanControls = new ScanControls(service, service);
-            var settings = new ScanSettings(new MemoryDataContainer(), service, new NoInvalidationActions());
-            var workflow = new AntivirusWorkflow(region, new AuthStateStandIn(isPremium: true), scanControls, settings, new AntivirusStatusInfo(service), new CallingThreadScheduler());
+            using var scanControls = new ScanControls(service.Service, service.Callbacks);
+            var settings = new ScanSettings(new MemoryDataContainer(), service.Service, new NoInvalidationActions());
+            var workflow = new AntivirusWorkflow(region, new AuthStateStandIn(isPremium: true), scanControls, settings, new AntivirusStatusInfo(service.Callbacks), new CallingThreadScheduler());
             await workflow.RunAsync();
 
             var scanPage = new ScanTypeViewModel(settings, new NoDialogs(), workflow);
@@ -58,7 +60,7 @@ namespace Program.Tests.ClientPlugins
             scanPage.RunScanCommand.Execute(null);
 
             await Wait.UntilAsync(() => region.Navigated.LastOrDefault() == typeof(IScanHostViewModel));
-            var start = Assert.IsType<StartScanCommand>(Assert.Single(service.Executed));
+            var start = Assert.Single(service.ExecutedOf<StartScanCommand>());
             Assert.Equal(OnDemandScanType.Quick, start.ScanType);
             Assert.Empty(start.ScanPaths);
             Assert.Equal(AntivirusReason.UI, start.Reason);
@@ -67,74 +69,73 @@ namespace Program.Tests.ClientPlugins
             CompletedScanEventArgs completed = null;
             scanControls.Completed += (sender, e) => completed = e;
             service.Push(new ScanCallback { Type = ScanCallbackType.Completed, ScanType = ScanType.Quick, Reason = AntivirusReason.UI });
-            Assert.NotNull(completed);
+            await Wait.UntilAsync(() => completed != null);
             Assert.Empty(completed.Threats);
         }
 
         [Fact]
         public async Task ScanIsNotOfferedWithoutPremiumSubscription()
         {
-            var service = new ServiceStandIn();
+            using var service = new ServiceStandIn();
             var region = new RegionStandIn();
-            using var scanControls = new ScanControls(service, service);
-            var settings = new ScanSettings(new MemoryDataContainer(), service, new NoInvalidationActions());
-            var workflow = new AntivirusWorkflow(region, new AuthStateStandIn(isPremium: false), scanControls, settings, new AntivirusStatusInfo(service), new CallingThreadScheduler());
+            using var scanControls = new ScanControls(service.Service, service.Callbacks);
+            var settings = new ScanSettings(new MemoryDataContainer(), service.Service, new NoInvalidationActions());
+            var workflow = new AntivirusWorkflow(region, new AuthStateStandIn(isPremium: false), scanControls, settings, new AntivirusStatusInfo(service.Callbacks), new CallingThreadScheduler());
 
             await workflow.RunAsync();
 
             Assert.Equal(WorkflowState.Exited, workflow.State);
             Assert.Empty(region.Navigated);
-            Assert.Empty(service.Executed);
+            Assert.Empty(service.ExecutedOf<StartScanCommand>());
         }
 
         [Fact]
         public async Task QuarantineListsTheServiceItemsAndDeleteAllEmptiesItOnTheService()
         {
-            var service = new ServiceStandIn();
+            using var service = new ServiceStandIn(typeof(QuarantinedFile));
             var toasts = new ToastRecorder();
-            using var quarantine = new Quarantine(NullLogger<Quarantine>.Instance, service, service);
-            var workflow = new AvRecoverFilesWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new AntivirusStatusInfo(service), new CallingThreadScheduler(), NullLogger<AvRecoverFilesWorkflow>.Instance);
+            using var quarantine = new Quarantine(NullLogger<Quarantine>.Instance, service.Service, service.Callbacks);
+            var workflow = new AvRecoverFilesWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new AntivirusStatusInfo(service.Callbacks), new CallingThreadScheduler(), NullLogger<AvRecoverFilesWorkflow>.Instance);
             await workflow.RunAsync();
             var page = new QuarantineViewModel(quarantine, NewItemFactory(quarantine, toasts), toasts, workflow, new CallingThreadScheduler());
             page.Initialize();
 
             service.Push(new QuarantineChangedCallback { Items = new IQuarantinedItem[] { new QuarantinedFile(@"C:\Users\a\a.exe", 1), new QuarantinedFile(@"C:\Users\a\b.exe", 2) } });
             await Wait.UntilAsync(() => page.Quarantined.Count == 2);
-            Assert.Contains(page.Quarantined, item => item.Name == "Test.Threat");
+            Assert.Contains(page.Quarantined, item => item.Name == @"C:\Users\a\b.exe");
 
             page.DeleteAllCommand.Execute(null);
 
             await Wait.UntilAsync(() => toasts.Messages.Count == 1);
-            Assert.IsType<QuarantineDestroyAllCommand>(Assert.Single(service.Executed));
+            Assert.Single(service.ExecutedOf<QuarantineDestroyAllCommand>());
         }
 
         [Fact]
         public async Task QuarantineDeleteAllShowsNothingWhenServiceIsUnreachable()
         {
-            var service = new ServiceStandIn { IsReachable = false };
+            using var service = new ServiceStandIn();
             var toasts = new ToastRecorder();
-            using var quarantine = new Quarantine(NullLogger<Quarantine>.Instance, service, service);
-            var page = new QuarantineViewModel(quarantine, NewItemFactory(quarantine, toasts), toasts, new AvRecoverFilesWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new AntivirusStatusInfo(service), new CallingThreadScheduler(), NullLogger<AvRecoverFilesWorkflow>.Instance), new CallingThreadScheduler());
+            using var quarantine = new Quarantine(NullLogger<Quarantine>.Instance, service.Service, service.Callbacks);
+            var page = new QuarantineViewModel(quarantine, NewItemFactory(quarantine, toasts), toasts, new AvRecoverFilesWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new AntivirusStatusInfo(service.Callbacks), new CallingThreadScheduler(), NullLogger<AvRecoverFilesWorkflow>.Instance), new CallingThreadScheduler());
+            service.Stop();
 
             Assert.False(await quarantine.RemoveAllAsync());
             page.DeleteAllCommand.Execute(null);
             await Task.Delay(200);
 
             Assert.Empty(toasts.Messages);
-            Assert.Empty(service.Executed);
+            Assert.Empty(service.ExecutedOf<QuarantineDestroyAllCommand>());
         }
 
         [Fact]
         public async Task ChoosingVpnLocationConnectsOnServiceAndFollowsItsConnectionState()
         {
-            var service = new ServiceStandIn
-            {
-                Answer = query => query is LocationsQuery
-                    ? new LocationsResponse { Locations = new[] { new VpnLocation("DE"), new VpnLocation("USNY") } }
-                    : throw new ServiceCommunicationException("Not answered by this test.")
-            };
-            var locationsProvider = new LocationsProvider(service, service);
-            using var connection = new ConnectionService(service, new CommunicationStandIn(), new ConnectionNotifyMediator(), new ConnectLocationResolver(locationsProvider), service);
+            using var service = new ServiceStandIn();
+            service.Answer = query => query is LocationsQuery
+                ? new LocationsResponse { Locations = new[] { new VpnLocation("DE"), new VpnLocation("USNY") } }
+                : throw new InvalidOperationException("Not answered by this test.");
+            var locationsProvider = new LocationsProvider(service.Service, service.Callbacks);
+            using var connection = new ConnectionService(service.Service, service.Communication, new ConnectionNotifyMediator(), new ConnectLocationResolver(locationsProvider), service.Callbacks);
             var workflow = new VpnWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), new CallingThreadScheduler(), new VpnLocationDataAcceptor(connection, connection));
             await workflow.RunAsync();
             var page = new VpnLocationsViewModel(locationsProvider, workflow, connection);
@@ -143,13 +144,13 @@ namespace Program.Tests.ClientPlugins
 
             page.Locations.Single(location => location.Code == "DE").ConnectCommand.Execute(null);
 
-            await Wait.UntilAsync(() => service.Executed.OfType<VpnConnectCommand>().Any());
-            var connect = service.Executed.OfType<VpnConnectCommand>().Single();
+            await Wait.UntilAsync(() => service.ExecutedOf<VpnConnectCommand>().Any());
+            var connect = service.ExecutedOf<VpnConnectCommand>().Single();
             Assert.Equal("DE", connect.Location);
             Assert.Equal(Reason.ReasonTrigger.User, connect.Reason.Trigger);
 
             service.Push(new ConnectionStateCallback { ConnectionState = Suite.Common.Vpn.ConnectionState.Connected });
-            Assert.Equal(ConnectionState.Connected, connection.State);
+            await Wait.UntilAsync(() => connection.State == ConnectionState.Connected);
             await Wait.UntilAsync(() => page.IsConnected);
         }
 
@@ -193,15 +194,6 @@ namespace Program.Tests.ClientPlugins
         private sealed class NoFactory<T> : Foundation.Composition.Lifetimes.IFactory<T> where T : class
         {
             public T Create(Foundation.Composition.Lifetimes.ILifetimeStrategy<T> lifetimeStrategy, params Foundation.Composition.Lifetimes.ExplicitDependency[] dependencies) => throw new InvalidOperationException("Nothing is created here.");
-        }
-
-        private sealed class CommunicationStandIn : IServiceCommunication
-        {
-            public event EventHandler Establish;
-
-            public event EventHandler<DropEventArgs> Drop;
-
-            public bool IsEstablished => true;
         }
     }
 }

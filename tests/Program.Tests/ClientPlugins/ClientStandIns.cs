@@ -18,107 +18,6 @@ using Suite.Common.Av.Communication;
 namespace Program.Tests.ClientPlugins
 {
     /// <summary>
-    /// The service end of the client's proxies: takes the commands and queries they send, answers
-    /// queries, and delivers callbacks to the client's subscribers as the service's callback
-    /// channel would.
-    /// </summary>
-    internal sealed class ServiceStandIn : IServiceManagement, ICallbackObservable
-    {
-        private readonly List<(Type Type, Action<Callback> Deliver)> _subscribers = new List<(Type, Action<Callback>)>();
-
-        public List<Command> Executed { get; } = new List<Command>();
-
-        public Func<Query, Response> Answer { get; set; } = query => throw new ServiceCommunicationException("No answer for " + query.GetType().Name);
-
-        public bool IsReachable { get; set; } = true;
-
-        public void Push(Callback callback)
-        {
-            List<Action<Callback>> deliveries;
-            lock (_subscribers)
-            {
-                deliveries = _subscribers.Where(s => s.Type.IsInstanceOfType(callback)).Select(s => s.Deliver).ToList();
-            }
-
-            deliveries.ForEach(deliver => deliver(callback));
-        }
-
-        public IObservable<TCallback> GetObservable<TCallback>() where TCallback : Callback => new CallbackStream<TCallback>(this);
-
-        public void SubscribeToEvents()
-        {
-        }
-
-        public void UnsubscribeFromEvents()
-        {
-        }
-
-        public Response SendQuery(Query query)
-        {
-            if (!IsReachable)
-            {
-                throw new ServiceCommunicationException("The service is not reachable.");
-            }
-
-            return Answer(query);
-        }
-
-        public Task<Response> SendQueryAsync(Query query) => Task.FromResult(SendQuery(query));
-
-        public void Execute(Command command)
-        {
-            if (!IsReachable)
-            {
-                throw new ServiceCommunicationException("The service is not reachable.");
-            }
-
-            lock (Executed)
-            {
-                Executed.Add(command);
-            }
-        }
-
-        public Task ExecuteAsync(Command command)
-        {
-            Execute(command);
-            return Task.CompletedTask;
-        }
-
-        private sealed class CallbackStream<TCallback> : IObservable<TCallback> where TCallback : Callback
-        {
-            private readonly ServiceStandIn _service;
-
-            public CallbackStream(ServiceStandIn service) => _service = service;
-
-            public IDisposable Subscribe(IObserver<TCallback> observer)
-            {
-                (Type, Action<Callback>) subscriber = (typeof(TCallback), callback => observer.OnNext((TCallback)callback));
-                lock (_service._subscribers)
-                {
-                    _service._subscribers.Add(subscriber);
-                }
-
-                return new Unsubscriber(() =>
-                {
-                    lock (_service._subscribers)
-                    {
-                        _service._subscribers.Remove(subscriber);
-                    }
-                });
-            }
-        }
-
-        private sealed class Unsubscriber : IDisposable
-        {
-            private Action _action;
-
-            public Unsubscriber(Action action) => _action = action;
-
-            public void Dispose() => Interlocked.Exchange(ref _action, null)?.Invoke();
-        }
-    }
-
-    /// <summary>
     /// A region of the window without a window: it records which page each navigation asked for.
     /// </summary>
     internal sealed class RegionStandIn : IRegionLeasing, IRegionNavigation, IOwnership<IRegionNavigation>
@@ -199,9 +98,11 @@ namespace Program.Tests.ClientPlugins
     }
 
     /// <summary>
-    /// A quarantined file as the service reports it.
+    /// A quarantined file as the service reports it: serialized by name, as the service's own
+    /// quarantined item is.
     /// </summary>
     [Serializable]
+    [KnownType(typeof(List<ThreatInfo>))]
     internal sealed class QuarantinedFile : IQuarantinedItem
     {
         public QuarantinedFile(string path, long quarantinedAt)
@@ -209,7 +110,15 @@ namespace Program.Tests.ClientPlugins
             Id = Guid.NewGuid();
             OriginalLocation = path;
             QuarantinedAt = quarantinedAt;
-            Threats = new[] { new ThreatInfo("Test.Threat", "Trojan", "Found by the test", path) };
+            Threats = new List<ThreatInfo> { new ThreatInfo("Test.Threat", "Trojan", "Found by the test", path) };
+        }
+
+        private QuarantinedFile(SerializationInfo info, StreamingContext context)
+        {
+            Id = (Guid)info.GetValue(nameof(Id), typeof(Guid));
+            OriginalLocation = info.GetString(nameof(OriginalLocation));
+            QuarantinedAt = info.GetInt64(nameof(QuarantinedAt));
+            Threats = (List<ThreatInfo>)info.GetValue(nameof(Threats), typeof(List<ThreatInfo>));
         }
 
         public Guid Id { get; }
@@ -222,26 +131,12 @@ namespace Program.Tests.ClientPlugins
 
         public bool Equals(IQuarantinedItem other) => other != null && other.Id == Id;
 
-        public void GetObjectData(SerializationInfo info, StreamingContext context) => info.AddValue(nameof(Id), Id);
-    }
-
-    internal static class Wait
-    {
-        /// <summary>
-        /// Commands and throttled updates finish on pool threads; this waits for their effect.
-        /// </summary>
-        public static async Task UntilAsync(Func<bool> condition)
+        public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > deadline)
-                {
-                    throw new TimeoutException("The expected state was not reached.");
-                }
-
-                await Task.Delay(20).ConfigureAwait(false);
-            }
+            info.AddValue(nameof(Id), Id);
+            info.AddValue(nameof(OriginalLocation), OriginalLocation);
+            info.AddValue(nameof(QuarantinedAt), QuarantinedAt);
+            info.AddValue(nameof(Threats), Threats.ToList());
         }
     }
 }

@@ -13,6 +13,8 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
 namespace Program.Tests.Installer
 {
+    using Engine = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Engine;
+
     /// <summary>
     /// The installer's state machine as the headless composition joins it, over an engine that
     /// answers detection with one package and an optional related bundle, and completes plan and

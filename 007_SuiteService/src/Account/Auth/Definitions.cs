@@ -4,7 +4,7 @@ namespace Suite.Service.Account.Auth
     /// Keys of the shared values that carry the active account's auth state, its token and its
     /// premium flag; the platform clients read the token and the flag under these names.
     /// </summary>
-    internal static class Definitions
+    public static class Definitions
     {
         public const string AuthStateValue = Suite.Common.Account.AuthState.Key;
 

@@ -1,6 +1,7 @@
 namespace Suite.Client.Communication.Elevation
 {
     using System;
+    using System.Net.Sockets;
     using System.ServiceModel;
     using System.Threading.Tasks;
     using Foundation.Annotations;
@@ -39,7 +40,11 @@ namespace Suite.Client.Communication.Elevation
 
         public Response SendQuery(Query query) => Call(channel => channel.SendQuery(query));
 
-        public Task<Response> SendQueryAsync(Query query) => CallAsync(channel => channel.SendQueryAsync(query));
+        /// <summary>
+        /// Mono's WCF client never completes the task of a task-based operation, so the async forms
+        /// run the blocking ones on the thread pool.
+        /// </summary>
+        public Task<Response> SendQueryAsync(Query query) => Task.Run(() => SendQuery(query));
 
         public void Execute(Command command) => Call<object>(channel =>
         {
@@ -47,44 +52,51 @@ namespace Suite.Client.Communication.Elevation
             return null;
         });
 
-        public Task ExecuteAsync(Command command) => CallAsync<object>(async channel =>
-        {
-            await channel.ExecuteAsync(command).ConfigureAwait(false);
-            return null;
-        });
+        public Task ExecuteAsync(Command command) => Task.Run(() => Execute(command));
 
+        /// <summary>
+        /// Failures come out as the client's regular channel gives them: a fault of the service as
+        /// a <see cref="ServiceFaultException"/>, an unreachable service as a
+        /// <see cref="ServiceUnavailableException"/> (Mono's client connects, and fails, while it
+        /// creates the channel), any other communication failure as a
+        /// <see cref="ServiceCommunicationException"/>.
+        /// </summary>
         private T Call<T>(Func<ICommandQueryChannel, T> call)
         {
-            var channel = _channelFactory.Create(_callbackChannel);
-            var communicationObject = (ICommunicationObject)channel;
+            ICommunicationObject communicationObject = null;
             try
             {
+                var channel = _channelFactory.Create(_callbackChannel);
+                communicationObject = (ICommunicationObject)channel;
                 communicationObject.Open();
                 var result = call((ICommandQueryChannel)channel);
-                communicationObject.Close();
+                // Mono's service end never answers the close of a duplex session, so there the
+                // channel is only aborted.
+                if (!IsMono)
+                {
+                    communicationObject.Close();
+                }
+
                 return result;
+            }
+            catch (FaultException exception)
+            {
+                throw new ServiceFaultException(exception.Message, exception);
+            }
+            catch (Exception exception) when (exception is EndpointNotFoundException || exception is SocketException)
+            {
+                throw new ServiceUnavailableException(exception.Message, exception);
+            }
+            catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
+            {
+                throw new ServiceCommunicationException(exception.Message, exception);
             }
             finally
             {
-                communicationObject.Abort();
+                communicationObject?.Abort();
             }
         }
 
-        private async Task<T> CallAsync<T>(Func<ICommandQueryChannel, Task<T>> call)
-        {
-            var channel = _channelFactory.Create(_callbackChannel);
-            var communicationObject = (ICommunicationObject)channel;
-            try
-            {
-                communicationObject.Open();
-                var result = await call((ICommandQueryChannel)channel).ConfigureAwait(false);
-                communicationObject.Close();
-                return result;
-            }
-            finally
-            {
-                communicationObject.Abort();
-            }
-        }
+        private static bool IsMono { get; } = Type.GetType("Mono.Runtime") != null;
     }
 }

@@ -32,7 +32,8 @@ internal sealed class ScanHistoryQueryHandler : Handler<Query, ScanHistoryQuery>
         // The scan types are fixed once at construction; every defined enum value is queried on
         // each request.
         m_scanTypes = Enum.GetValues(typeof(ScanType))
-                          .Cast<ScanType>();
+                          .Cast<ScanType>()
+                          .Distinct();
     }
 
     /// <inheritdoc />

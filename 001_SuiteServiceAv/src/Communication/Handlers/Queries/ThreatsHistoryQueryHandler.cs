@@ -27,7 +27,7 @@ namespace Suite.Service.Av.Communication.Handlers.Queries
             _scanHistorian = scanHistorian;
             // Every value of the ScanType enum is captured once here, so a scan type added to the
             // enum is queried with no change to this handler.
-            _scanTypes = Enum.GetValues(typeof(ScanType)).Cast<ScanType>();
+            _scanTypes = Enum.GetValues(typeof(ScanType)).Cast<ScanType>().Distinct();
         }
 
         public Task<Response> HandleAsync(Query query, ICallerIdentity callerIdentity)

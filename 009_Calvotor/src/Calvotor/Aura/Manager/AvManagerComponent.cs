@@ -59,9 +59,9 @@ namespace Calvotor.Aura.Manager
             registrar.RegisterSingleton<IAuraEngineUpdater, IAuraEngineUpdaterSwitch, AuraEngineUpdater>();
             registrar.RegisterSingleton<IAuraEngineUpdateMerger, AuraEngineUpdateMerger>();
             registrar.RegisterSingleton<IAuraPackageInstallationErrorManager, IAuraPackageInstallationErrorProvider, AuraPackageInstallationErrorManager>();
-            // appendNoMatterWhat: true adds AuraPackageInstaller to the PackageInstaller
+            // canDuplicateRegistration: true adds AuraPackageInstaller to the PackageInstaller
             // collection even when that collection already has entries.
-            registrar.AppendToSingletonCollection<PackageInstaller, AuraPackageInstaller>(appendNoMatterWhat: true);
+            registrar.AppendToSingletonCollection<PackageInstaller, AuraPackageInstaller>(canDuplicateRegistration: true);
             // Registered as a decorator, InstalledPackagesProvider wraps the
             // IInstalledPackagesProvider registration already in the container rather than
             // replacing it, so that registration has to exist.

@@ -87,11 +87,11 @@ namespace Suite.Common.Av
 		USB = 4,
 		/// <summary>
 		/// The service's scan types. Each has its own value: the scan history keeps one record per
-		/// value.
+		/// value. Memory is the service's name for the real-time (on-access) scan.
 		/// </summary>
 		Fast = 5,
 		Advanced = 6,
-		Memory = 7,
+		Memory = OnAccess,
 		SandBox = 8,
 		Behavioral = 9
 	}

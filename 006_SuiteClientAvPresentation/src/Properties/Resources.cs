@@ -1,4 +1,4 @@
-namespace Suite.Client.Av.Presentation
+namespace Suite.Client.Av.Presentation.Properties
 {
     /// <summary>
     /// Texts of the antivirus notifications: scan results, terminated threats and USB drives.
