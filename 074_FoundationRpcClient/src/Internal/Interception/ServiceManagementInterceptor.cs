@@ -107,7 +107,12 @@ namespace Foundation.Rpc.Client.Internal.Interception
 		{
 			try
 			{
-				return blockingMethod.Invoke(channel, arguments);
+				// Mono's duplex channel can hand one call's reply to another call made at the
+				// same time on it, so its calls go one at a time.
+				lock (channel)
+				{
+					return blockingMethod.Invoke(channel, arguments);
+				}
 			}
 			catch (TargetInvocationException e)
 			{
