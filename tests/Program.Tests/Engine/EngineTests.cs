@@ -97,6 +97,10 @@ namespace Program.Tests.Engine
         {
             Assert.Equal(AccessDenied, DriverRaiseNotification(_testFile, "/usr/bin/cat", 4242, Create));
             Assert.Equal(AccessGranted, DriverRaiseNotification(_cleanFile, "/usr/bin/cat", 4242, Create));
+
+            // The denied file goes on to the quarantine.
+            EngineFixture.WaitFor(() => !File.Exists(_testFile));
+            Assert.True(File.Exists(_cleanFile));
         }
 
         /// <summary>

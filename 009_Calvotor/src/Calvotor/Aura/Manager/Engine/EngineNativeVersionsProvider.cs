@@ -182,9 +182,9 @@ namespace Calvotor.Aura.Manager.Engine
 
                 // On failure the container stays null, so the following refresh clears all
                 // versions.
-                if (!this.registryDataContainerFactory.TryOpen(@"HKEY_LOCAL_MACHINE\SOFTWARE\Dalrotia\Scanner\CORE", true, out this.container))
+                if (!this.registryDataContainerFactory.TryOpen(@"LocalMachine:SOFTWARE\Dalrotia\Scanner\CORE", true, out this.container))
                 {
-                    this.logger.LogError("Failed to open native registry node {Path}", @"HKEY_LOCAL_MACHINE\SOFTWARE\Dalrotia\Scanner\CORE");
+                    this.logger.LogError("Failed to open native registry node {Path}", @"LocalMachine:SOFTWARE\Dalrotia\Scanner\CORE");
                     return;
                 }
 

@@ -85,7 +85,7 @@ namespace Calvotor.Aura.Manager.Tracking
 
             // When the key cannot be opened nothing is read, yet the event below is always
             // tracked.
-            if(this.registryDataContainerFactory.TryOpen(@"Software\Welmero\EngineFrozenDetails",true, out var dataContainer))
+            if(this.registryDataContainerFactory.TryOpen(@"LocalMachine:Software\Welmero\EngineFrozenDetails",true, out var dataContainer))
             {
                 using (dataContainer)
                 {
