@@ -1,48 +1,14 @@
 namespace Suite.Client.Presentation.Views;
 
-using System;
-using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Windows.Controls;
 using Foundation.Sdk.Presentation.Composition;
 using Suite.Client.Presentation.ViewModels;
 
 [DataTemplate(typeof(IUpdateWallViewModel))]
-public class UpdateWallView : UserControl, System.Windows.Markup.IComponentConnector
+public partial class UpdateWallView : UserControl
 {
-    private bool _contentLoaded;
-
     public UpdateWallView()
     {
         InitializeComponent();
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-    public void InitializeComponent()
-    {
-        if (_contentLoaded)
-        {
-            return;
-        }
-        _contentLoaded = true;
-        Uri resourceLocator = new Uri("/Suite.Client.Presentation.Views;v12.9.5.1;component/verification/updatewallview.xaml", UriKind.Relative);
-        System.Windows.Application.LoadComponent(this, resourceLocator);
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-    internal Delegate _CreateDelegate(Type delegateType, string handler)
-    {
-        return Delegate.CreateDelegate(delegateType, this, handler);
-    }
-
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        _contentLoaded = true;
     }
 }

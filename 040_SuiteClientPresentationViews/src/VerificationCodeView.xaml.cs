@@ -1,9 +1,6 @@
 namespace Suite.Client.Presentation.Views;
 
 using System;
-using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,17 +9,8 @@ using Foundation.Sdk.Presentation.Composition;
 using Suite.Client.Presentation.ViewModels;
 
 [DataTemplate(typeof(IVerificationCodeViewModel))]
-public class VerificationCodeView : UserControl, System.Windows.Markup.IComponentConnector
+public partial class VerificationCodeView : UserControl
 {
-    internal TextBox CodeText1;
-    internal TextBox CodeText2;
-    internal TextBox CodeText3;
-    internal TextBox CodeText4;
-    internal TextBox CodeText5;
-    internal TextBox CodeText6;
-
-    private bool _contentLoaded;
-
     public VerificationCodeView()
     {
         InitializeComponent();
@@ -166,77 +154,4 @@ public class VerificationCodeView : UserControl, System.Windows.Markup.IComponen
     {
         PerformPaste();
     }
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-	public void InitializeComponent()
-	{
-		if (_contentLoaded)
-		{
-			return;
-		}
-		_contentLoaded = true;
-		Uri resourceLocator = new Uri("/Suite.Client.Presentation.Views;v12.9.5.1;component/verification/verificationcodeview.xaml", UriKind.Relative);
-		System.Windows.Application.LoadComponent(this, resourceLocator);
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-	internal Delegate _CreateDelegate(Type delegateType, string handler)
-	{
-		return Delegate.CreateDelegate(delegateType, this, handler);
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "10.0.14.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-		case 1:
-			CodeText1 = (TextBox)target;
-			CodeText1.PreviewTextInput += OnPreviewTextInput;
-			CodeText1.GotFocus += OnTextBoxGotFocus;
-			CodeText1.TextChanged += CodeTextChanged;
-			CodeText1.PreviewKeyDown += OnPreviewKeyDown;
-			break;
-		case 2:
-			((MenuItem)target).Click += OnPaste;
-			break;
-		case 3:
-			CodeText2 = (TextBox)target;
-			CodeText2.PreviewTextInput += OnPreviewTextInput;
-			CodeText2.GotFocus += OnTextBoxGotFocus;
-			CodeText2.TextChanged += CodeTextChanged;
-			break;
-		case 4:
-			CodeText3 = (TextBox)target;
-			CodeText3.PreviewTextInput += OnPreviewTextInput;
-			CodeText3.GotFocus += OnTextBoxGotFocus;
-			CodeText3.TextChanged += CodeTextChanged;
-			break;
-		case 5:
-			CodeText4 = (TextBox)target;
-			CodeText4.PreviewTextInput += OnPreviewTextInput;
-			CodeText4.GotFocus += OnTextBoxGotFocus;
-			CodeText4.TextChanged += CodeTextChanged;
-			break;
-		case 6:
-			CodeText5 = (TextBox)target;
-			CodeText5.PreviewTextInput += OnPreviewTextInput;
-			CodeText5.GotFocus += OnTextBoxGotFocus;
-			CodeText5.TextChanged += CodeTextChanged;
-			break;
-		case 7:
-			CodeText6 = (TextBox)target;
-			CodeText6.PreviewTextInput += OnPreviewTextInput;
-			CodeText6.GotFocus += OnTextBoxGotFocus;
-			CodeText6.TextChanged += CodeTextChanged;
-			break;
-		default:
-			_contentLoaded = true;
-			break;
-		}
-	}
 }

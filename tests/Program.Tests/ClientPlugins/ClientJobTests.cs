@@ -104,10 +104,15 @@ namespace Program.Tests.ClientPlugins
             await Wait.UntilAsync(() => page.Quarantined.Count == 2);
             Assert.Contains(page.Quarantined, item => item.Name == @"C:\Users\a\b.exe");
 
+            // The service answers the elevated command with the emptied list, over the client's
+            // established channel.
+            service.OnCommand = command => service.Push(new QuarantineChangedCallback { Items = new IQuarantinedItem[0] });
             page.DeleteAllCommand.Execute(null);
 
             await Wait.UntilAsync(() => toasts.Messages.Count == 1);
+            Assert.False(string.IsNullOrEmpty(toasts.Messages[0]));
             Assert.Single(service.ExecutedOf<QuarantineDestroyAllCommand>());
+            await Wait.UntilAsync(() => page.Quarantined.Count == 0);
         }
 
         [Fact]

@@ -17,14 +17,17 @@ namespace Suite.Client.Communication.Elevation
     {
         private readonly IChannelFactory _channelFactory;
         private readonly ICallbackChannel _callbackChannel;
+        private readonly IRpcConfiguration _rpcConfiguration;
 
-        public ElevationCommandQueryChannel(IChannelFactory channelFactory, ICallbackChannel callbackChannel)
+        public ElevationCommandQueryChannel(IChannelFactory channelFactory, ICallbackChannel callbackChannel, IRpcConfiguration rpcConfiguration)
         {
             Check.NotNull(channelFactory, nameof(channelFactory));
             Check.NotNull(callbackChannel, nameof(callbackChannel));
+            Check.NotNull(rpcConfiguration, nameof(rpcConfiguration));
 
             _channelFactory = channelFactory;
             _callbackChannel = callbackChannel;
+            _rpcConfiguration = rpcConfiguration;
         }
 
         /// <summary>
@@ -64,9 +67,14 @@ namespace Suite.Client.Communication.Elevation
         private T Call<T>(Func<ICommandQueryChannel, T> call)
         {
             ICommunicationObject communicationObject = null;
+            // Mono's channel aborts the factory that made it, and with it every channel of that
+            // factory, the client's established one too: there each call gets a factory of its own.
+            var monoFactory = IsMono
+                ? new DuplexChannelFactory<ICommandQueryChannel>(new InstanceContext(_callbackChannel), _rpcConfiguration.DefaultBinding, _rpcConfiguration.DefaultEndpointAddress)
+                : null;
             try
             {
-                var channel = _channelFactory.Create(_callbackChannel);
+                var channel = monoFactory != null ? monoFactory.CreateChannel() : _channelFactory.Create(_callbackChannel);
                 communicationObject = (ICommunicationObject)channel;
                 communicationObject.Open();
                 var result = call((ICommandQueryChannel)channel);
@@ -94,6 +102,7 @@ namespace Suite.Client.Communication.Elevation
             finally
             {
                 communicationObject?.Abort();
+                monoFactory?.Abort();
             }
         }
 
