@@ -37,7 +37,9 @@ namespace Foundation.ErrorTracking.AppCenter
 
         static AppCenterHttpChannel()
         {
-            LogsUri = new Uri("", UriKind.Relative);
+            // The URL source gives the address the logs are posted to, so the request goes to it as
+            // it is.
+            LogsUri = new Uri(string.Empty, UriKind.Relative);
             Logger = LogManager.GetCurrentClassLogger();
             // This sets the process-wide protocol list, so it affects every connection in the
             // process and not only this channel.
@@ -46,11 +48,11 @@ namespace Foundation.ErrorTracking.AppCenter
 
         public AppCenterHttpChannel([NotNull] IAppCenterSecret appCenterSecret, [NotNull] IAppCenterUrlsSource urlsSource, [NotNull] IInstallIdProvider installIdProvider, [NotNull] IValueProviderCatalog valueProviderCatalog, [NotNull] IHttpChannelFactory channelFactory)
         {
-            Check.NotNull(appCenterSecret, "");
+            Check.NotNull(appCenterSecret, nameof(appCenterSecret));
             Check.NotNull(urlsSource, nameof(urlsSource));
-            Check.NotNull(installIdProvider, "");
-            Check.NotNull(valueProviderCatalog, "");
-            Check.NotNull(channelFactory, "");
+            Check.NotNull(installIdProvider, nameof(installIdProvider));
+            Check.NotNull(valueProviderCatalog, nameof(valueProviderCatalog));
+            Check.NotNull(channelFactory, nameof(channelFactory));
 
             _appCenterSecret = appCenterSecret;
             _installIdProvider = installIdProvider;
@@ -61,18 +63,18 @@ namespace Foundation.ErrorTracking.AppCenter
             // construction fails early instead of at each send.
             if (_appCenterSecret.AppSecret == Guid.Empty)
             {
-                throw new InvalidOperationException("");
+                throw new InvalidOperationException("The App Center app secret is empty.");
             }
 
             if (_installIdProvider.InstallId == Guid.Empty)
             {
-                throw new InvalidOperationException("");
+                throw new InvalidOperationException("The install id is empty.");
             }
 
             IValueProvider<Bool> provider;
-            // Renewal on setting change is optional: if the catalog has no such provider, no
-            // subscription is made and _subscription stays null.
-            if (valueProviderCatalog.TryGet<Bool>("", out provider))
+            // The channel is renewed when traffic is diverted, as the other HTTP channels are; if
+            // the catalog has no such provider, no subscription is made and _subscription stays null.
+            if (valueProviderCatalog.TryGet<Bool>(ValueKeys.Connectivity.TrafficDiverted, out provider))
             {
                 provider.TryObserveValueChanged(new EventHandler<ValueEventArgs<Bool>>(OnValueChanged), out _subscription);
             }
@@ -88,7 +90,7 @@ namespace Foundation.ErrorTracking.AppCenter
 
         public async Task SendAsync(string content)
         {
-            Logger.Trace("");
+            Logger.Trace("Sending logs");
 
             using (var httpContent = new StringContent(content, Encoding.UTF8))
             using (var request = _channel.CreateRequest(HttpMethod.Post, LogsUri, httpContent)
@@ -102,7 +104,7 @@ namespace Foundation.ErrorTracking.AppCenter
                 using (var response = await request.Invoke(default(CancellationToken)).ConfigureAwait(false))
                 {
                     JToken json = await response.ReadAsJson().ConfigureAwait(false);
-                    Logger.Trace(CultureInfo.InvariantCulture, "", "", json);
+                    Logger.Trace(CultureInfo.InvariantCulture, "{0}: {1}", "Response", json);
                     // The body is read and logged before the status check, so the service's error
                     // reply stays in the trace even when the call then throws.
                     response.EnsureSuccessStatusCode();
@@ -138,7 +140,7 @@ namespace Foundation.ErrorTracking.AppCenter
         [Conditional("DEBUG")]
         private void TraceContent(string content)
         {
-            Logger.Trace("", "", content);
+            Logger.Trace("{0}: {1}", "Content", content);
         }
     }
 }

@@ -9,8 +9,8 @@ namespace Foundation.Rpc.Server.Internal
     {
         /// <summary>
         /// Null when the binding carries no security (net.tcp without security, used off
-        /// Windows): the caller then has an empty id and, off Windows, counts as the user the
-        /// service runs as (the endpoint listens on the loopback address only).
+        /// Windows): off Windows the caller then has the id of the user the service runs as and
+        /// counts as that user (the endpoint listens on the loopback address only).
         /// </summary>
         private readonly ServiceSecurityContext? _securityContext;
 
@@ -33,7 +33,9 @@ namespace Foundation.Rpc.Server.Internal
         /// </summary>
         public string Id => _id 
                                 ?? (_id = _securityContext?.WindowsIdentity.User?.Value 
-                                        ?? string.Empty);
+                                        ?? (Environment.OSVersion.Platform != PlatformID.Win32NT
+                                            ? WindowsIdentity.GetCurrent().Name
+                                            : string.Empty));
         
         /// <summary>
         /// Gets a value indicating if the user is an administrator

@@ -1,6 +1,7 @@
 using Foundation.Annotations;
 using Foundation.Common.Serialization;
 using Foundation.Common.Web;
+using Foundation.ServiceDiscovery;
 using Foundation.Tracking.Heap.Abstraction;
 using Newtonsoft.Json;
 using System;
@@ -18,7 +19,10 @@ namespace Foundation.Tracking.Heap.Internal
 	internal sealed class HeapBackendApi : IHeapBackendApi, IDisposable
 	{
 		private readonly IHeapApplicationIdProvider m_ApplicationIdProvider;
-		private static readonly Uri s_Endpoint = new Uri("https://heapanalytics.com/api/track");
+		// The platform backend setting points the track endpoint at that server instead.
+		private static readonly Uri s_Endpoint = PlatformBackendSetting.TryGetUrl(out var backendUrl)
+			? new Uri(backendUrl, "api/track")
+			: new Uri("https://heapanalytics.com/api/track");
 		private readonly HttpClient m_HttpClient;
 
 		public HeapBackendApi(IHeapApplicationIdProvider applicationIdProvider)

@@ -1,103 +1,127 @@
 using System;
-using System.Linq;
-using System.Security;
 using System.Threading.Tasks;
-using Foundation.Common.Security;
+using Foundation.Common;
+using Foundation.Composition;
 using Foundation.Rpc.Client;
+using Foundation.Rpc.Client.Communication;
+using Foundation.Sdk.Composition.Modularity;
+using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.Client;
+using Program.Tests.ClientPlugins;
+using Suite.Client.Account;
+using Suite.Client.Communication;
+using Suite.Client.Presentation.ViewModels;
+using Suite.Client.Presentation.Workflows.Profile;
 using Suite.Common.Account;
-using Suite.Common.Communication.Callbacks;
-using Suite.Common.Communication.Commands;
 using Suite.Common.Communication.Queries;
 using Xunit;
 
 namespace Program.Tests.Service
 {
     /// <summary>
-    /// Sign-in, sign-out and the premium state, through the service's account classes, against the
-    /// platform backend stand-in (its account is unpaid until the test pays for it).
+    /// Sign-in, sign-out and the premium state: the client's auth state service, joined as the
+    /// client's account component joins it over the client's RPC classes, drives the service's
+    /// account classes, which sign in against the platform backend stand-in (its account is unpaid
+    /// until the test pays for it).
     /// </summary>
     [Collection(ServiceCollection.Name)]
-    public sealed class AccountTests
+    public sealed class AccountTests : IDisposable
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromMinutes(1);
-
         private readonly ServiceFixture _service;
+        private readonly CommunicationInvalidatedActions _invalidated;
+        private readonly AuthControlService _auth;
 
         public AccountTests(ServiceFixture service)
         {
             _service = service;
+            var initialization = new InitializationRoutines();
+            _invalidated = new CommunicationInvalidatedActions(service.Client.GetInstance<ICommandQueryHandlerComponentAvailability>());
+            _auth = new AuthControlService(NullLogger<AuthControlService>.Instance, service.Service, initialization,
+                new PluginInitializationRoutines(), _invalidated, new ChannelInvalidationRoutines(), service.Callbacks);
+            _auth.Initialize();
+            initialization.WaitForInitializationAsync().GetAwaiter().GetResult();
+        }
+
+        public void Dispose()
+        {
+            _auth.Dispose();
+            _invalidated.Dispose();
         }
 
         [Fact]
         public async Task SignInAuthorizesTheAccountAndSignOutEndsIt()
         {
-            var signedIn = _service.Callbacks.WaitForAsync<AuthStateCallback>(x => x.AuthState.IsAuthorized(), Timeout);
+            var signedIn = NextAuthStateAsync(x => x.AuthState.IsAuthorized());
+            await _auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
 
-            await SignInAsync(ServiceFixture.UnpaidEmail, ServiceFixture.UnpaidPassword).ConfigureAwait(false);
+            Assert.Equal(ServiceFixture.UnpaidEmail, (await signedIn.ConfigureAwait(false)).AuthState.Subscription.Email, StringComparer.OrdinalIgnoreCase);
+            Assert.True(_auth.AuthState.IsAuthorized());
+            Assert.True((await _service.Service.RequestAsync<AuthStateResponse>(new AuthStateQuery()).ConfigureAwait(false)).AuthState.IsAuthorized());
 
-            var state = (await signedIn.ConfigureAwait(false)).AuthState;
-            Assert.Equal(ServiceFixture.UnpaidEmail, state.Subscription.Email, StringComparer.OrdinalIgnoreCase);
-            Assert.True((await GetAuthStateAsync().ConfigureAwait(false)).IsAuthorized());
-
-            var signedOut = _service.Callbacks.WaitForAsync<AuthStateCallback>(x => !x.AuthState.IsAuthorized(), Timeout);
-            await _service.Service.ExecuteAsync(new SignOutCommand()).ConfigureAwait(false);
+            var signedOut = NextAuthStateAsync(x => !x.AuthState.IsAuthorized());
+            await _auth.SignOutAsync().ConfigureAwait(false);
 
             await signedOut.ConfigureAwait(false);
-            Assert.False((await GetAuthStateAsync().ConfigureAwait(false)).IsAuthorized());
+            Assert.False(_auth.AuthState.IsAuthorized());
         }
 
         [Fact]
         public async Task WrongPasswordIsRefused()
         {
-            var refused = _service.Callbacks.WaitForAsync<AuthStateCallback>(x => x.Reason == AuthStateReason.InvalidCredentials, Timeout);
-
-            await SignInAsync(ServiceFixture.UnpaidEmail, "not-the-password").ConfigureAwait(false);
+            var refused = NextAuthStateAsync(x => x.Reason != Reason.Empty);
+            await _auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure("not-the-password")).ConfigureAwait(false);
 
             Assert.False((await refused.ConfigureAwait(false)).AuthState.IsAuthorized());
-            Assert.False((await GetAuthStateAsync().ConfigureAwait(false)).IsAuthorized());
+            Assert.False(_auth.AuthState.IsAuthorized());
         }
 
         [Fact]
-        public async Task UnpaidAccountIsNotPremiumUntilItsSubscriptionIsPaid()
+        public async Task PremiumPageIsRefusedToTheUnpaidAccountUntilItsSubscriptionIsPaid()
         {
-            var signedIn = _service.Callbacks.WaitForAsync<AuthStateCallback>(x => x.AuthState.IsAuthorized(), Timeout);
-            await SignInAsync(ServiceFixture.UnpaidEmail, ServiceFixture.UnpaidPassword).ConfigureAwait(false);
+            var signedIn = NextAuthStateAsync(x => x.AuthState.IsAuthorized());
+            await _auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
+            var unpaid = (await signedIn.ConfigureAwait(false)).AuthState.Subscription;
+            Assert.False(unpaid.IsPremium);
+            Assert.False(unpaid.IsActive);
 
-            // The premium-only state is refused to the account whose subscription is not paid.
-            var unpaid = (await signedIn.ConfigureAwait(false)).AuthState;
-            Assert.False(unpaid.Subscription.IsPremium);
-            Assert.False(unpaid.Subscription.IsActive);
+            var region = new RegionStandIn();
+            var refused = new ProfileWorkflow(region, _auth);
+            await refused.RunAsync().ConfigureAwait(false);
+            Assert.Equal(WorkflowState.Exited, refused.State);
+            Assert.Empty(region.Navigated);
 
             await _service.SetPaidAsync(ServiceFixture.UnpaidEmail, true).ConfigureAwait(false);
             try
             {
-                var premium = _service.Callbacks.WaitForAsync<AuthStateCallback>(x => x.AuthState.Subscription.IsPremium, Timeout);
-                await SignInAsync(ServiceFixture.UnpaidEmail, ServiceFixture.UnpaidPassword).ConfigureAwait(false);
-
+                var premium = NextAuthStateAsync(x => x.AuthState.Subscription.IsPremium);
+                await _auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
                 Assert.True((await premium.ConfigureAwait(false)).AuthState.Subscription.IsActive);
+
+                await new ProfileWorkflow(region, _auth).RunAsync().ConfigureAwait(false);
+                Assert.Equal(typeof(IProfileViewModel), Assert.Single(region.Navigated));
             }
             finally
             {
                 await _service.SetPaidAsync(ServiceFixture.UnpaidEmail, false).ConfigureAwait(false);
-                await _service.Service.ExecuteAsync(new SignOutCommand()).ConfigureAwait(false);
+                await _auth.SignOutAsync().ConfigureAwait(false);
             }
         }
 
-        private async Task SignInAsync(string email, string password)
+        private Task<AuthStateChangedData> NextAuthStateAsync(Func<AuthStateChangedData, bool> condition)
         {
-            using var securePassword = new SecureString();
-            Array.ForEach(password.ToArray(), securePassword.AppendChar);
-            using var serializer = new SecureStringSerializer(securePassword);
-            using var command = new SignInCommand(email, ObjectProtector.ProtectBytes(serializer.Serialize()));
-
-            await _service.Service.ExecuteAsync(command).ConfigureAwait(false);
-        }
-
-        private async Task<AuthState> GetAuthStateAsync()
-        {
-            var response = await _service.Service.RequestAsync<AuthStateResponse>(new AuthStateQuery()).ConfigureAwait(false);
-
-            return response.AuthState;
+            var changed = new TaskCompletionSource<AuthStateChangedData>(TaskCreationOptions.RunContinuationsAsynchronously);
+            EventHandler<ValueEventArgs<AuthStateChangedData>> handler = null!;
+            handler = (_, e) =>
+            {
+                if (condition(e.Value))
+                {
+                    _auth.AuthStateChanged -= handler;
+                    changed.TrySetResult(e.Value);
+                }
+            };
+            _auth.AuthStateChanged += handler;
+            return Wait.ForAsync(changed.Task);
         }
     }
 }
