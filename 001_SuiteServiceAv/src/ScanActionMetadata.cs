@@ -24,7 +24,7 @@ namespace Suite.Service.Av
             Reason = reason;
             // Copies the payload so later changes to the caller's dictionary never show through; a
             // null payload makes this constructor throw.
-            Payload = new Dictionary<string, string>(payload);
+            _payload = new Dictionary<string, string>(payload);
         }
 
         /// <summary>
@@ -37,6 +37,12 @@ namespace Suite.Service.Av
 
         public Reason Reason { get; }
 
-        public IReadOnlyDictionary<string, string> Payload { get; }
+        /// <summary>
+        /// Held in a field of the concrete type: Mono's JSON data contract serializer, which
+        /// persists the scan history, refuses a dictionary in a read-only dictionary field.
+        /// </summary>
+        public IReadOnlyDictionary<string, string> Payload => _payload;
+
+        private readonly Dictionary<string, string> _payload;
     }
 }

@@ -117,6 +117,8 @@ namespace Suite.Service
             // Decorates an IPathCatalog that must already be registered, so the base registration
             // has to come from an earlier component.
             registrar.RegisterSingletonDecorator<IPathCatalog, ServicePathCatalogDecorator>();
+            // The host's own feature toggles, beside those its plugins add.
+            registrar.AppendToSingletonCollection<Foundation.Sdk.Features.Toggling.IFeatureToggleCatalog, FeatureToggleCatalog>();
 
             // Default values for these keys are set before any component reads them: off for the
             // flags, an invalid token and an unauthorized state.

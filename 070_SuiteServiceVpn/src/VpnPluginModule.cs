@@ -94,6 +94,7 @@ namespace Suite.Service.Vpn
 					registrar.RegisterSingleton<IVpnCompletedSessionsInfoStorage, VpnCompletedSessionsInfoStorage>();
 					registrar.RegisterSingleton<IVpnActiveSessionInfoService, IVpnCompletedSessionsInfoService, VpnSessionInfoService>();
 					registrar.AppendContainerScopeService<VpnSessionInfoService>();
+					registrar.RegisterSingleton<Foundation.Vpn.BandwidthLimit.IUserTrafficService, UserTrafficService>();
 
 					// Automatic connect and disconnect: the triggers that start a check, and the
 					// conditions it asks.

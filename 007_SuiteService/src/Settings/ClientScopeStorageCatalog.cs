@@ -54,8 +54,9 @@ namespace Suite.Service.Settings
         public void Initialize()
         {
             // Loads persisted ids into memory; runs without the lock, so it must finish before
-            // other members are used.
-            _clientIdentities.UnionWith(_clientsSerialized.Value.Select(s => new ClientIdentity(s)));
+            // other members are used. Mono's registry reads an empty id (the unknown client's)
+            // back as null.
+            _clientIdentities.UnionWith(_clientsSerialized.Value.Select(s => new ClientIdentity(s ?? string.Empty)));
         }
 
         /// <inheritdoc />

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Calvotor.Abstractions.Engine;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication;
 using Suite.Common.Av.Communication.Callbacks;
@@ -47,6 +48,9 @@ namespace Program.Tests.Service
         [Fact]
         public async Task ScanOfAFolderReportsTheTestFileAndQuarantinesIt()
         {
+            // As the client, which offers a scan once the service tells it the engine runs.
+            await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
+
             var completed = _service.Callbacks.WaitForAsync<ScanCallback>(x => x.Type == ScanCallbackType.Completed, Timeout);
             var quarantined = _service.Callbacks.WaitForAsync<QuarantineChangedCallback>(x => x.Items.Any(item => item.OriginalLocation == _testFile), Timeout);
 

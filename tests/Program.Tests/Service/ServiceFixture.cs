@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using AvEngineSetup;
 using Foundation.Common.Data;
 using Foundation.Common.Extensions;
 using Foundation.Composition;
@@ -14,15 +15,18 @@ using Foundation.Logging.NLog;
 using Foundation.Rpc.Client;
 using Foundation.Sdk;
 using Foundation.Sdk.Composition;
+using Suite.Client.Communication;
 using Suite.Common;
+using Suite.Common.Communication.Queries;
 using Xunit;
 
 namespace Program.Tests.Service
 {
     /// <summary>
     /// The service as the README starts it (mono-service Suite.Service.exe), its RPC host on a free
-    /// loopback port, its platform addresses pointed at the platform backend stand-in, and a client
-    /// composed of the client's RPC classes.
+    /// loopback port, its platform addresses pointed at the platform backend stand-in, the engine's
+    /// packages registered by the engine's setup stand-in, and a client composed as the client
+    /// composes its RPC classes.
     /// </summary>
     public sealed class ServiceFixture : IDisposable
     {
@@ -40,19 +44,30 @@ namespace Program.Tests.Service
             _backend = Start("mono", string.Format("PlatformBackendServer.exe --port {0} --user {1}:{2}", BackendUrl.Port, UnpaidEmail, UnpaidPassword), null, null);
             WaitForPort(BackendUrl.Port);
 
+            // The engine's and drivers' packages, as the product's installer leaves them.
+            EngineSetup.Install();
+
             var rpcPort = FreePort();
             _service = Start("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile), rpcPort.ToString(), BackendUrl.AbsoluteUri);
             WaitForPort(rpcPort);
 
+            // The client's composition: its communication component and its transport scans.
             Environment.SetEnvironmentVariable("SUITE_RPC_PORT", rpcPort.ToString());
-            Client = new SimpleInjectorCompositor().Create("Client")
+            var client = new SimpleInjectorCompositor().Create("Client")
                 .AddComponent<NLogComponent>()
                 .AddComponent<RpcCommonComponent>()
-                .AddComponent<ServiceRpcClientComponent>()
-                .AddComponent(ReflectionModule.All("Suite.Service.exe", "Transport"))
+                .AddComponent(new ClientCommunicationComponent())
                 .AddComponent(CompositionComponent.Create(registrar =>
-                    registrar.RegisterInstance<IProductInstance>(new ServiceProductInstance(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe"))))))
-                .Build();
+                    registrar.RegisterInstance<IProductInstance>(new ServiceProductInstance(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe"))))));
+            foreach (var pattern in AssemblyPatterns.EnumerateTransportAssemblyPatterns())
+            {
+                client = client.AddComponent(ReflectionModule.All(pattern, "Transport"));
+            }
+
+            Client = client.Build();
+
+            // The client's first call, as at its start, opens the channel and subscribes it to the callbacks.
+            Service.RequestAsync<AuthStateResponse>(new AuthStateQuery()).GetAwaiter().GetResult();
         }
 
         public Uri BackendUrl { get; }
@@ -85,6 +100,7 @@ namespace Program.Tests.Service
             }
 
             File.Delete(_lockFile);
+            EngineSetup.Uninstall();
         }
 
         /// <summary>
@@ -158,13 +174,6 @@ namespace Program.Tests.Service
         }
 
         /// <summary>
-        /// The client's RPC composition with its built-in interceptors.
-        /// </summary>
-        private sealed class ServiceRpcClientComponent : RpcClientComponent
-        {
-        }
-
-        /// <summary>
         /// The product as the service sees it: the RPC address carries the product's name and the
         /// version of the service's own assembly.
         /// </summary>
@@ -191,7 +200,10 @@ namespace Program.Tests.Service
         }
     }
 
-    [CollectionDefinition(Name)]
+    /// <summary>
+    /// Alone: the fixture's client reads SUITE_RPC_PORT, which the client tests set too.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public sealed class ServiceCollection : ICollectionFixture<ServiceFixture>
     {
         public const string Name = "Service";
