@@ -48,6 +48,7 @@ namespace Program.Tests.Client
         {
             // Types the service's plugins would register, here the test's own.
             Array.ForEach(transportedTypes, KnownTypesHelper.RegisterType);
+            Program.Tests.Rpc.TestTransportedTypes.Register();
             Environment.SetEnvironmentVariable("SUITE_RPC_PORT", FreePort().ToString());
 
             var product = new StandInProduct();

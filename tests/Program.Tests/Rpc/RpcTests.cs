@@ -78,10 +78,7 @@ namespace Program.Tests.Rpc
         /// </summary>
         public async Task InitializeAsync()
         {
-            KnownTypesHelper.RegisterType(typeof(EchoQuery));
-            KnownTypesHelper.RegisterType(typeof(EchoResponse));
-            KnownTypesHelper.RegisterType(typeof(PingCommand));
-            KnownTypesHelper.RegisterType(typeof(PongCallback));
+            TestTransportedTypes.Register();
             Environment.SetEnvironmentVariable("SUITE_RPC_PORT", FreePort().ToString());
 
             _server = new SimpleInjectorCompositor().Create("Server")

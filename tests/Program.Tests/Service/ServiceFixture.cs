@@ -51,6 +51,7 @@ namespace Program.Tests.Service
             _service = Start("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile), rpcPort.ToString(), BackendUrl.AbsoluteUri);
             WaitForPort(rpcPort);
 
+            Program.Tests.Rpc.TestTransportedTypes.Register();
             // The client's composition: its communication component and its transport scans.
             Environment.SetEnvironmentVariable("SUITE_RPC_PORT", rpcPort.ToString());
             var client = new SimpleInjectorCompositor().Create("Client")

@@ -53,7 +53,17 @@ namespace Foundation.Rpc.Client.Internal.Interception
 
 				try
 				{
-					invocation.ReturnValue = method.Invoke(channel, invocation.Arguments);
+					if (MonoRuntime.IsRunning)
+					{
+						lock (channel)
+						{
+							invocation.ReturnValue = method.Invoke(channel, invocation.Arguments);
+						}
+					}
+					else
+					{
+						invocation.ReturnValue = method.Invoke(channel, invocation.Arguments);
+					}
 				}
 				catch (System.Reflection.TargetInvocationException e)
 				{
@@ -108,7 +118,7 @@ namespace Foundation.Rpc.Client.Internal.Interception
 			try
 			{
 				// Mono's duplex channel can hand one call's reply to another call made at the
-				// same time on it, so its calls go one at a time.
+				// same time on it, so its calls go one at a time (here and in Intercept).
 				lock (channel)
 				{
 					return blockingMethod.Invoke(channel, arguments);
