@@ -102,6 +102,12 @@ namespace Foundation.Composition.SimpleInjector
                 _container.Dispose();
             }
 
+            protected override async ValueTask DisposeContainerAsync()
+            {
+                await _container.ContainerScope.DisposeScopeAsync().ConfigureAwait(false);
+                _container.Dispose();
+            }
+
             protected override IReadOnlyList<object> OwnInstances(Type serviceType)
             {
                 return _collections.Contains(serviceType)

@@ -13,7 +13,8 @@ namespace Foundation.ServiceDiscovery.Internal
     internal sealed class ServiceDiscoveryControlsRelay : IServiceDiscoveryControls
     {
         /// <summary>
-        /// Replays the last query once, so a subscriber that arrives after a push still sees it.
+        /// Replays the queries pushed before anyone subscribed once, so a subscriber that arrives
+        /// after a push still sees them.
         /// </summary>
         private readonly ReplayOnceObservableSource<SectionParametersQuery> observableSource = new ReplayOnceObservableSource<SectionParametersQuery>();
 

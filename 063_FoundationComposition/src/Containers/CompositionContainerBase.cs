@@ -129,6 +129,16 @@ namespace Foundation.Composition.Containers
         protected abstract void DisposeContainer();
 
         /// <summary>
+        /// Disposes the container on the asynchronous path, where instances that are only
+        /// asynchronously disposable can go too.
+        /// </summary>
+        protected virtual ValueTask DisposeContainerAsync()
+        {
+            DisposeContainer();
+            return default;
+        }
+
+        /// <summary>
         /// Prioritized scope services go first, lowest number first, then the rest in reverse order
         /// of registration; the container itself goes last.
         /// </summary>
@@ -156,7 +166,7 @@ namespace Foundation.Composition.Containers
                 }
             }
 
-            DisposeContainer();
+            await DisposeContainerAsync().ConfigureAwait(false);
         }
 
         public void Dispose()

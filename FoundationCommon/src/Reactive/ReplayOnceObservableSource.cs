@@ -1,16 +1,16 @@
 using System;
+using System.Collections.Generic;
 
 namespace Foundation.Common.Reactive
 {
     /// <summary>
-    /// An <see cref="ObservableSource{T}"/> that keeps the last value pushed while nobody was
-    /// subscribed and hands it, once, to the next observer that subscribes.
+    /// An <see cref="ObservableSource{T}"/> that keeps the values pushed while nobody was
+    /// subscribed and hands them, once and in order, to the next observer that subscribes.
     /// </summary>
     public sealed class ReplayOnceObservableSource<T> : ObservableSource<T>
     {
         private readonly object _sync = new object();
-        private bool _hasPending;
-        private T _pending = default!;
+        private readonly List<T> _pending = new List<T>();
 
         public override void Push(T value)
         {
@@ -18,8 +18,7 @@ namespace Foundation.Common.Reactive
             {
                 if (Observers.IsEmpty)
                 {
-                    _pending = value;
-                    _hasPending = true;
+                    _pending.Add(value);
                     return;
                 }
             }
@@ -29,20 +28,17 @@ namespace Foundation.Common.Reactive
 
         protected override void ObserverSubscribed(IObserver<T> observer)
         {
-            T pending;
+            T[] pending;
             lock (_sync)
             {
-                if (!_hasPending)
-                {
-                    return;
-                }
-
-                pending = _pending;
-                _pending = default!;
-                _hasPending = false;
+                pending = _pending.ToArray();
+                _pending.Clear();
             }
 
-            observer.OnNext(pending);
+            foreach (var value in pending)
+            {
+                observer.OnNext(value);
+            }
         }
     }
 }
