@@ -35,10 +35,10 @@ namespace Calvotor.Aura.Communicator.Services
             try
             {
                 // A trailing space is appended to the engine's date string before exact parsing;
-                // for example "03/15/2024 02:05:09 PM" becomes "03/15/2024 02:05:09 PM ". Parse
-                // errors are logged and rethrown.
+                // for example "03/15/2024 02:05:09 PM" becomes "03/15/2024 02:05:09 PM ", which the
+                // parse allows. Parse errors are logged and rethrown.
                 return DateTimeOffset.ParseExact(info.LastLiveUpdateDate + " ",
-                    "MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                    "MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.AllowTrailingWhite);
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException)
             {
