@@ -30,8 +30,8 @@ namespace Suite.Service.Updates
   {
     public const string NativeRegistryPrefix = @"HKEY_LOCAL_MACHINE";
 
-    public const string AuraDbCoreLogicalType = @"SYSTEM\CurrentControlSet\Services\AuraDbCore";
+    public const string AuraDbCoreLogicalType = @"LocalMachine:SYSTEM\CurrentControlSet\Services\AuraDbCore";
 
-    public const string FilesystemFilterDeviceLogicalType = @"SYSTEM\CurrentControlSet\Services\AuraFsFilter";
+    public const string FilesystemFilterDeviceLogicalType = @"LocalMachine:SYSTEM\CurrentControlSet\Services\AuraFsFilter";
   }
 }
