@@ -84,28 +84,13 @@ namespace Foundation.Vpn.Firewall.BypassProcesses
         /// </summary>
         private IEnumerable<BindingRule> CreateBindingRules()
         {
-            if (!_networkStateAwareness.IsTrafficDiverted || !_moduleProperties.Enabled)
+            if (!_networkStateAwareness.IsTrafficDiverted || !_moduleProperties.Enabled
+                || !_networkInterfaceCatalog.TryGetNetworkInterface(_networkAdapterInfoService.PrimaryAdapterInterfaceIndex, out var primaryInterface))
             {
-                yield break;
+                return Enumerable.Empty<BindingRule>();
             }
 
-            if (!_networkInterfaceCatalog.TryGetNetworkInterface(_networkAdapterInfoService.PrimaryAdapterInterfaceIndex, out var primaryInterface))
-            {
-                yield break;
-            }
-
-            var addresses = primaryInterface.GetIpAddresses().Where(x => !x.IsAny()).Select(x => x.Address).ToArray();
-            foreach (var process in _moduleProperties.BypassProcesses)
-            {
-                foreach (var address in addresses)
-                {
-                    yield return Context.CreateBindingRule()
-                        .WithProcessName(process)
-                        .WithAddressFamily(address.AddressFamily)
-                        .WithNewLocalIPAddress(address)
-                        .Build();
-                }
-            }
+            return ProcessBindingRules.Create(Context, primaryInterface, _moduleProperties.BypassProcesses);
         }
     }
 }

@@ -81,27 +81,12 @@ internal sealed class RouteProcessesFirewallModule : FirewallModuleBase
     /// </summary>
     private IEnumerable<BindingRule> CreateBindingRules()
     {
-        if (!_networkStateAwareness.IsTrafficDiverted || !_moduleProperties.Enabled)
+        if (!_networkStateAwareness.IsTrafficDiverted || !_moduleProperties.Enabled
+            || !_networkInterfaceCatalog.TryGetNetworkInterface(_networkAdapterInfoService.TunnelAdapterInterfaceIndex, out var tunnelInterface))
         {
-            yield break;
+            return Enumerable.Empty<BindingRule>();
         }
 
-        if (!_networkInterfaceCatalog.TryGetNetworkInterface(_networkAdapterInfoService.TunnelAdapterInterfaceIndex, out var tunnelInterface))
-        {
-            yield break;
-        }
-
-        var addresses = tunnelInterface.GetIpAddresses().Where(x => !x.IsAny()).Select(x => x.Address).ToArray();
-        foreach (var process in _moduleProperties.RouteProcesses)
-        {
-            foreach (var address in addresses)
-            {
-                yield return Context.CreateBindingRule()
-                    .WithProcessName(process)
-                    .WithAddressFamily(address.AddressFamily)
-                    .WithNewLocalIPAddress(address)
-                    .Build();
-            }
-        }
+        return ProcessBindingRules.Create(Context, tunnelInterface, _moduleProperties.RouteProcesses);
     }
 }
