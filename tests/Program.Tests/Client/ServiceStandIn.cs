@@ -49,7 +49,7 @@ namespace Program.Tests.Client
             // Types the service's plugins would register, here the test's own.
             Array.ForEach(transportedTypes, KnownTypesHelper.RegisterType);
             Program.Tests.Rpc.TestTransportedTypes.Register();
-            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", FreePort().ToString());
+            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", LoopbackPort.Free().ToString());
 
             var product = new StandInProduct();
             _server = Transports(new SimpleInjectorCompositor().Create("ServiceStandIn"))
@@ -147,15 +147,6 @@ namespace Program.Tests.Client
             }
 
             return builder;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private sealed class RecordingHandler : IQueryHandler, ICommandHandler

@@ -79,7 +79,7 @@ namespace Program.Tests.Rpc
         public async Task InitializeAsync()
         {
             TestTransportedTypes.Register();
-            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", FreePort().ToString());
+            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", LoopbackPort.Free().ToString());
 
             _server = new SimpleInjectorCompositor().Create("Server")
                 .AddComponent<NLogComponent>()
@@ -167,15 +167,6 @@ namespace Program.Tests.Rpc
             }
 
             await task.ConfigureAwait(false);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>

@@ -40,14 +40,14 @@ namespace Program.Tests.Service
 
         public ServiceFixture()
         {
-            BackendUrl = new Uri(string.Format("http://127.0.0.1:{0}/", FreePort()));
+            BackendUrl = new Uri(string.Format("http://127.0.0.1:{0}/", LoopbackPort.Free()));
             _backend = Start("mono", string.Format("PlatformBackendServer.exe --port {0} --user {1}:{2}", BackendUrl.Port, UnpaidEmail, UnpaidPassword), null, null);
             WaitForPort(BackendUrl.Port);
 
             // The engine's and drivers' packages, as the product's installer leaves them.
             EngineSetup.Install();
 
-            var rpcPort = FreePort();
+            var rpcPort = LoopbackPort.Free();
             _service = Start("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile), rpcPort.ToString(), BackendUrl.AbsoluteUri);
             WaitForPort(rpcPort);
 
@@ -143,15 +143,6 @@ namespace Program.Tests.Service
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             return process;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static void WaitForPort(int port)

@@ -24,8 +24,8 @@ namespace Program.Tests.Vpn
 
         public VpnBackendFixture()
         {
-            VpnBackendUrl = new Uri("http://127.0.0.1:" + FreePort() + "/");
-            PlatformBackendUrl = new Uri("http://127.0.0.1:" + FreePort() + "/");
+            VpnBackendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
+            PlatformBackendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
 
             _vpnBackend = Start("VpnBackendServer.exe", "--port " + VpnBackendUrl.Port + " --user " + User + ":" + Password + " --location de --location us");
             _platformBackend = Start("PlatformBackendServer.exe", "--port " + PlatformBackendUrl.Port);
@@ -75,15 +75,6 @@ namespace Program.Tests.Vpn
             });
             process.StandardOutput.ReadLine();
             return process;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }
