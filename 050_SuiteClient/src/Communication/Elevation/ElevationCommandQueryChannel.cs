@@ -58,11 +58,9 @@ namespace Suite.Client.Communication.Elevation
         public Task ExecuteAsync(Command command) => Task.Run(() => Execute(command));
 
         /// <summary>
-        /// Failures come out as the client's regular channel gives them: a fault of the service as
-        /// a <see cref="ServiceFaultException"/>, an unreachable service as a
-        /// <see cref="ServiceUnavailableException"/> (Mono's client connects, and fails, while it
-        /// creates the channel), any other communication failure as a
-        /// <see cref="ServiceCommunicationException"/>.
+        /// Failures come out as the client's regular channel gives them
+        /// (<see cref="CommunicationExceptions"/>); a socket failure, which Mono's client meets while
+        /// it creates the channel, as a <see cref="ServiceUnavailableException"/>.
         /// </summary>
         private T Call<T>(Func<ICommandQueryChannel, T> call)
         {
@@ -87,17 +85,13 @@ namespace Suite.Client.Communication.Elevation
 
                 return result;
             }
-            catch (FaultException exception)
-            {
-                throw new ServiceFaultException(exception.Message, exception);
-            }
-            catch (Exception exception) when (exception is EndpointNotFoundException || exception is SocketException)
+            catch (SocketException exception)
             {
                 throw new ServiceUnavailableException(exception.Message, exception);
             }
-            catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
+            catch (Exception exception) when (CommunicationExceptions.TryTranslate(exception, out var translated))
             {
-                throw new ServiceCommunicationException(exception.Message, exception);
+                throw translated;
             }
             finally
             {

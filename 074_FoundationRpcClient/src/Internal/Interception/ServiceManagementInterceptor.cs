@@ -53,17 +53,7 @@ namespace Foundation.Rpc.Client.Internal.Interception
 
 				try
 				{
-					if (MonoRuntime.IsRunning)
-					{
-						lock (channel)
-						{
-							invocation.ReturnValue = method.Invoke(channel, invocation.Arguments);
-						}
-					}
-					else
-					{
-						invocation.ReturnValue = method.Invoke(channel, invocation.Arguments);
-					}
+					invocation.ReturnValue = InvokeOnChannel(method, channel, invocation.Arguments);
 				}
 				catch (System.Reflection.TargetInvocationException e)
 				{
@@ -117,17 +107,29 @@ namespace Foundation.Rpc.Client.Internal.Interception
 		{
 			try
 			{
-				// Mono's duplex channel can hand one call's reply to another call made at the
-				// same time on it, so its calls go one at a time (here and in Intercept).
-				lock (channel)
-				{
-					return blockingMethod.Invoke(channel, arguments);
-				}
+				return InvokeOnChannel(blockingMethod, channel, arguments);
 			}
 			catch (TargetInvocationException e)
 			{
 				ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
 				throw;
+			}
+		}
+
+		/// <summary>
+		/// Mono's duplex channel can hand one call's reply to another call made at the same time on
+		/// it, so there the calls on a channel go one at a time.
+		/// </summary>
+		private static object InvokeOnChannel(MethodInfo method, object channel, object[] arguments)
+		{
+			if (!MonoRuntime.IsRunning)
+			{
+				return method.Invoke(channel, arguments);
+			}
+
+			lock (channel)
+			{
+				return method.Invoke(channel, arguments);
 			}
 		}
 	}
