@@ -5,8 +5,8 @@ namespace Foundation.ErrorTracking.AppCenter
 {
     /// <summary>
     /// Registers the App Center tracker as one of the <see cref="IErrorTracker"/> singletons. The
-    /// host registers <see cref="IAppCenterSecret"/>, <see cref="IAppCenterUrlsSource"/>,
-    /// <see cref="IInstallIdProvider"/> and <see cref="IAppCenterUserInfoProvider"/>.
+    /// host registers <see cref="IAppCenterSecret"/>, <see cref="IInstallIdProvider"/> and
+    /// <see cref="IAppCenterUserInfoProvider"/>.
     /// </summary>
     public sealed class AppCenterComponent : ICompositionComponent
     {

@@ -21,7 +21,7 @@ namespace Foundation.ErrorTracking.AppCenter
 {
     internal sealed class AppCenterHttpChannel : IAppCenterHttpChannel, IDisposable
     {
-        private readonly Uri BaseUri;
+        private static readonly Uri BaseUri;
 
         private static readonly Uri LogsUri;
 
@@ -37,51 +37,47 @@ namespace Foundation.ErrorTracking.AppCenter
 
         static AppCenterHttpChannel()
         {
-            // The URL source gives the address the logs are posted to, so the request goes to it as
-            // it is.
-            LogsUri = new Uri(string.Empty, UriKind.Relative);
+            BaseUri = new Uri("", UriKind.Absolute);
+            LogsUri = new Uri("", UriKind.Relative);
             Logger = LogManager.GetCurrentClassLogger();
             // This sets the process-wide protocol list, so it affects every connection in the
             // process and not only this channel.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
         }
 
-        public AppCenterHttpChannel([NotNull] IAppCenterSecret appCenterSecret, [NotNull] IAppCenterUrlsSource urlsSource, [NotNull] IInstallIdProvider installIdProvider, [NotNull] IValueProviderCatalog valueProviderCatalog, [NotNull] IHttpChannelFactory channelFactory)
+        public AppCenterHttpChannel([NotNull] IAppCenterSecret appCenterSecret, [NotNull] IInstallIdProvider installIdProvider, [NotNull] IValueProviderCatalog valueProviderCatalog, [NotNull] IHttpChannelFactory channelFactory)
         {
-            Check.NotNull(appCenterSecret, nameof(appCenterSecret));
-            Check.NotNull(urlsSource, nameof(urlsSource));
-            Check.NotNull(installIdProvider, nameof(installIdProvider));
-            Check.NotNull(valueProviderCatalog, nameof(valueProviderCatalog));
-            Check.NotNull(channelFactory, nameof(channelFactory));
+            Check.NotNull(appCenterSecret, "");
+            Check.NotNull(installIdProvider, "");
+            Check.NotNull(valueProviderCatalog, "");
+            Check.NotNull(channelFactory, "");
 
             _appCenterSecret = appCenterSecret;
             _installIdProvider = installIdProvider;
-            // The address comes from the host's settings through the URL source.
-            BaseUri = urlsSource.BaseAddress;
 
             // An empty app secret or install id would send headers the service cannot match, so
             // construction fails early instead of at each send.
             if (_appCenterSecret.AppSecret == Guid.Empty)
             {
-                throw new InvalidOperationException("The App Center app secret is empty.");
+                throw new InvalidOperationException("");
             }
 
             if (_installIdProvider.InstallId == Guid.Empty)
             {
-                throw new InvalidOperationException("The install id is empty.");
+                throw new InvalidOperationException("");
             }
 
             IValueProvider<Bool> provider;
-            // The channel is renewed when traffic is diverted, as the other HTTP channels are; if
-            // the catalog has no such provider, no subscription is made and _subscription stays null.
-            if (valueProviderCatalog.TryGet<Bool>(ValueKeys.Connectivity.TrafficDiverted, out provider))
+            // Renewal on setting change is optional: if the catalog has no such provider, no
+            // subscription is made and _subscription stays null.
+            if (valueProviderCatalog.TryGet<Bool>("", out provider))
             {
                 provider.TryObserveValueChanged(new EventHandler<ValueEventArgs<Bool>>(OnValueChanged), out _subscription);
             }
 
             var parameters = new ChannelParameters
             {
-                AcceptedMediaType = new MediaTypeWithQualityHeaderValue("application/json") { CharSet = "utf-8" },
+                AcceptedMediaType = new MediaTypeWithQualityHeaderValue("") { CharSet = "" },
                 MaxPayloadSize = int.MaxValue
             };
 
@@ -90,12 +86,12 @@ namespace Foundation.ErrorTracking.AppCenter
 
         public async Task SendAsync(string content)
         {
-            Logger.Trace("Sending logs");
+            Logger.Trace("");
 
             using (var httpContent = new StringContent(content, Encoding.UTF8))
             using (var request = _channel.CreateRequest(HttpMethod.Post, LogsUri, httpContent)
-                .WithHeader("App-Secret", _appCenterSecret.AppSecret.ToString())
-                .WithHeader("Install-ID", _installIdProvider.InstallId.ToString()))
+                .WithHeader("", _appCenterSecret.AppSecret.ToString())
+                .WithHeader("", _installIdProvider.InstallId.ToString()))
             {
                 // The request is raised to sixty seconds before sending, so a slow upload of a
                 // large report is not cut off by the channel's shorter default.
@@ -104,7 +100,7 @@ namespace Foundation.ErrorTracking.AppCenter
                 using (var response = await request.Invoke(default(CancellationToken)).ConfigureAwait(false))
                 {
                     JToken json = await response.ReadAsJson().ConfigureAwait(false);
-                    Logger.Trace(CultureInfo.InvariantCulture, "{0}: {1}", "Response", json);
+                    Logger.Trace(CultureInfo.InvariantCulture, "", "", json);
                     // The body is read and logged before the status check, so the service's error
                     // reply stays in the trace even when the call then throws.
                     response.EnsureSuccessStatusCode();
@@ -140,7 +136,7 @@ namespace Foundation.ErrorTracking.AppCenter
         [Conditional("DEBUG")]
         private void TraceContent(string content)
         {
-            Logger.Trace("{0}: {1}", "Content", content);
+            Logger.Trace("", "", content);
         }
     }
 }
