@@ -13,7 +13,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
     ///  Service which appends the AV Settings UI
     /// </summary>
     internal sealed class AvSettingsAppenderService
-        : IContainerScopeService
+        : IContainerScopeService, IDisposable
     {
         /// <summary>
         /// Register that collects factories for the toggles shown in the settings list.

@@ -15,6 +15,11 @@ namespace Suite.Client.Av.Presentation.ViewModels
             registrar.RegisterSingleton<IDriveInstanceViewModelsFactory, DriveInstanceViewModelsFactory>();
             registrar.RegisterSingleton<IScanReportPreviewViewModelFactory, ScanReportPreviewViewModelFactory>();
 
+            // The scheduled-scan toggle joins the settings screen's toggles, as the VPN plugin's
+            // toggle does; it is kept out of the scan, so it is registered here.
+            registrar.AppendToSingletonCollection<IContainerScopeService, AvSettingsAppenderService>();
+            registrar.RegisterTransient<ScheduleScanSettingsToggleViewModel>();
+
             // Base registration runs after these factory registrations.
             base.OnRegister(registrar);
         }

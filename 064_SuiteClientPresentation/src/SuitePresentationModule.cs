@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Foundation.Annotations;
 using Foundation.Common.Data;
 using Foundation.Composition;
@@ -41,7 +42,7 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
     /// application's catalog, where the suite component registers the shared values.
     /// </summary>
     public SuitePresentationModule(ILogger<SuitePresentationModule> logger, IApplicationModule parent, IValueProviderRegistrar valueProviders)
-        : base(logger, parent)
+        : base(logger, parent, new PluginViewsBehavior("Av", "Vpn"))
     {
         Check.NotNull(valueProviders, nameof(valueProviders));
 
@@ -109,12 +110,10 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
             yield return new PresentationServicesComponent();
 
             // Reflections: the plugins' components carry this module's name; one scan finds each
-            // of them once. Then the suite's views and view models, and the antivirus and VPN
-            // views, each found by the tag on its component.
+            // of them once. Then the suite's views and view models, found by the tag on their
+            // components; the antivirus and VPN views are composed apart (PluginViewsBehavior).
             yield return ReflectionModule.All(ClientAssemblyPattern, this.Name);
             yield return ReflectionModule.All(ClientAssemblyPattern, "Suite.Presentation");
-            yield return ReflectionModule.All(ClientAssemblyPattern, "Av");
-            yield return ReflectionModule.All(ClientAssemblyPattern, "Vpn");
         }
     }
 
@@ -134,4 +133,46 @@ public sealed class SuitePresentationModule : LoadableModule<IApplication>
     /// <inheritdoc />
     protected override ILifetimeStrategy<IApplication> CreateLifetimeStrategy(IServiceRegistry serviceRegistry) =>
         new ApplicationLifetimeStrategy(serviceRegistry.GetInstance<IGlobalTaskQueue>());
+
+    /// <summary>
+    /// Composes each plugin's views (the components tagged "Av" and "Vpn") in a child node of the
+    /// module's node, named after the plugin, as the service composes each of its plugins in a
+    /// node of its own. A views component registers the view types of its node, so the antivirus
+    /// and VPN data templates cover their own views and the suite's cover the suite's; the nodes
+    /// read the view models' registries from the module's node and go when the module unloads.
+    /// </summary>
+    private sealed class PluginViewsBehavior : ModuleBehavior
+    {
+        private readonly string[] plugins;
+        private readonly List<ICompositionContainer> nodes = new List<ICompositionContainer>();
+
+        public PluginViewsBehavior(params string[] plugins)
+        {
+            this.plugins = plugins;
+        }
+
+        protected override Task OnLoadInternalAsync(IApplicationModuleInfo moduleInfo, ICompositionNode moduleCompositionNode, ICompositionNode isolatedCompositionNode)
+        {
+            foreach (var plugin in plugins)
+            {
+                nodes.Add(moduleCompositionNode.CreateChild(plugin)
+                    .AddComponent(ReflectionModule.All(ClientAssemblyPattern, plugin))
+                    .WithOptions(new CompositionContainerOptionsBuilder { ValidateOnBuild = false })
+                    .Build());
+            }
+
+            return base.OnLoadInternalAsync(moduleInfo, moduleCompositionNode, isolatedCompositionNode);
+        }
+
+        protected override async Task OnUnloadInternalAsync()
+        {
+            foreach (var node in nodes)
+            {
+                await node.DisposeAsync().ConfigureAwait(false);
+            }
+
+            nodes.Clear();
+            await base.OnUnloadInternalAsync().ConfigureAwait(false);
+        }
+    }
 }

@@ -41,16 +41,16 @@ namespace Suite.Client.Presentation.Views.Controls
 			DependencyProperty.Register("InfoText", typeof(string), typeof(DashboardCard), new PropertyMetadata(null));
 
 		public static readonly DependencyProperty StatusProperty =
-			DependencyProperty.Register("Status", typeof(bool), typeof(DashboardCard), new PropertyMetadata(null));
+			DependencyProperty.Register("Status", typeof(bool), typeof(DashboardCard), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty StatusTextProperty =
 			DependencyProperty.Register("StatusText", typeof(string), typeof(DashboardCard), new PropertyMetadata(null));
 
 		public static readonly DependencyProperty IsBusyProperty =
-			DependencyProperty.Register("IsBusy", typeof(bool), typeof(DashboardCard), new PropertyMetadata(null));
+			DependencyProperty.Register("IsBusy", typeof(bool), typeof(DashboardCard), new PropertyMetadata(false));
 
 		public static readonly DependencyProperty IsCheckVisibleProperty =
-			DependencyProperty.Register("IsCheckVisible", typeof(bool), typeof(DashboardCard), new PropertyMetadata(null));
+			DependencyProperty.Register("IsCheckVisible", typeof(bool), typeof(DashboardCard), new PropertyMetadata(false));
 
 		/// <summary>
 		/// True by default, so the check can be used unless a binding turns it off.
