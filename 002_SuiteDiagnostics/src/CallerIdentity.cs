@@ -21,7 +21,8 @@ namespace Suite.Diagnostics
 			// is disposed.
 			using (var identity = WindowsIdentity.GetCurrent())
 			{
-				this.Id = identity.User.Value;
+				// Mono has no SID for the current user: off Windows the id is the user's name.
+				this.Id = System.Environment.OSVersion.Platform != System.PlatformID.Win32NT ? identity.Name : identity.User.Value;
 				// This checks membership in the token's groups, so a process without elevation can
 				// report false for an administrator account.
 				this.IsAdmin = new WindowsPrincipal(identity).IsInRole(WindowsBuiltInRole.Administrator);

@@ -13,6 +13,7 @@ using Foundation.Common.IO;
 using Foundation.Common.Time;
 using Foundation.ErrorTracking.Dto;
 using Foundation.ErrorTracking.Sentry.Model;
+using Foundation.ServiceDiscovery;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -172,14 +173,20 @@ namespace Foundation.ErrorTracking.Sentry
         };
 
         /// <summary>
-        /// The Dsn is rebuilt from the same secret parts that SendEnvelope uses for its URL and
-        /// auth header, so those three must stay in agreement. The "N" format gives 32 hex digits
-        /// with no hyphens.
+        /// The server the reports go to: the platform backend setting points it at that server
+        /// instead of the secret's address.
+        /// </summary>
+        Uri Server => PlatformBackendSetting.TryGetUrl(out var backendUrl) ? backendUrl : new Uri("https://" + _secret.Address + "/");
+
+        /// <summary>
+        /// The Dsn is rebuilt from the same server and secret parts that SendEnvelope uses for its
+        /// URL and auth header, so those three must stay in agreement. The "N" format gives 32 hex
+        /// digits with no hyphens.
         /// </summary>
         Header GetHeader(Guid eventId) => new Header
         {
             EventId = eventId.ToString("N"),
-            Dsn = "https://" + _secret.DsnPublicKey + "@" + _secret.Address + "/" + _secret.ProjectId,
+            Dsn = Server.Scheme + "://" + _secret.DsnPublicKey + "@" + Server.Authority + Server.AbsolutePath + _secret.ProjectId,
             SentAt = _calendarTimeService.GetCurrent().UtcDateTime.ToString("O", CultureInfo.InvariantCulture)
         };
 
@@ -234,7 +241,7 @@ namespace Foundation.ErrorTracking.Sentry
                 {
                     content.Headers.ContentType = new MediaTypeHeaderValue("application/x-sentry-envelope");
 
-                    var requestUri = "https://" + _secret.Address + "/api/" + _secret.ProjectId + "/envelope/";
+                    var requestUri = new Uri(Server, "api/" + _secret.ProjectId + "/envelope/");
 
                     using (var requester = new HttpRequestMessage(HttpMethod.Post, requestUri))
                     {

@@ -1,6 +1,7 @@
 using Calvotor.Sdk.ProtectedService.Communication.Client;
 using Calvotor.Sdk.ProtectedService.Communication.Common.Ipc;
 using Calvotor.Sdk.ProtectedService.Communication.Common.Ipc.NamedPipe;
+using Foundation.Common;
 using Foundation.Common.Data;
 using Foundation.Common.Data.Persistence;
 using Foundation.Common.Time;
@@ -71,10 +72,15 @@ namespace Suite.Installer.Cleanup
                 e.AddComponent<DiagnosticsComponent>();
                 e.AddComponent<TrackingComponent>();
                 e.AddComponent<GprTrackingComponent>();
+                e.AddComponent<Foundation.ServiceDiscovery.ServiceDiscoveryComponent>();
 
                 e.AddComponent(CompositionComponent.Create(x =>
                 {
                     var dummyValueProvider = new ValueProviderCatalog();
+                    // Read by service discovery's channel and by the report addresses; the service
+                    // registers the same defaults.
+                    dummyValueProvider.Register<Bool>(ValueKeys.Connectivity.TrafficDiverted, Valuable.Create(Bool.False));
+                    dummyValueProvider.Register<Bool>("IsExperimentOverridesAvailable", Valuable.Create(Bool.False));
                     x.RegisterInstance<IValueProviderCatalog>(dummyValueProvider);
                     x.RegisterSingleton<IProductInstance, SuiteProductInstance>();
                     // This catalog keeps user and system data in one in-memory container, so
@@ -86,6 +92,7 @@ namespace Suite.Installer.Cleanup
                     x.RegisterSingleton<IHttpChannelFactory, HttpChannelFactory>();
                     x.RegisterSingleton<IEnvironmentInfoProvider, EnvironmentInfoProvider>();
                     x.AppendContainerScopeService<SuiteGlobalPropertiesAppender>();
+                    x.RegisterSingleton<IGprEventRecordStoragePathProvider, GprEventRecordStoragePathProvider>();
                 }));
             }));
 
@@ -190,6 +197,15 @@ namespace Suite.Installer.Cleanup
 
             public IDataContainer UserDataContainer { get; }
             public IDataContainer SystemDataContainer { get; }
+        }
+
+        /// <summary>
+        /// The cleanup deletes the product's data folders, so the error reports not yet sent are
+        /// kept in the temporary folder.
+        /// </summary>
+        private sealed class GprEventRecordStoragePathProvider : IGprEventRecordStoragePathProvider
+        {
+            public string FilePath { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GprTracking", "GraphqlEventsCaptured.gz");
         }
     }
 }

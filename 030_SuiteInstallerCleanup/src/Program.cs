@@ -24,9 +24,6 @@ namespace Suite.Installer.Cleanup
                 var componentsUninstall = args.Contains("/components", StringComparer.OrdinalIgnoreCase);
                 using var container = new SimpleInjectorCompositor()
                     .Create(Assembly.GetExecutingAssembly().GetName().Name)
-                    // Unvalidated: the error reports' backend (GPR tracking) needs service
-                    // discovery, which the cleanup does not compose; the operations need neither.
-                    .WithOptions(new CompositionContainerOptionsBuilder { ValidateOnBuild = false })
                     .AddComponent(new InstallationCleanupComponent(bundleUninstall, componentsUninstall))
                     .AddComponent(registrar => registrar.RegisterSingleton<IOperationStateSetter, ConsoleOperationStateSetter>())
                     .Build();

@@ -27,6 +27,10 @@ public sealed class WmiUserAccountProvider : IUserAccountProvider
 	public async IAsyncEnumerable<UserAccount> EnumerateUserAccounts(
 		[EnumeratorCancellation] CancellationToken cancellationToken)
 	{
+		// Mono has no WMI: off Windows there are no accounts to list.
+		if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			yield break;
+
 		var condition = new WmiConditionBuilder()
 			.Where("LocalAccount", WmiConditionBuilder.Operator.IsEqualTo, Environment.MachineName)
 			.Build();

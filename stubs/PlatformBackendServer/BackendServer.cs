@@ -165,6 +165,19 @@ namespace PlatformBackendServer
                 return Elite(path.Substring("elite/".Length), request.Headers["X-Elite-Token"], JObject.Parse(body));
             }
 
+            // Error reports sent as Sentry envelopes are kept read, when they carry their key.
+            if (path.EndsWith("/envelope", StringComparison.Ordinal))
+            {
+                if ((request.Headers["X-Sentry-Auth"] ?? string.Empty).IndexOf("sentry_key=", StringComparison.Ordinal) < 0)
+                {
+                    return Error(401, "The sentry_key is missing");
+                }
+
+                var envelope = SentryEnvelope.Read(raw);
+                _state.Receive(method, "/" + path, envelope.ToString());
+                return Ok(new JObject { ["id"] = envelope["event_id"] });
+            }
+
             // Events, error reports and anything else posted are kept for the test to read.
             _state.Receive(method, "/" + path, body);
             return Ok(new JObject());

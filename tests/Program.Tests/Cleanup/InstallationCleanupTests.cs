@@ -44,7 +44,6 @@ namespace Program.Tests.Cleanup
                 // Composed as the cleanup's start composes it, without /bundle and /components.
                 using var container = new SimpleInjectorCompositor()
                     .Create("Suite.Installer.Cleanup")
-                    .WithOptions(new CompositionContainerOptionsBuilder { ValidateOnBuild = false })
                     .AddComponent(new InstallationCleanupComponent(false, false))
                     .AddComponent(registrar => registrar.RegisterInstance<IOperationStateSetter>(states))
                     .Build();

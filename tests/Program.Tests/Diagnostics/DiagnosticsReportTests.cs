@@ -1,20 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Runtime.CompilerServices;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Foundation.Common.Users;
 using Foundation.Composition;
 using Foundation.Composition.Extensibility;
 using Foundation.Composition.Lifetimes;
 using Foundation.Composition.SimpleInjector;
 using Foundation.Diagnostics;
 using Foundation.Diagnostics.Backup;
+using Foundation.ErrorTracking.Dto;
 using Foundation.Sdk;
 using Foundation.Sdk.Composition;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Suite.Diagnostics;
 using Suite.Diagnostics.Gatherers;
 using Suite.Diagnostics.Services;
@@ -40,11 +43,7 @@ namespace Program.Tests.Diagnostics
             _container = new SimpleInjectorCompositor().Create("Diagnostics")
                 .AddComponent(new DiagnosticsToolComponent(new RunOptions()))
                 .AddComponent(CompositionComponent.Create(registrar =>
-                {
-                    registrar.RegisterInstance<IPathCatalog>(new DataFolderPathCatalog(_dataFolder), true);
-                    registrar.RegisterInstance<IUserAccountProvider>(new NoUserAccounts(), true);
-                    registrar.RegisterInstance<ICallerIdentity>(new AdministratorCaller(), true);
-                }))
+                    registrar.RegisterInstance<IPathCatalog>(new DataFolderPathCatalog(_dataFolder), true)))
                 .Build();
         }
 
@@ -80,14 +79,58 @@ namespace Program.Tests.Diagnostics
             }
         }
 
+        [Fact]
+        public async Task HeadlessCrashSendReachesThePlatformBackendWithTheReport()
+        {
+            var backendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
+            using var backend = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PlatformBackendServer.exe") + " --port " + backendUrl.Port)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            backend.StandardOutput.ReadLine();
+            var previousUrl = Environment.GetEnvironmentVariable("PlatformBackendUrl");
+            Environment.SetEnvironmentVariable("PlatformBackendUrl", backendUrl.ToString());
+            try
+            {
+                // As the tool's start sends the exception file the diagnostics launcher saved.
+                var exception = JsonConvert.DeserializeObject<ExceptionInfo>("{\"type\":\"System.InvalidOperationException\",\"message\":\"the scan stopped\",\"frames\":[],\"innerExceptions\":[]}");
+                var diagnostics = _container.GetInstance<IAuraDiagnosticsService>();
+                await diagnostics.SendCrashAsync(exception, await diagnostics.CollectAsync().ConfigureAwait(false)).ConfigureAwait(false);
+
+                using var http = new HttpClient();
+                var reports = JArray.Parse(await http.GetStringAsync(new Uri(backendUrl, "test/received?path=/api/")).ConfigureAwait(false));
+                var items = Assert.Single(reports)["body"]!["items"]!;
+                var thrown = items.Single(item => (string?)item["type"] == "event")["payload"]!["exception"]!.Single();
+                Assert.Equal("System.InvalidOperationException", (string?)thrown["type"]);
+                Assert.Equal("the scan stopped", (string?)thrown["value"]);
+                var attachment = Convert.FromBase64String((string)items.Single(item => (string?)item["type"] == "attachment")["payload"]!);
+                Assert.Equal("service log", ReadArchive(new MemoryStream(attachment))["service.log"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PlatformBackendUrl", previousUrl);
+                backend.StandardInput.Close();
+                backend.WaitForExit(10000);
+            }
+        }
+
         /// <summary>
-        /// Collects a report and reads its archive: each entry's name and text.
+        /// Collects a report and reads its archive.
         /// </summary>
         private async Task<Dictionary<string, string>> CollectReportAsync()
         {
             var report = await _container.GetInstance<IAuraDiagnosticsService>().CollectAsync().ConfigureAwait(false);
+            return ReadArchive(File.OpenRead(report.FileInfo.FullName));
+        }
 
-            using var archive = new ZipArchive(File.OpenRead(report.FileInfo.FullName), ZipArchiveMode.Read);
+        /// <summary>
+        /// Each entry's name and text.
+        /// </summary>
+        private static Dictionary<string, string> ReadArchive(Stream stream)
+        {
+            using var archive = new ZipArchive(stream, ZipArchiveMode.Read);
             return archive.Entries
                 .Where(entry => entry.Length > 0)
                 .ToDictionary(entry => entry.FullName, entry =>
@@ -119,28 +162,6 @@ namespace Program.Tests.Diagnostics
             public string WriteRootCommonDataPath { get; }
 
             public string ApplicationInstallationPath { get; }
-        }
-
-        /// <summary>
-        /// Mono cannot read the Windows identity of the caller: an administrator runs the tool.
-        /// </summary>
-        private sealed class AdministratorCaller : ICallerIdentity
-        {
-            public string Id => "S-1-5-21-1000-1000-1000-500";
-
-            public bool IsAdmin => true;
-        }
-
-        /// <summary>
-        /// Mono has no WMI to list the machine's user accounts: there are none.
-        /// </summary>
-        private sealed class NoUserAccounts : IUserAccountProvider
-        {
-            public async IAsyncEnumerable<UserAccount> EnumerateUserAccounts([EnumeratorCancellation] CancellationToken cancellationToken)
-            {
-                await Task.CompletedTask.ConfigureAwait(false);
-                yield break;
-            }
         }
 
         private sealed class FailingGatherer : IFilesGatherer
