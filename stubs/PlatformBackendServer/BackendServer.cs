@@ -158,6 +158,12 @@ namespace PlatformBackendServer
                     return WithUser(AccessToken(request), _ => HashSearch(JArray.Parse(body)));
                 case "api/v2/document/multiprocess/upload":
                     return WithUser(AccessToken(request), _ => UploadUrls(JArray.Parse(body)));
+                case "subscription/status":
+                    return SubscriptionStatus(_state.UserOfAccessToken(AccessToken(request)));
+                case "vpn/authentication":
+                    return _state.VpnLogin == null
+                        ? Error(404, "No VPN account")
+                        : Ok(new JObject { ["jwt"] = _state.VpnLogin, ["authentication_method"] = "OAuth" });
             }
 
             if (path.StartsWith("elite/", StringComparison.Ordinal))
@@ -395,6 +401,18 @@ namespace PlatformBackendServer
             user.Entitlements = body["entitlements"] as JObject ?? new JObject();
             return Ok(new JObject());
         }
+
+        /// <summary>
+        /// The unified API's subscription: the bearer token's account as billing holds it; without
+        /// a signed-in account, anonymous and unpaid.
+        /// </summary>
+        private static Reply SubscriptionStatus(User? user) => Ok(new JObject
+        {
+            ["is_anonymous"] = user == null,
+            ["is_premium"] = user?.IsPaid ?? false,
+            ["email"] = user?.Email,
+            ["expires"] = user?.IsPaid == true ? user.SubscriptionEnds.UtcDateTime : (DateTime?)null,
+        });
 
         // ── Device registry ──────────────────────────────────────────────────────────────────
 

@@ -86,6 +86,9 @@ namespace PlatformBackendServer
 
         public Uri Prefix { get; }
 
+        /// <summary>The VPN backend's login (NAME:PASSWORD), handed out as the VPN token; null when none.</summary>
+        public string? VpnLogin { get; set; }
+
         public User? FindUser(string email) => _users.TryGetValue(email ?? string.Empty, out var user) ? user : null;
 
         public void RemoveUser(User user)

@@ -1,5 +1,5 @@
 // Stand-in for the platform's backends: runs BackendServer on 127.0.0.1 until standard input closes.
-// Usage: PlatformBackendServer --port N [--user EMAIL:PASSWORD]... [--token-lifetime SECONDS]
+// Usage: PlatformBackendServer --port N [--user EMAIL:PASSWORD]... [--token-lifetime SECONDS] [--vpn-login NAME:PASSWORD]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,13 +8,14 @@ namespace PlatformBackendServer
 {
     internal static class Program
     {
-        private const string Usage = "Usage: PlatformBackendServer --port N [--user EMAIL:PASSWORD]... [--token-lifetime SECONDS]";
+        private const string Usage = "Usage: PlatformBackendServer --port N [--user EMAIL:PASSWORD]... [--token-lifetime SECONDS] [--vpn-login NAME:PASSWORD]";
 
         private static int Main(string[] args)
         {
             int? port = null;
             var users = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             var tokenLifetime = TimeSpan.FromHours(1);
+            string? vpnLogin = null;
 
             for (var i = 0; i < args.Length; i++)
             {
@@ -34,6 +35,10 @@ namespace PlatformBackendServer
                         tokenLifetime = TimeSpan.FromSeconds(int.Parse(value, CultureInfo.InvariantCulture));
                         i++;
                         break;
+                    case "--vpn-login" when value != null && value.Contains(":"):
+                        vpnLogin = value;
+                        i++;
+                        break;
                     default:
                         Console.Error.WriteLine(Usage);
                         return 2;
@@ -47,7 +52,7 @@ namespace PlatformBackendServer
             }
 
             var prefix = new Uri(string.Format(CultureInfo.InvariantCulture, "http://127.0.0.1:{0}/", port.Value));
-            using (var server = new BackendServer(new BackendState(prefix, users, tokenLifetime)))
+            using (var server = new BackendServer(new BackendState(prefix, users, tokenLifetime) { VpnLogin = vpnLogin }))
             {
                 server.Start();
                 Console.WriteLine("Listening on " + prefix);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;    
+using Foundation.Sdk.Features;
 using Foundation.Sdk.Features.Fluent;
 using Foundation.Sdk.Features.Toggling;
 using Foundation.Vpn;
@@ -26,6 +27,14 @@ namespace Suite.Service.Vpn.Configuration
             // Foundation.Vpn used above.
             yield return FeatureToggle.Enable(Suite.Service.Vpn.Features.VpnFeatures.VpnConnectFailedReport)
                 .When(ConditionFactory.Never());
+
+            // The partner sign-in and its node discovery, which give the protocols a location's
+            // servers, as the locations themselves come from the partner backend.
+            yield return FeatureToggle.Enable((FeatureKey)"UnifiedAuthentication")
+                .When(ConditionFactory.Always());
+
+            yield return FeatureToggle.Enable((FeatureKey)"UnifiedAuthentication.PartnerProvideRequest")
+                .When(ConditionFactory.Always());
         }
     }
 }

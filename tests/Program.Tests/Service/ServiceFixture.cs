@@ -24,25 +24,39 @@ namespace Program.Tests.Service
 {
     /// <summary>
     /// The service as the README starts it (mono-service Suite.Service.exe), its RPC host on a free
-    /// loopback port, its platform addresses pointed at the platform backend stand-in, the engine's
-    /// packages registered by the engine's setup stand-in, and a client composed as the client
-    /// composes its RPC classes.
+    /// loopback port, its platform addresses pointed at the platform backend stand-in (whose sections
+    /// point the VPN at the VPN backend stand-in), the engine's packages registered by the engine's
+    /// setup stand-in, and a client composed as the client composes its RPC classes.
     /// </summary>
     public sealed class ServiceFixture : IDisposable
     {
         public const string UnpaidEmail = "unpaid@example.com";
         public const string UnpaidPassword = "unpaid-password";
+        private const string VpnUser = "alice";
+        private const string VpnPassword = "secret";
 
         private readonly string _folder = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _lockFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".lock");
         private readonly Process _backend;
+        private readonly Process _vpnBackend;
         private readonly Process _service;
 
         public ServiceFixture()
         {
             BackendUrl = new Uri(string.Format("http://127.0.0.1:{0}/", LoopbackPort.Free()));
-            _backend = Start("mono", string.Format("PlatformBackendServer.exe --port {0} --user {1}:{2}", BackendUrl.Port, UnpaidEmail, UnpaidPassword), null, null);
+            _backend = Start("mono", string.Format("PlatformBackendServer.exe --port {0} --user {1}:{2} --vpn-login {3}:{4}", BackendUrl.Port, UnpaidEmail, UnpaidPassword, VpnUser, VpnPassword), null, null);
             WaitForPort(BackendUrl.Port);
+
+            // The VPN backend, which the platform's sections point the partner API at, with the
+            // unified WireGuard protocol on.
+            var vpnBackendPort = LoopbackPort.Free();
+            _vpnBackend = Start("mono", string.Format("VpnBackendServer.exe --port {0} --user {1}:{2} --location DE --location USNY", vpnBackendPort, VpnUser, VpnPassword), null, null);
+            WaitForPort(vpnBackendPort);
+            using (var http = new HttpClient())
+            {
+                http.PutAsync(new Uri(BackendUrl, "test/sections/partner_api"), new StringContent("{\"domains\":[\"http://127.0.0.1:" + vpnBackendPort + "/\"]}")).GetAwaiter().GetResult().EnsureSuccessStatusCode();
+                http.PutAsync(new Uri(BackendUrl, "test/sections/unified_protocols"), new StringContent("{\"wireguard\":true}")).GetAwaiter().GetResult().EnsureSuccessStatusCode();
+            }
 
             // The engine's and drivers' packages, as the product's installer leaves them.
             EngineSetup.Install();
@@ -94,10 +108,13 @@ namespace Program.Tests.Service
                 _service.Kill();
             }
 
-            _backend.StandardInput.Close();
-            if (!_backend.WaitForExit(10000))
+            foreach (var backend in new[] { _backend, _vpnBackend })
             {
-                _backend.Kill();
+                backend.StandardInput.Close();
+                if (!backend.WaitForExit(10000))
+                {
+                    backend.Kill();
+                }
             }
 
             File.Delete(_lockFile);
@@ -135,6 +152,7 @@ namespace Program.Tests.Service
             if (backendUrl != null)
             {
                 startInfo.EnvironmentVariables["PlatformBackendUrl"] = backendUrl;
+                startInfo.EnvironmentVariables["WireGuardNodeScheme"] = Uri.UriSchemeHttp;
             }
 
             var process = Process.Start(startInfo);

@@ -1,5 +1,21 @@
+using System;
+using System.Linq;
 using System.Threading.Tasks;
+using Foundation.Common;
+using Foundation.Composition;
 using Foundation.Rpc.Client;
+using Foundation.Rpc.Client.Communication;
+using Foundation.Sdk.Composition.Modularity;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.Client;
+using Program.Tests.ClientPlugins;
+using Suite.Client.Account;
+using Suite.Client.Communication;
+using Suite.Client.Vpn.Connection;
+using Suite.Client.Vpn.Locations;
+using Suite.Client.Vpn.Presentation.ViewModels;
+using Suite.Client.Vpn.Presentation.Workflows;
+using Suite.Common.Vpn.Communication.Callbacks;
 using Suite.Common.Vpn.Communication.Commands;
 using Suite.Common.Vpn.Communication.Queries;
 using Xunit;
@@ -7,7 +23,8 @@ using Xunit;
 namespace Program.Tests.Service
 {
     /// <summary>
-    /// The VPN plugin's jobs, sent to the running service through the client's RPC classes.
+    /// The VPN plugin's jobs, sent to the running service through the client's RPC classes; the
+    /// service's VPN backend is the stand-in the fixture points it at.
     /// </summary>
     [Collection(ServiceCollection.Name)]
     public sealed class VpnTests
@@ -28,6 +45,51 @@ namespace Program.Tests.Service
 
             Assert.Equal(!before, (await _service.Service.RequestAsync<VpnSettingsResponse>(new VpnSettingsQuery()).ConfigureAwait(false)).SecureWirelessConnections);
             await _service.Service.ExecuteAsync(new UpdateVpnSettingsCommand { SecureWirelessConnections = before }).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The client's locations page, as a paid account signed in through the client's auth
+        /// state service sees it: the location chosen there connects over WireGuard through the
+        /// VPN backend stand-in, and the client's connection service disconnects it.
+        /// </summary>
+        [Fact]
+        public async Task ChosenLocationConnectsOverWireGuardAndDisconnects()
+        {
+            var initialization = new InitializationRoutines();
+            var invalidated = new CommunicationInvalidatedActions(_service.Client.GetInstance<ICommandQueryHandlerComponentAvailability>());
+            using var auth = new AuthControlService(NullLogger<AuthControlService>.Instance, _service.Service, initialization,
+                new PluginInitializationRoutines(), invalidated, new ChannelInvalidationRoutines(), _service.Callbacks);
+            auth.Initialize();
+            await initialization.WaitForInitializationAsync().ConfigureAwait(false);
+            await _service.SetPaidAsync(ServiceFixture.UnpaidEmail, true).ConfigureAwait(false);
+            try
+            {
+                await auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
+                await Wait.UntilAsync(() => auth.AuthState.Subscription.IsPremium).ConfigureAwait(false);
+
+                // The public address the client's VPN pages show, as the service sends it.
+                await _service.Callbacks.WaitForAsync<IPInformationCallback>(_ => true, TimeSpan.FromSeconds(30)).ConfigureAwait(false);
+
+                using var locationsProvider = new LocationsProvider(_service.Service, _service.Callbacks);
+                using var connection = new ConnectionService(_service.Service, _service.Client.GetInstance<IServiceCommunication>(), new ConnectionNotifyMediator(), new ConnectLocationResolver(locationsProvider), _service.Callbacks);
+                var workflow = new VpnWorkflow(new RegionStandIn(), auth, new CallingThreadScheduler(), new VpnLocationDataAcceptor(connection, connection));
+                await workflow.RunAsync().ConfigureAwait(false);
+                var page = new VpnLocationsViewModel(locationsProvider, workflow, connection);
+                page.Initialize();
+                await Wait.UntilAsync(() => page.Locations.Count == 2).ConfigureAwait(false);
+
+                page.Locations.Single(location => location.Code == "DE").ConnectCommand.Execute(null);
+
+                await Wait.UntilAsync(() => connection.State == ConnectionState.Connected && page.IsConnected).ConfigureAwait(false);
+                await connection.DisconnectAsync(new Reason("Test", Reason.ReasonTrigger.User)).ConfigureAwait(false);
+                await Wait.UntilAsync(() => connection.State == ConnectionState.Disconnected && !page.IsConnected).ConfigureAwait(false);
+            }
+            finally
+            {
+                await _service.SetPaidAsync(ServiceFixture.UnpaidEmail, false).ConfigureAwait(false);
+                await auth.SignOutAsync().ConfigureAwait(false);
+                invalidated.Dispose();
+            }
         }
     }
 }

@@ -131,7 +131,9 @@ namespace Suite.Common.Vpn
             serializationInfo.AddValue("CountryCode", CountryCode);
             serializationInfo.AddValue("CountryName", CountryName);
             serializationInfo.AddValue("City", City);
-            serializationInfo.AddValue("Address", Address);
+            // A plain copy: under Mono the framework's own addresses (IPAddress.Any, the default)
+            // are a read-only subclass that the data contract serializer refuses.
+            serializationInfo.AddValue("Address", Address == null ? null : IPAddress.Parse(Address.ToString()));
         }
     }
 

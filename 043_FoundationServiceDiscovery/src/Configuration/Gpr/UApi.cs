@@ -12,11 +12,12 @@ namespace Foundation.ServiceDiscovery.Configuration.Gpr
     public sealed record UApi
     {
         /// <summary>
-        ///     • The built-in endpoints, used before anything is discovered.
+        ///     • The built-in endpoints, used before anything is discovered; the platform backend
+        ///       setting replaces them with its one address.
         /// </summary>
         public static readonly UApi Default = new UApi
         {
-            Endpoints = new UApiEndpoints
+            Endpoints = PlatformBackendSetting.TryGetUrl(out var backendUrl) ? new UApiEndpoints { Direct = new[] { backendUrl } } : new UApiEndpoints
             {
                 Direct = new[] { new Uri("https://uapi.example") },
                 Bypass = new[] { new Uri("https://uapi-bypass.example") },

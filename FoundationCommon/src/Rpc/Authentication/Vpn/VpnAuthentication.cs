@@ -3,14 +3,16 @@ using System.Runtime.Serialization;
 namespace Foundation.Common.Rpc.Authentication.Vpn
 {
     /// <summary>
-    /// How the account the VPN token was issued for signed in.
+    /// How the account the VPN token was issued for signed in. The sign-in's tracking names the
+    /// two ways Default and Password; the partner login that takes the token names them
+    /// SessionTokens and OAuth.
     /// </summary>
     public enum VpnAuthenticationMethod
     {
         Default,
         Password,
-        OAuth,
-        SessionTokens
+        OAuth = Password,
+        SessionTokens = Default
     }
 
     public enum VpnAuthenticationTokenType
