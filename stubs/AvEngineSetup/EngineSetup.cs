@@ -1,7 +1,8 @@
 // Stands in for the antivirus engine's and drivers' MSI packages: what Windows Installer leaves in
 // the registry for an installed product, which the service's MSI detection reads (the product code
-// under its upgrade code, and the product's install properties). The engine's libraries themselves
-// are the stand-ins of stubs/AvEngine, beside the program.
+// under its upgrade code, and the product's install properties), and the versions the engine keeps
+// under its own key, which the service shows as engine info. The engine's libraries themselves are
+// the stand-ins of stubs/AvEngine, beside the program.
 using System;
 using System.Globalization;
 using System.Text;
@@ -13,6 +14,13 @@ namespace AvEngineSetup
     {
         private const string InstallerKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer";
         private const string ProductsKey = InstallerKey + @"\UserData\S-1-5-18\Products";
+        private const string EngineKey = @"SOFTWARE\Dalrotia\Scanner\CORE";
+
+        /// <summary>
+        /// The version of the engine stand-in's one signature set (the EICAR test file), which no
+        /// update changes.
+        /// </summary>
+        public const string SignaturesVersion = "1.0.0";
 
         /// <summary>
         /// The engine package; its major version is the engine contract version the service runs with.
@@ -28,6 +36,16 @@ namespace AvEngineSetup
 
         public static void Install()
         {
+            // The engine's key is there before the service sees the engine installed and reads it.
+            using (var engine = Registry.LocalMachine.CreateSubKey(EngineKey))
+            {
+                engine.SetValue("product_version", Engine.Version);
+                foreach (var name in new[] { "virus_version", "database_version", "update_version", "yr_scan_version", "mlearn_version" })
+                {
+                    engine.SetValue(name, SignaturesVersion);
+                }
+            }
+
             Register(Engine);
             Register(Drivers);
         }
@@ -36,6 +54,7 @@ namespace AvEngineSetup
         {
             Unregister(Engine);
             Unregister(Drivers);
+            Registry.LocalMachine.DeleteSubKeyTree(EngineKey, false);
         }
 
         public static int Main(string[] args)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Calvotor.Abstractions.OnDemandScan;
@@ -22,6 +23,7 @@ namespace Suite.Service.Av.Internal
         private readonly IOnDemandScanMetadataInternal _scanMetadata;
         private readonly IScanContext _scanContext;
         private readonly ILongPathHelper _longPathHelper;
+        private readonly IDrivePathsProvider _drivePathsProvider;
 
         public ScanControls(
             ILogger<ScanControls> logger,
@@ -36,6 +38,7 @@ namespace Suite.Service.Av.Internal
             _scanMetadata = Check.NotNull(scanMetadata, nameof(scanMetadata));
             _scanContext = Check.NotNull(scanContext, nameof(scanContext));
             _longPathHelper = Check.NotNull(longPathHelper, nameof(longPathHelper));
+            _drivePathsProvider = Check.NotNull(drivePathsProvider, nameof(drivePathsProvider));
         }
 
         public async Task StartScanAsync(OnDemandScanType scanType, IReadOnlyCollection<string> paths, ScanActionMetadata metadata, bool isScheduled)
@@ -51,8 +54,12 @@ namespace Suite.Service.Av.Internal
             Check.NotNull(paths, nameof(paths));
             Check.NotNull(metadata, nameof(metadata));
             // Only Custom requires at least one path; Full and Quick may receive an empty
-            // collection.
+            // collection, and then scan their own locations.
             Check.Condition(() => scanType != OnDemandScanType.Custom || paths.Count > 0, "Invalid scanType/paths combination");
+            if (paths.Count == 0)
+            {
+                paths = GetDefaultPaths(scanType);
+            }
 
             _logger.LogTrace("Starting scan with scanType {scanType} for reson {reason}", scanType, metadata.Reason);
 
@@ -119,6 +126,26 @@ namespace Suite.Service.Av.Internal
             catch (InvalidOperationException exception)
             {
                 _logger.LogError(exception, "Error stopping scan");
+            }
+        }
+
+        /// <summary>
+        /// The locations of a quick or full scan given none: a quick scan covers the folders where
+        /// programs drop and start files (the temporary and startup folders), a full scan every
+        /// fixed and removable drive.
+        /// </summary>
+        private IReadOnlyCollection<string> GetDefaultPaths(OnDemandScanType scanType)
+        {
+            switch (scanType)
+            {
+                case OnDemandScanType.Quick:
+                    return new[] { Path.GetTempPath(), Environment.GetFolderPath(Environment.SpecialFolder.CommonStartup), Environment.GetFolderPath(Environment.SpecialFolder.Startup) }
+                        .Where(path => path.Length > 0)
+                        .ToArray();
+                case OnDemandScanType.Full:
+                    return _drivePathsProvider.GetSystemDrives().Select(drive => drive.DriveLetter).ToArray();
+                default:
+                    return Array.Empty<string>();
             }
         }
     }

@@ -7,6 +7,7 @@ using Foundation.Common;
 using Foundation.Common.Extensions;
 using Foundation.Composition;
 using Microsoft.Extensions.Logging;
+using Calvotor.Abstractions.Engine;
 using Calvotor.Abstractions.OnDemandScan;
 using Calvotor.Abstractions.OnUsbScan;
 using Calvotor.Aura.Communicator.Communication.Models;
@@ -34,18 +35,19 @@ namespace Suite.Service.Av.Internal
         private readonly IScanControls _scanControls;
         private readonly IScanScheduler _scanScheduler;
         private readonly IOnDemandScanStateProvider _onDemandScanStateProvider;
+        private readonly IEngineManager _engineManager;
         private readonly object _temporaryWhitelistLock = new object();
         private USBScanElements _UsbScanElements;
         /// <summary>
         /// The devices whitelisted for this run of the service only; they leave the engine's
-        /// whitelist again when the list changes or the service stops.
+        /// whitelist again when the list changes or the engine stops, while it can still be called.
         /// </summary>
         private IReadOnlyCollection<USBElements> _temporaryWhitelist = Array.Empty<USBElements>();
         public event EventHandler USBScanEvent;
 
         public UsbManager(ILogger<UsbManager> logger, IUsbManagerControl usbManagerControl,
             IUSBScanUIEvents serviceUsbEvents, IScanControls scanControls, IScanEvents scanEvents, IScanScheduler scanScheduler,
-            IOnDemandScanStateProvider onDemandScanStateProvider, IUSBScanManager usbScanManager)
+            IOnDemandScanStateProvider onDemandScanStateProvider, IUSBScanManager usbScanManager, IEngineManager engineManager)
         {
             Check.NotNull(logger, nameof(logger));
             Check.NotNull(usbManagerControl, nameof(usbManagerControl));
@@ -54,6 +56,7 @@ namespace Suite.Service.Av.Internal
             Check.NotNull(scanScheduler, nameof(scanScheduler));
             Check.NotNull(scanEvents, nameof(scanEvents));
             Check.NotNull(onDemandScanStateProvider, nameof(onDemandScanStateProvider));
+            Check.NotNull(engineManager, nameof(engineManager));
 
             _logger = logger;
             _UsbManagerControl = usbManagerControl;
@@ -63,6 +66,7 @@ namespace Suite.Service.Av.Internal
             _scanScheduler = scanScheduler;
             _scanEvents = scanEvents;
             _onDemandScanStateProvider = onDemandScanStateProvider;
+            _engineManager = engineManager;
         }
 
         public USBScanElements Item => _UsbScanElements;
@@ -76,6 +80,7 @@ namespace Suite.Service.Av.Internal
             _logger.LogInformation("Initialize called");
             _UsbScanManager.USBScanDataReceived += USBManager_USBScanDataReceived;
             _scanEvents.Started += HandleScanStarted;
+            _engineManager.StateChanged += HandleEngineStateChanged;
             _logger.LogInformation("Initialize exited");
         }
 
@@ -268,6 +273,24 @@ namespace Suite.Service.Av.Internal
         }
 
         public void Dispose()
+        {
+            _engineManager.StateChanged -= HandleEngineStateChanged;
+            ClearTemporaryWhitelist();
+        }
+
+        /// <summary>
+        /// The module stops the engine before its container disposes this manager, and the engine
+        /// cannot be called once stopped: the temporary whitelist goes as the engine begins to stop.
+        /// </summary>
+        private void HandleEngineStateChanged(object sender, ValueChangedEventArgs<EngineState> e)
+        {
+            if (e.Value == EngineState.Uninitializing)
+            {
+                ClearTemporaryWhitelist();
+            }
+        }
+
+        private void ClearTemporaryWhitelist()
         {
             lock (_temporaryWhitelistLock)
             {

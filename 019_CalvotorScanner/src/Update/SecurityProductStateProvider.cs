@@ -12,7 +12,7 @@ using Microsoft.Extensions.Logging;
 namespace Calvotor.Scanner.Update
 {
     [ContainerScoped]
-    internal class SecurityProductStateProvider : ISecurityProductStateProvider
+    internal class SecurityProductStateProvider : ISecurityProductStateProvider, IInitializable, IDisposable
     {
         private readonly ILogger _logger;
 

@@ -1,12 +1,26 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using AvEngineSetup;
 using Calvotor.Abstractions.Engine;
+using Foundation.Common.Data.Persistence;
+using Foundation.Rpc.Client;
+using Program.Tests.ClientPlugins;
+using Suite.Client.Av;
+using Suite.Client.Av.Internal;
+using Suite.Client.Av.Presentation.ViewModels;
+using Suite.Client.Av.Presentation.ViewModels.Tabs;
+using Suite.Client.Av.Presentation.Workflows.Main;
+using Suite.Client.Av.Presentation.Workflows.Performance;
 using Suite.Common.Av;
 using Suite.Common.Av.Communication;
 using Suite.Common.Av.Communication.Callbacks;
 using Suite.Common.Av.Communication.Commands;
+using Suite.Common.Av.Communication.Queries;
+using Suite.Common.Communication;
+using Suite.Common.Communication.Callbacks;
 using Xunit;
 
 namespace Program.Tests.Service
@@ -46,7 +60,7 @@ namespace Program.Tests.Service
         }
 
         [Fact]
-        public async Task ScanOfAFolderReportsTheTestFileAndQuarantinesIt()
+        public async Task ScanOfAFolderReportsTheTestFileQuarantinesItAndListsItInTheThreatHistory()
         {
             // As the client, which offers a scan once the service tells it the engine runs.
             await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
@@ -64,6 +78,56 @@ namespace Program.Tests.Service
             Assert.DoesNotContain(quarantine.Items, item => item.OriginalLocation == _cleanFile);
             Assert.False(File.Exists(_testFile));
             Assert.True(File.Exists(_cleanFile));
+
+            // The threat history names the threat the engine found, at the file's path.
+            var history = await _service.Service.RequestAsync<ThreatsHistoryResponse>(new ThreatsHistoryQuery()).ConfigureAwait(false);
+            Assert.Contains(history.ThreatHistoryInfo, x => x.Path == _testFile && x.Name == "Eicar-Test-Signature");
+        }
+
+        [Fact]
+        public async Task QuickScanFromTheScanPageReportsTheTestFileInTheServiceTemporaryFolder()
+        {
+            var dropped = Path.Combine(_service.TempFolder, "dropped.com");
+            File.WriteAllText(dropped, Eicar);
+            await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
+
+            // The client's quick scan page in its antivirus screen, over the client's scan controls.
+            using var scanControls = new ScanControls(_service.Service, _service.Callbacks);
+            var settings = new ScanSettings(new MemoryDataContainer(), _service.Service, new NoInvalidationActions());
+            using var status = new AntivirusStatusInfo(_service.Callbacks);
+            var workflow = new AntivirusWorkflow(new RegionStandIn(), new AuthStateStandIn(isPremium: true), scanControls, settings, status, new CallingThreadScheduler());
+            await workflow.RunAsync().ConfigureAwait(false);
+            var completed = new TaskCompletionSource<CompletedScanEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
+            scanControls.Completed += (_, e) => completed.TrySetResult(e);
+
+            new QuickScanViewModel(workflow, settings, new NoScanReportPreviews(), null).StartScanCommand.Execute(null);
+
+            Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(Timeout)).ConfigureAwait(false));
+            Assert.Equal(new[] { dropped }, (await completed.Task.ConfigureAwait(false)).Threats.Select(x => x.OriginalLocation).ToArray());
+        }
+
+        [Fact]
+        public async Task AfterScanSettingsReadBackAsSet()
+        {
+            await _service.Service.ExecuteAsync(new UpdateAvSettingsCommand(true, false, false, false)).ConfigureAwait(false);
+            try
+            {
+                var settings = await _service.Service.RequestAsync<AvSettingsResponse>(new AvSettingsQuery()).ConfigureAwait(false);
+                Assert.True(settings.ShutdownAfterScan);
+                Assert.False(settings.ShutdownAfterScheduleScan);
+            }
+            finally
+            {
+                await _service.Service.ExecuteAsync(new UpdateAvSettingsCommand(false, false, false, false)).ConfigureAwait(false);
+            }
+        }
+
+        [Fact]
+        public async Task EngineInfoGivesTheInstalledEngineVersionsUpToDate()
+        {
+            var info = await _service.Callbacks.WaitForAsync<AvEngineInfoCallback>(x => x.IsUpToDate && x.Details.Contains(new EngineInfoDetailsItem("ProductVersion", EngineSetup.Engine.Version)), Timeout).ConfigureAwait(false);
+
+            Assert.Contains(new EngineInfoDetailsItem("VirusVersion", EngineSetup.SignaturesVersion), info.Details);
         }
 
         [Fact]
@@ -77,6 +141,37 @@ namespace Program.Tests.Service
             await listed.ConfigureAwait(false);
 
             await _service.Service.ExecuteAsync(new WhitelistRemoveCommand(element)).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The quick scan page's report preview is not shown here.
+        /// </summary>
+        private sealed class NoScanReportPreviews : IScanReportPreviewViewModelFactory
+        {
+            public IScanReportPreviewViewModel Create(IPerformanceWorkflow performanceWorkflow) => null;
+        }
+    }
+
+    /// <summary>
+    /// The service's stop, on a service of its own.
+    /// </summary>
+    [Collection(ServiceStopCollection.Name)]
+    public sealed class AntivirusStopTests
+    {
+        private readonly ServiceFixture _service;
+
+        public AntivirusStopTests(ServiceFixture service)
+        {
+            _service = service;
+        }
+
+        [Fact]
+        public async Task ServiceStopsCleanlyAfterATemporaryUsbWhitelist()
+        {
+            await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, TimeSpan.FromMinutes(2)).ConfigureAwait(false);
+            await _service.Service.ExecuteAsync(new UpdateTemporaryUsbWhitelistCommand(new ObservableCollection<USBElements> { new USBElements(@"E:\", "TEST-SERIAL") })).ConfigureAwait(false);
+
+            Assert.Equal(0, _service.Stop());
         }
     }
 }

@@ -25,8 +25,8 @@ namespace Program.Tests.Service
     /// <summary>
     /// The service as the README starts it (mono-service Suite.Service.exe), its RPC host on a free
     /// loopback port, its platform addresses pointed at the platform backend stand-in, the engine's
-    /// packages registered by the engine's setup stand-in, and a client composed as the client
-    /// composes its RPC classes.
+    /// packages registered by the engine's setup stand-in, its temporary folder (TMPDIR) one of its
+    /// own, and a client composed as the client composes its RPC classes.
     /// </summary>
     public sealed class ServiceFixture : IDisposable
     {
@@ -47,6 +47,7 @@ namespace Program.Tests.Service
             // The engine's and drivers' packages, as the product's installer leaves them.
             EngineSetup.Install();
 
+            Directory.CreateDirectory(TempFolder);
             var rpcPort = LoopbackPort.Free();
             _service = Start("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile), rpcPort.ToString(), BackendUrl.AbsoluteUri);
             WaitForPort(rpcPort);
@@ -73,6 +74,11 @@ namespace Program.Tests.Service
 
         public Uri BackendUrl { get; }
 
+        /// <summary>
+        /// The service's temporary folder, which its quick scan covers.
+        /// </summary>
+        public string TempFolder { get; } = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
         public ICompositionContainer Client { get; }
 
         public IServiceManagement Service => Client.GetInstance<IServiceManagement>();
@@ -82,17 +88,7 @@ namespace Program.Tests.Service
         public void Dispose()
         {
             Client.Dispose();
-
-            // SIGTERM is mono-service's stop: the service unloads its plugins and closes its host.
-            using (var kill = Process.Start("kill", "-TERM " + _service.Id))
-            {
-                kill.WaitForExit();
-            }
-
-            if (!_service.WaitForExit(60000))
-            {
-                _service.Kill();
-            }
+            Stop();
 
             _backend.StandardInput.Close();
             if (!_backend.WaitForExit(10000))
@@ -101,7 +97,31 @@ namespace Program.Tests.Service
             }
 
             File.Delete(_lockFile);
+            Directory.Delete(TempFolder, true);
             EngineSetup.Uninstall();
+        }
+
+        /// <summary>
+        /// Stops the service with SIGTERM, mono-service's stop (the service unloads its plugins and
+        /// closes its host), and gives its exit code: 0 when everything unloaded.
+        /// </summary>
+        public int Stop()
+        {
+            if (!_service.HasExited)
+            {
+                using (var kill = Process.Start("kill", "-TERM " + _service.Id))
+                {
+                    kill.WaitForExit();
+                }
+
+                if (!_service.WaitForExit(60000))
+                {
+                    _service.Kill();
+                    _service.WaitForExit();
+                }
+            }
+
+            return _service.ExitCode;
         }
 
         /// <summary>
@@ -130,6 +150,7 @@ namespace Program.Tests.Service
             if (rpcPort != null)
             {
                 startInfo.EnvironmentVariables["SUITE_RPC_PORT"] = rpcPort;
+                startInfo.EnvironmentVariables["TMPDIR"] = TempFolder;
             }
 
             if (backendUrl != null)
@@ -199,5 +220,14 @@ namespace Program.Tests.Service
     public sealed class ServiceCollection : ICollectionFixture<ServiceFixture>
     {
         public const string Name = "Service";
+    }
+
+    /// <summary>
+    /// A service of its own for the test that stops it; collections run one at a time.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class ServiceStopCollection : ICollectionFixture<ServiceFixture>
+    {
+        public const string Name = "Service stop";
     }
 }

@@ -29,7 +29,8 @@ internal sealed class AvSettingsQueryHandler : Handler<Query, AvSettingsQuery>, 
         (
             new AvSettingsResponse
             {
-                ShutdownAfterScheduleScan = m_avSettingsService.ShutdownAfterScan,
+                ShutdownAfterScan = m_avSettingsService.ShutdownAfterScan,
+                ShutdownAfterScheduleScan = m_avSettingsService.ShutdownAfterScheduleScan,
                 LogOffAfterScan = m_avSettingsService.LogOffAfterScan
             }
         );

@@ -49,7 +49,7 @@ namespace Suite.Service.Av.Communication.Handlers.Queries
                 // Each threat takes its scan's start time and type, while the order follows end
                 // time, so the listed times need not be strictly descending.
                 foreach (var threatInfo in scanInfo.Threats.Select(x =>
-                    new ThreatItemInfo(x.Type, x.Name, scanInfo.StartTime, scanInfo.ScanType)))
+                    new ThreatItemInfo(x.Name, x.OriginalLocation, scanInfo.StartTime, scanInfo.ScanType)))
                 {
                     response.ThreatHistoryInfo.Add(threatInfo);
                 }
