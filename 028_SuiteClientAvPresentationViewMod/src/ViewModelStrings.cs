@@ -267,7 +267,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
     internal static class ScanPaths
     {
         /// <summary>
-        /// A quick scan sends no locations: the engine scans its own quick-scan locations.
+        /// A quick scan sends no locations: the service scans its own quick-scan locations.
         /// </summary>
         public static readonly IReadOnlyCollection<string> QuickScanPaths = Array.Empty<string>();
     }

@@ -89,7 +89,7 @@ namespace Suite.Client.Av.Presentation.Workflows.Main
         }
 
         /// <summary>
-        /// A quick scan takes the engine's own locations, so it sends none.
+        /// A quick scan takes the service's own locations, so it sends none.
         /// </summary>
         private IReadOnlyCollection<string> GetScanLocations(OnDemandScanType scanType)
         {
