@@ -17,9 +17,9 @@ namespace Foundation.ServiceDiscovery.Internal.Web
     {
         /// <summary>
         /// Public list of built-in discovery hosts, kept separately from what the fetch source
-        /// delivers; the platform backend setting replaces them with its one address.
+        /// delivers; the platform backend setting, read at each use, replaces them with its one address.
         /// </summary>
-        public static readonly IReadOnlyCollection<Uri> DefaultDomains = PlatformBackendSetting.TryGetUrl(out var backendUrl) ? new[] { backendUrl } : new[]
+        public static IReadOnlyCollection<Uri> DefaultDomains => PlatformBackendSetting.TryGetUrl(out var backendUrl) ? new[] { backendUrl } : new[]
         {
             new Uri("https://node1.discovery.example"),
             new Uri("https://node2.discovery.example"),
