@@ -183,12 +183,16 @@ namespace Foundation.ErrorTracking.Sentry
         /// URL and auth header, so those three must stay in agreement. The "N" format gives 32 hex
         /// digits with no hyphens.
         /// </summary>
-        Header GetHeader(Guid eventId) => new Header
+        Header GetHeader(Guid eventId)
         {
-            EventId = eventId.ToString("N"),
-            Dsn = Server.Scheme + "://" + _secret.DsnPublicKey + "@" + Server.Authority + Server.AbsolutePath + _secret.ProjectId,
-            SentAt = _calendarTimeService.GetCurrent().UtcDateTime.ToString("O", CultureInfo.InvariantCulture)
-        };
+            var server = Server;
+            return new Header
+            {
+                EventId = eventId.ToString("N"),
+                Dsn = server.Scheme + "://" + _secret.DsnPublicKey + "@" + server.Authority + server.AbsolutePath + _secret.ProjectId,
+                SentAt = _calendarTimeService.GetCurrent().UtcDateTime.ToString("O", CultureInfo.InvariantCulture)
+            };
+        }
 
         byte[] GetExceptionData(ExceptionInfo e, bool o, IReadOnlyDictionary<string, object> properties)
         {
