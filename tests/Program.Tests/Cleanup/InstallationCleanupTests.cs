@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using Foundation.Common.Diagnostics;
 using Foundation.Composition;
 using Foundation.Composition.SimpleInjector;
 using Suite.Installer.Cleanup;
 using Suite.Installer.Cleanup.Operations;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Program.Tests.Cleanup
@@ -36,11 +39,14 @@ namespace Program.Tests.Cleanup
             var failures = new List<string>();
             Action<ExceptionInfo> onReported = _ => failures.Add(states.Last);
             var workingFolder = Environment.CurrentDirectory;
+            var backendSetting = Environment.GetEnvironmentVariable("PlatformBackendUrl");
             IOperation[] operations;
             ExceptionManager.AddExceptionHandler(onReported);
             try
             {
                 Environment.CurrentDirectory = folder;
+                // Nothing answers at the error reports' address.
+                Environment.SetEnvironmentVariable("PlatformBackendUrl", "http://127.0.0.1:" + LoopbackPort.Free() + "/");
                 // Composed as the cleanup's start composes it, without /bundle and /components.
                 using var container = new SimpleInjectorCompositor()
                     .Create("Suite.Installer.Cleanup")
@@ -54,6 +60,7 @@ namespace Program.Tests.Cleanup
             finally
             {
                 Environment.CurrentDirectory = workingFolder;
+                Environment.SetEnvironmentVariable("PlatformBackendUrl", backendSetting);
                 ExceptionManager.RemoveExceptionHandler(onReported);
                 Directory.Delete(folder, recursive: true);
             }
@@ -64,6 +71,49 @@ namespace Program.Tests.Cleanup
             // reported, and the run went on.
             var filesStep = Array.FindIndex(operations, o => o.OperationName == "DeleteSuiteFilesOperation");
             Assert.Contains(failures, state => states.All.IndexOf(state) < filesStep);
+        }
+
+        [Fact]
+        public void CleanupFromItsStartReportsItsErrorsToThePlatformBackend()
+        {
+            var binFolder = AppDomain.CurrentDomain.BaseDirectory;
+            var folder = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "DaldaTroApp", "bin"));
+            var backendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
+            using var backend = Process.Start(new ProcessStartInfo("mono", Path.Combine(binFolder, "PlatformBackendServer.exe") + " --port " + backendUrl.Port)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            backend.StandardOutput.ReadLine();
+            try
+            {
+                var start = new ProcessStartInfo("mono", Path.Combine(binFolder, "Suite.Installer.Cleanup.exe") + " /components")
+                {
+                    UseShellExecute = false,
+                    WorkingDirectory = folder
+                };
+                start.EnvironmentVariables["PlatformBackendUrl"] = backendUrl.ToString();
+                using (var cleanup = Process.Start(start))
+                {
+                    Assert.True(cleanup.WaitForExit(120000));
+                    Assert.Equal(0, cleanup.ExitCode);
+                }
+
+                Assert.False(Directory.Exists(Path.Combine(folder, "DaldaTroApp")));
+                using var http = new HttpClient();
+                var posted = JArray.Parse(http.GetStringAsync(new Uri(backendUrl, "test/received?path=/cws/")).GetAwaiter().GetResult());
+                var errors = posted.SelectMany(post => post["body"]!).Where(record => (string?)record["eventname"] == "app_error").ToArray();
+                Assert.NotEmpty(errors);
+                Assert.All(errors, error => Assert.False(string.IsNullOrEmpty((string?)error["properties"]!["type"])));
+            }
+            finally
+            {
+                backend.StandardInput.Close();
+                backend.WaitForExit(10000);
+                Directory.Delete(folder, recursive: true);
+            }
         }
 
         private sealed class OperationStates : IOperationStateSetter

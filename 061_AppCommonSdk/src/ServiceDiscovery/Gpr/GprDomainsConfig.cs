@@ -44,9 +44,9 @@ namespace App.Common.Sdk.ServiceDiscovery.Gpr
 		/// </summary>
 		public GprDomainsConfig()
 		{
-            // Built-in domain returned by Default; a deserialized "domains" value replaces it
-            // through the init accessor.
-            _domains = new[] { new Uri("https://experimentation.ixrovel.com") };
+            // Built-in domain returned by Default, or the platform backend setting's server; a
+            // deserialized "domains" value replaces it through the init accessor.
+            _domains = new[] { Foundation.ServiceDiscovery.PlatformBackendSetting.TryGetUrl(out var backendUrl) ? backendUrl : new Uri("https://experimentation.ixrovel.com") };
         }
         #endregion
     }

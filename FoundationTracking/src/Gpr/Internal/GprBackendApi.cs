@@ -11,9 +11,9 @@ using Foundation.Tracking.Gpr.Abstraction;
 namespace Foundation.Tracking.Gpr.Internal
 {
     /// <summary>
-    /// Posts a batch of event records as one JSON array to the report address. A refusal (a
-    /// client error) drops the batch; an unreachable or failing server moves on to the next
-    /// address and the batch is sent again later.
+    /// Posts a batch of event records as one JSON array to the report address. Any failure keeps
+    /// the batch for a later send; an unreachable or failing server also moves on to the next
+    /// address.
     /// </summary>
     internal sealed class GprBackendApi : IGprBackendApi, IDisposable
     {
@@ -50,10 +50,10 @@ namespace Foundation.Tracking.Gpr.Internal
 
                 response.EnsureSuccessStatusCode();
             }
-            catch (HttpRequestException)
+            catch (HttpRequestException exception)
             {
                 _backendUrls.Cycle();
-                throw;
+                throw new BackendApiException("Event records not sent: " + exception.Message, exception);
             }
         }
 

@@ -9,7 +9,8 @@ using Microsoft.Extensions.Logging;
 namespace Foundation.Tracking.Gpr.Internal
 {
     /// <summary>
-    /// Queues one record per event meant for GPR (an empty target means every backend).
+    /// Queues one record per event meant for GPR (an empty target means every backend). It is on:
+    /// it carries the programs' error reports, and the cleanup composes it for them alone.
     /// </summary>
     internal sealed class GprEventTracker : EventTrackerBase
     {
@@ -29,7 +30,7 @@ namespace Foundation.Tracking.Gpr.Internal
             _eventRecordTracker = Check.NotNull(eventRecordTracker, nameof(eventRecordTracker));
         }
 
-        protected override bool IsEnabled { get; init; }
+        protected override bool IsEnabled { get; init; } = true;
 
         public override void Track(EventMetadata eventMetadata, IReadOnlyDictionary<string, object> payload)
         {
