@@ -80,13 +80,7 @@ namespace Program.Tests.Cleanup
             var folder = Path.Combine(Path.GetTempPath(), "cleanup-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(folder, "DaldaTroApp", "bin"));
             var backendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
-            using var backend = Process.Start(new ProcessStartInfo("mono", Path.Combine(binFolder, "PlatformBackendServer.exe") + " --port " + backendUrl.Port)
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            backend.StandardOutput.ReadLine();
+            using var backend = new StandInServer("PlatformBackendServer.exe", "--port " + backendUrl.Port);
             try
             {
                 var start = new ProcessStartInfo("mono", Path.Combine(binFolder, "Suite.Installer.Cleanup.exe") + " /components")
@@ -110,8 +104,6 @@ namespace Program.Tests.Cleanup
             }
             finally
             {
-                backend.StandardInput.Close();
-                backend.WaitForExit(10000);
                 Directory.Delete(folder, recursive: true);
             }
         }

@@ -51,7 +51,7 @@ namespace Program.Tests.Client
             Program.Tests.Rpc.TestTransportedTypes.Register();
             Environment.SetEnvironmentVariable("SUITE_RPC_PORT", LoopbackPort.Free().ToString());
 
-            var product = new StandInProduct();
+            var product = new TestProduct(new Version(1, 0, 0));
             _server = Transports(new SimpleInjectorCompositor().Create("ServiceStandIn"))
                 .AddComponent<NLogComponent>()
                 .AddComponent<RpcCommonComponent>()
@@ -174,23 +174,6 @@ namespace Program.Tests.Client
                 _standIn.OnCommand(command);
                 return Task.CompletedTask;
             }
-        }
-
-        private sealed class StandInProduct : SuiteStaticProductInfo, IProductInstance
-        {
-            public string FullImageName => string.Empty;
-            public string DisplayName => string.Empty;
-            public string ProductName => string.Empty;
-            public string AlternativeCanonicalName => string.Empty;
-            public string Brand => string.Empty;
-            public string AlternativeBrand => string.Empty;
-            public Version Version => new Version(1, 0, 0);
-            public int Release => 0;
-            public string PackageId => string.Empty;
-            public IValueProvider<string> Channel => ValueProvider.Create(string.Empty);
-            public IValueProvider<string> ServiceDiscoveryChannel => ValueProvider.Create(string.Empty);
-            public IValueProvider<string> DeviceHash => ValueProvider.Create(string.Empty);
-            public bool IsTestBuild => true;
         }
     }
 }

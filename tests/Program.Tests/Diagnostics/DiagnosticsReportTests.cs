@@ -82,14 +82,7 @@ namespace Program.Tests.Diagnostics
         {
             var folder = AppDomain.CurrentDomain.BaseDirectory;
             var backendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
-            using var backend = Process.Start(new ProcessStartInfo("mono", Path.Combine(folder, "PlatformBackendServer.exe") + " --port " + backendUrl.Port)
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            backend.StandardOutput.ReadLine();
-            try
+            using (new StandInServer("PlatformBackendServer.exe", "--port " + backendUrl.Port))
             {
                 // The tool's start, as the diagnostics launcher runs it with the exception it saved
                 // (1: a crash), in a process of its own: its addresses follow the setting it starts with.
@@ -111,11 +104,6 @@ namespace Program.Tests.Diagnostics
                 Assert.Equal("the scan stopped", (string?)thrown["value"]);
                 var attachment = Convert.FromBase64String((string)items.Single(item => (string?)item["type"] == "attachment")["payload"]!);
                 Assert.NotEmpty(ReadArchive(new MemoryStream(attachment)));
-            }
-            finally
-            {
-                backend.StandardInput.Close();
-                backend.WaitForExit(10000);
             }
         }
 

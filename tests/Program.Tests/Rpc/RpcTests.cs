@@ -63,7 +63,7 @@ namespace Program.Tests.Rpc
     {
         private const string HandlerFailure = "the handler failed";
 
-        private readonly TestProduct _product = new TestProduct();
+        private readonly TestProduct _product = new TestProduct(new Version(1, 0, 0));
         private ICompositionContainer? _server;
         private IWcfServiceHost? _host;
         private ICompositionContainer? _client;
@@ -208,23 +208,6 @@ namespace Program.Tests.Rpc
 
         private sealed class TestRpcClientComponent : RpcClientComponent
         {
-        }
-
-        private sealed class TestProduct : SuiteStaticProductInfo, IProductInstance
-        {
-            public string FullImageName => string.Empty;
-            public string DisplayName => string.Empty;
-            public string ProductName => string.Empty;
-            public string AlternativeCanonicalName => string.Empty;
-            public string Brand => string.Empty;
-            public string AlternativeBrand => string.Empty;
-            public Version Version => new Version(1, 0, 0);
-            public int Release => 0;
-            public string PackageId => string.Empty;
-            public IValueProvider<string> Channel => ValueProvider.Create(string.Empty);
-            public IValueProvider<string> ServiceDiscoveryChannel => ValueProvider.Create(string.Empty);
-            public IValueProvider<string> DeviceHash => ValueProvider.Create(string.Empty);
-            public bool IsTestBuild => true;
         }
     }
 }

@@ -38,21 +38,19 @@ namespace Program.Tests.Service
 
         private readonly string _folder = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _lockFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".lock");
-        private readonly Process _backend;
-        private readonly Process _vpnBackend;
+        private readonly StandInServer _backend;
+        private readonly StandInServer _vpnBackend;
         private readonly Process _service;
 
         public ServiceFixture()
         {
             BackendUrl = new Uri(string.Format("http://127.0.0.1:{0}/", LoopbackPort.Free()));
-            _backend = Start("mono", string.Format("PlatformBackendServer.exe --port {0} --user {1}:{2} --vpn-login {3}:{4}", BackendUrl.Port, UnpaidEmail, UnpaidPassword, VpnUser, VpnPassword), null, null);
-            WaitForPort(BackendUrl.Port);
+            _backend = new StandInServer("PlatformBackendServer.exe", string.Format("--port {0} --user {1}:{2} --vpn-login {3}:{4}", BackendUrl.Port, UnpaidEmail, UnpaidPassword, VpnUser, VpnPassword));
 
             // The VPN backend, which the platform's sections point the partner API at, with the
             // unified WireGuard protocol on.
             var vpnBackendPort = LoopbackPort.Free();
-            _vpnBackend = Start("mono", string.Format("VpnBackendServer.exe --port {0} --user {1}:{2} --location DE --location USNY", vpnBackendPort, VpnUser, VpnPassword), null, null);
-            WaitForPort(vpnBackendPort);
+            _vpnBackend = new StandInServer("VpnBackendServer.exe", string.Format("--port {0} --user {1}:{2} --location DE --location USNY", vpnBackendPort, VpnUser, VpnPassword));
             using (var http = new HttpClient())
             {
                 http.PutAsync(new Uri(BackendUrl, "test/sections/partner_api"), new StringContent("{\"domains\":[\"http://127.0.0.1:" + vpnBackendPort + "/\"]}")).GetAwaiter().GetResult().EnsureSuccessStatusCode();
@@ -64,7 +62,7 @@ namespace Program.Tests.Service
 
             Directory.CreateDirectory(TempFolder);
             var rpcPort = LoopbackPort.Free();
-            _service = Start("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile), rpcPort.ToString(), BackendUrl.AbsoluteUri);
+            _service = StartService(rpcPort.ToString());
             WaitForPort(rpcPort);
 
             Program.Tests.Rpc.TestTransportedTypes.Register();
@@ -74,8 +72,9 @@ namespace Program.Tests.Service
                 .AddComponent<NLogComponent>()
                 .AddComponent<RpcCommonComponent>()
                 .AddComponent(new ClientCommunicationComponent())
+                // The RPC address carries the product's name and the version of the service's own assembly.
                 .AddComponent(CompositionComponent.Create(registrar =>
-                    registrar.RegisterInstance<IProductInstance>(new ServiceProductInstance(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe"))))));
+                    registrar.RegisterInstance<IProductInstance>(new TestProduct(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe")).GetProductVersionShort()))));
             foreach (var pattern in AssemblyPatterns.EnumerateTransportAssemblyPatterns())
             {
                 client = client.AddComponent(ReflectionModule.All(pattern, "Transport"));
@@ -104,15 +103,8 @@ namespace Program.Tests.Service
         {
             Client.Dispose();
             Stop();
-
-            foreach (var backend in new[] { _backend, _vpnBackend })
-            {
-                backend.StandardInput.Close();
-                if (!backend.WaitForExit(10000))
-                {
-                    backend.Kill();
-                }
-            }
+            _backend.Dispose();
+            _vpnBackend.Dispose();
 
             File.Delete(_lockFile);
             Directory.Delete(TempFolder, true);
@@ -155,9 +147,9 @@ namespace Program.Tests.Service
             response.EnsureSuccessStatusCode();
         }
 
-        private Process Start(string fileName, string arguments, string? rpcPort, string? backendUrl)
+        private Process StartService(string rpcPort)
         {
-            var startInfo = new ProcessStartInfo(fileName, arguments)
+            var startInfo = new ProcessStartInfo("mono", string.Format("/usr/lib/mono/4.5/mono-service.exe -l:{0} Suite.Service.exe", _lockFile))
             {
                 WorkingDirectory = _folder,
                 UseShellExecute = false,
@@ -165,17 +157,10 @@ namespace Program.Tests.Service
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             };
-            if (rpcPort != null)
-            {
-                startInfo.EnvironmentVariables["SUITE_RPC_PORT"] = rpcPort;
-                startInfo.EnvironmentVariables["TMPDIR"] = TempFolder;
-            }
-
-            if (backendUrl != null)
-            {
-                startInfo.EnvironmentVariables["PlatformBackendUrl"] = backendUrl;
-                startInfo.EnvironmentVariables["WireGuardNodeScheme"] = Uri.UriSchemeHttp;
-            }
+            startInfo.EnvironmentVariables["SUITE_RPC_PORT"] = rpcPort;
+            startInfo.EnvironmentVariables["TMPDIR"] = TempFolder;
+            startInfo.EnvironmentVariables["PlatformBackendUrl"] = BackendUrl.AbsoluteUri;
+            startInfo.EnvironmentVariables["WireGuardNodeScheme"] = Uri.UriSchemeHttp;
 
             var process = Process.Start(startInfo);
             process.OutputDataReceived += (_, _) => { };
@@ -203,32 +188,6 @@ namespace Program.Tests.Service
             }
 
             throw new TimeoutException("Nothing listens on port " + port);
-        }
-
-        /// <summary>
-        /// The product as the service sees it: the RPC address carries the product's name and the
-        /// version of the service's own assembly.
-        /// </summary>
-        private sealed class ServiceProductInstance : SuiteStaticProductInfo, IProductInstance
-        {
-            public ServiceProductInstance(Assembly serviceAssembly)
-            {
-                Version = serviceAssembly.GetProductVersionShort();
-            }
-
-            public string FullImageName => string.Empty;
-            public string DisplayName => string.Empty;
-            public string ProductName => string.Empty;
-            public string AlternativeCanonicalName => string.Empty;
-            public string Brand => string.Empty;
-            public string AlternativeBrand => string.Empty;
-            public Version Version { get; }
-            public int Release => 0;
-            public string PackageId => string.Empty;
-            public IValueProvider<string> Channel => ValueProvider.Create(string.Empty);
-            public IValueProvider<string> ServiceDiscoveryChannel => ValueProvider.Create(string.Empty);
-            public IValueProvider<string> DeviceHash => ValueProvider.Create(string.Empty);
-            public bool IsTestBuild => true;
         }
     }
 

@@ -19,16 +19,16 @@ namespace Program.Tests.Vpn
         public const string User = "alice";
         public const string Password = "secret";
 
-        private readonly Process _vpnBackend;
-        private readonly Process _platformBackend;
+        private readonly StandInServer _vpnBackend;
+        private readonly StandInServer _platformBackend;
 
         public VpnBackendFixture()
         {
             VpnBackendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
             PlatformBackendUrl = new Uri("http://127.0.0.1:" + LoopbackPort.Free() + "/");
 
-            _vpnBackend = Start("VpnBackendServer.exe", "--port " + VpnBackendUrl.Port + " --user " + User + ":" + Password + " --location de --location us");
-            _platformBackend = Start("PlatformBackendServer.exe", "--port " + PlatformBackendUrl.Port);
+            _vpnBackend = new StandInServer("VpnBackendServer.exe", "--port " + VpnBackendUrl.Port + " --user " + User + ":" + Password + " --location de --location us");
+            _platformBackend = new StandInServer("PlatformBackendServer.exe", "--port " + PlatformBackendUrl.Port);
 
             using (var http = new HttpClient())
             {
@@ -46,35 +46,14 @@ namespace Program.Tests.Vpn
 
         public void Dispose()
         {
-            foreach (var backend in new[] { _vpnBackend, _platformBackend })
-            {
-                backend.StandardInput.Close();
-                if (!backend.WaitForExit(10000))
-                {
-                    backend.Kill();
-                }
-            }
+            _vpnBackend.Dispose();
+            _platformBackend.Dispose();
         }
 
         private void Put(HttpClient http, string section, string value)
         {
             using var response = http.PutAsync(new Uri(PlatformBackendUrl, "test/sections/" + section), new StringContent(value)).GetAwaiter().GetResult();
             response.EnsureSuccessStatusCode();
-        }
-
-        /// <summary>
-        /// Starts the stand-in and waits for its first line, which it writes once it listens.
-        /// </summary>
-        private static Process Start(string program, string arguments)
-        {
-            var process = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program) + " " + arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            process.StandardOutput.ReadLine();
-            return process;
         }
     }
 }
