@@ -32,7 +32,7 @@ void av_wfromutf8(wchar16 *dst, size_t size, const char *src)
 {
     const unsigned char *s = (const unsigned char *)src;
     size_t n = 0;
-    while (*s && n + 2 < size)
+    while (*s && n + 1 < size)
     {
         uint32_t c = *s++;
         int extra = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
@@ -42,6 +42,8 @@ void av_wfromutf8(wchar16 *dst, size_t size, const char *src)
             c = (c << 6) | (*s++ & 0x3F);
         if (c >= 0x10000)
         {
+            if (n + 2 >= size)
+                break;
             c -= 0x10000;
             dst[n++] = (wchar16)(0xD800 | (c >> 10));
             dst[n++] = (wchar16)(0xDC00 | (c & 0x3FF));

@@ -106,9 +106,9 @@ namespace Suite.Service.Av.History
                         continue;
                     }
 
-                    // Threats are matched by Name against the item's Path; only the first match
-                    // per item is removed.
-                    Suite.Common.Av.Threat threat = scanInfo.Threats.FirstOrDefault(x => x.Name == threatItem.Path);
+                    // Threats are matched by the item's name and original location; only the first
+                    // match per item is removed.
+                    Suite.Common.Av.Threat threat = scanInfo.Threats.FirstOrDefault(x => x.Name == threatItem.Name && x.OriginalLocation == threatItem.Path);
                     if (threat != null)
                     {
                         scanInfo.Threats.Remove(threat);

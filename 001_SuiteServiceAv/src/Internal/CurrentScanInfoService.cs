@@ -201,8 +201,8 @@ namespace Suite.Service.Av.Internal
                     ElapsedTime = e.Duration < ScanDurationMinimum ? ScanDurationMinimum : e.Duration
                 };
 
-                // Only proactive-protection quarantines are counted, so a mismatch is logged as an
-                // error but does not change the reported state.
+                // Only on-demand quarantines are counted; a mismatch is logged as an error but does
+                // not change the reported state.
                 if (scanInfo.ScanInfo.ThreatsFound != scanInfo.QuarantinedThreats.Count)
                 {
                     Log.Error("Scan completed but number of threats found ({0}) and number of quarantined items ({1}) does not match.",
@@ -228,10 +228,10 @@ namespace Suite.Service.Av.Internal
 
         private void HandleQuarantineItemsAdded(object sender, QuarantineItemsAddEventArgs e)
         {
-            // Only items quarantined by the proactive-protection scanner are counted toward this
-            // scan's threats; quarantines from other scanners are ignored.
+            // Only items quarantined by the on-demand scanner are counted toward this scan's
+            // threats; quarantines from other scanners are ignored.
             if (scannerCatalog.TryGetScanner(e.ScannerId, out var scanner) 
-                && scanner.Type==ScannerType.ProactiveProtection)
+                && scanner.Type==ScannerType.OnDemand)
             {
                 lock (locker)
                 {

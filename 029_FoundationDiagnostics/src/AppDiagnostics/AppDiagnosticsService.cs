@@ -15,7 +15,7 @@ namespace Foundation.Diagnostics.AppDiagnostics
     /// Collects diagnostics into a zip inside a backup folder; each backup stays alive until this
     /// service is disposed.
     /// </summary>
-    internal sealed class AppDiagnosticsService : IAppDiagnosticsService
+    internal sealed class AppDiagnosticsService : IAppDiagnosticsService, IDisposable
     {
         private readonly System.IO.Abstractions.IFileSystem _fileSystem;
         private readonly IFlushableLogger _logger;

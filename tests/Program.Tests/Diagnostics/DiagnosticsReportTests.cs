@@ -90,11 +90,16 @@ namespace Program.Tests.Diagnostics
                 File.WriteAllText(exceptionFile, "{\"type\":\"System.InvalidOperationException\",\"message\":\"the scan stopped\",\"frames\":[],\"innerExceptions\":[]}");
                 var start = new ProcessStartInfo("mono", Path.Combine(folder, "DaldaTro.Diagnostics.exe") + " 1 " + exceptionFile) { UseShellExecute = false, WorkingDirectory = folder };
                 start.EnvironmentVariables["PlatformBackendUrl"] = backendUrl.ToString();
+                var temp = Directory.CreateDirectory(Path.Combine(_dataFolder, "temp")).FullName;
+                start.EnvironmentVariables["TMPDIR"] = temp;
                 using (var tool = Process.Start(start))
                 {
                     Assert.True(tool.WaitForExit(120000));
                     Assert.Equal(0, tool.ExitCode);
                 }
+
+                // The collection it sent does not stay in its temporary folder.
+                Assert.Empty(Directory.GetFiles(temp, "Compressed.zip", SearchOption.AllDirectories));
 
                 using var http = new HttpClient();
                 var reports = JArray.Parse(await http.GetStringAsync(new Uri(backendUrl, "test/received?path=/api/")).ConfigureAwait(false));

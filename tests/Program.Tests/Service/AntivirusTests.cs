@@ -60,7 +60,7 @@ namespace Program.Tests.Service
         }
 
         [Fact]
-        public async Task ScanOfAFolderReportsTheTestFileQuarantinesItAndListsItInTheThreatHistory()
+        public async Task ScanOfAFolderReportsTheTestFileQuarantinesItAndListsItInTheThreatHistoryUntilDeleted()
         {
             // As the client, which offers a scan once the service tells it the engine runs.
             await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
@@ -82,6 +82,11 @@ namespace Program.Tests.Service
             // The threat history names the threat the engine found, at the file's path.
             var history = await _service.Service.RequestAsync<ThreatsHistoryResponse>(new ThreatsHistoryQuery()).ConfigureAwait(false);
             Assert.Contains(history.ThreatHistoryInfo, x => x.Path == _testFile && x.Name == "Eicar-Test-Signature");
+
+            // Deleting those entries takes them out of the history.
+            await _service.Service.ExecuteAsync(new ThreatHistoryDeleteCommand(history.ThreatHistoryInfo.Where(x => x.Path == _testFile).ToArray())).ConfigureAwait(false);
+            history = await _service.Service.RequestAsync<ThreatsHistoryResponse>(new ThreatsHistoryQuery()).ConfigureAwait(false);
+            Assert.DoesNotContain(history.ThreatHistoryInfo, x => x.Path == _testFile);
         }
 
         [Fact]
@@ -99,11 +104,15 @@ namespace Program.Tests.Service
             await workflow.RunAsync().ConfigureAwait(false);
             var completed = new TaskCompletionSource<CompletedScanEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
             scanControls.Completed += (_, e) => completed.TrySetResult(e);
+            var threats = _service.Callbacks.WaitForAsync<CurrentScanThreatsCallback>(x => x.QuarantinedThreats.Any(item => item.OriginalLocation == dropped), Timeout);
 
             new QuickScanViewModel(workflow, settings, new NoScanReportPreviews(), null).StartScanCommand.Execute(null);
 
             Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(Timeout)).ConfigureAwait(false));
             Assert.Equal(new[] { dropped }, (await completed.Task.ConfigureAwait(false)).Threats.Select(x => x.OriginalLocation).ToArray());
+
+            // The current scan's threats, which the scan report shows, hold the quarantined file.
+            Assert.Equal(new[] { dropped }, (await threats.ConfigureAwait(false)).QuarantinedThreats.Select(x => x.OriginalLocation).ToArray());
         }
 
         [Fact]
