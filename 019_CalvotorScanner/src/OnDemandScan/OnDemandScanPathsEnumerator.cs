@@ -6,6 +6,7 @@ using System.IO.Abstractions;
 using System.Threading;
 using System.Threading.Tasks;
 using Calvotor.Scanner.OnDemandScan.CatalogCollection;
+using Calvotor.Scanner.Whitelist;
 using Foundation.Annotations;
 using Microsoft.Extensions.Logging;
 
@@ -13,21 +14,25 @@ namespace Calvotor.Scanner.OnDemandScan
 {
     /// <summary>
     /// Walks the paths of a scan: a file is taken as it is, a folder with every file below it.
-    /// Folders that cannot be read and links to other folders are skipped. The walk holds while the
-    /// run event is reset (the scan is paused) and stops when the token is cancelled.
+    /// Folders that cannot be read, links to other folders and what the whitelist holds are
+    /// skipped. The walk holds while the run event is reset (the scan is paused) and stops when the
+    /// token is cancelled.
     /// </summary>
     internal sealed class OnDemandScanPathsEnumerator : IOnDemandScanPathsEnumerator
     {
         private readonly ILogger _logger;
         private readonly IFileSystem _fileSystem;
+        private readonly IWhitelistProvider _whitelist;
 
-        public OnDemandScanPathsEnumerator(ILogger<OnDemandScanPathsEnumerator> logger, IFileSystem fileSystem)
+        public OnDemandScanPathsEnumerator(ILogger<OnDemandScanPathsEnumerator> logger, IFileSystem fileSystem, IWhitelistProvider whitelist)
         {
             Check.NotNull(logger, nameof(logger));
             Check.NotNull(fileSystem, nameof(fileSystem));
+            Check.NotNull(whitelist, nameof(whitelist));
 
             _logger = logger;
             _fileSystem = fileSystem;
+            _whitelist = whitelist;
         }
 
         /// <summary>
@@ -80,7 +85,10 @@ namespace Calvotor.Scanner.OnDemandScan
 
                 if (_fileSystem.File.Exists(path))
                 {
-                    onFile(path);
+                    if (!_whitelist.IsWhitelisted(path))
+                    {
+                        onFile(path);
+                    }
                 }
                 else if (_fileSystem.Directory.Exists(path))
                 {
@@ -95,6 +103,11 @@ namespace Calvotor.Scanner.OnDemandScan
             while (folders.Count > 0)
             {
                 var folder = folders.Pop();
+                if (_whitelist.IsWhitelisted(folder))
+                {
+                    continue;
+                }
+
                 onFolder(folder);
 
                 IEnumerable<string> entries;
@@ -130,7 +143,10 @@ namespace Calvotor.Scanner.OnDemandScan
 
                         if ((attributes & FileAttributes.Directory) == 0)
                         {
-                            onFile(entry);
+                            if (!_whitelist.IsWhitelisted(entry))
+                            {
+                                onFile(entry);
+                            }
                         }
                         else if ((attributes & FileAttributes.ReparsePoint) == 0)
                         {

@@ -143,6 +143,29 @@ namespace Program.Tests.Service
             await _service.Service.ExecuteAsync(new WhitelistRemoveCommand(element)).ConfigureAwait(false);
         }
 
+        [Fact]
+        public async Task ScanOfAWhitelistedFolderLeavesTheTestFile()
+        {
+            await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
+            var element = new WhitelistElement(_folder, WhitelistElementType.Folder);
+            var listed = _service.Callbacks.WaitForAsync<WhitelistCallback>(x => x.Whitelist.Contains(element), Timeout);
+            await _service.Service.ExecuteAsync(new WhitelistAddCommand(element)).ConfigureAwait(false);
+            try
+            {
+                await listed.ConfigureAwait(false);
+                var completed = _service.Callbacks.WaitForAsync<ScanCallback>(x => x.Type == ScanCallbackType.Completed, Timeout);
+
+                await _service.Service.ExecuteAsync(new StartScanCommand(OnDemandScanType.Custom, new[] { _folder }, AntivirusReason.UI)).ConfigureAwait(false);
+
+                Assert.Empty((await completed.ConfigureAwait(false)).Threats);
+                Assert.True(File.Exists(_testFile));
+            }
+            finally
+            {
+                await _service.Service.ExecuteAsync(new WhitelistRemoveCommand(element)).ConfigureAwait(false);
+            }
+        }
+
         /// <summary>
         /// The quick scan page's report preview is not shown here.
         /// </summary>

@@ -28,6 +28,7 @@ public sealed class ScannerComponent
 
         registrar.RegisterSingleton<ILongPathHelper, LongPathHelper>();
         registrar.RegisterSingleton<ILogicalPathResolver, LogicalPathResolver>();
+        registrar.RegisterSingleton<ISymlinkResolver, OnAccessScanImpl.NoneSymlinkResolver>();
 
         // One singleton serves all three interfaces, so on-access state, controls and ransomware
         // events share the same instance.

@@ -935,7 +935,7 @@ internal sealed class OnAccessScanImpl :
     /// <summary>
     /// Resolves nothing and reports false, so the allow-list matches paths exactly as given.
     /// </summary>
-    private class NoneSymlinkResolver : ISymlinkResolver
+    internal class NoneSymlinkResolver : ISymlinkResolver
     {
         public bool TryResolve(string filePath, out string? target)
         {
