@@ -140,20 +140,7 @@ namespace Program.Tests.Service
         }
 
         [Fact]
-        public async Task WhitelistAddListsTheFolder()
-        {
-            var element = new WhitelistElement(_folder, WhitelistElementType.Folder);
-            var listed = _service.Callbacks.WaitForAsync<WhitelistCallback>(x => x.Whitelist.Contains(element), Timeout);
-
-            await _service.Service.ExecuteAsync(new WhitelistAddCommand(element)).ConfigureAwait(false);
-
-            await listed.ConfigureAwait(false);
-
-            await _service.Service.ExecuteAsync(new WhitelistRemoveCommand(element)).ConfigureAwait(false);
-        }
-
-        [Fact]
-        public async Task ScanOfAWhitelistedFolderLeavesTheTestFile()
+        public async Task WhitelistAddListsTheFolderAndAScanOfItLeavesTheTestFile()
         {
             await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
             var element = new WhitelistElement(_folder, WhitelistElementType.Folder);
