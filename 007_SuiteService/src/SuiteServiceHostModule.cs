@@ -124,6 +124,7 @@ namespace Suite.Service
             // flags, an invalid token and an unauthorized state.
             _valueProviderRegistrar.Register<Bool>(Definitions.IapProductValue, Valuable.Create(Bool.False));
             _valueProviderRegistrar.Register<IAuthToken>(Definitions.AuthTokenValue, Valuable.Create<IAuthToken>(AuthToken.Invalid));
+            _valueProviderRegistrar.Register<string>(Definitions.UnifiedApiTokenValue, Valuable.Create<string>(null));
             _valueProviderRegistrar.Register<AuthState>(Definitions.AuthStateValue, Valuable.Create(AuthState.Unauthorized));
             _valueProviderRegistrar.Register<Bool>(SdkValueProvider.IsTestEnvironment, Valuable.Create(Bool.False));
             _valueProviderRegistrar.Register<Bool>(ValueKeys.Connectivity.TrafficDiverted, Valuable.Create(Bool.False));

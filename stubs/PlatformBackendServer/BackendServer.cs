@@ -117,6 +117,13 @@ namespace PlatformBackendServer
                 return Ok(new JObject());
             }
 
+            // The public address lookup (the path the service's lookup asks): the caller's address
+            // as this server sees it; where that address is, this server can't tell.
+            if (method == "GET" && path == "addresslookup.example")
+            {
+                return Ok(new JObject { ["ip"] = request.RemoteEndPoint.Address.ToString(), ["isp"] = string.Empty, ["country_code"] = string.Empty, ["country_name"] = string.Empty, ["city"] = string.Empty });
+            }
+
             if (method != "POST")
             {
                 return Error(404, "Not found");
@@ -161,9 +168,7 @@ namespace PlatformBackendServer
                 case "subscription/status":
                     return SubscriptionStatus(_state.UserOfAccessToken(AccessToken(request)));
                 case "vpn/authentication":
-                    return _state.VpnLogin == null
-                        ? Error(404, "No VPN account")
-                        : Ok(new JObject { ["jwt"] = _state.VpnLogin, ["authentication_method"] = "OAuth" });
+                    return VpnAuthentication(_state.UserOfAccessToken(AccessToken(request)));
             }
 
             if (path.StartsWith("elite/", StringComparison.Ordinal))
@@ -426,6 +431,23 @@ namespace PlatformBackendServer
             ["email"] = user?.Email,
             ["expires"] = user?.IsPaid == true ? user.SubscriptionEnds.UtcDateTime : (DateTime?)null,
         });
+
+        /// <summary>
+        /// The unified API's VPN token: the VPN backend's login, for the bearer's account while
+        /// billing holds it paid. An anonymous or unpaid account is refused with the API's error
+        /// code 3 (unauthorized), which the service's VPN sign-in ends on without signing out.
+        /// </summary>
+        private Reply VpnAuthentication(User? user)
+        {
+            if (user?.IsPaid != true)
+            {
+                return new Reply(403, new JObject { ["code"] = 3, ["message"] = "No paid subscription" });
+            }
+
+            return _state.VpnLogin == null
+                ? Error(404, "No VPN account")
+                : Ok(new JObject { ["jwt"] = _state.VpnLogin, ["authentication_method"] = "OAuth" });
+        }
 
         // ── Device registry ──────────────────────────────────────────────────────────────────
 

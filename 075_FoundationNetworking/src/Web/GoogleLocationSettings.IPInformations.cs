@@ -47,9 +47,9 @@ namespace Foundation.Networking.Web
         private readonly Random RandomNumberGenerator = new Random();
 
         /// <summary>
-        /// Represents the base IP information endpoint.
+        /// Represents the base IP information endpoint: the PlatformBackendUrl setting when it is set.
         /// </summary>
-        private readonly Uri BaseIpInfoUri = new Uri(Uri.UriSchemeHttps + Uri.SchemeDelimiter + HostName + "/");
+        private readonly Uri BaseIpInfoUri = Foundation.ServiceDiscovery.PlatformBackendSetting.TryGetUrl(out var backendUrl) ? backendUrl : new Uri(Uri.UriSchemeHttps + Uri.SchemeDelimiter + HostName + "/");
 
         /// <summary>
         ///   Represents the managed <see cref="TaskJointExt{T}"/> instance for <see cref="GetIPInformationAsync"/>.

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Foundation.Common;
 using Foundation.Composition;
@@ -50,7 +51,8 @@ namespace Program.Tests.Service
         /// <summary>
         /// The client's locations page, as a paid account signed in through the client's auth
         /// state service sees it: the location chosen there connects over WireGuard through the
-        /// VPN backend stand-in, and the client's connection service disconnects it.
+        /// VPN backend stand-in, and the client's connection service disconnects it; the public
+        /// address is looked up again then. Before it is paid, the account's connect fails.
         /// </summary>
         [Fact]
         public async Task ChosenLocationConnectsOverWireGuardAndDisconnects()
@@ -61,9 +63,16 @@ namespace Program.Tests.Service
                 new PluginInitializationRoutines(), invalidated, new ChannelInvalidationRoutines(), _service.Callbacks);
             auth.Initialize();
             await initialization.WaitForInitializationAsync().ConfigureAwait(false);
-            await _service.SetPaidAsync(ServiceFixture.UnpaidEmail, true).ConfigureAwait(false);
             try
             {
+                // While billing holds the account unpaid, the platform hands it no VPN login: its connect fails.
+                await auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
+                var failed = _service.Callbacks.WaitForAsync<FailedToConnectCallback>(_ => true, TimeSpan.FromSeconds(60));
+                await Assert.ThrowsAsync<ServiceFaultException>(() => _service.Service.ExecuteAsync(new VpnConnectCommand { Location = "DE", Reason = new Reason("Test", Reason.ReasonTrigger.User) })).ConfigureAwait(false);
+                await failed.ConfigureAwait(false);
+                await auth.SignOutAsync().ConfigureAwait(false);
+
+                await _service.SetPaidAsync(ServiceFixture.UnpaidEmail, true).ConfigureAwait(false);
                 await auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
                 await Wait.UntilAsync(() => auth.AuthState.Subscription.IsPremium).ConfigureAwait(false);
 
@@ -81,8 +90,12 @@ namespace Program.Tests.Service
                 page.Locations.Single(location => location.Code == "DE").ConnectCommand.Execute(null);
 
                 await Wait.UntilAsync(() => connection.State == ConnectionState.Connected && page.IsConnected).ConfigureAwait(false);
+                var lookedUp = _service.Callbacks.WaitForAsync<IPInformationCallback>(callback => IPAddress.Loopback.Equals(callback.IPInformation.Address), TimeSpan.FromSeconds(60));
                 await connection.DisconnectAsync(new Reason("Test", Reason.ReasonTrigger.User)).ConfigureAwait(false);
                 await Wait.UntilAsync(() => connection.State == ConnectionState.Disconnected && !page.IsConnected).ConfigureAwait(false);
+
+                // The public address, looked up again at the disconnect, as the platform stand-in sees the service.
+                await lookedUp.ConfigureAwait(false);
             }
             finally
             {

@@ -25,6 +25,7 @@ namespace Suite.Service.Account.Auth
 		readonly ISuiteAuthService                             _authService;
 		readonly ICalendarTimeService                          _calendarTimeService;
 		readonly IValueProvider<IAuthToken>                    _authTokenAccess;
+		readonly IValueProvider<string>                        _unifiedApiTokenAccess;
 		readonly IValueProvider<Bool>                          _iapProductAccess;
 		readonly IValueProvider<AuthState>                     _authStateAccess;
 		readonly Dictionary<ClientIdentity, SortableAuthState> _authStates;
@@ -45,6 +46,7 @@ namespace Suite.Service.Account.Auth
 			_calendarTimeService = calendarTimeService;
 			_authStateAccess     = valueProviderCatalog.Get<AuthState>(Definitions.AuthStateValue);
 			_authTokenAccess     = valueProviderCatalog.Get<IAuthToken>(Definitions.AuthTokenValue);
+			_unifiedApiTokenAccess = valueProviderCatalog.Get<string>(Definitions.UnifiedApiTokenValue);
 			_iapProductAccess    = valueProviderCatalog.Get<Bool>(Definitions.IapProductValue);
 			_authStates          = new Dictionary<ClientIdentity, SortableAuthState>();
 		}
@@ -96,10 +98,11 @@ namespace Suite.Service.Account.Auth
 				// cleared along with it.
 				var authState             = lastSortableAuthState is null ? AuthState.Unauthorized : lastSortableAuthState.AuthState;
 
-				// All three values are set under the lock, so two concurrent changes cannot
+				// All the values are set under the lock, so two concurrent changes cannot
 				// publish a state with another state's token or flag.
 				_authStateAccess.TrySetValue(authState);
 				_authTokenAccess.TrySetValue(authState.AccessToken);
+				_unifiedApiTokenAccess.TrySetValue(authState.AccessToken?.ToString());
 				_iapProductAccess.TrySetValue(new Bool(authState.Subscription.IsPremium));
 			}
 		}

@@ -11,5 +11,8 @@ namespace Suite.Service.Account.Auth
         public const string AuthTokenValue = "AuthToken";
 
         public const string IapProductValue = "IsPremium";
+
+        /// <summary>The token the unified account API's calls carry (the VPN token, the subscription).</summary>
+        public const string UnifiedApiTokenValue = "UnifiedApi.AuthorizationToken";
     }
 }
