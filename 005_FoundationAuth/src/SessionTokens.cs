@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
 
 namespace Foundation.Auth
 {
@@ -36,18 +37,21 @@ namespace Foundation.Auth
 		/// The Elite token associated to the supplied Auth Token.
 		/// </summary>
 		[DataMember]
+		[JsonProperty(TypeNameHandling = TypeNameHandling.Auto)]
 		public IAuthToken EliteToken { get; init; }
 
 		/// <summary>
 		/// The Auth token.
 		/// </summary>
 		[DataMember]
+		[JsonProperty(TypeNameHandling = TypeNameHandling.Auto)]
 		public IAuthToken AccessToken { get; init; }
 
 		/// <summary>
 		/// The Refresh token to refresh the Access token.
 		/// </summary>
 		[DataMember]
+		[JsonProperty(TypeNameHandling = TypeNameHandling.Auto)]
 		public IAuthToken RefreshToken { get; init; }
 	}
 }

@@ -14,6 +14,7 @@ using Suite.Client.Communication;
 using Suite.Client.Presentation.ViewModels;
 using Suite.Client.Presentation.Workflows.Profile;
 using Suite.Common.Account;
+using Suite.Common.Communication.Commands;
 using Suite.Common.Communication.Queries;
 using Xunit;
 
@@ -122,6 +123,44 @@ namespace Program.Tests.Service
             };
             _auth.AuthStateChanged += handler;
             return Wait.ForAsync(changed.Task);
+        }
+    }
+
+    /// <summary>
+    /// The service's restart, on a service of its own.
+    /// </summary>
+    [Collection(ServiceRestartCollection.Name)]
+    public sealed class AccountRestartTests
+    {
+        private readonly ServiceFixture _service;
+
+        public AccountRestartTests(ServiceFixture service)
+        {
+            _service = service;
+        }
+
+        [Fact]
+        public async Task SessionIsBackAfterARestart()
+        {
+            var invalidated = new CommunicationInvalidatedActions(_service.Client.GetInstance<ICommandQueryHandlerComponentAvailability>());
+            using (var auth = new AuthControlService(NullLogger<AuthControlService>.Instance, _service.Service, new InitializationRoutines(),
+                       new PluginInitializationRoutines(), invalidated, new ChannelInvalidationRoutines(), _service.Callbacks))
+            {
+                await auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
+            }
+
+            invalidated.Dispose();
+            _service.Restart();
+            try
+            {
+                var authState = (await _service.Service.RequestAsync<AuthStateResponse>(new AuthStateQuery()).ConfigureAwait(false)).AuthState;
+                Assert.True(authState.IsAuthorized());
+                Assert.Equal(ServiceFixture.UnpaidEmail, authState.Subscription.Email, StringComparer.OrdinalIgnoreCase);
+            }
+            finally
+            {
+                await _service.Service.ExecuteAsync(new SignOutCommand()).ConfigureAwait(false);
+            }
         }
     }
 }

@@ -40,7 +40,8 @@ namespace Program.Tests.Service
         private readonly string _lockFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".lock");
         private readonly StandInServer _backend;
         private readonly StandInServer _vpnBackend;
-        private readonly Process _service;
+        private readonly int _rpcPort = LoopbackPort.Free();
+        private Process _service;
 
         public ServiceFixture()
         {
@@ -61,26 +62,13 @@ namespace Program.Tests.Service
             EngineSetup.Install();
 
             Directory.CreateDirectory(TempFolder);
-            var rpcPort = LoopbackPort.Free();
-            _service = StartService(rpcPort.ToString());
-            WaitForPort(rpcPort);
+            _service = StartService(_rpcPort.ToString());
+            WaitForPort(_rpcPort);
 
             Program.Tests.Rpc.TestTransportedTypes.Register();
             // The client's composition: its communication component and its transport scans.
-            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", rpcPort.ToString());
-            var client = new SimpleInjectorCompositor().Create("Client")
-                .AddComponent<NLogComponent>()
-                .AddComponent<RpcCommonComponent>()
-                .AddComponent(new ClientCommunicationComponent())
-                // The RPC address carries the product's name and the version of the service's own assembly.
-                .AddComponent(CompositionComponent.Create(registrar =>
-                    registrar.RegisterInstance<IProductInstance>(new TestProduct(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe")).GetProductVersionShort()))));
-            foreach (var pattern in AssemblyPatterns.EnumerateTransportAssemblyPatterns())
-            {
-                client = client.AddComponent(ReflectionModule.All(pattern, "Transport"));
-            }
-
-            Client = client.Build();
+            Environment.SetEnvironmentVariable("SUITE_RPC_PORT", _rpcPort.ToString());
+            Client = BuildClient();
 
             // The client's first call, as at its start, opens the channel and subscribes it to the callbacks.
             Service.RequestAsync<AuthStateResponse>(new AuthStateQuery()).GetAwaiter().GetResult();
@@ -93,7 +81,7 @@ namespace Program.Tests.Service
         /// </summary>
         public string TempFolder { get; } = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-        public ICompositionContainer Client { get; }
+        public ICompositionContainer Client { get; private set; }
 
         public IServiceManagement Service => Client.GetInstance<IServiceManagement>();
 
@@ -135,6 +123,19 @@ namespace Program.Tests.Service
         }
 
         /// <summary>
+        /// Stops the service and starts it again on the same port and data, with a new client: under
+        /// Mono the old client's channel never learns that the service ended.
+        /// </summary>
+        public void Restart()
+        {
+            Client.Dispose();
+            Stop();
+            _service = StartService(_rpcPort.ToString());
+            WaitForPort(_rpcPort);
+            Client = BuildClient();
+        }
+
+        /// <summary>
         /// Posts to the stand-in's own test route, the only way an account becomes paid.
         /// </summary>
         public async Task SetPaidAsync(string email, bool paid)
@@ -145,6 +146,23 @@ namespace Program.Tests.Service
                 : "{\"active\":false}";
             using var response = await http.PostAsync(new Uri(BackendUrl, "test/users/" + email + "/subscription"), new StringContent(body)).ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
+        }
+
+        private ICompositionContainer BuildClient()
+        {
+            var client = new SimpleInjectorCompositor().Create("Client")
+                .AddComponent<NLogComponent>()
+                .AddComponent<RpcCommonComponent>()
+                .AddComponent(new ClientCommunicationComponent())
+                // The RPC address carries the product's name and the version of the service's own assembly.
+                .AddComponent(CompositionComponent.Create(registrar =>
+                    registrar.RegisterInstance<IProductInstance>(new TestProduct(Assembly.LoadFrom(Path.Combine(_folder, "Suite.Service.exe")).GetProductVersionShort()))));
+            foreach (var pattern in AssemblyPatterns.EnumerateTransportAssemblyPatterns())
+            {
+                client = client.AddComponent(ReflectionModule.All(pattern, "Transport"));
+            }
+
+            return client.Build();
         }
 
         private Process StartService(string rpcPort)
@@ -207,5 +225,14 @@ namespace Program.Tests.Service
     public sealed class ServiceStopCollection : ICollectionFixture<ServiceFixture>
     {
         public const string Name = "Service stop";
+    }
+
+    /// <summary>
+    /// A service of its own for the test that restarts it.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class ServiceRestartCollection : ICollectionFixture<ServiceFixture>
+    {
+        public const string Name = "Service restart";
     }
 }

@@ -24,7 +24,7 @@ namespace Suite.Service.Account.Auth;
 /// Control user authorization per client
 /// Login, logout
 /// </summary>
-internal sealed class SuiteAuthService : ISuiteAuthService
+internal sealed class SuiteAuthService : ISuiteAuthService, IInitializable
 {
     private readonly ILogger _logger;
     private readonly IClientScopeStorageCatalog _clientScopeStorageCatalog;
