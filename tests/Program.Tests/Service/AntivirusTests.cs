@@ -64,6 +64,9 @@ namespace Program.Tests.Service
         {
             // As the client, which offers a scan once the service tells it the engine runs.
             await _service.Callbacks.WaitForAsync<AvStatusCallback>(x => x.EngineState == EngineState.Running, Timeout).ConfigureAwait(false);
+            // A history entry's delete finds its scan by the second the scan started in: this scan
+            // starts in a later second than the custom scans of the tests before it.
+            await Task.Delay(TimeSpan.FromSeconds(1)).ConfigureAwait(false);
 
             var completed = _service.Callbacks.WaitForAsync<ScanCallback>(x => x.Type == ScanCallbackType.Completed, Timeout);
             var quarantined = _service.Callbacks.WaitForAsync<QuarantineChangedCallback>(x => x.Items.Any(item => item.OriginalLocation == _testFile), Timeout);
