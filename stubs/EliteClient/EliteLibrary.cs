@@ -1,5 +1,5 @@
 // Stands in for the account ("Elite") client library, a native DLL that can't be had: it keeps the
-// session (the Elite token) and the device hash, and sends each call to the platform backend at
+// session (the Elite token) and the device hash in its data folder across runs, and sends each call to the platform backend at
 // "<PlatformBackendUrl>/elite/<call>" as JSON, with the session in X-Elite-Token.
 using System;
 using System.Configuration;
@@ -43,6 +43,7 @@ namespace Foundation.AuraPlatform.Auth.Elite
             lock (Sync)
             {
                 _dataFolder = dataFolder;
+                _token = ReadSession();
             }
 
             return Ok;
@@ -53,6 +54,7 @@ namespace Foundation.AuraPlatform.Auth.Elite
             lock (Sync)
             {
                 _token = token ?? string.Empty;
+                KeepSessionFile();
             }
 
             return Ok;
@@ -65,6 +67,7 @@ namespace Foundation.AuraPlatform.Auth.Elite
             lock (Sync)
             {
                 _token = string.Empty;
+                KeepSessionFile();
             }
 
             return result;
@@ -75,6 +78,7 @@ namespace Foundation.AuraPlatform.Auth.Elite
             lock (Sync)
             {
                 _token = string.Empty;
+                KeepSessionFile();
             }
 
             return Ok;
@@ -216,6 +220,43 @@ namespace Foundation.AuraPlatform.Auth.Elite
             }
 
             return false;
+        }
+
+        private static string SessionPath => string.IsNullOrEmpty(_dataFolder) ? null : Path.Combine(_dataFolder, "session");
+
+        private static string ReadSession()
+        {
+            try
+            {
+                return SessionPath != null && File.Exists(SessionPath) ? File.ReadAllText(SessionPath).Trim() : string.Empty;
+            }
+            catch (IOException)
+            {
+                return string.Empty;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return string.Empty;
+            }
+        }
+
+        /// <summary>The session is kept in the data folder, so a restarted program finds it.</summary>
+        private static void KeepSessionFile()
+        {
+            try
+            {
+                if (SessionPath != null)
+                {
+                    Directory.CreateDirectory(_dataFolder);
+                    File.WriteAllText(SessionPath, _token);
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 
         /// <summary>

@@ -149,6 +149,8 @@ namespace Program.Tests.Service
                 await auth.SignInAsync(ServiceFixture.UnpaidEmail, ClientAccount.Secure(ServiceFixture.UnpaidPassword)).ConfigureAwait(false);
             }
 
+            // The account's TotalCleaner enrolment, which the account library's session answers.
+            await _service.Service.RequestAsync<TotalCleanerStatusResponse>(new TotalCleanerStatusQuery(false)).ConfigureAwait(false);
             invalidated.Dispose();
             _service.Restart();
             try
@@ -156,6 +158,7 @@ namespace Program.Tests.Service
                 var authState = (await _service.Service.RequestAsync<AuthStateResponse>(new AuthStateQuery()).ConfigureAwait(false)).AuthState;
                 Assert.True(authState.IsAuthorized());
                 Assert.Equal(ServiceFixture.UnpaidEmail, authState.Subscription.Email, StringComparer.OrdinalIgnoreCase);
+                Assert.True((await _service.Service.RequestAsync<TotalCleanerStatusResponse>(new TotalCleanerStatusQuery(true)).ConfigureAwait(false)).Status.IsActivated);
             }
             finally
             {
