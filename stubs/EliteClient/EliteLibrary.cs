@@ -1,6 +1,7 @@
 // Stands in for the account ("Elite") client library, a native DLL that can't be had: it keeps the
-// session (the Elite token) and the device hash in its data folder across runs, and sends each call to the platform backend at
-// "<PlatformBackendUrl>/elite/<call>" as JSON, with the session in X-Elite-Token.
+// session (the Elite token) and the device hash in its data folder across runs, and sends each call
+// to the platform backend at "<PlatformBackendUrl>/elite/<call>" as JSON, with the session in
+// X-Elite-Token.
 using System;
 using System.Configuration;
 using System.IO;
@@ -63,26 +64,11 @@ namespace Foundation.AuraPlatform.Auth.Elite
         public static int Logout()
         {
             var result = Call("logout", new { }, null, 0, keepSession: false);
-
-            lock (Sync)
-            {
-                _token = string.Empty;
-                KeepSessionFile();
-            }
-
+            SetToken(string.Empty);
             return result;
         }
 
-        public static int Clean()
-        {
-            lock (Sync)
-            {
-                _token = string.Empty;
-                KeepSessionFile();
-            }
-
-            return Ok;
-        }
+        public static int Clean() => SetToken(string.Empty);
 
         /// <summary>
         /// Posts the call; on success writes the answer, else the error text. A session answer (one
