@@ -183,7 +183,10 @@ namespace Suite.Service.Av.History
 
         private void Load()
         {
-            _scanHistory.UnionWith(_scanHistoryPersister.Load());
+            lock (_stateLock)
+            {
+                _scanHistory.UnionWith(_scanHistoryPersister.Load());
+            }
         }
 
         private sealed class ScanInfoComparer : IComparer<ScanInfo>
