@@ -287,10 +287,15 @@ namespace Suite.Service.Av.Internal
             // Reads CurrentScanInfo, which still holds the previous progress; the caller's new
             // record is stored only after this returns, so the estimate lags one update behind.
             var percentagesLeft = Percentage.Completed - this.CurrentScanInfo.Progress;
-            // The estimate scales active elapsed time by the fraction still left. Example: 2
-            // minutes active with 40% done leaves 0.6, giving 72 seconds. At zero progress the
-            // estimate equals the elapsed time.
-            return TimeSpan.FromTicks((long) (elapsedTime.Ticks * percentagesLeft.Normalized));
+            // The estimate scales active elapsed time by the ratio of work left to work done.
+            // Example: 2 minutes active with 40% done gives 0.6 / 0.4, so 3 minutes. At zero
+            // progress the estimate is unknown.
+            var percentagesDone = this.CurrentScanInfo.Progress.Normalized;
+            if (percentagesDone <= 0)
+            {
+                return Timeout.InfiniteTimeSpan;
+            }
+            return TimeSpan.FromTicks((long) (elapsedTime.Ticks * percentagesLeft.Normalized / percentagesDone));
         }
 
         private TimeSpan GetElapsedScanTime()
