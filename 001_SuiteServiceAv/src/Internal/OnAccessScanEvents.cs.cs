@@ -22,6 +22,7 @@ namespace Suite.Service.Av.Internal
 		private readonly object _gate;
 		private readonly DebounceAction _endScanDebounceAction;
 		private ScanInfo _currentScanInfo;
+		private int _currentItemsCount;
 		public event EventHandler<ValueEventArgs<ScanInfo>> Started;
 		public event EventHandler<ValueEventArgs<ScanInfo>> Completed;
 		public event EventHandler<ValueEventArgs<ScanInfo>> Canceled { add { } remove { } }
@@ -59,6 +60,7 @@ namespace Suite.Service.Av.Internal
 		{
 			var now = DateTimeOffset.Now;
 			ScanInfo scanInfo;
+			int itemsCount;
 
 			lock ( _gate )
 			{
@@ -71,6 +73,8 @@ namespace Suite.Service.Av.Internal
 					ActionMetadata = new ScanActionMetadata( AntivirusReason.OnAccess ),
 				};
 				_currentScanInfo = null;
+				itemsCount = _currentItemsCount;
+				_currentItemsCount = 0;
 			}
 
 			// Started and Completed are both raised here, after the quiet period, outside the
@@ -81,8 +85,8 @@ namespace Suite.Service.Av.Internal
 			scanInfo = scanInfo with
 			{
 				EndTime = now,
-				FilesScannedCount = itemsAddedCount,
-				ThreatsFound = itemsAddedCount,
+				FilesScannedCount = itemsCount,
+				ThreatsFound = itemsCount,
 				ElapsedTime = Timeout.InfiniteTimeSpan
 			};
 			Completed.SafeInvoke( this, new ValueEventArgs<ScanInfo>( scanInfo ) );
@@ -102,6 +106,7 @@ namespace Suite.Service.Av.Internal
 								ScanType = ScanType.Memory,
 								ActionMetadata = new ScanActionMetadata( AntivirusReason.OnAccess ),
 							};
+					_currentItemsCount += e.Items.Count;
 					// Items are recorded only when the scan info carries a Threats collection.
 					if ( _currentScanInfo.Threats is { } threats )
 					{
