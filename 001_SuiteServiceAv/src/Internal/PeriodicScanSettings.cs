@@ -64,6 +64,7 @@ namespace Suite.Service.Av.Internal
                 {
                     _fullScanOperation.Cancel();
                     _quickScanOperation.Cancel();
+                    _quickScanOperation = new NullOperation();
                     // Setting either schedule cancels both operations first, so at most one
                     // recurring scan is ever active; assigning a full schedule also drops any
                     // quick one.
@@ -84,6 +85,7 @@ namespace Suite.Service.Av.Internal
                 {
                     _fullScanOperation.Cancel();
                     _quickScanOperation.Cancel();
+                    _fullScanOperation = new NullOperation();
                     // Scan paths are captured as an array when scheduling, so later changes to
                     // Paths only apply after a schedule is set again.
                     _quickScanOperation = value == ScheduleRule.Never ? new NullOperation() : _scanScheduler.Schedule(OnDemandScanType.Quick, Paths.ToArray(), AntivirusReason.Schedule, value);
