@@ -119,10 +119,9 @@ namespace Suite.Service.Av.Internal
         {
             _clientLauncherService.StartInUserSession();
 
-            // EnableAsync is only called while the setting is in the Disabling or Enabling state.
-            // In any other state, this command only launches the client.
-            if (_onAccessScanSettingProvider.State == AvOnAccessScanSettingState.Disabling
-                || _onAccessScanSettingProvider.State == AvOnAccessScanSettingState.Enabling)
+            // EnableAsync is called unless protection is already enabled, so a disabled or paused
+            // protection is turned on; when enabled, this command only launches the client.
+            if (_onAccessScanSettingProvider.State != AvOnAccessScanSettingState.Enabled)
             {
                 try
                 {
