@@ -13,10 +13,10 @@ internal sealed class SuiteEventLogFilesGatherer : EventLogFilesGathererBase
 
   public SuiteEventLogFilesGatherer(IFileSystem fileSystem) : base(fileSystem)
   {
-    // The trailing asterisk inside each provider name matches any provider whose name starts with
-    // either display name.
-    _eventLogQuery = "*[System[Provider[@Name='" + Defs.ProductVersionedServiceDisplayName + "*' or @Name='" +
-                     Defs.ProductVersionedServiceDisplayName2 + "*']]]";
+    // Matches providers whose name equals either display name; event log queries compare names
+    // exactly.
+    _eventLogQuery = "*[System[Provider[@Name='" + Defs.ProductVersionedServiceDisplayName + "' or @Name='" +
+                     Defs.ProductVersionedServiceDisplayName2 + "']]]";
 
     // Extra runtime and crash sources from the Application log, gathered besides the query above.
     _eventLogList = new[]
