@@ -28,7 +28,7 @@ namespace Suite.Diagnostics.LogsGatherers
             await Task.CompletedTask.ConfigureAwait(false);
 
             // A missing folder is skipped rather than treated as an error.
-            var varDrivers = Path.Combine(GetFolderPath(), "Velraren Software", "Velraren", "AvDrivers", "log");
+            var varDrivers = Path.Combine(GetFolderPath(), "Velraren", "AvDrivers", "log");
             if (FileSystem.Directory.Exists(varDrivers))
             {
                 // Only files directly in the folder are taken, not subfolders.
@@ -40,7 +40,7 @@ namespace Suite.Diagnostics.LogsGatherers
 
             // The older folder under common application data is also searched, so files from both
             // places are returned.
-            var legacy = Path.Combine(GetProgramData(), "Velraren Software", "Velraren", "log", "av-drivers");
+            var legacy = Path.Combine(GetProgramData(), "Velraren", "log", "av-drivers");
             if (FileSystem.Directory.Exists(legacy))
             {
                 foreach (var path in FileSystem.Directory.EnumerateFiles(legacy))
