@@ -75,8 +75,8 @@ namespace Suite.Diagnostics.Services
 		{
 			if(isDriverUpdated)
 			{
-				// The prefix is added again here on top of drvstoreValueName.
-				container.Write("\\??\\" + drvstoreValueName, string.Empty);
+				// drvstoreValueName already carries the prefix.
+				container.Write(drvstoreValueName, string.Empty);
 			}
 			else
 			{
