@@ -52,13 +52,15 @@ namespace Suite.Diagnostics.Services.Repair
 					return false;
 				}
 
-				// Both streams are read only after exit, so output large enough to fill a pipe
-				// buffer can keep the child from exiting.
-				process.WaitForExit(-1);
+				// Both streams are drained while the child runs, so a full pipe buffer cannot
+				// keep the child from exiting.
+				var errTask = process.StandardError.ReadToEndAsync();
 
 				var stringOut = process.StandardOutput.ReadToEnd();
 
-				var stringErr = process.StandardError.ReadToEnd();
+				var stringErr = errTask.Result;
+
+				process.WaitForExit(-1);
 
 				if(!string.IsNullOrEmpty(stringOut))
 				{
