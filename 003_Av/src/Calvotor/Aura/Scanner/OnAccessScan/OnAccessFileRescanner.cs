@@ -177,9 +177,12 @@ namespace Calvotor.Aura.Scanner.OnAccessScan
         {
             // The first concurrent callback resets the flush event and the last one sets it, so
             // Dispose waits until no callback is running.
-            if (Interlocked.Increment(ref _processingItemsCount) == 1)
+            lock (_itemsGuard)
             {
-                _flushQueueEvent.Reset();
+                if (Interlocked.Increment(ref _processingItemsCount) == 1)
+                {
+                    _flushQueueEvent.Reset();
+                }
             }
 
             try
@@ -202,9 +205,12 @@ namespace Calvotor.Aura.Scanner.OnAccessScan
             }
             finally
             {
-                if (Interlocked.Decrement(ref _processingItemsCount) == 0)
+                lock (_itemsGuard)
                 {
-                    _flushQueueEvent.Set();
+                    if (Interlocked.Decrement(ref _processingItemsCount) == 0)
+                    {
+                        _flushQueueEvent.Set();
+                    }
                 }
             }
         }
