@@ -542,7 +542,7 @@ namespace Calvotor.Aura.Scanner.OnlineScan
             }
 
             // The refresh is given 25 seconds. If the token provider never reports a change, the
-            // worker thread stays blocked on the event after this method returns false.
+            // worker thread stops waiting on the event after the same 25 seconds.
             Task waitTask = Task.Delay(TimeSpan.FromSeconds(25), cts);
             Task refreshTask = Task.Run(this.RefreshAuthTokenAndWait, cts);
 
@@ -577,8 +577,8 @@ namespace Calvotor.Aura.Scanner.OnlineScan
 
             this.authTokenExpirationChecker.RefreshAuthToken();
             // Blocks until AuthTokenProvider_ValueChanged sets the event, meaning a new token
-            // value has arrived.
-            this.authTokenRefreshToken.WaitOne();
+            // value has arrived, or until 25 seconds have passed.
+            this.authTokenRefreshToken.WaitOne(TimeSpan.FromSeconds(25));
         }
 
         private async Task<IReadOnlyDictionary<string, OnlineScanResponse>> SendOnlineScanRequest(IEnumerable<OnlineScanRequest> requests, CancellationToken token)
