@@ -64,14 +64,6 @@ namespace Suite.Client.Av.Presentation
                     .Action<IAvOnboardingViewModel>("CloseAction")
                     .Action(builder => builder.Action(TrackingKeys.Onboarding.CloseControl));
 
-                yield return TrackingDefinitionBuilder
-                    .Action<IAvOnboardingViewModel>("CloseAction")
-                    .Action(builder => builder.Action(TrackingKeys.Onboarding.CloseControl));
-
-                yield return TrackingDefinitionBuilder
-                    .Action<IAvOnboardingViewModel>("CloseAction")
-                    .Action(builder => builder.Action(TrackingKeys.Onboarding.CloseControl));
-
                 // Onboarding for real time protection has its own key group, separate from the
                 // general onboarding close key.
                 yield return TrackingDefinitionBuilder
