@@ -128,10 +128,9 @@ namespace Suite.Client.Av.Presentation.Workflows.Scan
             _logger.LogTrace(nameof(HandleScanCompleted), nameof(e.ScanType), e.ScanType);
             if (e.ScanType != ScanType.OnAccess)
             {
-                // Both flags are reset even with zero threats, so a clean scan still shows its
-                // result and asks for attention.
+                // The result flag is reset even with zero threats, so a clean scan still shows its
+                // result; the attention flag is left to follow the quarantine.
                 _userConsentHistorian.Reset(UserConsentIdentities.AntivirusShowOnDemandScanResult);
-                _userConsentHistorian.Reset(UserConsentIdentities.AntivirusRequiresAttention);
                 ThreatsFound = e.Threats.Count > 0;
             }
         }
