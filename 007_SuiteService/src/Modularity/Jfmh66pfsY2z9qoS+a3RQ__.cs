@@ -24,8 +24,8 @@ namespace Suite.Service.Modularity
     /// </summary>
     private readonly HashSet<IApplicationModuleInfo> LoadedModules;
     /// <summary>
-    /// These are the modules whose plug-ins are currently in the catalog. The set is kept in step
-    /// only through the catalog's change notifications.
+    /// These are the modules whose plug-ins are currently in the catalog. The set is filled from the
+    /// catalog at initialization and then kept in step through the catalog's change notifications.
     /// </summary>
     private readonly HashSet<IApplicationModuleInfo> ModulesToLoad;
     private EventHandler allPluginsLoaded;
@@ -85,6 +85,10 @@ namespace Suite.Service.Modularity
     public void Initialize()
     {
       ((INotifyCollectionChanged)PlugInCatalog.Plugins).CollectionChanged += Plugins_CollectionChanged;
+      foreach (IModulePlugin plugin in PlugInCatalog.Plugins)
+      {
+        ModulesToLoad.Add(plugin.ModuleInfo);
+      }
       // Counting starts only with these subscriptions, so loads reported before Initialize are
       // never added to LoadedModules.
       PlugInNotifyModuleLoad.ModuleLoaded += PlugInNotifyModuleLoad_ModuleLoaded;
