@@ -29,6 +29,7 @@ internal sealed class CalendarScheduler : ICalendarScheduler, IAsyncDisposable, 
     private readonly ITaskQueueOwnershipToken _taskQueueOwnershipToken;
 
     private readonly ITimer _timer;
+    private readonly object _timerLock = new object();
 
     public CalendarScheduler(ICalendarTimeService calendarTimeService, ScheduleTimetable timetable, IFactory<ITimer> timerFactory)
     {
@@ -86,11 +87,14 @@ internal sealed class CalendarScheduler : ICalendarScheduler, IAsyncDisposable, 
 
     private void UpdateTimer()
     {
-        var timeToWait = GetTimerWaitTime();
+        lock (_timerLock)
+        {
+            var timeToWait = GetTimerWaitTime();
 
-        _log.Trace(CultureInfo.InvariantCulture, "Update timer to timeToWait={0}", timeToWait);
-        // One-shot timer (infinite period); each elapse re-arms explicitly.
-        _timer.Change(timeToWait, Timeout.InfiniteTimeSpan);
+            _log.Trace(CultureInfo.InvariantCulture, "Update timer to timeToWait={0}", timeToWait);
+            // One-shot timer (infinite period); each elapse re-arms explicitly.
+            _timer.Change(timeToWait, Timeout.InfiniteTimeSpan);
+        }
     }
 
     private static readonly TimeSpan MaxTimeToWait = TimeSpan.FromDays(30);
