@@ -14,8 +14,10 @@ namespace Suite.Service.Updates
     {
       _updateRunnerTriggers = Check.NotNull(updateRunnerTriggers, nameof(updateRunnerTriggers));
       // Subscribes to catalog changes so that plugins added later are relayed; plugins already
-      // present at this point are not hooked here.
+      // present at this point are hooked here.
       _updateRunnerTriggers.Plugins.CollectionChanged += OnPluginsCollectionChanged;
+      foreach (IUpdateRunnerTrigger plugin in _updateRunnerTriggers.Plugins)
+        plugin.UpdateTriggered += OnUpdateTriggered;
     }
 
     public event EventHandler UpdateTriggered;
