@@ -19,10 +19,10 @@ namespace Foundation.Firewall.Rules
         private readonly ProtocolType ProtocolTypeInternal;
         private readonly FilteringRuleDirection DirectionInternal;
         /// <summary>
-        /// The field default is 0, not a negative number, so a rule that never sets ProcessId
-        /// carries 0 rather than the negative "not set" marker described on ProcessId.
+        /// The field default is -1, so a rule that never sets ProcessId carries the negative
+        /// "not set" marker described on ProcessId.
         /// </summary>
-        private readonly int ProcessIdInternal;
+        private readonly int ProcessIdInternal = -1;
         private readonly string ProcessNameInternal;
         /// <summary>
         /// Defaults to an empty array instead of a default ImmutableArray, so a rule created
