@@ -41,7 +41,12 @@ namespace Calvotor.Aura.Manager.Update.PackageUpdater
             decoratee.SetInstalledPackageVersion(package, version);
         }
 
-        public IDictionary<string, Version> GetInstalledPackages() =>
-            cachedVersions.Concat(decoratee.GetInstalledPackages()).ToDictionary(x => x.Key, x => x.Value);
+        public IDictionary<string, Version> GetInstalledPackages()
+        {
+            var packages = cachedVersions.Concat(decoratee.GetInstalledPackages()).ToDictionary(x => x.Key, x => x.Value);
+            if (TryGetInstalledPackageVersion(Calvotor.Aura.Agent.PackageInfo.CorePackageName, out var engineVersion))
+                packages[Calvotor.Aura.Agent.PackageInfo.CorePackageName] = engineVersion;
+            return packages;
+        }
     }
 }
