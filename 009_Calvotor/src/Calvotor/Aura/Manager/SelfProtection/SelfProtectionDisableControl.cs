@@ -81,9 +81,8 @@ public sealed class SelfProtectionDisableControl : IContainerScopeService
 
         try
         {
-            // Path.Combine keeps the %systemroot% text literally because it is not expanded, so
-            // the result is a path beneath the base directory.
-            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"%systemroot%\system32\cacls.exe");
+            // %systemroot% is expanded first, so Path.Combine yields the rooted system path.
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Environment.ExpandEnvironmentVariables(@"%systemroot%\system32\cacls.exe"));
             if (!File.Exists(path))
                 throw new FileNotFoundException(@"%systemroot%\system32\cacls.exe not found");
 
