@@ -47,6 +47,7 @@ internal class EngineCrashTrackingService : IContainerScopeService, IDisposable,
 
     private readonly ITaskQueueOwnershipToken _taskQueueOwnershipToken;
     private readonly ServiceStatusWatcher _serviceStatusWatcher;
+    private int _crashCheckQueued;
 
     public EngineCrashTrackingService(
         ILogger<EngineCrashTrackingService> logger,
@@ -147,6 +148,12 @@ internal class EngineCrashTrackingService : IContainerScopeService, IDisposable,
         }
 
         if (_serviceStatusWatcher.State == ServiceState.Running)
+        {
+            Interlocked.Exchange(ref _crashCheckQueued, 0);
+            return;
+        }
+
+        if (Interlocked.Exchange(ref _crashCheckQueued, 1) == 1)
         {
             return;
         }
