@@ -62,15 +62,22 @@ namespace Foundation.Sdk.Presentation.Attached
 
 
     /// <summary>
-    /// This property has no change callback, so setting it only stores the value and never writes
-    /// Popup.PlacementRectangle.
+    /// Copied to Popup.PlacementRectangle only while MenuDropAlignment is false, and only when this
+    /// value changes.
     /// </summary>
     public static readonly DependencyProperty PlacementRectangleProperty = DependencyProperty.RegisterAttached(
       name: "PlacementRectangle",
       propertyType: typeof( Rect ),
       ownerType: typeof( PopupProperties ),
       defaultMetadata: new PropertyMetadata(
-        defaultValue: default( Rect )
+        defaultValue: default( Rect ),
+        propertyChangedCallback: (b,
+                                  e) =>
+        {
+          if( b is Popup popup )
+            if( !SystemParameters.MenuDropAlignment )
+              popup.PlacementRectangle = (Rect) e.NewValue;
+        }
       )
     );
 
