@@ -144,7 +144,7 @@ namespace Foundation.Sdk.Presentation.Controls
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             base.OnRenderSizeChanged(sizeInfo);
-            // The radius is taken from Width, so every arc's size and end point is recomputed
+            // The radius is taken from ActualWidth, so every arc's size and end point is recomputed
             // whenever the control is resized.
             this.UpdateArcs();
         }
@@ -206,7 +206,7 @@ namespace Foundation.Sdk.Presentation.Controls
         private void UpdateArcs()
         {
             double angle = this.Angle;
-            double width = this.Width / 2;
+            double width = this.ActualWidth / 2;
 
             // The three figures and the three arcs are only updated as complete groups; before the
             // template is applied nothing is touched.
