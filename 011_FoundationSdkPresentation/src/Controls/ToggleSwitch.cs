@@ -31,16 +31,19 @@ namespace Foundation.Sdk.Presentation.Controls
         /// </summary>
         protected override void OnChecked(RoutedEventArgs e)
         {
+            base.OnChecked(e);
             GotoCheckedState(true);
         }
 
         protected override void OnUnchecked(RoutedEventArgs e)
         {
+            base.OnUnchecked(e);
             GotoCheckedState(true);
         }
 
         protected override void OnIndeterminate(RoutedEventArgs e)
         {
+            base.OnIndeterminate(e);
             GotoCheckedState(true);
         }
 
