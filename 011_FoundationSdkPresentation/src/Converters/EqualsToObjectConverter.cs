@@ -44,7 +44,7 @@ namespace Foundation.Sdk.Presentation.Converters
 
 			// The parameter is converted to the value's runtime type, so a string "3" in markup
 			// can match an int 3; a parameter that cannot convert throws here.
-			var parameterValue = (parameter.GetType() == targetType) ? parameter : System.Convert.ChangeType(parameter, value.GetType(), culture);
+			var parameterValue = (parameter.GetType() == value.GetType()) ? parameter : System.Convert.ChangeType(parameter, value.GetType(), culture);
 
 			if(!value.Equals(parameterValue))
 			{
@@ -61,7 +61,7 @@ namespace Foundation.Sdk.Presentation.Converters
 				return DependencyProperty.UnsetValue;
 			}
 
-			var parameterValue = (parameter.GetType() == targetType) ? parameter : System.Convert.ChangeType(parameter, value.GetType(), culture);
+			var parameterValue = (parameter.GetType() == targetType) ? parameter : System.Convert.ChangeType(parameter, targetType, culture);
 
 			// Only when the bound value is Equality does the parameter flow back to the source;
 			// any other value leaves the source untouched.
