@@ -18,12 +18,12 @@ namespace Foundation.Sdk.Presentation.Converters
 		}
 
 		/// <summary>
-		/// Both directions multiply by the same factor, so a round trip scales twice rather than
-		/// restoring the source value.
+		/// The reverse direction multiplies by the reciprocal of the factor, so a round trip
+		/// restores the source value.
 		/// </summary>
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			return MultiplyValue(value, (double)parameter);
+			return MultiplyValue(value, 1.0 / (double)parameter);
 		}
 
 		private static object MultiplyValue(object value, Double multiplier)
