@@ -9,7 +9,7 @@ namespace Foundation.Sdk.Presentation.Dialogs
   {
     /// <summary>
     /// Each filter becomes "Description (*.a;*.b)|*.a;*.b" and the filters are joined with "|".
-    /// Extensions are expected to start with the dot, e.g. ".txt" gives "*.txt".
+    /// Extensions are expected to start with the wildcard and the dot, e.g. "*.txt".
     /// </summary>
     public static string BuildFilterString(IEnumerable<FileDialogFilter> filters)
     {
@@ -19,8 +19,7 @@ namespace Foundation.Sdk.Presentation.Dialogs
             CultureInfo.InvariantCulture,
             "{0} ({1})|{1}",
             filter.Description,
-            string.Join(";", filter.FileExtensions.Select(
-              s => "*" + s))));
+            string.Join(";", filter.FileExtensions)));
 
       return string.Join("|", parts);
     }
