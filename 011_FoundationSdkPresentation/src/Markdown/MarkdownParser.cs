@@ -136,7 +136,10 @@ namespace Foundation.Sdk.Presentation.Markdown
                             // The tag length is the whole "{...}" including both braces, e.g.
                             // "{c:red}" is 7 characters.
                             if (TryParseTag(hasOpenedTag, tagBlockContent, i, closingBrace + 1, out var foundTag))
+                            {
                                 tags.Add(foundTag);
+                                i += closingBrace;
+                            }
                         }
                         break;
                 }
