@@ -42,7 +42,7 @@ namespace Foundation.Sdk.Presentation.Markdown.Rendering
                     case BlockType.Hyperlink:
                         var hyper = new Hyperlink(inline)
                         {
-                            NavigateUri = new Uri(format.Parameter)
+                            NavigateUri = Uri.TryCreate(format.Parameter, UriKind.Absolute, out var uri) ? uri : null
                         };
                         hyper.RequestNavigate += OnRequestNavigate;
                         inline = (hyper);
