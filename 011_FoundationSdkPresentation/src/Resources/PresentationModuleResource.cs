@@ -139,7 +139,7 @@ namespace Foundation.Sdk.Presentation.Resources
         protected static Uri BuildUri(string relativePath)
         {
             var callingAssembly = Assembly.GetCallingAssembly();
-            return new Uri($"/{callingAssembly.GetName().Name};component/{relativePath}");
+            return new Uri($"/{callingAssembly.GetName().Name};component/{relativePath}", UriKind.Relative);
         }
 
         /// <summary>
