@@ -59,11 +59,16 @@ namespace Foundation.Sdk.Presentation.ViewModels.Tracking.Internal
     /// </summary>
     private void HandleAttach(IViewModel viewModel, Region region, ViewModelTracker parentTracker = null)
     {
+      bool hasContract = false;
+      ViewModelTracker childParentTracker = null;
       foreach (Type viewModelContract in viewModel.GetType().GetViewModelContracts())
       {
+        hasContract = true;
+        ViewModelTracker tracker = AttachReporter(viewModel, viewModelContract, parentTracker);
+        childParentTracker = childParentTracker ?? tracker;
         // A contract without a definition, or a non-standalone view, stores None, so the region's
         // previous key is overwritten rather than kept.
-        TrackingKey key = AttachReporter(viewModel, viewModelContract, parentTracker)?.TrackViewEvent() ?? TrackingKey.None;
+        TrackingKey key = tracker?.TrackViewEvent() ?? TrackingKey.None;
         // Only navigated view models have a region; children attached through listeners pass null
         // and never change the region map.
         if (region != null)
@@ -71,21 +76,23 @@ namespace Foundation.Sdk.Presentation.ViewModels.Tracking.Internal
           mCurrentViewKeysByRegion[region] = key;
         }
       }
+
+      if (hasContract)
+      {
+        // Children attach recursively, once per view model, with the first tracker as parent, which
+        // lets DeriveParentPlacementSource resolve through the chain.
+        new ViewModelChildrenListener(viewModel, childVm => HandleAttach(childVm, region: null, parentTracker: childParentTracker), childVm => { });
+      }
     }
 
     /// <summary>
-    /// Returns null when the contract has no definition, but children are still listened to, so
-    /// they attach with a null parent tracker.
+    /// Returns null when the contract has no definition.
     /// </summary>
     private ViewModelTracker AttachReporter(IViewModel viewModel, Type viewModelContractType, ViewModelTracker parentTracker)
     {
       ViewModelTracker tracker = mTrackingDefinitionCatalog.TryGetViewModelTrackingDefinition(viewModelContractType, out ViewModelTrackingDefinition trackingDefinition)
         ? new ViewModelTracker(mViewActionEventTracker, this, viewModel, trackingDefinition, parentTracker)
         : null;
-
-      // Children attach recursively with this tracker as parent, which lets
-      // DeriveParentPlacementSource resolve through the chain.
-      new ViewModelChildrenListener(viewModel, childVm => HandleAttach(childVm, region: null, parentTracker: tracker), childVm => { });
 
       return tracker;
     }
