@@ -35,12 +35,12 @@ namespace Foundation.Sdk.Presentation.Threading
         }
 
         /// <summary>
-        /// Forwards with CancellationToken.None. The returned task wraps the task produced by func.
+        /// Forwards with CancellationToken.None. The returned task completes with the task produced by func.
         /// </summary>
         public static Task InvokeAsync(this IUIThreadScheduler scheduler, Func<Task> func)
         {
             Check.NotNull(scheduler, z2jc63fLkugS1X8Q9N.tE1kD1vbB(unchecked(274461562 - -120207538) ^ 394668986));
-            return scheduler.InvokeAsync(func, CancellationToken.None);
+            return scheduler.InvokeAsync(func, CancellationToken.None).Unwrap();
         }
 
         /// <summary>
