@@ -214,19 +214,19 @@ namespace Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows
                 journalBackStack.Push(journal);
             }
 
-            // A second, throwaway entry performs the actual region navigation; it gets its own
-            // clones of workflow-owned data, and disposing it releases only those clones, not the
-            // ones kept in the journal.
-            using (var d = new JournalBackStack(
+            // A second entry performs the actual region navigation; it gets its own clones of
+            // workflow-owned data, which the displayed screen keeps using, so they are released
+            // together with the journal entry, not the ones kept in the journal alone.
+            var d = new JournalBackStack(
                                 typeof(T),
                                 NavigateSubCore<T>,
                                 dependencies.Select(ticket => SelectDependency<T>(ticket)).ToReadOnlyCollection(dependencies.Length),
-                                this))
-            {
-                // Default dependencies come first so the view model can always resolve the
-                // acceptor and navigator; Distinct removes repeats.
-                d.Navigate(Enumerable.Distinct(Enumerable.Concat(GetDefaultDependencies(), d.Dependencies)));
-            }
+                                this);
+            journal.Companion = d;
+
+            // Default dependencies come first so the view model can always resolve the
+            // acceptor and navigator; Distinct removes repeats.
+            d.Navigate(Enumerable.Distinct(Enumerable.Concat(GetDefaultDependencies(), d.Dependencies)));
         }
 
         void IWorkflowNavigator.Navigate<T>(Func<IEnumerable<ExplicitDependency>, T> factory)
@@ -486,6 +486,8 @@ namespace Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows
 
             public Type TargetType => targetType;
 
+            public JournalBackStack Companion { get; set; }
+
             public IReadOnlyCollection<ExplicitDependency> Dependencies => dependencies;
 
             public void Navigate(IEnumerable<ExplicitDependency> entryDependencies)
@@ -522,6 +524,8 @@ namespace Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows
                         data.Dispose();
                     }
                 }
+
+                Companion?.Dispose();
             }
         }
 
