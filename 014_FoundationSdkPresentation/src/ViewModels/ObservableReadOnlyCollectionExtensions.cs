@@ -60,6 +60,7 @@ namespace Foundation.Sdk.Presentation.ViewModels
 			private readonly IObservableReadOnlyCollection<INotifyPropertyChanged> _source;
 			private readonly Action _action;
 			private readonly string _propertyName;
+			private readonly List<INotifyPropertyChanged> _subscribed = new List<INotifyPropertyChanged>();
 
 			public CollectionSubscription(IObservableReadOnlyCollection<INotifyPropertyChanged> source, string propertyName, Action action)
 			{
@@ -76,32 +77,46 @@ namespace Foundation.Sdk.Presentation.ViewModels
 			}
 
 			/// <summary>
-			/// Items are unhooked from the collection's current contents, so items removed while
-			/// subscribed were already unhooked in OnCollectionChanged.
+			/// Items are unhooked from the list of items this subscription hooked, so items removed
+			/// while subscribed were already unhooked in OnCollectionChanged.
 			/// </summary>
 			public void Dispose()
 			{
 				((INotifyCollectionChanged)_source).CollectionChanged -= OnCollectionChanged;
-				foreach (INotifyPropertyChanged item in (IEnumerable<INotifyPropertyChanged>)_source)
-				{
-					Unsubscribe(item);
-				}
+				UnsubscribeAll();
+			}
+
+			private void UnsubscribeAll()
+			{
+				foreach (INotifyPropertyChanged item in _subscribed)
+					item.PropertyChanged -= OnItemPropertyChanged;
+				_subscribed.Clear();
 			}
 
 			private void Subscribe(INotifyPropertyChanged item)
 			{
 				item.PropertyChanged += OnItemPropertyChanged;
+				_subscribed.Add(item);
 			}
 
 			private void Unsubscribe(INotifyPropertyChanged item)
 			{
 				item.PropertyChanged -= OnItemPropertyChanged;
+				int index = _subscribed.FindIndex(x => ReferenceEquals(x, item));
+				if (index >= 0)
+					_subscribed.RemoveAt(index);
 			}
 
 			private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 			{
 				// Old items are unhooked before new ones are hooked, so a replace of an item with
 				// itself stays subscribed once.
+				if (e.Action == NotifyCollectionChangedAction.Reset)
+				{
+					UnsubscribeAll();
+					foreach (INotifyPropertyChanged item in (IEnumerable<INotifyPropertyChanged>)_source)
+						Subscribe(item);
+				}
 				if (e.OldItems != null)
 				{
 					foreach (object oldItem in e.OldItems)
