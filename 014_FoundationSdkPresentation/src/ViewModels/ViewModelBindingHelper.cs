@@ -78,6 +78,11 @@ namespace Foundation.Sdk.Presentation.ViewModels
       {
         if (prevExpression is MemberExpression memberExpression)
         {
+          if (o == 0)
+          {
+            return constExpr.Value;
+          }
+
           return GetMemberValue(memberExpression.Member, constExpr.Value);
         }
       }
