@@ -49,7 +49,7 @@ namespace Suite.Client.Vpn.Traffic
 
 			// Only units below megabytes are floored, e.g. 1,536 bytes in kilobytes becomes 1
 			// rather than 1.5; larger units keep their fraction.
-			if (round && unit < TrafficUnit.Megabytes)
+			if (round && unit < TrafficUnit.MB)
 				value = Math.Floor(value);
 			
 			this.bytes = bytes;
@@ -94,7 +94,7 @@ namespace Suite.Client.Vpn.Traffic
 			var measurement = TrafficUnit.Bytes;
 			// Stops at petabytes so the unit never goes past the last enum member, e.g. 5,000
 			// bytes divides once and gives kilobytes.
-			while (bytes >= 1024 && measurement < TrafficUnit.Petabytes)
+			while (bytes >= 1024 && measurement < TrafficUnit.PB)
 			{
 				bytes /= 1024;
 				measurement += 1;
