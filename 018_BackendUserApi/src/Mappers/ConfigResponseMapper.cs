@@ -23,10 +23,10 @@ namespace Backend.UserApi.Mappers
             var regex = new Regex("<p>(?<key>.*?)(=|,)\n(?<value>.*?)<(br|p)>");
             var matches = regex.Matches(content);
 
-            // Takes matches two at a time: the first supplies the key and the second the value.
-            for (var i = 0; i < matches.Count; i += 2)
+            // Each match supplies the key and the value through its named groups.
+            for (var i = 0; i < matches.Count; i++)
             {
-                response.Config.Add(matches[i].Value, matches[i + 1].Value);
+                response.Config.Add(matches[i].Groups["key"].Value, matches[i].Groups["value"].Value);
             }
 
             return response;
