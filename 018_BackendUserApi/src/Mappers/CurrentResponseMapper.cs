@@ -26,7 +26,7 @@ namespace Backend.UserApi.Mappers
             response.Name = response.Subscriber?.Name;
             response.UserId = response.Subscriber?.Id ?? -1;
 
-            if (string.IsNullOrEmpty(response.Subscriber?.Social.FirebaseString))
+            if (string.IsNullOrEmpty(response.Subscriber?.Social?.FirebaseString))
             {
                 return response;
             }
