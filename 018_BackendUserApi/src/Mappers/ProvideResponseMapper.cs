@@ -1,4 +1,3 @@
-using System.IO;
 using Backend.UserApi.Responses;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -16,12 +15,21 @@ namespace Backend.UserApi.Mappers
             ProvideResponse response = base.FromResponse(content, message);
             if (response != null)
             {
-                object parsed = JsonConvert.DeserializeObject(content);
-                // Any reply whose top level is not a JSON object throws here instead of returning
-                // an error response.
+                object parsed;
+                try
+                {
+                    parsed = JsonConvert.DeserializeObject(content);
+                }
+                catch (JsonException)
+                {
+                    return response;
+                }
+
+                // Any reply whose top level is not a JSON object is returned as the base mapper's
+                // result.
                 if (!(parsed is JObject routes))
                 {
-                    throw new InvalidDataException("invalid response");
+                    return response;
                 }
 
                 // A missing "data" key leaves HydraRoutesJson null; a "data" value that is not an
