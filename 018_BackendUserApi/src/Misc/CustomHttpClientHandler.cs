@@ -17,15 +17,49 @@ namespace Backend.UserApi.Misc
             _dnsResolver = dnsResolver;
 
             ClientCertificateOptions = ClientCertificateOption.Manual;
-            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((sender, certificate, chain, sslPolicyErrors) =>
+            ServerCertificateCustomValidationCallback = (request, certificate, chain, sslPolicyErrors) =>
                 sslPolicyErrors == SslPolicyErrors.None
-                || (_dnsResolver != null && sslPolicyErrors == SslPolicyErrors.RemoteCertificateNameMismatch));
+                || (_dnsResolver != null && sslPolicyErrors == SslPolicyErrors.RemoteCertificateNameMismatch
+                    && MatchesHost(certificate, request.Headers.Host));
+        }
+
+        private static bool MatchesHost(X509Certificate2 certificate, string host)
+        {
+            if (certificate == null || string.IsNullOrEmpty(host))
+                return false;
+            var hasSan = false;
+            foreach (var extension in certificate.Extensions)
+            {
+                if (extension.Oid == null || extension.Oid.Value != "2.5.29.17")
+                    continue;
+                hasSan = true;
+                foreach (var entry in extension.Format(false).Split(','))
+                {
+                    var item = entry.Trim();
+                    var start = item.StartsWith("DNS Name=", StringComparison.OrdinalIgnoreCase) ? "DNS Name=".Length
+                        : item.StartsWith("DNS:", StringComparison.OrdinalIgnoreCase) ? "DNS:".Length : -1;
+                    if (start >= 0 && NameMatches(item.Substring(start).Trim(), host))
+                        return true;
+                }
+            }
+            return !hasSan && NameMatches(certificate.GetNameInfo(X509NameType.DnsName, false), host);
+        }
+
+        private static bool NameMatches(string name, string host)
+        {
+            if (string.IsNullOrEmpty(name))
+                return false;
+            if (name.StartsWith("*.", StringComparison.Ordinal))
+            {
+                var dot = host.IndexOf('.');
+                return dot > 0 && string.Equals(host.Substring(dot + 1), name.Substring(2), StringComparison.OrdinalIgnoreCase);
+            }
+            return string.Equals(name, host, StringComparison.OrdinalIgnoreCase);
         }
 
         public new void Dispose()
         {
             base.Dispose();
-            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)null;
         }
 
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
