@@ -45,6 +45,7 @@ namespace Backend.UserApi.Responses {
             // The server's lists, when present, replace these empty ones.
             VpnCountries = new List<VpnServerCountry>();
             VpnPrivateGroups = new List<VpnPrivateGroup>();
+            DnsServers = new List<DnsServer>();
             // VpnNodes has no DataMember, so after a read it stays this empty list unless filled
             // internally.
             VpnNodes = new List<VpnNode>();
