@@ -182,6 +182,7 @@ namespace Calvotor.Scanner.Quarantine
             // new add is refused.
             if (_dispositionManager.TryGetDisposition(source, out var disposition))
             {
+                _activeAddOperations.TryRemove(source, out _);
                 switch (disposition.Disposition)
                 {
                     case Disposition.MoveToQuarantine:
@@ -696,7 +697,7 @@ namespace Calvotor.Scanner.Quarantine
                             if (!_items.TryGetValue(
                                 disposition.QuarantineItemId,
                                 out var qItem))
-                                continue;
+                                return;
 
                             var item = (id, qItem.QuarantinedPath);
                             var quarantineResult = _quarantineFileOperations.AddFile(
