@@ -101,6 +101,9 @@ namespace Calvotor.Scanner.Update
 
             _engineInfoProvider.EngineInfoChanged += OnEngineInfoChanged;
 
+            CheckIsUpdateInProgress();
+            UpdateIsUpToDate();
+
             // The periodic check catches expiry as time passes, which no event would signal.
             _timer.Change(_engineConfig.UpdateCheckInterval, _engineConfig.UpdateCheckInterval);
         }
