@@ -96,15 +96,15 @@ public sealed class SubscriptionInfo : IEquatable<SubscriptionInfo>
         // overflow instead of throwing.
         unchecked
         {
-            var hashCode = Email.GetHashCode();
-            hashCode = (hashCode * 397) ^ Name.GetHashCode();
+            var hashCode = StringComparer.OrdinalIgnoreCase.GetHashCode(Email);
+            hashCode = (hashCode * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
             hashCode = (hashCode * 397) ^ IsActive.GetHashCode();
             hashCode = (hashCode * 397) ^ IsPremium.GetHashCode();
             hashCode = (hashCode * 397) ^ SubscriptionTermStart?.GetHashCode() ?? 0;
             hashCode = (hashCode * 397) ^ SubscriptionTermEnd?.GetHashCode() ?? 0;
             hashCode = (hashCode * 397) ^ SubscriptionTermRenews.GetHashCode();
-            hashCode = (hashCode * 397) ^ PlanName.GetHashCode();
-            hashCode = (hashCode * 397) ^ Partners.GetHashCode();
+            hashCode = (hashCode * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(PlanName);
+            hashCode = (hashCode * 397) ^ Partners.Aggregate(0, (h, p) => (h * 397) ^ (p is null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(p)));
             hashCode = (hashCode * 397) ^ Cohort.GetHashCode();
             return hashCode;
         }
