@@ -20,15 +20,15 @@ namespace Suite.Common.Tracking
             Check.NotNull(valueProviderCatalog, nameof(valueProviderCatalog));
 
             this.productInstance = productInstance;
-            // Lets configuration send non-test builds to the production app id.
+            // Lets configuration send test builds to the production app id.
             this.useProductionAppIdProvider = valueProviderCatalog.Get<Bool>("UseProductionHeapAppId");
         }
 
         public string GetAppId()
         {
-            // Test builds always use the production id; otherwise it depends on the configured
+            // Non-test builds always use the production id; otherwise it depends on the configured
             // flag.
-            return productInstance.IsTestBuild || (bool)useProductionAppIdProvider.Value
+            return !productInstance.IsTestBuild || (bool)useProductionAppIdProvider.Value
                 ? "<production-heap-app-id>"
                 : "<development-heap-app-id>";
         }
