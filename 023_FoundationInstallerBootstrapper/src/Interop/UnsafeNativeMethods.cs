@@ -71,9 +71,14 @@ namespace Foundation.Installer.Bootstrapper.Interop
     ///   Second event-dependent value. Applications must specify NULL for this parameter. Values for other applications are
     ///   reserved.
     /// </param>
-    [DllImport(Shell32)]
+    internal static void SHChangeNotify(long wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2)
+    {
+      SHChangeNotifyNative(unchecked((int)wEventId), uFlags, dwItem1, dwItem2);
+    }
+
+    [DllImport(Shell32, EntryPoint = "SHChangeNotify")]
     [DefaultDllImportSearchPaths(DllImportSearchPath.SafeDirectories)]
-    internal static extern void SHChangeNotify(long wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2);
+    private static extern void SHChangeNotifyNative(int wEventId, uint uFlags, IntPtr dwItem1, IntPtr dwItem2);
 
     /// <summary>
     ///   Sends the specified message to a window or windows.
