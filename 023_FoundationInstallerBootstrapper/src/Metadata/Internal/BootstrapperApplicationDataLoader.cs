@@ -27,12 +27,12 @@ internal static class BootstrapperApplicationDataLoader
 
         try
         {
-            using var stream = new FileStream(filePath, FileMode.Open);
+            using var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var reader = XmlReader.Create(stream);
 
             return (BootstrapperApplicationData)serializer.Deserialize(reader);
         }
-        catch (Exception ex) when (ex is IOException or SecurityException or UnauthorizedAccessException or SerializationException)
+        catch (Exception ex) when (ex is IOException or SecurityException or UnauthorizedAccessException or SerializationException or InvalidOperationException)
         {
             logger.Log($"Failed to load {filePath}: {ex.Message}");
 
