@@ -58,7 +58,7 @@ namespace Foundation.Installer.Bootstrapper.Presentation
             {
                 e.Handled = true;
             }
-            _logger.Log(e.ToString());
+            _logger.Log(e.Exception.ToString());
         }
 
 #endregion // Event handlers
