@@ -105,10 +105,10 @@ namespace Foundation.Installer.Bootstrapper.Services
                         if (tornetorUninstallerKey.GetValue("UninstallString") is string uninstallString && uninstallString.Contains(_ext))
                         {
                             var extIndex = uninstallString.IndexOf(_ext, System.StringComparison.OrdinalIgnoreCase);
-                            // Unlike the silent branch, surrounding quotes are not trimmed from
+                            // As in the silent branch, surrounding quotes are trimmed from
                             // this path.
-                            _tornetorUninstallPath = uninstallString.Substring(0, extIndex + _ext.Length).Trim();
-                            _tornetorUninstallArguments = uninstallString.Substring(extIndex + _ext.Length).Trim();
+                            _tornetorUninstallPath = uninstallString.Substring(0, extIndex + _ext.Length).Trim().Trim('"');
+                            _tornetorUninstallArguments = uninstallString.Substring(extIndex + _ext.Length).TrimStart('"').Trim();
                             _logger.Log("Tornetor uninstaller path retrieved: " + _tornetorUninstallPath);
                             _logger.Log("Tornetor uninstaller arguments retrieved: " + _tornetorUninstallArguments);
                             return true;
