@@ -127,7 +127,7 @@ namespace Foundation.Installer.Bootstrapper.Tracking
 
             Dictionary<string, object> data = new Dictionary<string, object>
             {
-                ["action"] = eventNamespace,
+                ["action"] = actionName,
                 ["package_id"] = e.PackageId,
                 ["success"] = success,
                 ["restart_required"] = restartRequired,
@@ -146,7 +146,7 @@ namespace Foundation.Installer.Bootstrapper.Tracking
                 data["error_facility"] = errorFacility;
             }
 
-            _eventTracker.Track(new EventMetadata(actionName), data);
+            _eventTracker.Track(new EventMetadata(eventNamespace), data);
         }
 
         private enum PackageAction
