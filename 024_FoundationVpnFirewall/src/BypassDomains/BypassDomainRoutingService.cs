@@ -38,7 +38,8 @@ namespace Foundation.Vpn.Firewall.BypassDomains
         {
             Logger.Trace(CultureInfo.InvariantCulture, "{0}(domain = '{1}'): ...", nameof(TryAddBypassRoutes), domain);
 
-            if (_domainsToBypass.Any(domainToBypass => domain.EndsWith(domainToBypass, StringComparison.OrdinalIgnoreCase)))
+            if (_domainsToBypass.Any(domainToBypass => domain.Equals(domainToBypass, StringComparison.OrdinalIgnoreCase) ||
+                domain.EndsWith(domainToBypass.StartsWith(".", StringComparison.Ordinal) ? domainToBypass : "." + domainToBypass, StringComparison.OrdinalIgnoreCase)))
             {
                 foreach (var address in addresses)
                 {
