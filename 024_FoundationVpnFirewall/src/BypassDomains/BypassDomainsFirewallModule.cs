@@ -205,6 +205,10 @@ namespace Foundation.Vpn.Firewall.BypassDomains
         private void HandleEnabledChanged(object sender, ValueEventArgs<bool> e)
         {
             Logger.Trace(CultureInfo.InvariantCulture, "{0}: {1} = {2}.", nameof(HandleEnabledChanged), nameof(e.Value), e.Value);
+            _bypassDomainRoutingService.InvalidateDomains(
+                _moduleProperties.Enabled
+                    ? _moduleProperties.BypassDomains
+                    : Enumerable.Empty<string>());
             FilteringRules = CreateFilteringRules().ToArray();
             Context.UpdateRules();
         }
