@@ -83,7 +83,7 @@ namespace Foundation.Vpn.Firewall.BypassDomains
 		{
 			// A quirk value, when set, wins over the stored flag, while the setter still compares
 			// and raises the event against the stored flag only.
-			get => (bool)(s_quirks.Get<global::Foundation.Common.Bool>(nameof(global::Foundation.Common.Bool)).Value ?? (global::Foundation.Common.Bool)_enabled);
+			get => (bool)(s_quirks.Get<global::Foundation.Common.Bool>(nameof(Enabled)).Value ?? (global::Foundation.Common.Bool)_enabled);
 			set
 			{
 				if (_enabled == value)
