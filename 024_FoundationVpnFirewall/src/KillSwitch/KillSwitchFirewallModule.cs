@@ -113,6 +113,11 @@ namespace Foundation.Vpn.Firewall.KillSwitch
             {
                 _wasConnectedValuable.ValueChanged += HandleWasConnectedChanged;
             }
+
+            FilteringRules = !ModuleProperties.Enabled || !BlockFilterState
+                ? Array.Empty<FilteringRule>()
+                : CreateDropRules();
+            UpdateFirewallContext();
         }
 
         protected override void OnCleanup()
