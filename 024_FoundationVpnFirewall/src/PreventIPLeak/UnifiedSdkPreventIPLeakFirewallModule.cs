@@ -19,8 +19,8 @@ namespace Foundation.Vpn.Firewall.PreventIPLeak
         private readonly IPreventIPLeakFirewallModulePropertiesInternal m_moduleProperties;
 
         /// <summary>
-        /// Starts false, so protection stays off until the first IsTrafficDivertedChanged event
-        /// reports true.
+        /// Read from the network state on initialize, then kept current by IsTrafficDivertedChanged
+        /// events.
         /// </summary>
         private bool m_isTrafficDiverted;
 
@@ -40,6 +40,7 @@ namespace Foundation.Vpn.Firewall.PreventIPLeak
             m_logger.Trace("Initializing");
             ModuleProperties.EnabledChanged += HandlePreventIPLeakEnabledChanged;
             m_networkStateAwareness.IsTrafficDivertedChanged += OnIsTrafficDivertedChanged;
+            m_isTrafficDiverted = m_networkStateAwareness.IsTrafficDiverted;
             // Applies the current setting at once, since neither event has fired yet.
             UpdateActivityState();
         }
