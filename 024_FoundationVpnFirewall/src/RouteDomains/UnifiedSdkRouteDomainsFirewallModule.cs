@@ -13,7 +13,7 @@ namespace Foundation.Vpn.Firewall.RouteDomains
     /// Forwards the configured route domains to the tunnel engine and resends them whenever the
     /// domain list or the traffic-diverted state changes.
     /// </summary>
-    [FirewallModuleEnabledWhen(FirewallModuleEnabledConditions.Disconnected)]
+    [FirewallModuleEnabledWhen(FirewallModuleEnabledConditions.Connected)]
     internal sealed class UnifiedSdkRouteDomainsFirewallModule : FirewallModuleBase
     {
         private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
