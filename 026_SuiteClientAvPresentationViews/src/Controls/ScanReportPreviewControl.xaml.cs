@@ -33,14 +33,13 @@ namespace Suite.Client.Av.Presentation.Views.Controls
         }
 
         /// <summary>
-        /// The wrappers cast whatever the dependency property holds, so the stored value must match
-        /// the wrapper's type or the getter throws.
+        /// Holds the last-scan label text, read by the markup.
         /// </summary>
-        public DateTimeOffset? LastScanOnLabel
+        public string LastScanOnLabel
         {
             get
             {
-                return (DateTimeOffset?)GetValue(LastScanOnLabelProperty);
+                return (string)GetValue(LastScanOnLabelProperty);
             }
             set
             {
@@ -52,11 +51,11 @@ namespace Suite.Client.Av.Presentation.Views.Controls
         /// <summary>
         /// Holds the count of items scanned in the last scan, read by the markup.
         /// </summary>
-        public long ScannedItemsCountLabel
+        public string ScannedItemsCountLabel
         {
             get
             {
-                return (long)GetValue(ScannedItemsCountLabelProperty);
+                return (string)GetValue(ScannedItemsCountLabelProperty);
             }
             set
             {
@@ -68,11 +67,11 @@ namespace Suite.Client.Av.Presentation.Views.Controls
         /// <summary>
         /// Holds the count of items processed in the last scan, read by the markup.
         /// </summary>
-        public long ProcessedItemsCountLabel
+        public string ProcessedItemsCountLabel
         {
             get
             {
-                return (long)GetValue(ProcessedItemsCountLabelProperty);
+                return (string)GetValue(ProcessedItemsCountLabelProperty);
             }
             set
             {
