@@ -103,9 +103,19 @@ namespace Suite.Client.Av.Presentation.Views.Converters
                             outList.Move( e.OldStartingIndex, e.NewStartingIndex );
                         }
                         break;
+                    case NotifyCollectionChangedAction.Replace:
+                        lock ( outListLock )
+                        {
+                            // The replaced run keeps its source indices, so the old items are
+                            // removed and the new items inserted at the same starting index.
+                            for ( int i = 0; i < e.OldItems.Count; i++ )
+                                outList.RemoveAt( e.OldStartingIndex );
+                            for ( int i = 0; i < e.NewItems.Count; i++ )
+                                outList.Insert( e.OldStartingIndex + i, e.NewItems[i] );
+                        }
+                        break;
                     default:
-                        // Replace is not handled, so any Replace notification from the source
-                        // throws here.
+                        // Any other action is not handled and throws here.
                         throw new NotImplementedException(
                             $"A collection change handler for the {e.Action} is not implemented.");
                     }
