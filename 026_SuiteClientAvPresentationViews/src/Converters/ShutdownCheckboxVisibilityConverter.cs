@@ -30,10 +30,10 @@ namespace Suite.Client.Av.Presentation.Views.Converters
                     case OnDemandScanType.Custom:
                         return Visibility.Collapsed;
 
-                    // A scan type not listed here throws, so adding a new type means adding a
-                    // case.
+                    // A scan type not listed here hides the checkbox, so showing it for a new
+                    // type means adding a case.
                     default:
-                        throw new ArgumentOutOfRangeException("value", value, null);
+                        return Visibility.Collapsed;
                 }
             }
             else
