@@ -43,7 +43,7 @@ namespace Suite.Client.Av.Presentation.Views {
             }
             this._contentLoaded = true;
             System.Uri resourceLocater = new System.Uri("/Suite.Client.Av.Presentation.Views;component/scheduling/views/schedules" +
-                    "canssettingscontentview.xaml", System.UriKind.Relative);
+                    "cansettingscontentview.xaml", System.UriKind.Relative);
             
             #line 1 "..\..\..\Scheduling\Views\ScheduleScanSettingsContentView.xaml"
             System.Windows.Application.LoadComponent(this, resourceLocater);
@@ -320,8 +320,12 @@ namespace Suite.Client.Av.Presentation.Views.Tabs {
         }
         
         private static System.Globalization.CultureInfo GetInstallLanguageCulture() {
-            return System.Globalization.CultureInfo.GetCultureInfo((((string)(Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Nls\Language", "InstallLanguage", System.Globalization.CultureInfo.CurrentCulture.Name))) 
-                            ?? System.Globalization.CultureInfo.CurrentCulture.Name));
+            string language = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\System\CurrentControlSet\Control\Nls\Language", "InstallLanguage", null) as string;
+            int lcid;
+            if (language != null && int.TryParse(language, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out lcid)) {
+                return System.Globalization.CultureInfo.GetCultureInfo(lcid);
+            }
+            return System.Globalization.CultureInfo.GetCultureInfo(System.Globalization.CultureInfo.CurrentCulture.Name);
         }
         
         private void Hours_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e) {
@@ -528,7 +532,7 @@ namespace Suite.Client.Av.Presentation.Views.Tabs {
             }
             this._contentLoaded = true;
             System.Uri resourceLocater = new System.Uri("/Suite.Client.Av.Presentation.Views;component/tabs/view/totalcleanerins" +
-                    "talview.xaml", System.UriKind.Relative);
+                    "tallview.xaml", System.UriKind.Relative);
             
             #line 1 "..\..\..\Tabs\View\TotalCleanerInstallView.xaml"
             System.Windows.Application.LoadComponent(this, resourceLocater);
