@@ -163,12 +163,14 @@ internal sealed class ScanProgressViewModel : ViewModel, IScanProgressViewModel
 
     private async Task OnStopScanAsync()
     {
+        CancellationToken token;
         lock (_lock)
         {
             // Each press of Stop creates a fresh token source, and its token is what closes the
             // prompt from outside. The lock pairs this assignment with StopScanRequest, which may
             // clear it at the same time.
             CancellationTokenSource = new CancellationTokenSource();
+            token = CancellationTokenSource.Token;
         }
 
         // These bindings live only while the prompt is open. The using declaration disposes them
@@ -184,7 +186,7 @@ internal sealed class ScanProgressViewModel : ViewModel, IScanProgressViewModel
                                              "StopScanDialog",
                                              new CustomDialogButtonParameters("Action_Yes", "StopScanDialog.Yes"),
                                              new CustomDialogButtonParameters("Action_No", "StopScanDialog.No"),
-                                             CancellationTokenSource.Token))
+                                             token))
         {
             return;
         }
