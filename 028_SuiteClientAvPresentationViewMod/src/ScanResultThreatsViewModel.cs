@@ -79,7 +79,7 @@ internal sealed class ScanResultThreatsViewModel : ViewModel, IScanResultThreats
 
     public long FilesScannedCount => _currentScansAggregatedInfo.FilesScannedCount;
 
-    public bool IsDeleteAllAvailable => Threats.Count == 0;
+    public bool IsDeleteAllAvailable => Threats.Count > 0;
 
     protected override IEnumerable<IDisposable> ProvideSubscriptions()
     {
