@@ -63,7 +63,7 @@ namespace Suite.Client.Av.Presentation.ViewModels
             // The yield order sets both the display order and the default selection. The boolean
             // argument is true only for this first entry.
             yield return new ScheduleTermViewModel(nameof(Strings.SchedulerPage_Later_Option), TrackingKeys.ScheduleFirstScanOptions.Later, TimeSpan.FromDays(1), true);
-            yield return new ScheduleTermViewModel(nameof(Strings.SchedulerPage_3Days_Option), TrackingKeys.ScheduleFirstScanOptions.ThreeDays, TimeSpan.FromDays(2), false);
+            yield return new ScheduleTermViewModel(nameof(Strings.SchedulerPage_3Days_Option), TrackingKeys.ScheduleFirstScanOptions.ThreeDays, TimeSpan.FromDays(3), false);
             yield return new ScheduleTermViewModel(nameof(Strings.SchedulerPage_1Week_Option), TrackingKeys.ScheduleFirstScanOptions.OneWeek, TimeSpan.FromDays(7), false);
         }
 
