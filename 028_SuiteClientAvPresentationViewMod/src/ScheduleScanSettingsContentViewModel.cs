@@ -87,14 +87,14 @@ namespace Suite.Client.Av.Presentation.ViewModels
 
 			// Assigned to the fields directly, so loading does not go through the setters and
 			// write the schedule straight back.
-			selectedTime = schedule.EffectiveDateTime.TimeOfDay;
+			SetProperty (ref selectedTime, schedule.EffectiveDateTime.TimeOfDay, nameof (SelectedTime));
 			// Only a 1 day or 7 day interval can match, and a weekly rule also needs the same
 			// weekday; any other saved schedule falls back to "every day".
-			selectedOption = options.FirstOrDefault (option =>
+			SetProperty (ref selectedOption, options.FirstOrDefault (option =>
 				option.Rule.RecurrenceInterval == schedule.RecurrenceInterval &&
 				(schedule.RecurrenceInterval == TimeSpan.FromDays (1) ||
 				(schedule.RecurrenceInterval == TimeSpan.FromDays (7) &&
-				 option.Rule.EffectiveDateTime.DayOfWeek == schedule.EffectiveDateTime.DayOfWeek))) ?? options.First ();
+				 option.Rule.EffectiveDateTime.DayOfWeek == schedule.EffectiveDateTime.DayOfWeek))) ?? options.First (), nameof (SelectedOption));
 		}
 
 		protected override void OnInitialize () =>
