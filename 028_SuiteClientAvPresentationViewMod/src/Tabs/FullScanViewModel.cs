@@ -27,6 +27,8 @@ internal sealed class FullScanViewModel : ViewModel, IFullScanViewModel
     private ObservableList<IDriveInstanceViewModel> _driveInstanceViewModelsList =
         new ObservableList<IDriveInstanceViewModel>();
 
+    private int _refreshVersion;
+
     private readonly IPresentationCommand _startScanCommand;
 
     private readonly IScanReportPreviewViewModel _scanReportPreviewViewModel;
@@ -103,12 +105,17 @@ internal sealed class FullScanViewModel : ViewModel, IFullScanViewModel
     /// </summary>
     protected override async void OnInitialize()
     {
+        var version = System.Threading.Interlocked.Increment(ref _refreshVersion);
         var driveInstances =
-            await _driveInstanceViewModelsFactory.Create(OnDrivesSelected).ConfigureAwait(false);
+            await _driveInstanceViewModelsFactory.Create(OnDrivesSelected);
+        if (version != System.Threading.Volatile.Read(ref _refreshVersion))
+        {
+            return;
+        }
 
         // A fresh list is built and swapped in whole, then DriveEntityList is raised, so bindings
-        // see one complete replacement rather than many item changes. The continuation may run off
-        // the UI thread because of ConfigureAwait(false).
+        // see one complete replacement rather than many item changes. The continuation resumes on
+        // the caller's context, and a refresh overtaken by a later one is dropped.
         var driveList = new ObservableList<IDriveInstanceViewModel>();
         driveList.AddRange(driveInstances);
         _driveInstanceViewModelsList = driveList;
