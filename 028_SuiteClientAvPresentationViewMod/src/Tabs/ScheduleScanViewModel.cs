@@ -776,9 +776,9 @@ internal sealed class ScheduleScanViewModel : ViewModel, IScheduleScanViewModel
 
             var isAllValid = true;
 
-            // Only the text is checked here, so text that does not parse but is not empty or "0"
-            // still passes, and its interval is 0.
-            if ((IsHourlyMode && (HourText.IsNullOrEmpty() || HourText == "0")) || (IsMinutesMode && (MinutesText.IsNullOrEmpty() || MinutesText == "0")))
+            // The parsed value is checked, so empty, "0" or text that does not parse gives an
+            // interval of 0 and is rejected.
+            if ((IsHourlyMode && Hour == 0) || (IsMinutesMode && Minutes == 0))
             {
                 ScanTimeValidationMessage = NotSetScanTime;
                 isAllValid = false;
@@ -801,7 +801,7 @@ internal sealed class ScheduleScanViewModel : ViewModel, IScheduleScanViewModel
             // settings stay marked as scheduled.
             IsApplyClicked = true;
             _scanSettings.ScheduleTimeMode = ScanFreq;
-            _scanSettings.ShutdownAfterScheduleScan = AfterScanAction == AfterScanAction.Shutdown;
+            _scanSettings.ShutdownAfterScheduleScan = _scanSettings.ShutdownAfterScheduleScan && AfterScanAction == AfterScanAction.Shutdown;
             _scanSettings.LogOffAfterScan = AfterScanAction == AfterScanAction.LogOff;
 
             // IsFullScanVisible follows the scan-type toggle, so this rewrites ScheduleScanType to
@@ -921,8 +921,8 @@ internal sealed class ScheduleScanViewModel : ViewModel, IScheduleScanViewModel
         }
         else if (IsHourlyMode)
         {
-            // Hour is 0 when HourText does not parse, which gives a zero interval;
-            // StartScheduleScanAsync rejects empty or "0" text in hourly mode before this runs.
+            // Hour is 0 when HourText does not parse; StartScheduleScanAsync rejects a zero Hour
+            // in hourly mode before this runs.
             currentScanType = TimeSpan.FromHours(Hour);
         }
         else
