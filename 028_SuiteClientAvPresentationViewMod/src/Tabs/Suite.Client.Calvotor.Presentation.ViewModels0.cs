@@ -95,9 +95,16 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tabs
             // With nothing selected, neither the delete nor the reload runs.
             if (toBeRemoved.Any())
             {
-                await _threatHistoryService.DeleteThreatHistoryAsync(toBeRemoved);
-                // Reloading replaces the whole collection, which clears every IsSelected flag.
-                await GetHistory();
+                try
+                {
+                    await _threatHistoryService.DeleteThreatHistoryAsync(toBeRemoved);
+                    // Reloading replaces the whole collection, which clears every IsSelected flag.
+                    await GetHistory();
+                }
+                catch (Exception)
+                {
+                    // A failed delete or reload leaves the history as currently shown.
+                }
             }
         }
 
