@@ -62,9 +62,9 @@ namespace Suite.Client.Av.Presentation.ViewModels.Tray
             this.workflowManager = workflowManager;
             this.antivirusWorkflowFactory = antivirusWorkflowFactory;
 
-            // The second delegate always returns false and is passed beside the action, so any
+            // The second delegate always returns true and is passed beside the action, so any
             // behaviour that depends on it is fixed for every call.
-            Command = new AsyncCommand(AcceptStatusAsync, () => false);
+            Command = new AsyncCommand(AcceptStatusAsync, () => true);
         }
 
         protected override IEnumerable<IDisposable> ProvideSubscriptions()
