@@ -61,11 +61,15 @@ namespace Foundation.Diagnostics.AppDetails
             processDetails.FileVersion    = fileVersionInfo.FileVersion;
             try
             {
-              // Throws for a native executable as well; only UnauthorizedAccessException is caught
-              // here, and its message is stored in place of the version.
+              // Throws for a native executable as well; BadImageFormatException and
+              // UnauthorizedAccessException are caught here, and the message is stored in place of the version.
               processDetails.AssemblyVersion = AssemblyName.GetAssemblyName(processFullPath).Version.ToString();
             }
             catch (UnauthorizedAccessException ex)
+            {
+              processDetails.AssemblyVersion = ex.Message;
+            }
+            catch (BadImageFormatException ex)
             {
               processDetails.AssemblyVersion = ex.Message;
             }
