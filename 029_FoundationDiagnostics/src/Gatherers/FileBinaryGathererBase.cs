@@ -73,7 +73,7 @@ namespace Foundation.Diagnostics.Gatherers
 
                         // Assumes every enumerated path starts with the directory path plus one
                         // separator; for "C:\logs\a\b.txt" under "C:\logs" this yields "a\b.txt".
-                        var relativePath = current.FullName.Substring(directory.FullName.Length + 1);
+                        var relativePath = current.FullName.Substring(directory.FullName.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar).Length + 1);
                         hashes.Add((fileIndex, relativePath, hash));
                     }, token));
                 }
