@@ -68,20 +68,27 @@ namespace Foundation.Diagnostics.Gatherers {
 
             element.AddSubElement($"Id: {process.Id}");
             // MainModule can throw for processes whose modules cannot be read.
-            element.AddSubElement("- Location: " + process.MainModule.FileName);
+            string location;
+            try {
+                location = process.MainModule.FileName;
+            } catch (System.ComponentModel.Win32Exception) {
+                location = "Unknown";
+            }
+            element.AddSubElement("- Location: " + location);
         }
 
         public static void PrintCmdExecuteOutput(string command, Action<string> printAction) {
             Check.NotNull(printAction, nameof(printAction));
             printAction("Executing cmd: " + command + "\r\n");
 
-            // Standard error is redirected but never read, so its lines are dropped.
+            // Standard error is redirected and read without a handler, so its lines are dropped.
             var psi = new ProcessStartInfo("cmd.exe", "/c " + command) {CreateNoWindow = true, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true};
             psi.StandardOutputEncoding = Encoding.UTF8;
             using (var process = Process.Start(psi)) {
                 // Data is null once the stream ends, so printAction also receives a final null.
                 process.OutputDataReceived += (sender, args1) => printAction(args1.Data);
                 process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 // The parameterless WaitForExit also waits for the redirected output to drain, so
                 // every line is printed before the process is disposed.
                 process.WaitForExit();
