@@ -33,8 +33,16 @@ internal sealed class PowerCfgGatherer : FileGathererBase
         using var writer = new StreamWriter(stream, Encoding.UTF8, 4096);
 
         // The cmd "||" runs the second command only when the battery report fails, so the file
-        // holds whichever succeeded.
-        GathererHelper.PrintCmdExecuteOutput("powercfg /batteryreport || powercfg /srumutil /output", writer.WriteLine);
+        // holds whichever succeeded; each report goes to a temporary file that is then typed out.
+        var reportPath = Path.GetTempFileName();
+        try
+        {
+            GathererHelper.PrintCmdExecuteOutput($"(powercfg /batteryreport /output \"{reportPath}\" && type \"{reportPath}\") || (powercfg /srumutil /output \"{reportPath}\" && type \"{reportPath}\")", writer.WriteLine);
+        }
+        finally
+        {
+            File.Delete(reportPath);
+        }
         return Task.FromResult(new FileGathererEntry(file, string.Empty));
     }
 }
