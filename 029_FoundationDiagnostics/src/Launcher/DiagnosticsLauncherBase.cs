@@ -97,7 +97,7 @@ namespace Foundation.Diagnostics.Launcher
 
             // The tool receives "1 <path>" for a crash and "0 <path>" for an error, as two
             // space-separated arguments.
-            await LaunchAndWaitAsync($"{isCrashInt} {temporaryFile}").ConfigureAwait(false);
+            await LaunchAndWaitAsync($"{isCrashInt} \"{temporaryFile}\"").ConfigureAwait(false);
         }
 
         public void LaunchDiagnosticApp(bool asAdmin = false)
