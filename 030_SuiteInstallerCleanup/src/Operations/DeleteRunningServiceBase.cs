@@ -51,7 +51,7 @@ internal abstract class DeleteRunningServiceBase : DeleteServiceOperationBase
                 
                 // Only names and stop flags are returned, because the controllers are disposed
                 // before the caller uses them.
-                return runningServices.Select(p => (p.Item1.ServiceName, p.Item2));
+                return runningServices.Select(p => (p.Item1.ServiceName, p.Item2)).ToList();
             }
             finally
             {
