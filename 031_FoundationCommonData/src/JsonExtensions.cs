@@ -72,7 +72,9 @@ namespace Foundation.Common.Data
                     if (obj != null) {
                         // Date tokens are converted to UTC, so a local or unspecified kind is
                         // shifted by the machine's offset.
-                        value = ((DateTime) obj).ToUniversalTime();
+                        value = obj is DateTimeOffset offset
+                            ? offset.ToUniversalTime()
+                            : ((DateTime) obj).ToUniversalTime();
                         return true;
                     }
 
