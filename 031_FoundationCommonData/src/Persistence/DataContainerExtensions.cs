@@ -38,9 +38,9 @@ namespace Foundation.Common.Data.Persistence
                     // has to finish before it ends.
                     using (ObjectProtector.ExposeBytes(b, out var bytes))
                     {
-                        // The codec method named Encode is what turns the stored bytes back into a
+                        // The codec method named Decode is what turns the stored bytes back into a
                         // T here.
-                        value = BitCodec.GetCodec<T>().Encode(bytes);
+                        value = BitCodec.GetCodec<T>().Decode(bytes);
                         return true;
                     }
                 }
@@ -67,7 +67,7 @@ namespace Foundation.Common.Data.Persistence
                 {
                     using (ObjectProtector.ExposeBytes(b, out var bytes))
                     {
-                        value = BitCodec.GetCodec<T>().Encode(bytes);
+                        value = BitCodec.GetCodec<T>().Decode(bytes);
                         return true;
                     }
                 }
@@ -94,7 +94,7 @@ namespace Foundation.Common.Data.Persistence
                 {
                     using (ObjectProtector.ExposeBytes(b, out var bytes))
                     {
-                        return BitCodec.GetCodec<T>().Encode(bytes);
+                        return BitCodec.GetCodec<T>().Decode(bytes);
                     }
                 }
                 catch (Exception err)
@@ -118,7 +118,7 @@ namespace Foundation.Common.Data.Persistence
                 {
                     using (ObjectProtector.ExposeBytes(b, out var bytes))
                     {
-                        return BitCodec.GetCodec<T>().Encode(bytes);
+                        return BitCodec.GetCodec<T>().Decode(bytes);
                     }
                 }
                 catch (Exception err)
