@@ -97,8 +97,17 @@ namespace Foundation.Common.Data.Persistence
                         return;
                     }
                     logger.Debug(CultureInfo.InvariantCulture, "Setting value {0}.{1}.", dataContainer, key);
-                    WriteValue(dataContainer, key, value);
+                    var previousValue = cachedValue;
                     cachedValue = value;
+                    try
+                    {
+                        WriteValue(dataContainer, key, value);
+                    }
+                    catch
+                    {
+                        cachedValue = previousValue;
+                        throw;
+                    }
                 }
                 // The event is raised outside the lock, so handlers that read Value cannot
                 // deadlock on syncRoot.
