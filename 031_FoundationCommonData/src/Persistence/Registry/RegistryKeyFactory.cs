@@ -35,12 +35,12 @@ namespace Foundation.Common.Data.Persistence.Registry
             if (registryHiveText.EndsWith("(x86)", StringComparison.OrdinalIgnoreCase))
             {
                 registryView = RegistryView.Registry32;
-                registryHiveText = registryHiveText.Substring(0, registryHiveText.Length - 2);
+                registryHiveText = registryHiveText.Substring(0, registryHiveText.Length - 5);
             }
             else if (registryHiveText.EndsWith("(x64)", StringComparison.OrdinalIgnoreCase))
             {
                 registryView = RegistryView.Registry64;
-                registryHiveText = registryHiveText.Substring(0, registryHiveText.Length - 2);
+                registryHiveText = registryHiveText.Substring(0, registryHiveText.Length - 5);
             }
 
             // Parses enum names case-insensitively, for example "LocalMachine" or "currentuser".
