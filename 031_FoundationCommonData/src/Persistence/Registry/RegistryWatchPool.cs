@@ -192,7 +192,11 @@ public sealed partial class RegistryWatchPool : IRegistryWatchPool, IDisposable
    // Lets the watch pool thread to know whether it can dispose the subscription
    var res = new VolatileSubscription(onValueChanged, DoUnsubscribe);
 
-   lock (_subscriptionsLock) _subscriptions.Add(res);
+   lock (_subscriptionsLock)
+   {
+    _subscriptions.Add(res);
+    NeedsCleanup = false;
+   }
 
    return res;
   }
