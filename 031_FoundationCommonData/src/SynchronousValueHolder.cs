@@ -50,12 +50,18 @@ namespace Foundation.Common.Data
         {
             if (!_disposed)
             {
-                // Waits for the initial load first; if it faulted, the exception surfaces here and
-                // the subscription stays undisposed.
-                await _initializationTask.ConfigureAwait(false);
-                _subscription.Dispose();
+                // Waits for the initial load first; if it faulted, the exception surfaces here
+                // after the subscription is disposed.
+                try
+                {
+                    await _initializationTask.ConfigureAwait(false);
+                }
+                finally
+                {
+                    _subscription.Dispose();
 
-                _disposed = true;
+                    _disposed = true;
+                }
             }
         }
 
@@ -68,10 +74,16 @@ namespace Foundation.Common.Data
             if (!_disposed)
             {
                 // Blocks the calling thread until the initial load completes.
-                _initializationTask.GetAwaiter().GetResult();
-                _subscription.Dispose();
+                try
+                {
+                    _initializationTask.GetAwaiter().GetResult();
+                }
+                finally
+                {
+                    _subscription.Dispose();
 
-                _disposed = true;
+                    _disposed = true;
+                }
             }
         }
 
