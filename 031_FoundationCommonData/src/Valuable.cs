@@ -321,13 +321,18 @@ namespace Foundation.Common.Data
             }
             remove
             {
+                var before = Raise;
+                Raise -= value;
+                if (ReferenceEquals(before, Raise))
+                {
+                    return;
+                }
+
                 // Only the change from one to zero subscribers detaches from the underlying event.
                 if (System.Threading.Interlocked.Decrement(ref _refCount) == 0)
                 {
                     _onUnsubscribe(this);
                 }
-
-                Raise -= value;
             }
         }
 
@@ -409,13 +414,18 @@ namespace Foundation.Common.Data
             }
             remove
             {
+                var before = Raise;
+                Raise -= value;
+                if (ReferenceEquals(before, Raise))
+                {
+                    return;
+                }
+
                 // Only the change from one to zero subscribers detaches from the underlying event.
                 if (System.Threading.Interlocked.Decrement(ref _refCount) == 0)
                 {
                     _onUnsubscribe(this);
                 }
-
-                Raise -= value;
             }
         }
 
