@@ -164,8 +164,9 @@ namespace Foundation.Tracking.Abstraction
                             break;
 
                         // Nodes are collected under the lock but stay in the list until the send
-                        // succeeds, so records tracked meanwhile are added after them and a failed
-                        // send leaves the batch in place for the next run.
+                        // succeeds, so records tracked meanwhile are added after them and a send
+                        // that fails for a reason other than the backend's refusal leaves the batch
+                        // in place for the next run.
                         for (LinkedListNode<EventRecord>? current = _records.First; nodes.Count < batchSize && current is not null; current = current.Next)
                             nodes.Add(current);
                     }
@@ -183,6 +184,12 @@ namespace Foundation.Tracking.Abstraction
                     catch (BackendApiException ex)
                     {
                         _logger.LogDebug("Drop {Count} event record(s).", ex.Message);
+                        lock (_records)
+                        {
+                            foreach (LinkedListNode<EventRecord> node in nodes)
+                                _records.Remove(node);
+                        }
+                        SaveRecords();
                         flushedPromises.ForEach(p => p.TrySetException(ex));
                         break;
                     }
@@ -195,6 +202,12 @@ namespace Foundation.Tracking.Abstraction
                     catch (BackendApiException ex)
                     {
                         _logger.LogError(ex, "Drop {Count} event record(s) because {Reason}");
+                        lock (_records)
+                        {
+                            foreach (LinkedListNode<EventRecord> node in nodes)
+                                _records.Remove(node);
+                        }
+                        SaveRecords();
                         flushedPromises.ForEach(p => p.TrySetException(ex));
                         break;
                     }
