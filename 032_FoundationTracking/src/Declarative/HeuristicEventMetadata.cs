@@ -17,9 +17,9 @@ namespace Foundation.Tracking.Declarative
         {
             NotEmpty(type, nameof(type));
 
-            // Skips a leading 'I' so interface names drop their prefix; any type name starting
-            // with 'I' loses its first letter too.
-            var offset = type[0] == 'I' ? 1 : 0;
+            // Skips a leading 'I' followed by an upper-case letter so interface names drop their
+            // prefix; other type names starting with 'I' keep their first letter.
+            var offset = type[0] == 'I' && type.Length > 1 && char.IsUpper(type[1]) ? 1 : 0;
 
             return type.ToSnakeCase(offset);
         }
