@@ -18,7 +18,7 @@ namespace Foundation.Tracking {
 
       public TransientStoragePathsProvider(IPathCatalog pathCatalog) {
          Check.NotNull(pathCatalog, nameof(pathCatalog));
-         var userStorage = new DirectoryInfo(Path.Combine(pathCatalog.ApplicationCommonDataPath, "NLog", "Activity Tracing", "Tracking"));
+         var userStorage = new DirectoryInfo(Path.Combine(pathCatalog.ApplicationLocalDataPath, "NLog", "Activity Tracing", "Tracking"));
          var machineStorage = new DirectoryInfo(Path.Combine(pathCatalog.ApplicationCommonDataPath, "NLog", "Activity Tracing", "Tracking"));
 
          // Elevation is checked once here, so later changes in the process identity do not change
