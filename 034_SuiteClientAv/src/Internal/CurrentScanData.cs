@@ -190,7 +190,7 @@ namespace Suite.Client.Av.Internal {
 
 
             // If the service has not yet received a snapshot, CurrentScanInfo and
-            // CurrentScanThreats may still be null and these reads will throw.
+            // CurrentScanThreats may still be null and these reads leave the defaults in place.
             this.UpdateScanInfo();
             this.UpdateThreats();
         }
@@ -219,6 +219,9 @@ namespace Suite.Client.Av.Internal {
         /// </summary>
         private void UpdateScanInfo() {
             var scanInfo = currentScanInfoService.CurrentScanInfo;
+            if (scanInfo == null) {
+                return;
+            }
 
             // FilesDiscoveredCount is not set from the snapshot and keeps its default of zero.
             this.Reason = scanInfo.Reason;
@@ -236,6 +239,9 @@ namespace Suite.Client.Av.Internal {
 
         private void UpdateThreats() {
             var threats = currentScanInfoService.CurrentScanThreats;
+            if (threats == null) {
+                return;
+            }
 
             // Reset swaps the whole contents in one step, so duplicates or removals in the
             // service's list are reproduced exactly.
