@@ -128,7 +128,7 @@ namespace Foundation.AuraPlatform
         /// <param name="requestMessage"><see cref="HttpRequestMessage" /> to send.</param>
         protected async Task<Stream> SendRequestResultAsStreamAsync(HttpRequestMessage requestMessage)
         {
-            return await SendRequestAsync(requestMessage, httpContent => httpContent.ReadAsStreamAsync(), CancellationToken.None)
+            return await SendRequestAsync<Stream>(requestMessage, async httpContent => new MemoryStream(await httpContent.ReadAsByteArrayAsync().ConfigureAwait(false)), CancellationToken.None)
                          .ConfigureAwait(false);
         }
 
@@ -141,7 +141,7 @@ namespace Foundation.AuraPlatform
         /// </param>
         protected async Task<Stream> SendRequestResultAsStreamAsync(HttpRequestMessage requestMessage, CancellationToken cancellationToken)
         {
-            return await SendRequestAsync(requestMessage, httpContent => httpContent.ReadAsStreamAsync(), cancellationToken)
+            return await SendRequestAsync<Stream>(requestMessage, async httpContent => new MemoryStream(await httpContent.ReadAsByteArrayAsync().ConfigureAwait(false)), cancellationToken)
                          .ConfigureAwait(false);
         }
 
