@@ -252,7 +252,7 @@ internal sealed class SettingsViewModel : SettingsViewModelBase
         }
         if (value && _userSettingsService.RouteDomains.Value)
         {
-            if (!(await _confirmationDialogService.ShowConfirmationDialog(LocalizedResources.KillSwitchDialog_Title, string.Format(CultureInfo.InvariantCulture, LocalizedResources.AdvancedSetting_RouteViaVPN_Disable_Format), "ConfirmReconnect", null, Resources.Dialog_Proceed)))
+            if (!(await _confirmationDialogService.ShowConfirmationDialog(LocalizedResources.KillSwitchDialog_Title, string.Format(CultureInfo.InvariantCulture, LocalizedResources.AdvancedSetting_RouteViaVPN_Disable_Format, Resources.SplitTunnelingSelection_RouteViaVpn, LocalizedResources.KillSwitchDialog_Title), "ConfirmReconnect", null, Resources.Dialog_Proceed)))
             {
                 return;
             }
