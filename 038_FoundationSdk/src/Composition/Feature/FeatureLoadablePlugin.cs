@@ -144,7 +144,7 @@ internal class FeatureLoadablePlugin : IAsyncDisposable, IDisposable
 
 	private async Task FeatureManagerOnFeatureChangedInternal()
 	{
-		await Task.WhenAll(_loadedPlugins.Select(plugin => plugin.InitializeAsync())).ConfigureAwait(false);
+		await InitializePluginsInternal().ConfigureAwait(false);
 	}
 
 	private async Task DisposeAsyncInternal()
