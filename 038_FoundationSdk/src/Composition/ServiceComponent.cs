@@ -57,7 +57,7 @@ namespace Foundation.Sdk.Composition
                         // cannot be compared to the executable ICompositionComponent type by
                         // identity.
                         foreach (Type pluginType in pluginAssembly.GetExportedTypes())
-                            if (pluginType.GetInterface("ICompositionComponent") != null)
+                            if (!pluginType.IsAbstract && !pluginType.IsInterface && pluginType.GetInterface("ICompositionComponent") != null)
                                 ((ICompositionComponent)Activator.CreateInstance(Assembly.Load(pluginAssembly.GetName()).GetType(pluginType.FullName))).Register(registrar);
                     }
             }
