@@ -108,8 +108,24 @@ namespace Suite.Client.Vpn.Presentation.Notifications
                 .AddProgressBar("vpn-connecting", null, null, null)
                 .SetAudio(null));
 
-            await connectionService.ConnectAsync(VpnConnectionReason.Tray).ConfigureAwait(false);
-            // Runs after ConnectAsync completes, and is skipped if it throws. The resulting state
+            try
+            {
+                await connectionService.ConnectAsync(VpnConnectionReason.Tray).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // A failed attempt clears the progress view and lets the warning be shown again.
+                notificationManager.RemoveNotification("Trusted-network", "suppress-notification");
+                lock (syncObject)
+                {
+                    notificationRequested = false;
+                }
+
+                ProcessSecureState(Library.Unknown);
+                return;
+            }
+
+            // Runs after ConnectAsync completes. The resulting state
             // change also goes through ProcessSecureState.
             notificationManager.RemoveNotification("Trusted-network", "suppress-notification");
         }
