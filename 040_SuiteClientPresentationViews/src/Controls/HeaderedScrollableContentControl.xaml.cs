@@ -208,6 +208,7 @@ namespace Suite.Client.Presentation.Views.Controls
             // Unhook from the previous content's scroll viewer so only the current one drives the
             // header.
             if (ScrollViewer != null) ScrollViewer.ScrollChanged -= OnScrollChanged;
+            ScrollViewer = null;
             var content = Content;
             if (content != null) DoAfterLoad(content, () =>
             {
@@ -313,7 +314,7 @@ namespace Suite.Client.Presentation.Views.Controls
             // Reads the margin currently on the scroll viewer, which CalculateScrollViewerMargin
             // has already shifted up by the header height.
             var scrollViewerMargin = ScrollViewerProperties.GetVerticalScrollBarMargin(ScrollViewer);
-            var propertyPath = "Margin";
+            var propertyPath = ScrollViewerProperties.VerticalScrollBarMarginProperty;
             // Hiding moves the scroll bar margin down by the header height, matching the header
             // shrinking to 0 so the bar keeps lining up with the visible area.
             hideAnimation = new ThicknessAnimation
