@@ -25,9 +25,10 @@ public class ButtonAndSubButtonsToVisibilityConverter
         if (values == null)
             return Visibility.Collapsed;
 
-        // Assumes slot 0 is a bool. A null or non-bool value there throws an invalid-cast
-        // exception.
-        var buttonVisible = (bool)values[0];
+        // Slot 0 may be unset or null before its source resolves; the result is then
+        // collapsed.
+        if (values[0] is not bool buttonVisible)
+            return Visibility.Collapsed;
         if (values[1] is not IEnumerable<MenuSubButton> subButtons)
             return Visibility.Collapsed;
 
