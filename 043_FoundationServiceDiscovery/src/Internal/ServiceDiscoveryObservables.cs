@@ -46,7 +46,9 @@ namespace Foundation.ServiceDiscovery.Internal
             // completing it here keeps it from lingering with live handlers.
             if (newObservable != null && !ReferenceEquals(newObservable, observable))
             {
-                HandleUnsubscribed(newObservable, EventArgs.Empty);
+                newObservable.Subscribed -= HandleSubscribed;
+                newObservable.Unsubscribed -= HandleUnsubscribed;
+                newObservable.Completed();
             }
 
             return observable;
@@ -77,7 +79,7 @@ namespace Foundation.ServiceDiscovery.Internal
         }
 
         /// <summary>
-        /// Runs when the last subscriber leaves and for discarded GetOrAdd losers. Removal is by
+        /// Runs when the last subscriber leaves. Removal is by
         /// key, so a later observable under an equal key would be removed too.
         /// </summary>
         private void HandleUnsubscribed(object sender, EventArgs e)
