@@ -360,8 +360,8 @@ namespace Foundation.Vpn.Hydra
 
 		public void Dispose()
 		{
-			// StateChanged is not detached here; if Connected never arrived, the handler stays
-			// subscribed.
+			// StateChanged is detached here as well, in case Connected never arrived.
+			_notifications.StateChanged -= OnStateChanged;
 			_notifications.SocketCreated -= OnSocketCreated;
 			_notifications.SocketClosed -= OnSocketClosed;
             _processRule?.Dispose();
