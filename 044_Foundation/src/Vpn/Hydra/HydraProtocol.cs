@@ -179,7 +179,7 @@ namespace Foundation.Vpn.Hydra
             var adapter = await NetworkAdapterManager.GetNetworkAdapterByServiceName(_preferredNetworkDeviceProvider.PreferredNetworkDevice)
                 .ConfigureAwait(false);
 
-            return adapter != null;
+            return adapter != null && adapter != NetworkAdapter.EmptyAdapter;
         }
 
         /// <summary>
