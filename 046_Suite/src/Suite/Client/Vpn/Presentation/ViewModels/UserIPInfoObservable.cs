@@ -55,7 +55,7 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
         public void Initialize()
         {
             // Assigned to the field, not the property, so no change is raised for this first
-            // value; the Location text is also never announced as changed.
+            // value; nor is a change of the Location text announced here.
             ipInformation = userIPInformationService.UserIPInformation;
             userIPInformationService.UserIPInformationChanged += UserIPInfoChanged;
         }
@@ -70,6 +70,7 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
         private void UserIPInfoChanged(object sender, ValueEventArgs<IIPInformation> e)
         {
             IPInformation = e.Value;
+            RaisePropertyChanged(nameof(Location));
         }
     }
 }
