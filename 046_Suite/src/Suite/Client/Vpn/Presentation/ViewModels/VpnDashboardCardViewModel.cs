@@ -96,9 +96,10 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
 
 		protected override IEnumerable<IDisposable> ProvideSubscriptions()
 		{
-			// ConnectionStatus and ConnectionStatusDescription are rebound to IsSecure, but
-			// ConnectionStatus also reads IsConnectedToNetwork, which has no binding here.
+			// ConnectionStatus and ConnectionStatusDescription are rebound to IsSecure, and
+			// ConnectionStatus is also rebound to IsConnectedToNetwork, which it reads.
 			yield return this.Bind(() => NetworkDetails.IsSecure, () => ConnectionStatus);
+			yield return this.Bind(() => NetworkDetails.IsConnectedToNetwork, () => ConnectionStatus);
 			yield return this.Bind(() => NetworkDetails.IsSecure, () => ConnectionStatusDescription);
 			yield return this.Bind(() => _locationsProvider.Location, () => Location);
 			yield return EventBinding.Bind<ValueEventArgs<ConnectionState>>(
