@@ -161,6 +161,7 @@ internal sealed class VpnDetailsViewModel : ViewModel, IVpnDetailsViewModel
         yield return Bind(() => NetworkDetails.IsSecure, () => IsSecureNetwork);
         yield return Bind(() => _connectionStateObservable.State, () => IsEnabled);
         yield return Bind(() => _connectionStateObservable.State, () => IsBusy);
+        yield return Bind(() => _connectionStateObservable.State, () => ToolTip);
         yield return Bind(() => _connectionStateObservable.State, () => ConnectionState);
         yield return Bind(() => _connectionStateObservable.State, () => StatusMessage);
         yield return Bind(() => _connectionStateObservable.State, () => SubStatusMessage);
