@@ -127,13 +127,13 @@ namespace Suite.Client.Communication
 
         private void HandleComponentsChanged(object sender, EventArgs e)
         {
-            Task[] tasks;
+            Func<Task>[] tasks;
             lock (_lock)
             {
                 // One availability check runs per component. That component's callbacks run
                 // together through WhenAll, so one exception faults the combined task for that
                 // component.
-                tasks = _invalidateAsyncActions.Select(pair =>
+                tasks = _invalidateAsyncActions.Select<KeyValuePair<string, List<Func<Task>>>, Func<Task>>(pair => () =>
                 {
                     return this.EnqueueInvalidateAction(pair.Key, () =>
                     {
@@ -148,9 +148,8 @@ namespace Suite.Client.Communication
                     }, false);
                 }).ToArray();
             }
-            // The queued work only awaits the per-component tasks, which were already started
-            // above.
-            _taskQueue.WithOperationName("SK.CIA.ComponentsChanged").Enqueue(() => Task.WhenAll(tasks));
+            // The per-component work is only started by the queued operation, outside the lock.
+            _taskQueue.WithOperationName("SK.CIA.ComponentsChanged").Enqueue(() => Task.WhenAll(tasks.Select(start => start())));
         }
     }
 }
