@@ -62,7 +62,9 @@ internal sealed class UltraVpnLauncherService : IUltraVpnLauncherService
 
             // This blocks until the process closes its error stream, usually when it exits, so the
             // awaiting caller waits for the companion app.
+            var stdOutput = process.StandardOutput.ReadToEndAsync();
             var stdError = process.StandardError.ReadToEnd();
+            await stdOutput.ConfigureAwait(false);
 
             // Any non-blank error output counts as a failed start, even if the process itself was
             // launched.
