@@ -55,7 +55,8 @@ namespace Suite.Client.StartupCommands
 
             // Subscribing before enqueuing lets handlers added while the startup run is pending
             // still receive the startup command line through the collection-changed path.
-            _taskQueue.WithOperationName("ExecuteStartupCommands").Enqueue(() => Handle(CommandLineSource.StartupCommand, _commandLine, _commandLineHandlers.Plugins));
+            var startupHandlers = _commandLineHandlers.Plugins.ToList();
+            _taskQueue.WithOperationName("ExecuteStartupCommands").Enqueue(() => Handle(CommandLineSource.StartupCommand, _commandLine, startupHandlers));
         }
 
         /// <inheritdoc />
