@@ -106,8 +106,9 @@ namespace Suite.Installer.Bootstrapper.Presentation.Controls
                 {
                     result = result.Insert(index++, $" {SkipSymbol} ");
                     index = result.IndexOf(']', index);
-                    // A '[' without a matching ']' makes IndexOf return -1, the insert then goes
-                    // to position 0, and the search starts over from the start.
+                    // A '[' without a matching ']' makes IndexOf return -1 and ends the search.
+                    if (index == -1)
+                        break;
                     result = result.Insert(++index, $" {SkipSymbol} ");
                 }
             }
