@@ -45,6 +45,12 @@ namespace Suite.Installer.Bootstrapper.Presentation.Controls
             ChangeVisualState(true);
         }
 
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            ChangeVisualState(false);
+        }
+
         private void ChangeVisualState(bool useTransitions)
         {
             var stateName = IsChecked.HasValue 
