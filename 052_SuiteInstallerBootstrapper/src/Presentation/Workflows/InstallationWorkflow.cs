@@ -117,9 +117,9 @@ internal sealed class InstallationWorkflow : Workflow
 				// check skips both; the first non-empty list wins.
 				if (!(workflowData.Sender?.Sender is IAnotherAntivirusWarningViewModel))
 				{
-					// ConfigureAwait(false) means the code after this may run off the UI thread,
+					// ConfigureAwait(true) keeps the code after this on the UI thread,
 					// including the Navigate calls and the launcher calls below.
-					IReadOnlyCollection<AntivirusProduct> antivirusProducts = await _anotherAntivirusInstalledChecker.GetInstalledAntivirusProducts().ConfigureAwait(false);
+					IReadOnlyCollection<AntivirusProduct> antivirusProducts = await _anotherAntivirusInstalledChecker.GetInstalledAntivirusProducts().ConfigureAwait(true);
 					if (antivirusProducts.Any())
 					{
 						this.Navigator.Navigate<IAnotherAntivirusWarningViewModel>(
