@@ -136,7 +136,7 @@ namespace Suite.Installer.Bootstrapper.Services
                         foreach (var key in RegistryKeys)
                         {
                             using (var regKey =
-                                registryRootKey.OpenSubKey(key, RegistryRights.ReadPermissions))
+                                registryRootKey.OpenSubKey(key, RegistryRights.ReadKey))
                             {
                                 if (regKey == null)
                                     continue;
