@@ -122,7 +122,7 @@ namespace Foundation.ErrorTracking.AppCenter.Model
                 Locale = _locale ?? CultureInfo.CurrentCulture.Name,
                 TimeZoneOffset = GetTimezoneOffset(),
                 ScreenSize = GetScreenSize(),
-                AppVersion = _appVersion?.ToString(3) ?? string.Empty,
+                AppVersion = _appVersion?.ToString(_appVersion.Build < 0 ? 2 : 3) ?? string.Empty,
                 AppBuild = _appBuild ?? string.Empty,
                 OsBuild = GetOsBuild(),
                 OsApiLevel = GetOsApiLevel(),
