@@ -196,7 +196,7 @@ namespace Calvotor.PackageManager
 			{
 				_logger.Error(CultureInfo.InvariantCulture, "{0} - {1} - Resuming in progress", nameof(DownloadInternal), nameof(TimeoutException));
 			}
-			catch (HttpRequestException)
+			catch (HttpRequestException) when (!_networkConnectivityProvider.IsConnected || !_networkConnectivityProvider.IsConnectedToInternet)
 			{
 				_logger.Error(CultureInfo.InvariantCulture, "{0} - {1} - Resuming in progress", nameof(DownloadInternal), nameof(HttpRequestException));
 			}
