@@ -32,7 +32,7 @@ public sealed class WmiUserAccountProvider : IUserAccountProvider
 			yield break;
 
 		var condition = new WmiConditionBuilder()
-			.Where("LocalAccount", WmiConditionBuilder.Operator.IsEqualTo, Environment.MachineName)
+			.Where("Domain", WmiConditionBuilder.Operator.IsEqualTo, Environment.MachineName)
 			.Build();
 
 		// Disposed when enumeration completes or the consumer stops early.
