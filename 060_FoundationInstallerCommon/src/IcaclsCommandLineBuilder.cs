@@ -48,7 +48,7 @@ namespace Foundation.Installer.Common
         {
             // The target comes first, then the optional /inheritance switch, then one /grant per
             // SID; the "*" prefix marks the name as a SID.
-            var sb = new StringBuilder(_target);
+            var sb = new StringBuilder("\"" + (_target.EndsWith("\\") ? _target + "\\" : _target) + "\"");
             if (!string.IsNullOrWhiteSpace(_inheritance))
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, " /inheritance:{0}", _inheritance);
