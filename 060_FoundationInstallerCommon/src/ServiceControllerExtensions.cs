@@ -232,9 +232,15 @@ namespace Foundation.Installer.Common
                     throw new InvalidOperationException("Failed to start sc.exe process!");
                 }
 
-                // Waits at most 2 seconds. The exit code is not checked, so a failed sdset call
-                // goes unnoticed.
-                process.WaitForExit((int) TimeSpan.FromSeconds(2d).TotalMilliseconds);
+                // Waits at most 2 seconds. A timeout or a non-zero exit code raises an exception.
+                if (!process.WaitForExit((int) TimeSpan.FromSeconds(2d).TotalMilliseconds))
+                {
+                    throw new InvalidOperationException("sc.exe process did not finish in time!");
+                }
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "sc.exe process failed with exit code {0}!", process.ExitCode));
+                }
             }
         }
     }
