@@ -105,7 +105,7 @@ namespace Foundation.Installer.Common.SystemInfo.SecurityCenter
                 await Task.Run(() => finishEvent.Wait(cancellationToken), cancellationToken)
                           .ConfigureAwait(false);
                 _logger.Log("WSC service confirmed running");
-                return wasAlreadyRunning;
+                return !wasAlreadyRunning;
             }
             catch (OperationCanceledException)
             {
