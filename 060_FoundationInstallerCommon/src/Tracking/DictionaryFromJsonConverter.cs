@@ -117,13 +117,14 @@ namespace Foundation.Installer.Common.Tracking
                     // JSON objects become dictionaries through CustomCreationConverter.
                     return base.ReadJson(reader, objectType, existingValue, serializer);
                 case JsonToken.StartArray:
-                    if (TryExtractPairCollection(reader, serializer, out var collection))
+                    var arrayToken = JToken.Load(reader);
+                    if (TryExtractPairCollection(arrayToken.CreateReader(), serializer, out var collection))
                     {
                         return collection;
                     }
                     // For an array that is not a pair list, the array has already been read into a
-                    // token, so the fallback below reads from the reader after that array.
-                    break;
+                    // token, so it is deserialized from that token.
+                    return serializer.Deserialize(arrayToken.CreateReader());
             }
 
             // Every other token is read by the serializer, so primitive values stay as they are.
