@@ -51,6 +51,7 @@ namespace Foundation.Installer.Common.Tracking
         public DirectoryEventsStorage([NotNull] IDirectoryEventsStorageOptions options, [NotNull] Installer.Common.Logging.ILogger logger)
         {
             _options = Check.NotNull(options, nameof(options));
+            _logger = logger;
             // The directory is only created when watching is on; the watcher needs it to exist.
             EnsurePathExist(options.EventsPath, _options.RaiseEvents);
 
@@ -83,9 +84,6 @@ namespace Foundation.Installer.Common.Tracking
                 _watcher.EnableRaisingEvents = true;
             }
 
-            // The logger is assigned last, so a failure in CreateMutex logs through a null _logger
-            // and throws NullReferenceException.
-            _logger = logger;
         }
 
         #endregion
@@ -156,21 +154,28 @@ namespace Foundation.Installer.Common.Tracking
             {
                 foreach (string file in Directory.EnumerateFiles(_options.EventsPath, $"*.{DefaultExtension}"))
                 {
-                    using (TextReader reader = new StreamReader(file))
-                    using (var jsonReader = new JsonTextReader(reader))
+                    try
                     {
-                        var metadata = _serializer.Deserialize<EventMetadata>(jsonReader);
-                        // Events without a name or payload are skipped, but their files are still
-                        // deleted below.
-                        if (metadata?.EventName != null && metadata.Payload != null)
+                        using (TextReader reader = new StreamReader(file))
+                        using (var jsonReader = new JsonTextReader(reader))
                         {
-                            consumer.Invoke(metadata.EventName, metadata.Payload);
+                            var metadata = _serializer.Deserialize<EventMetadata>(jsonReader);
+                            // Events without a name or payload are skipped, but their files are still
+                            // deleted below.
+                            if (metadata?.EventName != null && metadata.Payload != null)
+                            {
+                                consumer.Invoke(metadata.EventName, metadata.Payload);
+                            }
                         }
-                    }
 
-                    // A file that fails to parse throws out of the loop, so that file and all
-                    // later ones stay in the folder.
-                    File.Delete(file);
+                        // A file that fails to parse is logged and stays in the folder; later files
+                        // are still consumed.
+                        File.Delete(file);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Log("{0}: Failed to consume event file '{1}' due to exception:{2}{3}", nameof(ConsumeAll), file, Environment.NewLine, ex);
+                    }
                 }
             }
             catch (Exception ex)
