@@ -62,9 +62,9 @@ namespace Suite.Client.Presentation.Update
 			var reasonArg = e.Argument.FirstOrDefault(p => p.Key.Equals("Reason", StringComparison.Ordinal));
 			var buttonArg = e.Argument.FirstOrDefault(p => p.Key.Equals("Button", StringComparison.Ordinal));
 
-			// A body click carries only the "Button" argument; the "More information" button also
-			// carries "Reason", so an absent Reason is what separates a body click from that
-			// button.
+			// A body click and the "More information" button carry only the "Button" argument; the
+			// Install button also carries "Reason", so an absent Reason is what separates them from
+			// that button.
 			if (reasonArg.Equals(default(KeyValuePair<string, string>)) && !buttonArg.Equals(default(KeyValuePair<string, string>))
 			                                                            && string.Equals(buttonArg.Value, "NewVersionAvailable", StringComparison.Ordinal))
 			{
@@ -103,11 +103,11 @@ namespace Suite.Client.Presentation.Update
 														.AddText(Resources.NewVersionRequireRestartInstructions)
 														.AddArgument("Button", "NewVersionAvailable")
 														.AddButton(Resources.ApplicationUpdateMoreInformation,
-															new Dictionary<string, string> { { "CustomButton", null }, { "Reason", null } });
+															new Dictionary<string, string> { { "Button", "NewVersionAvailable" } });
 
-					// The Install button is given as a custom input button and carries no
-					// arguments of its own.
-					SystemNotificationHelper.Show(builder.AddButton(Resources.Install, new Dictionary<string, string>(),
+					// The Install button is given as a custom input button and carries the
+					// arguments that start the install.
+					SystemNotificationHelper.Show(builder.AddButton(Resources.Install, new Dictionary<string, string> { { "CustomButton", null }, { "Reason", null } },
 						new SystemNotificationButtonSettings { ButtonType = SystemNotificationButtonType.CustomInputButton }));
 				}
 			}
