@@ -139,7 +139,7 @@ namespace Suite.Client.Presentation.ViewModels.Menu
         {
             // Visible only when both the own flag and IsAvailable are set; an unavailable button
             // stays hidden whatever the group logic sets.
-            get => _isVisible && IsAvailable;
+            get => _isVisible && IsAvailable && _groupOwner != this;
             private set => SetProperty(ref _isVisible, value);
         }
 
@@ -179,13 +179,13 @@ namespace Suite.Client.Presentation.ViewModels.Menu
             // on the owner's icons and description.
             if (_groupOwner == this)
             {
-                IsVisible = false;
+                RaisePropertyChanged(nameof(IsVisible));
             }
             else
             {
                 // Restores visibility from the stored flag, undoing the hidden state set while
                 // this button owned the group.
-                IsVisible = _isVisible;
+                RaisePropertyChanged(nameof(IsVisible));
                 if (_groupOwner == null)
                 {
                     // With no owner, the values captured at construction come back, so the
