@@ -214,6 +214,7 @@ namespace Suite.Client.Presentation.WebExtension
             finally
             {
                 listener?.Close();
+                _socketOpen = false;
             }
         }
     }
