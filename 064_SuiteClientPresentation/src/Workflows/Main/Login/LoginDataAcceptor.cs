@@ -51,9 +51,15 @@ internal sealed class LoginDataAcceptor : IWorkflowDataAcceptor<LoginData>
 		}
 		catch (AuthorizationException ex)
 		{
-			// Only AuthorizationException is caught. The handler stays subscribed and will handle
-			// the next state change.
+			// Only AuthorizationException is shown as a toast. The handler is detached, since no
+			// state change follows a thrown request.
+			_authControlService.AuthStateChanged -= HandleAuthStateChanged;
 			_messageToastService.Show(ex.Message, true, AuthTrackingKeys.SigningIn, false);
+		}
+		catch
+		{
+			_authControlService.AuthStateChanged -= HandleAuthStateChanged;
+			throw;
 		}
 	}
 
