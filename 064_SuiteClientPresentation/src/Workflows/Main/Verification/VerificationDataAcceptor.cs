@@ -50,8 +50,9 @@ internal sealed class VerificationDataAcceptor : IWorkflowDataAcceptor<Verificat
 		}
 		catch (AuthorizationException ex)
 		{
-			// Only AuthorizationException is caught. The handler stays subscribed and will handle
-			// the next state change.
+			// Only AuthorizationException is caught. The handler is detached here so it does not
+			// handle a later, unrelated state change.
+			_authControlService.AuthStateChanged -= HandleAuthStateChanged;
 			_messageToastService.Show(ex.Message, true, AuthTrackingKeys.VerifyingEmail, false);
 		}
 	}
