@@ -26,7 +26,10 @@ namespace Suite.Client.Presentation.ViewModels
       {
         // The outgoing content is cleaned up before being replaced, so only the active view model
         // keeps its subscriptions and resources.
-        _content?.Cleanup();
+        if (!ReferenceEquals(_content, value))
+        {
+          _content?.Cleanup();
+        }
         SetProperty(ref _content, value);
       }
     }
