@@ -133,42 +133,48 @@ namespace Suite.Client.Presentation.ViewModels
 
         /// <summary>
         /// Async void because it is started from OnInitialize without awaiting; an exception from
-        /// the status call or from the AuthState chain is not caught here and is not observed by a
-        /// caller.
+        /// the status call or from the AuthState chain is caught and logged here.
         /// </summary>
         private async void LoadProfileAsync()
         {
-            // GetEliteStatus runs on the thread pool, but the continuation resumes on the captured
-            // context, so the property setters below raise change notifications from the calling
-            // thread.
-            EliteStatusInfo status = await Task.Run(GetEliteStatus);
-            DateTime? subscriptionTermEnd = m_authStateService.AuthState.Subscription.SubscriptionTermEnd;
-            // The DateTime is converted to DateTimeOffset using its Kind; an Unspecified or Local
-            // value is taken as local time, so the comparison with UtcNow depends on that Kind.
-            DateTimeOffset? item = ((subscriptionTermEnd.HasValue) ? new DateTimeOffset?(subscriptionTermEnd.GetValueOrDefault()) : ((DateTimeOffset?)null));
-            DateTimeOffset utcNow = DateTimeOffset.UtcNow;
-            TimeSpan? timeSpan = ((item.HasValue) ? new TimeSpan?(item.GetValueOrDefault() - utcNow) : ((TimeSpan?)null));
-            // Email and Plan both key off whether the login contains "@", and Email is left empty
-            // when it does.
-            Email = (status.Login.Contains("@") ? string.Empty : status.Login);
-            Plan = ((status.Login.Contains("@")) ? "Season Pass" : "Sleeper");
-            // With 2 devices used out of 5 this shows "2 / 5"; with zero used it shows only the
-            // maximum, "5".
-            Devices = ((status.DevMaxUsed != 0) ? $"{status.DevMaxUsed} / {status.DevMax}" : $"{status.DevMax}");
-            // A missing term end is never treated as expired; only a term end at or before the
-            // current UTC time sets the expired flag and overrides the plan text.
-            if (timeSpan.HasValue ? (timeSpan.GetValueOrDefault().TotalSeconds <= 0.0) : false)
+            try
             {
-                Plan = "Expired";
-                IsExpired = true;
+                // GetEliteStatus runs on the thread pool, but the continuation resumes on the captured
+                // context, so the property setters below raise change notifications from the calling
+                // thread.
+                EliteStatusInfo status = await Task.Run(GetEliteStatus);
+                DateTime? subscriptionTermEnd = m_authStateService.AuthState.Subscription.SubscriptionTermEnd;
+                // The DateTime is converted to DateTimeOffset using its Kind; an Unspecified or Local
+                // value is taken as local time, so the comparison with UtcNow depends on that Kind.
+                DateTimeOffset? item = ((subscriptionTermEnd.HasValue) ? new DateTimeOffset?(subscriptionTermEnd.GetValueOrDefault()) : ((DateTimeOffset?)null));
+                DateTimeOffset utcNow = DateTimeOffset.UtcNow;
+                TimeSpan? timeSpan = ((item.HasValue) ? new TimeSpan?(item.GetValueOrDefault() - utcNow) : ((TimeSpan?)null));
+                // Email and Plan both key off whether the login contains "@", and Email is left empty
+                // when it does not.
+                Email = (status.Login.Contains("@") ? status.Login : string.Empty);
+                Plan = ((status.Login.Contains("@")) ? "Season Pass" : "Sleeper");
+                // With 2 devices used out of 5 this shows "2 / 5"; with zero used it shows only the
+                // maximum, "5".
+                Devices = ((status.DevMaxUsed != 0) ? $"{status.DevMaxUsed} / {status.DevMax}" : $"{status.DevMax}");
+                // A missing term end is never treated as expired; only a term end at or before the
+                // current UTC time sets the expired flag and overrides the plan text.
+                if (timeSpan.HasValue ? (timeSpan.GetValueOrDefault().TotalSeconds <= 0.0) : false)
+                {
+                    Plan = "Expired";
+                    IsExpired = true;
+                }
+                // Expiry is only filled for a live subscription, so an expired one keeps its previous
+                // text, empty by default.
+                if (subscriptionTermEnd.HasValue && !IsExpired)
+                {
+                    // Invariant culture keeps month names and digits the same on every system locale,
+                    // e.g. "05 Mar 2025 14:30".
+                    Expiry = subscriptionTermEnd.HasValue ? subscriptionTermEnd.GetValueOrDefault().ToString("dd MMM yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture) : null;
+                }
             }
-            // Expiry is only filled for a live subscription, so an expired one keeps its previous
-            // text, empty by default.
-            if (subscriptionTermEnd.HasValue && !IsExpired)
+            catch (Exception ex)
             {
-                // Invariant culture keeps month names and digits the same on every system locale,
-                // e.g. "05 Mar 2025 14:30".
-                Expiry = subscriptionTermEnd.HasValue ? subscriptionTermEnd.GetValueOrDefault().ToString("dd MMM yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture) : null;
+                s_logger.Error(ex, "Failed to load profile");
             }
         }
 
