@@ -69,9 +69,9 @@ namespace Foundation.SystemInstallation.Msi
             var parentUri = new Uri(possiblyParent.EndsWith($"{Path.DirectorySeparatorChar}")
                 ? possiblyParent
                 : possiblyParent + $"{Path.DirectorySeparatorChar}");
-            // Both arguments must be absolute paths; a relative value makes the Uri constructor
-            // throw UriFormatException, which the IOException retry does not catch.
-            var descendentUri = new Uri(possiblyDescendant);
+            // The parent must be an absolute path; a descendant value that is not an absolute
+            // path is treated as not lying under the parent.
+            if (!Uri.TryCreate(possiblyDescendant, UriKind.Absolute, out var descendentUri)) return false;
             return parentUri.IsBaseOf(descendentUri);
         }
 
@@ -195,10 +195,11 @@ namespace Foundation.SystemInstallation.Msi
                     var uninstallKeyValueNames = uninstallKey.GetValueNames();
                     foreach (var uninstallKeyValueName in uninstallKeyValueNames)
                     {
-                        // The cast assumes every value under the key is a string; any other
-                        // registry type throws InvalidCastException.
-                        string uninstallRegKeyValue = (string)uninstallKey.GetValue(uninstallKeyValueName)
+                        // Only string values are examined; values of any other registry type are
+                        // skipped.
+                        object uninstallRegKeyRawValue = uninstallKey.GetValue(uninstallKeyValueName)
                             ?? throw new IOException($"Registry key '{uninstallKey.Name}' doesnt have value '{uninstallKeyValueName}'");
+                        if (uninstallRegKeyRawValue is not string uninstallRegKeyValue) continue;
 
                         // Only values lying under the package cache path are returned, so other
                         // string values of the key are dropped.
