@@ -43,9 +43,9 @@ namespace Foundation.SystemInstallation.Msi
             string args,
             TimeSpan serviceFreeTimeout)
         {
-            // An empty dependency list returns no exit codes, even when the main product codes are
-            // set, so nothing is uninstalled in that case.
-            if (package.DependencyInstallationProductCode.Count == 0)
+            // With no main and no dependency product codes there is nothing to uninstall, so no
+            // exit codes are returned.
+            if (!package.InstallationProductCode.Any() && package.DependencyInstallationProductCode.Count == 0)
             {
                 return Array.Empty<int>();
             }
@@ -84,9 +84,9 @@ namespace Foundation.SystemInstallation.Msi
                                            view: view))
                                 {
                                     using (var krkey = baseKey
-                                               .OpenSubKey(name: "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Installer\\UserData"))
+                                               .OpenSubKey(name: "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall"))
                                     {
-                                        // If the UserData key is missing, OpenSubKey returns null,
+                                        // If the Uninstall key is missing, OpenSubKey returns null,
                                         // and IterateUninstallKeys would throw when it reads its
                                         // subkey names.
                                         exitCodes
