@@ -51,7 +51,7 @@ namespace Foundation.SystemInstallation.Msi
         /// A <see cref="ILogger"/>.
         /// </param>
         public MsiWatcherPollingDriver (
-            [NotNull] ILogger<MsiWatcherPollingDriver> logger)
+            [Foundation.Annotations.NotNull] ILogger<MsiWatcherPollingDriver> logger)
         {
             Check.NotNull (logger, nameof (logger));
             m_Logger = logger;
@@ -106,6 +106,8 @@ namespace Foundation.SystemInstallation.Msi
         /// </summary>
         private async void ThreadProc ([CanBeNull] object? o)
         {
+            // Read once on the dedicated thread, before the first await, so Join covers it.
+            CancellationToken token = m_CancellationTokenSource.Token;
             while (true)
             {
                 try
@@ -113,7 +115,7 @@ namespace Foundation.SystemInstallation.Msi
                     // Cancellation from Dispose ends the wait early, so shutdown does not take up
                     // to five seconds.
                     await Task
-                        .Delay (c_PollingPeriod, m_CancellationTokenSource.Token)
+                        .Delay (c_PollingPeriod, token)
                         .ConfigureAwait (false);
                 }
                 catch (OperationCanceledException)
