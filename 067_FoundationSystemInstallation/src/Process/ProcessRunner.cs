@@ -117,7 +117,7 @@ namespace Foundation.SystemInstallation.Process
                 executableEnd = commandLine.Length - 1;
             }
 
-            var commandWithoutQuotes = commandLine.Substring(0, executableEnd + 1).Replace("\"", string.Empty);
+            var commandWithoutQuotes = commandLine.Substring(0, executableEnd + 1).Replace("\"", string.Empty).TrimEnd();
             return (commandWithoutQuotes, commandLine.Substring(executableEnd + 1));
         }
 
