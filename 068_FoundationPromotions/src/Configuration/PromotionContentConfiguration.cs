@@ -43,11 +43,11 @@ namespace Foundation.Promotions.Configuration
             var cdmsPromotionContent = FindPromotionContent(cdmsPromotionContents);
             return Task.FromResult(new PromotionContent
             {
-                Title = cdmsPromotionContent.Title ?? string.Empty,
-                Subtitle = cdmsPromotionContent.Subtitle ?? string.Empty,
-                Description = cdmsPromotionContent.Description ?? string.Empty,
-                Footer = cdmsPromotionContent.Footer ?? string.Empty,
-                Actions = MergePromotionButtons(cdmsActions, cdmsPromotionContent.Actions).ToArray(),
+                Title = cdmsPromotionContent?.Title ?? string.Empty,
+                Subtitle = cdmsPromotionContent?.Subtitle ?? string.Empty,
+                Description = cdmsPromotionContent?.Description ?? string.Empty,
+                Footer = cdmsPromotionContent?.Footer ?? string.Empty,
+                Actions = MergePromotionButtons(cdmsActions, cdmsPromotionContent?.Actions ?? Array.Empty<ServiceDiscovery.Promotions.PromotionButton>()).ToArray(),
                 Notifications = cdmsNotifications.Select(p =>
                     new PromotionNotification
                     {
@@ -60,7 +60,7 @@ namespace Foundation.Promotions.Configuration
         /// <summary>
         /// Returns the variant whose LanguageCode equals the current language ignoring case, else
         /// the last variant with a null or empty code, else the first variant. An empty sequence
-        /// yields null, which the caller dereferences.
+        /// yields null, which the caller treats as empty content.
         /// </summary>
         private ServiceDiscovery.Promotions.PromotionContent FindPromotionContent(IEnumerable<ServiceDiscovery.Promotions.PromotionContent> cdmsPromotionContents)
         {
