@@ -74,7 +74,17 @@ namespace Foundation.Promotions.Configuration
         /// </summary>
         private async void OnUpdateWallChanged(CdmsUpdateWall[] updateWallValues)
         {
-            var updateWall = await GetUpdateWallAsync(updateWallValues).ConfigureAwait(false);
+            UpdateWall[] updateWall;
+            try
+            {
+                updateWall = await GetUpdateWallAsync(updateWallValues).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // The failing entry was already logged and reported; this set is skipped.
+                return;
+            }
+
             // Listeners receive only the filtered walls, which may be an empty array when every
             // entry is a default.
             UpdateWallChanged.SafeEmit(this, updateWall);
