@@ -21,15 +21,16 @@ namespace Backend.UserApi.Mappers
 
     private static void ParseValues(ConfigResponse response, string data)
     {
-      // Matches single- or double-quoted strings and allows backslash-escaped quotes inside them.
-      // The surrounding quotes stay in each match value.
-      var regex = new Regex("([\"'])(?:(?=(\\\\?))\\2.)*?\\1");
+      // Matches a single- or double-quoted key, a colon and its value, which is either a quoted string
+      // or a bare token such as a number or boolean. Backslash-escaped quotes are allowed inside quoted strings.
+      // The surrounding quotes stay in each key and quoted value.
+      var regex = new Regex("(?<key>([\"'])(?:(?=(\\\\?))\\2.)*?\\1)\\s*:\\s*(?<value>([\"'])(?:(?=(\\\\?))\\4.)*?\\3|[^\\s,{}\\[\\]]+)");
       var pairs = regex.Matches(data);
 
-      // Consecutive quoted strings are read as a key followed by its value.
-      for (var i = 0; i < pairs.Count; i += 2)
+      // Each match holds a key together with its value.
+      for (var i = 0; i < pairs.Count; i++)
       {
-        response.Config.Add(pairs[i].Value, pairs[i + 1].Value);
+        response.Config.Add(pairs[i].Groups["key"].Value, pairs[i].Groups["value"].Value);
       }
     }
   }
