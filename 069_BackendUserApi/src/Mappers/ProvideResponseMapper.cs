@@ -1,4 +1,3 @@
-using System.IO;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -17,11 +16,20 @@ namespace Backend.UserApi.Mappers
       var response = base.FromResponse(content, message);
       if (response != null)
       {
-        dynamic jObject = JsonConvert.DeserializeObject(content);
-        // A JSON array or primitive body throws instead of returning a response.
+        dynamic jObject;
+        try
+        {
+          jObject = JsonConvert.DeserializeObject(content);
+        }
+        catch (JsonException)
+        {
+          return response;
+        }
+
+        // An empty body, a JSON array or a primitive keeps the base mapper's response.
         if (!(jObject is JObject))
         {
-          throw new InvalidDataException("JSON is invalid");
+          return response;
         }
 
         JObject hydraRoutes = jObject["hydra_routes"];
