@@ -36,6 +36,7 @@ public class NodesResponse : BaseBackendResponse
         RawResult = "OK";
         VpnCountries = new List<VpnServerCountry>();
         VpnPrivateGroups = new List<VpnPrivateGroup>();
+        DnsServers = new List<DnsServer>();
         VpnNodes = new List<VpnNode>();
     }
 }
