@@ -143,7 +143,7 @@ namespace Calvotor.Aura.Communicator.Communication
                 // _isOpen is set right after the scanner library loads and before the update
                 // library loads, so the calls that InitializeScanner(false) makes through
                 // RunSafeApiCall see an open bridge. If a later step throws, the outer catch
-                // unloads the scanner library, but _isOpen stays true.
+                // unloads the scanner library and clears _isOpen.
                 _bkComDll = _bkComDllLoader.Load();
                 _isOpen = true;
 
@@ -170,6 +170,7 @@ namespace Calvotor.Aura.Communicator.Communication
                 }
                 catch
                 {
+                    _isOpen = false;
                     DisposeScanner();
                     throw;
                 }
@@ -273,12 +274,12 @@ namespace Calvotor.Aura.Communicator.Communication
 
         public UpdateMergeStatus StartMergeProcess()
         {
-            return RunApiCall(NativeMethods.StartMergeProcess, nameof(NativeMethods.StartMergeProcess), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.StartMergeProcess, nameof(NativeMethods.StartMergeProcess), ApiCallGroup.None, new object[0]);
         }
 
         public bool StopLiveUpdate()
         {
-            return RunApiCall(NativeMethods.StopLiveUpdate, nameof(NativeMethods.StopLiveUpdate), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.StopLiveUpdate, nameof(NativeMethods.StopLiveUpdate), ApiCallGroup.None, new object[0]);
         }
 
         public void GetLastLiveUpdateDate(ref LiveUpdateInfo liveUpdateData)
@@ -299,12 +300,12 @@ namespace Calvotor.Aura.Communicator.Communication
 
         public bool Login()
         {
-            return RunApiCall(NativeMethods.Login, nameof(NativeMethods.Login), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.Login, nameof(NativeMethods.Login), ApiCallGroup.None, new object[0]);
         }
 
         public bool Logout()
         {
-            return RunApiCall(NativeMethods.LogOut, nameof(NativeMethods.LogOut), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.LogOut, nameof(NativeMethods.LogOut), ApiCallGroup.None, new object[0]);
         }
 
         /// <summary>
@@ -317,7 +318,7 @@ namespace Calvotor.Aura.Communicator.Communication
             var prodState = new ProductState();
             lock (_mutex)
             {
-                bool res = RunApiCall(() => NativeMethods.GetProductRegStatus(ref prodState), nameof(NativeMethods.GetProductRegStatus), ApiCallGroup.None);
+                bool res = RunApiCall(() => NativeMethods.GetProductRegStatus(ref prodState), nameof(NativeMethods.GetProductRegStatus), ApiCallGroup.None, new object[0]);
                 _logger.LogTrace("Login state = {0}", prodState);
 
                 // True only when the native call succeeds and IsLoggedIn is exactly 1.
@@ -330,7 +331,7 @@ namespace Calvotor.Aura.Communicator.Communication
             var prodState = new ProductState();
             lock (_mutex)
             {
-                bool res = RunApiCall(() => NativeMethods.GetProductRegStatus(ref prodState), nameof(NativeMethods.GetProductRegStatus), ApiCallGroup.None);
+                bool res = RunApiCall(() => NativeMethods.GetProductRegStatus(ref prodState), nameof(NativeMethods.GetProductRegStatus), ApiCallGroup.None, new object[0]);
                 _logger.LogTrace("Registered state = {0}", prodState);
 
                 // True only when the native call succeeds and IsWscRegistered is exactly 1.
@@ -340,17 +341,17 @@ namespace Calvotor.Aura.Communicator.Communication
 
         public bool EnableDebugLogging()
         {
-            return RunApiCall(NativeMethods.EnableDebugLogging, nameof(NativeMethods.EnableDebugLogging), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.EnableDebugLogging, nameof(NativeMethods.EnableDebugLogging), ApiCallGroup.None, new object[0]);
         }
 
         public bool DisableDebugLogging()
         {
-            return RunApiCall(NativeMethods.DisableDebugLogging, nameof(NativeMethods.DisableDebugLogging), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.DisableDebugLogging, nameof(NativeMethods.DisableDebugLogging), ApiCallGroup.None, new object[0]);
         }
 
         public bool IsDebugLoggingEnabled()
         {
-            return RunApiCall(NativeMethods.IsDebugLoggingEnabled, nameof(NativeMethods.IsDebugLoggingEnabled), ApiCallGroup.None);
+            return RunApiCall(NativeMethods.IsDebugLoggingEnabled, nameof(NativeMethods.IsDebugLoggingEnabled), ApiCallGroup.None, new object[0]);
         }
 
         public RansomwareDetectionType CheckForRansomware(string processPath, string filePath, out ScanFileStatus scanStatusData)
@@ -545,7 +546,7 @@ namespace Calvotor.Aura.Communicator.Communication
             {
                 ThrowIfScannerInitialized();
                 var res = safe
-                    ? RunApiCall(NativeMethods.InitializeScanner, nameof(NativeMethods.InitializeScanner), ApiCallGroup.None)
+                    ? RunApiCall(NativeMethods.InitializeScanner, nameof(NativeMethods.InitializeScanner), ApiCallGroup.None, new object[0])
                     : RunSafeApiCall(NativeMethods.InitializeScanner, nameof(NativeMethods.InitializeScanner), ApiCallGroup.None);
                 // Any status other than INITIALIZE_SUCCESS counts as a failure. Nothing here
                 // undoes a partly completed step, so the ransom scanner is never initialized and
@@ -557,7 +558,7 @@ namespace Calvotor.Aura.Communicator.Communication
                 }
 
                 var status = safe
-                    ? RunApiCall(NativeMethods.InitializeRansomScanner, nameof(NativeMethods.InitializeRansomScanner), ApiCallGroup.None)
+                    ? RunApiCall(NativeMethods.InitializeRansomScanner, nameof(NativeMethods.InitializeRansomScanner), ApiCallGroup.None, new object[0])
                     : RunSafeApiCall(NativeMethods.InitializeRansomScanner, nameof(NativeMethods.InitializeRansomScanner), ApiCallGroup.None);
                 // If the main scanner started but the ransom scanner did not, the main scanner
                 // stays initialized while the flag stays false.
@@ -580,7 +581,7 @@ namespace Calvotor.Aura.Communicator.Communication
                 // The order here is the reverse of initialization: the ransom scanner is stopped
                 // first, then the main scanner.
                 var status = safe
-                    ? RunApiCall(NativeMethods.DeInitializeRansomScanner, nameof(NativeMethods.DeInitializeRansomScanner), ApiCallGroup.None)
+                    ? RunApiCall(NativeMethods.DeInitializeRansomScanner, nameof(NativeMethods.DeInitializeRansomScanner), ApiCallGroup.None, new object[0])
                     : RunSafeApiCall(NativeMethods.DeInitializeRansomScanner, nameof(NativeMethods.DeInitializeRansomScanner), ApiCallGroup.None);
                 if (!status)
                 {
@@ -589,7 +590,7 @@ namespace Calvotor.Aura.Communicator.Communication
                 }
 
                 var res = safe
-                    ? RunApiCall(NativeMethods.DeinitializeScanner, nameof(NativeMethods.DeinitializeScanner), ApiCallGroup.None)
+                    ? RunApiCall(NativeMethods.DeinitializeScanner, nameof(NativeMethods.DeinitializeScanner), ApiCallGroup.None, new object[0])
                     : RunSafeApiCall(NativeMethods.DeinitializeScanner, nameof(NativeMethods.DeinitializeScanner), ApiCallGroup.None);
 
                 // Only ALLOW_UNLOAD_SUCCESS counts as a successful close. On any other result
@@ -746,12 +747,12 @@ namespace Calvotor.Aura.Communicator.Communication
 
         public bool EnableSelfProtection()
         {
-            return RunApiCall(() => NativeMethods.EnableSelfProtection(), nameof(NativeMethods.EnableSelfProtection), ApiCallGroup.None);
+            return RunApiCall(() => NativeMethods.EnableSelfProtection(), nameof(NativeMethods.EnableSelfProtection), ApiCallGroup.None, new object[0]);
         }
 
         public bool DisableSelfProtection()
         {
-            return RunApiCall(() => NativeMethods.DisableSelfProtection(), nameof(NativeMethods.DisableSelfProtection), ApiCallGroup.None);
+            return RunApiCall(() => NativeMethods.DisableSelfProtection(), nameof(NativeMethods.DisableSelfProtection), ApiCallGroup.None, new object[0]);
         }
 
         public bool SetProtectProcessPaths(ConfigEntries[] exePaths, int pathsCount)
@@ -771,22 +772,22 @@ namespace Calvotor.Aura.Communicator.Communication
 
         public bool ClearProtectedList()
         {
-            return RunApiCall(() => NativeMethods.ClearProtectedList(), nameof(NativeMethods.ClearProtectedList), ApiCallGroup.None);
+            return RunApiCall(() => NativeMethods.ClearProtectedList(), nameof(NativeMethods.ClearProtectedList), ApiCallGroup.None, new object[0]);
         }
 
         public bool ClearProtectedRegistryList()
         {
-            return RunApiCall(() => NativeMethods.ClearProtectedRegistryList(), nameof(NativeMethods.ClearProtectedRegistryList), ApiCallGroup.None);
+            return RunApiCall(() => NativeMethods.ClearProtectedRegistryList(), nameof(NativeMethods.ClearProtectedRegistryList), ApiCallGroup.None, new object[0]);
         }
 
         public bool ClearProtectedProcessList()
         {
-            return RunApiCall(() => NativeMethods.ClearProtectedProcessList(), nameof(NativeMethods.ClearProtectedProcessList), ApiCallGroup.None);
+            return RunApiCall(() => NativeMethods.ClearProtectedProcessList(), nameof(NativeMethods.ClearProtectedProcessList), ApiCallGroup.None, new object[0]);
         }
 
         public bool ClearTrustedProcessPaths()
         {
-            return RunApiCall(() => NativeMethods.ClearTrustedProcessPaths(), nameof(NativeMethods.ClearTrustedProcessPaths), ApiCallGroup.None);
+            return RunApiCall(() => NativeMethods.ClearTrustedProcessPaths(), nameof(NativeMethods.ClearTrustedProcessPaths), ApiCallGroup.None, new object[0]);
         }
     }
 }
