@@ -18,6 +18,7 @@ namespace Calvotor.Aura.Communicator.Services
 		{
 		private readonly ICommunicationService _communicationService;
 		private readonly ILogger<USBScanService> _logger;
+		private TaskCompletionSource<bool> _monitoringTaskSource;
 
 		public event EventHandler<ValueEventArgs<USBScanActionData>> USBScanReceived;
 
@@ -71,6 +72,11 @@ namespace Calvotor.Aura.Communicator.Services
 					break;
 				}
 
+			if (status == USBMonitorStatus.Success)
+				_monitoringTaskSource = taskSource;
+			else
+				taskSource.TrySetResult(false);
+
 			// Awaiting here holds the method open while monitoring is in use.
 			await taskSource.Task.ConfigureAwait(false);
 			// Placed after the await so the callback stays reachable for as long as the task is
@@ -83,7 +89,15 @@ namespace Calvotor.Aura.Communicator.Services
 			{
 			_logger.LogTrace($"{nameof(UninitializeUSBMonitoringAsync)}");
 
-			_communicationService.StopUSBMonitoring();
+			try
+				{
+				_communicationService.StopUSBMonitoring();
+				}
+			finally
+				{
+				_monitoringTaskSource?.TrySetResult(true);
+				_monitoringTaskSource = null;
+				}
 			await Task.CompletedTask;
 			}
 
