@@ -73,9 +73,9 @@ namespace Foundation.Tracking.Heap.Internal
 			if (value is bool or int or long or string or DateTime or DateTimeOffset or null ||
 				(value is JValue { Type: JTokenType.Boolean or JTokenType.Integer or JTokenType.Null or JTokenType.String or JTokenType.Date }))
 			{
-				// Add throws on a duplicate key, for example when an unwrapped child has the same
-				// name as a top-level property.
-				properties.Add(key, value);
+				// A duplicate key, for example when an unwrapped child has the same name as a
+				// top-level property, overwrites the earlier value.
+				properties[key] = value;
 				return;
 			}
 
