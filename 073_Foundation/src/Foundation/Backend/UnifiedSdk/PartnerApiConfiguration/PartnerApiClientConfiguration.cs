@@ -102,9 +102,16 @@ internal sealed class PartnerApiClientConfiguration : IPartnerApiClientConfigura
     private async void LoadConfiguration(object? state)
     {
         Logger.Debug("PartnerApi configuration timer elapsed.");
-        // LoadConfigurationAsync rethrows its error, and in an async void method that exception
-        // escapes to the thread pool.
-        await LoadConfigurationAsync();
+        // LoadConfigurationAsync logs and rethrows its error; it is caught here so that it does not
+        // escape this async void method to the thread pool.
+        try
+        {
+            await LoadConfigurationAsync();
+        }
+        catch (Exception)
+        {
+            // Already logged by LoadConfigurationAsync; the next timer tick retries.
+        }
     }
 
     private void UpdateConfiguration(PartnerApi configuration)
