@@ -49,7 +49,7 @@ namespace Foundation.Rpc.Client.Internal
 
 				// Load the custom FaultException types from assemblies with a FaultException attribute from this rpc client and from the assembly that has
 				// loaded this instance.
-				var assembliesToCheck = faultExceptionAssemblyCatalog.Prepend(typeof(FaultExceptionAttribute).Assembly).Prepend(channelFactory.GetType().Assembly);
+				var assembliesToCheck = faultExceptionAssemblyCatalog.Prepend(typeof(FaultExceptionAttribute).Assembly).Prepend(channelFactory.GetType().Assembly).Distinct();
 
 				((INotifyCollectionChanged) this.faultAssemblies).CollectionChanged += this.OnFaultAssembliesReRegister;
 
