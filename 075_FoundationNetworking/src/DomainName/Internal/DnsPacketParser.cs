@@ -104,9 +104,9 @@ internal sealed class DnsPacketParser : IDnsPacketParser
 
 					// We're only interested in A and AAAA records.
 					default:
-						// Any other record type, such as CNAME, discards the whole response,
-						// including addresses already collected.
-						return DnsResponse.Empty;
+						// Any other record type, such as CNAME, is skipped by its length.
+						offset = offset.Skip(rdlength);
+						break;
 				}
 
 				if (bytes != null)
