@@ -137,15 +137,15 @@ namespace Foundation.Networking.Internet {
 
 		/// <summary>
 		///     Check if internet is connected using DNS probing.
-		///     The first address resolved for <see cref="dnsAwaitedHost"/> must be <see cref="answerAwaitedContent"/>.
+		///     One of the addresses resolved for <see cref="dnsAwaitedHost"/> must be <see cref="answerAwaitedContent"/>.
 		/// </summary>
 		/// <returns><c>true</c> if internet is connected; otherwise <c>false</c>.</returns>
 		private async Task<bool> PerformDnsProbing() {
 			try {
 				var host = await Dns.GetHostEntryAsync(dnsAwaitedHost).ConfigureAwait(false);
-				// Only the first resolved address is compared. An empty address list gives null,
-				// which does not equal the expected address, so the result is false.
-				return answerAwaitedContent.Equals(host.AddressList.FirstOrDefault());
+				// Every resolved address is compared. An empty address list contains no match,
+				// so the result is false.
+				return host.AddressList.Any(address => answerAwaitedContent.Equals(address));
 			} catch (SocketException) {
 				return false;
 			}
