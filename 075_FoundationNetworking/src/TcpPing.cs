@@ -103,8 +103,9 @@ public sealed class TcpPing
             return IPAddress.Any;
         }
 
-        // choose a random element from the results
-        return results.GetRandomElement();
+        // choose a random element from the results, preferring IPv4 ones
+        var ipv4 = Array.FindAll(results, a => a.AddressFamily == AddressFamily.InterNetwork);
+        return (ipv4.IsEmpty() ? results : ipv4).GetRandomElement();
     }
 
     static async Task<IPAddress> GetHostIPAddressAsync(String host)
@@ -122,8 +123,9 @@ public sealed class TcpPing
             return IPAddress.Any;
         }
 
-        // choose a random element from the results
-        return results.GetRandomElement();
+        // choose a random element from the results, preferring IPv4 ones
+        var ipv4 = Array.FindAll(results, a => a.AddressFamily == AddressFamily.InterNetwork);
+        return (ipv4.IsEmpty() ? results : ipv4).GetRandomElement();
     }
 
     public TimeSpan Send(String host)
