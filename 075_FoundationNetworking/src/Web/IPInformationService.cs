@@ -105,7 +105,7 @@ namespace Foundation.Networking.Web
 
         private static void CheckHttpStatusCode(int exitCode)
         {
-            if (exitCode != 200)
+            if (exitCode != 0)
             {
                 throw new HttpRequestException(string.Format("Unexpected status code '{0}'.", exitCode));
             }
