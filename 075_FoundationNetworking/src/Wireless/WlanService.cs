@@ -155,7 +155,7 @@ namespace Foundation.Networking.Wireless
                 {
                     wlanClient.RegisterVirtualStationNotification(false);
                 }
-                catch (NetworkInformationException ex)
+                catch (ExternalException ex)
                 {
                     Logger.Error(
                         ex,
