@@ -61,6 +61,29 @@ namespace Program.Tests.Diagnostics
         }
 
         [Fact]
+        public async Task ReportArchiveHoldsTheAntivirusDriversLogFiles()
+        {
+            var vendorFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velraren Software");
+            var vendorFolderExisted = Directory.Exists(vendorFolder);
+            var driversLogFolder = Directory.CreateDirectory(Path.Combine(vendorFolder, "Velraren", "log", "av-drivers"));
+            var driversLog = Path.Combine(driversLogFolder.FullName, "drivers-test.log");
+            File.WriteAllText(driversLog, "drivers log");
+            try
+            {
+                var entries = await CollectReportAsync().ConfigureAwait(false);
+
+                Assert.Contains(entries, entry => entry.Key.EndsWith("drivers-test.log", StringComparison.Ordinal) && entry.Value == "drivers log");
+            }
+            finally
+            {
+                if (vendorFolderExisted)
+                    File.Delete(driversLog);
+                else
+                    Directory.Delete(vendorFolder, true);
+            }
+        }
+
+        [Fact]
         public async Task FailingGathererLeavesTheOtherGatherersOutputInTheReport()
         {
             var gatherers = _container.GetInstance<IPluginRegister<IFilesGatherer>>();
