@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Common;
 using Foundation.Common.Data.Persistence;
+using Foundation.Common.Process;
 using Foundation.Rpc.Client;
 using Foundation.Sdk.Presentation.Dialogs;
 using Foundation.Sdk.Presentation.ViewModels;
@@ -13,12 +15,14 @@ using Foundation.Sdk.Presentation.ViewModels.Navigation.Workflows;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Foundation.Vpn;
 using Microsoft.Extensions.Logging.Abstractions;
+using Suite.Client.Account;
 using Suite.Client.Av;
 using Suite.Client.Av.Internal;
 using Suite.Client.Av.Presentation.ViewModels;
 using Suite.Client.Av.Presentation.ViewModels.Dialogs;
 using Suite.Client.Av.Presentation.Workflows.Main;
 using Suite.Client.Av.Presentation.Workflows.RecoverFiles;
+using Suite.Client.Launchers;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Client.Vpn.Connection;
 using Suite.Client.Vpn.Locations;
@@ -159,6 +163,17 @@ namespace Program.Tests.ClientPlugins
             await Wait.UntilAsync(() => page.IsConnected);
         }
 
+        [Fact]
+        public async Task OpeningUltraVpnEndsOnceTheCompanionAppExitsAfterFillingItsOutput()
+        {
+            var launcher = new UltraVpnLauncherService(new CompanionAppStandIn(), new AuthStateStandIn(isPremium: true), new DeviceHash());
+
+            var start = launcher.StartUltraVpnAsync();
+
+            Assert.Same(start, await Task.WhenAny(start, Task.Delay(TimeSpan.FromSeconds(30))));
+            await start;
+        }
+
         private static QuarantineItemViewModelFactory NewItemFactory(IQuarantine quarantine, ToastRecorder toasts) =>
             new QuarantineItemViewModelFactory(quarantine, new NoFactory<IIgnoreThreatConfirmationDialogViewModel>(), new NoDialogService(), toasts, new NoThreatDetails());
 
@@ -194,6 +209,27 @@ namespace Program.Tests.ClientPlugins
         private sealed class NoThreatDetails : ICustomThreatDetailsDialogPresenter
         {
             public bool ShowDialog(CustomThreatDetailsDialogParameters parameters) => throw new InvalidOperationException("No dialog is opened here.");
+        }
+
+        /// <summary>
+        /// Starts, in the companion app's place, a program that writes more to its standard output
+        /// than a pipe holds and then exits.
+        /// </summary>
+        private sealed class CompanionAppStandIn : IProcessManager
+        {
+            public IProcess Start(ProcessStartInfo startInfo)
+            {
+                startInfo.FileName = "/bin/sh";
+                startInfo.Arguments = "-c \"head -c 200000 /dev/zero\"";
+                return new ProcessManager().Start(startInfo);
+            }
+
+            public IProcess GetProcessById(int processId, string caller) => throw new InvalidOperationException("No process is looked up here.");
+        }
+
+        private sealed class DeviceHash : IEliteDeviceHashService
+        {
+            public Task<string> GetDeviceHash() => Task.FromResult("device-hash");
         }
 
         private sealed class NoFactory<T> : Foundation.Composition.Lifetimes.IFactory<T> where T : class
