@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Foundation.Installer.Bootstrapper;
+using Foundation.Installer.Common.Logging;
+using Foundation.Installer.Common.Tracking;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Xunit;
 
@@ -47,6 +51,38 @@ namespace Program.Tests.Installer
             Assert.Equal(InstallerStage.Finished, await machine.RunAsync());
             Assert.Contains(InstallerStage.StartupPresent, machine.Stages);
             Assert.Equal(new[] { LaunchAction.Repair }, machine.PlannedActions);
+        }
+
+        [Fact]
+        public void EventWithAListValueIsHandedOnFromTheEventsFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "events-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var consumed = new List<string>();
+                using (var storage = new DirectoryEventsStorage(new EventsFolder(folder), new LazyLogger()))
+                {
+                    storage.Push("components_selected", new Dictionary<string, object> { ["components"] = new[] { "av", "vpn" } });
+                    storage.ConsumeAll((name, payload) => consumed.Add(name));
+                }
+
+                Assert.Equal(new[] { "components_selected" }, consumed);
+                Assert.Empty(Directory.GetFiles(folder));
+            }
+            finally
+            {
+                Directory.Delete(folder, recursive: true);
+            }
+        }
+
+        private sealed class EventsFolder : IDirectoryEventsStorageOptions
+        {
+            public EventsFolder(string eventsPath) => EventsPath = eventsPath;
+
+            public string EventsPath { get; }
+
+            public bool RaiseEvents => false;
         }
     }
 }
