@@ -802,7 +802,7 @@ internal sealed class ScheduleScanViewModel : ViewModel, IScheduleScanViewModel
             IsApplyClicked = true;
             _scanSettings.ScheduleTimeMode = ScanFreq;
             _scanSettings.ShutdownAfterScheduleScan = _scanSettings.ShutdownAfterScheduleScan && AfterScanAction == AfterScanAction.Shutdown;
-            _scanSettings.LogOffAfterScan = AfterScanAction == AfterScanAction.LogOff;
+            _scanSettings.LogOffAfterScan = _scanSettings.LogOffAfterScan && AfterScanAction == AfterScanAction.LogOff;
 
             // IsFullScanVisible follows the scan-type toggle, so this rewrites ScheduleScanType to
             // match what the screen shows.
