@@ -95,7 +95,7 @@ namespace Foundation.Installer.Bootstrapper.Services
                             // on an earlier ".EXE" than the one Contains matched.
                             var extIndex = uninstallStringSilent.IndexOf(_ext, System.StringComparison.OrdinalIgnoreCase);
                             _tornetorUninstallPath = uninstallStringSilent.Substring(0, extIndex + _ext.Length).Trim().Trim('"');
-                            _tornetorUninstallArguments = uninstallStringSilent.Substring(extIndex + _ext.Length).Trim();
+                            _tornetorUninstallArguments = uninstallStringSilent.Substring(extIndex + _ext.Length).TrimStart('"').Trim();
                             _isSilent = true;
                             _logger.Log("Tornetor silent uninstaller path retrieved: " + _tornetorUninstallPath);
                             _logger.Log("Tornetor silent uninstaller arguments retrieved: " + _tornetorUninstallArguments);
