@@ -28,8 +28,8 @@ namespace Foundation.Vpn.Firewall.LocalNetwork
         private readonly INetworkStateAwareness _networkStateAwareness;
 
         /// <summary>
-        /// Starts false, so nothing reaches the SDK until the first IsTrafficDivertedChanged event
-        /// reports true.
+        /// Read from the network state on initialize, then kept current by IsTrafficDivertedChanged
+        /// events.
         /// </summary>
         private bool _isTrafficDiverted;
 
@@ -64,8 +64,7 @@ namespace Foundation.Vpn.Firewall.LocalNetwork
             ModuleProperties.EnabledChanged += HandleLocalNetworkEnabledChanged;
 
             _networkStateAwareness.IsTrafficDivertedChanged += OnIsTrafficDivertedChanged;
-            // Right after initialization _isTrafficDiverted is still false, so this call normally
-            // does nothing.
+            _isTrafficDiverted = _networkStateAwareness.IsTrafficDiverted;
             UpdateEnabled();
         }
 
