@@ -42,7 +42,8 @@ namespace Foundation.Vpn.Firewall.RouteDomains
         {
             Logger.Trace(CultureInfo.InvariantCulture, "{0}(domain = '{1}'): ...", nameof(TryAddRoutes), domain);
 
-            if (!_domainsToRoute.Any(domainToRoute => domain.EndsWith(domainToRoute, StringComparison.OrdinalIgnoreCase)))
+            if (!_domainsToRoute.Any(domainToRoute => domain.Equals(domainToRoute, StringComparison.OrdinalIgnoreCase) ||
+                domain.EndsWith(domainToRoute.StartsWith(".", StringComparison.Ordinal) ? domainToRoute : "." + domainToRoute, StringComparison.OrdinalIgnoreCase)))
             {
                 return false;
             }
