@@ -246,6 +246,10 @@ namespace Foundation.Vpn.Firewall.RouteDomains
                 "enabled",
                 e.Value);
 
+            _domainRoutingService.InvalidateDomains(
+                _routeDomainsFirewallModuleProperties.Enabled
+                    ? _routeDomainsFirewallModuleProperties.RouteDomains
+                    : Enumerable.Empty<string>());
             FilteringRules = CreateFilteringRules().ToArray();
             Context.UpdateRules();
         }
