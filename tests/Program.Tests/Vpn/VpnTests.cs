@@ -143,6 +143,21 @@ namespace Program.Tests.Vpn
         }
 
         [Fact]
+        public void TheKillSwitchBlocksTrafficWhenItStartsWithTheBlockStillOn()
+        {
+            // As after a restart that follows a broken connection: the kill switch is on and its
+            // stored block is set when the module starts.
+            _container.GetInstance<IKillSwitchFirewallModuleProperties>().Enabled = true;
+            var killSwitch = _container.GetAllInstances<IFirewallModule>().Single(module => module.GetType().Name == "KillSwitchFirewallModule");
+            killSwitch.Cleanup();
+            Stored(SdkValueProvider.BlockFilterState).Value = Bool.True;
+
+            killSwitch.Initialize(_container.GetInstance<IFirewallModuleContext>());
+            Assert.NotEmpty(killSwitch.FilteringRules);
+            Assert.True(BlocksEverything());
+        }
+
+        [Fact]
         public async Task AWrongPasswordIsRefused()
         {
             await WaitForPartnerApiAsync();
