@@ -100,7 +100,9 @@ namespace Foundation.Common.Data
                 case JTokenType.Date:
                     var obj = ((JValue) token).Value;
                     if (obj != null) {
-                        expiration = ((DateTime) obj).ToUniversalTime();
+                        expiration = obj is DateTimeOffset offset
+                            ? offset.ToUniversalTime()
+                            : ((DateTime) obj).ToUniversalTime();
                         return true;
                     }
 
