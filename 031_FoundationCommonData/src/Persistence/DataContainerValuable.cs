@@ -22,6 +22,7 @@ namespace Foundation.Common.Data.Persistence
         private readonly ILogger logger;
         private T cachedValue;
         private int valueChangedSubscribers;
+        private event EventHandler<ValueEventArgs<T>> subscribedHandlers;
         
         protected abstract bool TryReadValue(IDataContainer container, string key, [MaybeNullWhen(false)] out T value);
         protected abstract void WriteValue(IDataContainer container, string key, T value);
@@ -45,17 +46,24 @@ namespace Foundation.Common.Data.Persistence
             add
             {
                 // The container event is subscribed once, when the first handler is added, and
-                // released when the count drops back to zero. Removing a handler that was never
-                // added still decrements the count.
+                // released when the count drops back to zero.
                 if (Interlocked.Increment(ref valueChangedSubscribers) == 1)
                 {
                     dataContainer.ValueChanged += dataContainer_ValueChanged;
                 }
+                subscribedHandlers += value;
                 base.ValueChanged += value;
             }
 
             remove
             {
+                var before = subscribedHandlers;
+                subscribedHandlers -= value;
+                if (ReferenceEquals(before, subscribedHandlers))
+                {
+                    return;
+                }
+
                 if (Interlocked.Decrement(ref valueChangedSubscribers) == 0)
                 {
                     dataContainer.ValueChanged -= dataContainer_ValueChanged;
