@@ -37,5 +37,22 @@ namespace Program.Tests.Common
             Assert.False(child.TryGet<string>("Unknown", out _));
             Assert.Throws<System.InvalidOperationException>(() => parent.Register("Late", Valuable.Create("x")));
         }
+
+        [Fact]
+        public void AReadOnlyViewKeepsReportingAfterAHandlerIsRemovedTwice()
+        {
+            var source = Valuable.Create("de");
+            var view = source.AsReadOnly();
+            var changes = new List<string>();
+            System.EventHandler<ValueEventArgs<string>> other = (_, e) => { };
+            view.ValueChanged += (_, e) => changes.Add(e.Value);
+            view.ValueChanged += other;
+
+            view.ValueChanged -= other;
+            view.ValueChanged -= other;
+            source.Value = "gb";
+
+            Assert.Equal(new[] { "gb" }, changes);
+        }
     }
 }
