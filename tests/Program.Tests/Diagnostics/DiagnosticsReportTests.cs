@@ -101,6 +101,21 @@ namespace Program.Tests.Diagnostics
         }
 
         [Fact]
+        public async Task BinaryListNamesEachFileWholeWhenTheInstallationPathEndsWithASeparator()
+        {
+            using var container = new SimpleInjectorCompositor().Create("Diagnostics")
+                .AddComponent(new DiagnosticsToolComponent(new RunOptions()))
+                .AddComponent(CompositionComponent.Create(registrar =>
+                    registrar.RegisterInstance<IPathCatalog>(new DataFolderPathCatalog(_dataFolder + Path.DirectorySeparatorChar), true)))
+                .Build();
+
+            var report = await container.GetInstance<IAuraDiagnosticsService>().CollectAsync().ConfigureAwait(false);
+            var binaries = ReadArchive(File.OpenRead(report.FileInfo.FullName)).Single(entry => entry.Key.EndsWith("BinaryInfo.txt", StringComparison.Ordinal)).Value;
+
+            Assert.Contains(binaries.Split('\n'), line => line.StartsWith(Path.Combine("Logs", "Logs", "service.log") + " = ", StringComparison.Ordinal));
+        }
+
+        [Fact]
         public async Task HeadlessCrashSendReachesThePlatformBackendWithTheReport()
         {
             var folder = AppDomain.CurrentDomain.BaseDirectory;
