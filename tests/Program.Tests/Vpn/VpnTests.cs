@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Text;
 using System.Threading.Tasks;
 using Foundation.Backend.UnifiedSdk;
 using Foundation.Common;
@@ -14,6 +16,7 @@ using Foundation.Common.Web;
 using Foundation.Composition;
 using Foundation.Composition.SimpleInjector;
 using Foundation.Firewall.Modules;
+using Foundation.Networking.DomainName;
 using Foundation.NetFilterSdk.Interop;
 using Foundation.Sdk;
 using Foundation.Sdk.Features;
@@ -166,6 +169,28 @@ namespace Program.Tests.Vpn
                 .LoginAsync(new PartnerAuthenticationParameters { AccessToken = VpnBackendFixture.User + ":wrong", AuthenticationMethod = PartnerAuthenticationMethod.OAuth }, null));
             Assert.Equal(ResponseResult.ERROR_CODE_ACCESS_DENIED, exception.Result);
         }
+
+        /// <summary>
+        /// The domain firewall modules read the DNS replies: the address that follows a CNAME in a
+        /// reply is one of its answers.
+        /// </summary>
+        [Fact]
+        public void ADnsReplyGivesTheAddressThatFollowsACname()
+        {
+            var cdn = DnsName("cdn.example.net");
+            var reply = new byte[] { 0x12, 0x34, 0x81, 0x80, 0, 1, 0, 2, 0, 0, 0, 0 }
+                .Concat(DnsName("www.example.com")).Concat(new byte[] { 0, 1, 0, 1 })
+                // A CNAME (type 5) for the question's name (a pointer to offset 12), then cdn's A record.
+                .Concat(new byte[] { 0xC0, 12, 0, 5, 0, 1, 0, 0, 0, 60, 0, (byte)cdn.Length }).Concat(cdn)
+                .Concat(cdn).Concat(new byte[] { 0, 1, 0, 1, 0, 0, 0, 60, 0, 4, 93, 184, 216, 34 })
+                .ToArray();
+
+            var answer = Assert.Single(_container.GetInstance<IDnsPacketParser>().ParseResponse(reply).Answers);
+            Assert.Equal(IPAddress.Parse("93.184.216.34"), answer.Address);
+        }
+
+        private static byte[] DnsName(string name) =>
+            name.Split('.').SelectMany(label => new[] { (byte)label.Length }.Concat(Encoding.ASCII.GetBytes(label))).Concat(new byte[] { 0 }).ToArray();
 
         private IValuable<Bool> Wanted => Stored(ValueIds.Vpn.Connected);
 
