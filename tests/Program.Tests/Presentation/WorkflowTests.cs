@@ -38,6 +38,7 @@ namespace Program.Tests.Presentation
                     registrar.RegisterTransient<SignInWorkflow>();
                     registrar.RegisterTransient<EmailPageViewModel>();
                     registrar.RegisterTransient<WelcomePageViewModel>();
+                    registrar.RegisterTransient<PasswordPageViewModel>();
                 }))
                 .Build();
 
@@ -91,6 +92,18 @@ namespace Program.Tests.Presentation
             Assert.Null(_shown);
         }
 
+        [Fact]
+        public async Task DataTheWorkflowOwnsStaysUsableOnThePageItIsHandedTo()
+        {
+            var workflow = _container.GetInstance<SignInWorkflow>();
+            await workflow.RunAsync();
+
+            workflow.Navigator.Navigate<PasswordPageViewModel>(ExplicitDependency.From(new PasswordData()));
+
+            var passwordPage = Assert.IsType<PasswordPageViewModel>(_shown);
+            Assert.False(passwordPage.Data.IsDisposed);
+        }
+
         private static Task ExecuteAsync(IPresentationCommand command)
         {
             var executed = new TaskCompletionSource<bool>();
@@ -124,6 +137,22 @@ namespace Program.Tests.Presentation
             public WelcomePageViewModel(SignInData data) => Email = data.Email;
 
             public string Email { get; }
+        }
+
+        public sealed class PasswordData : IWorkflowOwnedData
+        {
+            public bool IsDisposed { get; private set; }
+
+            public object Clone() => new PasswordData();
+
+            public void Dispose() => IsDisposed = true;
+        }
+
+        public sealed class PasswordPageViewModel : ViewModel
+        {
+            public PasswordPageViewModel(PasswordData data) => Data = data;
+
+            public PasswordData Data { get; }
         }
 
         public sealed class SignInWorkflow : Workflow
