@@ -32,6 +32,8 @@ using Suite.Common.Av;
 using Suite.Common.Av.Communication;
 using Suite.Common.Av.Communication.Callbacks;
 using Suite.Common.Av.Communication.Commands;
+using Suite.Common.Communication;
+using Suite.Common.Communication.Callbacks;
 using Suite.Common.Vpn.Communication.Callbacks;
 using Suite.Common.Vpn.Communication.Commands;
 using Suite.Common.Vpn.Communication.Queries;
@@ -134,6 +136,22 @@ namespace Program.Tests.ClientPlugins
 
             Assert.Empty(toasts.Messages);
             Assert.Empty(service.ExecutedOf<QuarantineDestroyAllCommand>());
+        }
+
+        [Fact]
+        public async Task SignaturesCardShowsTheDateTheServiceReportsForTheSignatures()
+        {
+            using var service = new ServiceStandIn();
+            using var info = new AntivirusInfo(service.Service, new NoInvalidationActions(), service.Callbacks);
+            var updateInfo = new AntivirusUpdateInfo(service.Callbacks);
+            var card = new SignaturesCardViewModel(info, updateInfo, new SignaturesUpdateService(service.Service));
+            card.Initialize();
+            var updatedAt = new DateTimeOffset(2024, 5, 1, 12, 0, 0, TimeSpan.Zero);
+
+            service.Push(new AvEngineInfoCallback { IsUpToDate = true, UpdatedAt = updatedAt, Details = new EngineInfoDetailsItem[0] });
+
+            await Wait.UntilAsync(() => card.UpdateDate == updatedAt);
+            Assert.False(card.IsOutdated);
         }
 
         [Fact]
