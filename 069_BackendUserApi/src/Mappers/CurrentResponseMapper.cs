@@ -27,8 +27,7 @@ namespace Backend.UserApi.Mappers
       response.Name               = response.Subscriber?.Name;
       response.UserId             = response.Subscriber?.Id ?? -1;
 
-      // Only the Subscriber access is null-conditional here. Social is read directly.
-      if (string.IsNullOrEmpty(response.Subscriber?.Social.FirebaseString))
+      if (string.IsNullOrEmpty(response.Subscriber?.Social?.FirebaseString))
       {
         return response;
       }
