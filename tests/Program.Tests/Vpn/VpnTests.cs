@@ -146,8 +146,9 @@ namespace Program.Tests.Vpn
         }
 
         [Fact]
-        public void TheKillSwitchBlocksTrafficWhenItStartsWithTheBlockStillOn()
+        public async Task TheKillSwitchBlocksTrafficWhenItStartsWithTheBlockStillOn()
         {
+            await WaitForPartnerApiAsync();
             // As after a restart that follows a broken connection: the kill switch is on and its
             // stored block is set when the module starts.
             _container.GetInstance<IKillSwitchFirewallModuleProperties>().Enabled = true;
@@ -175,8 +176,9 @@ namespace Program.Tests.Vpn
         /// reply is one of its answers.
         /// </summary>
         [Fact]
-        public void ADnsReplyGivesTheAddressThatFollowsACname()
+        public async Task ADnsReplyGivesTheAddressThatFollowsACname()
         {
+            await WaitForPartnerApiAsync();
             var cdn = DnsName("cdn.example.net");
             var reply = new byte[] { 0x12, 0x34, 0x81, 0x80, 0, 1, 0, 2, 0, 0, 0, 0 }
                 .Concat(DnsName("www.example.com")).Concat(new byte[] { 0, 1, 0, 1 })
@@ -223,7 +225,10 @@ namespace Program.Tests.Vpn
         /// </summary>
         private async Task WaitForPartnerApiAsync()
         {
-            for (var i = 0; i < 200 && !(SdkProvider.IsInitialized && SdkProvider.BackendProvider.BackendAddress == _backends.VpnBackendUrl); i++)
+            // This test's own configuration too: a load still running when the test ends would set the
+            // static SDK up again under the next test, dropping its login.
+            var configuration = _container.GetInstance<Foundation.Backend.UnifiedSdk.PartnerApiConfiguration.IPartnerApiClientConfiguration>();
+            for (var i = 0; i < 200 && !(configuration.Domains.Count > 0 && SdkProvider.IsInitialized && SdkProvider.BackendProvider.BackendAddress == _backends.VpnBackendUrl); i++)
             {
                 await Task.Delay(50);
             }
