@@ -184,12 +184,7 @@ namespace Foundation.Tracking.Abstraction
                     catch (BackendApiException ex)
                     {
                         _logger.LogDebug("Drop {Count} event record(s).", ex.Message);
-                        lock (_records)
-                        {
-                            foreach (LinkedListNode<EventRecord> node in nodes)
-                                _records.Remove(node);
-                        }
-                        SaveRecords();
+                        RemoveRecords(nodes);
                         flushedPromises.ForEach(p => p.TrySetException(ex));
                         break;
                     }
@@ -202,12 +197,7 @@ namespace Foundation.Tracking.Abstraction
                     catch (BackendApiException ex)
                     {
                         _logger.LogError(ex, "Drop {Count} event record(s) because {Reason}");
-                        lock (_records)
-                        {
-                            foreach (LinkedListNode<EventRecord> node in nodes)
-                                _records.Remove(node);
-                        }
-                        SaveRecords();
+                        RemoveRecords(nodes);
                         flushedPromises.ForEach(p => p.TrySetException(ex));
                         break;
                     }
@@ -219,17 +209,7 @@ namespace Foundation.Tracking.Abstraction
                         throw;
                     }
 
-                    // Removal by node stays correct although records may have been appended since
-                    // the batch was taken.
-                    lock (_records)
-                    {
-                        foreach (LinkedListNode<EventRecord> node in nodes)
-                            _records.Remove(node);
-                    }
-
-                    // Saves after each sent batch so storage never holds records that were already
-                    // delivered.
-                    SaveRecords();
+                    RemoveRecords(nodes);
                 }
             }
             catch (Exception ex)
@@ -256,6 +236,22 @@ namespace Foundation.Tracking.Abstraction
             _taskRunner.Run();
 
             return resultPromise.Task;
+        }
+
+        /// <summary>
+        /// Removal by node stays correct although records may have been appended since the batch
+        /// was taken. Saves after each batch so storage never holds records that were already
+        /// delivered or dropped.
+        /// </summary>
+        private void RemoveRecords(List<LinkedListNode<EventRecord>> nodes)
+        {
+            lock (_records)
+            {
+                foreach (LinkedListNode<EventRecord> node in nodes)
+                    _records.Remove(node);
+            }
+
+            SaveRecords();
         }
 
         private void SaveRecords()

@@ -114,10 +114,7 @@ namespace Foundation.Vpn.Firewall.KillSwitch
                 _wasConnectedValuable.ValueChanged += HandleWasConnectedChanged;
             }
 
-            FilteringRules = !ModuleProperties.Enabled || !BlockFilterState
-                ? Array.Empty<FilteringRule>()
-                : CreateDropRules();
-            UpdateFirewallContext();
+            ApplyBlockFilterState();
         }
 
         protected override void OnCleanup()
@@ -201,7 +198,12 @@ namespace Foundation.Vpn.Firewall.KillSwitch
         {
             Logger.Trace<string, string, Bool>(CultureInfo.InvariantCulture, "{0}.{1}: {2}", nameof(_blockFilterStateValuable), nameof(_blockFilterStateValuable.Value), e.Value);
 
-            // The condition is re-evaluated from current state rather than from e.Value. If either
+            ApplyBlockFilterState();
+        }
+
+        private void ApplyBlockFilterState()
+        {
+            // The condition is read from the current state, not from a changed value. If either
             // the kill switch or the block flag is off, the rule set is empty.
             FilteringRules = !ModuleProperties.Enabled || !BlockFilterState
                 ? Array.Empty<FilteringRule>()
