@@ -129,6 +129,15 @@ namespace Foundation.Installer.Bootstrapper.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The installation package of {0} may be damaged or altered. Do you want to continue anyway?.
+        /// </summary>
+        public static string IntegrityWarningDialog_Message {
+            get {
+                return ResourceManager.GetString("IntegrityWarningDialog_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to To complete the update of {0}, setup must close applications including Outlook. Do you want to close them now?.
         /// </summary>
         public static string UpdateWarningDialog_Message {

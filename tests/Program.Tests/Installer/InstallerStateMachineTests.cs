@@ -1,12 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
+using Foundation.Composition;
 using Foundation.Installer.Bootstrapper;
+using Foundation.Installer.Bootstrapper.Automaton;
+using Foundation.Installer.Bootstrapper.Presentation.Dialogs;
+using Foundation.Installer.Bootstrapper.Presentation.Window;
+using Foundation.Installer.Common;
 using Foundation.Installer.Common.Logging;
 using Foundation.Installer.Common.Tracking;
+using Foundation.Sdk.Presentation.ViewModels.Tracking;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Xunit;
+using DialogButton = Foundation.Installer.Bootstrapper.Presentation.Dialogs.CustomDialogButtonParameters;
 
 namespace Program.Tests.Installer
 {
@@ -74,6 +84,50 @@ namespace Program.Tests.Installer
             {
                 Directory.Delete(folder, recursive: true);
             }
+        }
+
+        [Fact]
+        public void FailedIntegrityCheckAsksTheUserAndNoStopsTheInstall()
+        {
+            var dialogs = new AnsweringDialogs(false);
+
+            Assert.False(new DefaultWellKnownDialogs(dialogs, new Product()).ShowIntegrityWarningDialog());
+            Assert.Equal(1, dialogs.Shown);
+        }
+
+        private sealed class AnsweringDialogs : IMessageDialogService
+        {
+            private readonly bool _answer;
+
+            public AnsweringDialogs(bool answer) => _answer = answer;
+
+            public int Shown { get; private set; }
+
+            public bool ShowDialog(string title, string message, TrackingKey placement, DialogButton? defaultCommandParameters,
+                DialogButton? cancelCommandParameters, bool showCancel, CancellationToken cancellationToken = default)
+            {
+                Shown++;
+                return _answer;
+            }
+        }
+
+        private sealed class Product : IProductInstance
+        {
+            public string DisplayName => "Product";
+
+            public string CanonicalName => "Product";
+
+            public string AlternativeCanonicalName => "product";
+
+            public Version Version => new Version(1, 0);
+
+            public int Release => 0;
+
+            public string Tag => string.Empty;
+
+            public string DeviceHash => string.Empty;
+
+            public string HelpLink => string.Empty;
         }
 
         private sealed class EventsFolder : IDirectoryEventsStorageOptions

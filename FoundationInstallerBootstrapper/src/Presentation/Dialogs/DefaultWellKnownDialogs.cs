@@ -1,3 +1,4 @@
+using System.Globalization;
 using Foundation.Installer.Bootstrapper.Properties;
 using Foundation.Installer.Common;
 using Foundation.Sdk.Presentation.ViewModels.Tracking;
@@ -17,8 +18,12 @@ namespace Foundation.Installer.Bootstrapper.Presentation.Dialogs
 
         public bool ShowIntegrityWarningDialog()
         {
-            // Always continues the install despite a failed integrity check.
-            return true;
+            // The install goes on only when the user answers Yes.
+            return _messageDialogService.ShowDialog(_productInstance.DisplayName,
+                string.Format(CultureInfo.CurrentCulture, Resources.IntegrityWarningDialog_Message, _productInstance.DisplayName),
+                (TrackingKey)"dlg_integrity",
+                new CustomDialogButtonParameters(Resources.Dialog_Yes, (TrackingKey)"btn_ok"),
+                new CustomDialogButtonParameters(Resources.Dialog_No, (TrackingKey)"btn_cancel"));
         }
 
         public bool ShowRebootRequiredDialog()
