@@ -133,9 +133,8 @@ namespace Foundation.Installer.Bootstrapper
             {
                 this.Engine.Log(LaunchApp.LogLevel.Error, exc.ToString());
                 exitCode = -1;
-                // The exception is rethrown after logging, but finally still calls Quit with -1
-                // first.
-                throw;
+                // Not rethrown: from this async void method it would end the host process, so
+                // finally calls Quit with -1 instead.
             }
             finally
             {

@@ -118,7 +118,7 @@ namespace Program.Tests.Installer
         /// <summary>
         /// Answers each request at once, on the caller's thread, through the application's callbacks.
         /// </summary>
-        private sealed class TestEngine : IBootstrapperEngine
+        internal sealed class TestEngine : IBootstrapperEngine
         {
             private const string PackageId = "PackageId";
             private readonly IBootstrapperApplication _application;
@@ -231,8 +231,11 @@ namespace Program.Tests.Installer
 
             public int Elevate(IntPtr hwndParent) => 0;
 
+            public int? ExitCode { get; private set; }
+
             public void Quit(int dwExitCode)
             {
+                ExitCode = dwExitCode;
             }
 
             public void LaunchApprovedExe(IntPtr hwndParent, string wzApprovedExeForElevationId, string wzArguments, int dwWaitForInputIdleTimeout)

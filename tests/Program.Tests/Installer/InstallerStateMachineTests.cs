@@ -95,6 +95,31 @@ namespace Program.Tests.Installer
             Assert.Equal(1, dialogs.Shown);
         }
 
+        [Fact]
+        public void FailedRunQuitsWithMinusOneAndThrowsNothingFurther()
+        {
+            var application = new FailingInstallerApplication();
+            var engine = new InstallerMachine.TestEngine(application, false, null);
+            typeof(BootstrapperApplication).GetProperty(nameof(BootstrapperApplication.Engine))!.GetSetMethod(true)!.Invoke(application,
+                new[] { Activator.CreateInstance(typeof(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Engine), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { engine }, null) });
+            typeof(BootstrapperApplication).GetProperty(nameof(BootstrapperApplication.Command))!.GetSetMethod(true)!.Invoke(application, new object[] { new Command() });
+            var context = new RecordingContext();
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                application.Start();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                ExceptionManager.Teardown();
+            }
+
+            Assert.Equal(-1, engine.ExitCode);
+            Assert.Empty(context.Thrown);
+        }
+
         private sealed class AnsweringDialogs : IMessageDialogService
         {
             private readonly bool _answer;
@@ -128,6 +153,40 @@ namespace Program.Tests.Installer
             public string DeviceHash => string.Empty;
 
             public string HelpLink => string.Empty;
+        }
+
+        /// <summary>
+        /// Fails while its container is built, as a component that cannot be set up does.
+        /// </summary>
+        private sealed class FailingInstallerApplication : InstallerApplication
+        {
+            public void Start() => Run();
+
+            protected override IEnumerable<ICompositionComponent> RootComponents => throw new InvalidOperationException("The component cannot be set up.");
+
+            protected override IEnumerable<ICompositionComponent> HeadlessComponents => Array.Empty<ICompositionComponent>();
+
+            protected override IEnumerable<ICompositionComponent> InteractiveComponents => Array.Empty<ICompositionComponent>();
+        }
+
+        /// <summary>
+        /// Runs what is posted to it at once and keeps what that throws, which would otherwise end the process.
+        /// </summary>
+        private sealed class RecordingContext : SynchronizationContext
+        {
+            public List<Exception> Thrown { get; } = new List<Exception>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try
+                {
+                    d(state);
+                }
+                catch (Exception e)
+                {
+                    Thrown.Add(e);
+                }
+            }
         }
 
         private sealed class EventsFolder : IDirectoryEventsStorageOptions
