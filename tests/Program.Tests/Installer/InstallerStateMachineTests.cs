@@ -96,6 +96,23 @@ namespace Program.Tests.Installer
         }
 
         [Fact]
+        public void ClosingTheWindowWhileProcessingAsksBeforeCancellingTheSetup()
+        {
+            var stateInfo = new InstallerStateInfo();
+            stateInfo.SetState(InstallerStage.Processing, null);
+            var dialogs = new AnsweringDialogs(false);
+            var progress = new Progress();
+            var closing = new CancelEventArgs();
+
+            new MainWindowClosingHandler(dialogs, progress, stateInfo, new AutoCloseService(stateInfo, new ClosingMediator()), new Product(), new InstallPlan())
+                .HandleClosing(closing);
+
+            Assert.Equal(1, dialogs.Shown);
+            Assert.False(progress.Cancelled);
+            Assert.True(closing.Cancel);
+        }
+
+        [Fact]
         public void FailedRunQuitsWithMinusOneAndThrowsNothingFurther()
         {
             var application = new FailingInstallerApplication();
@@ -153,6 +170,24 @@ namespace Program.Tests.Installer
             public string DeviceHash => string.Empty;
 
             public string HelpLink => string.Empty;
+        }
+
+        private sealed class Progress : IInstallationProgress
+        {
+            public event EventHandler<InstallationProgressChangedEventArgs>? ProgressChanged
+            {
+                add { }
+                remove { }
+            }
+
+            public bool Cancelled { get; private set; }
+
+            public void Cancel() => Cancelled = true;
+        }
+
+        private sealed class InstallPlan : IPlanInfo
+        {
+            public PlanAction Action => PlanAction.Install;
         }
 
         /// <summary>

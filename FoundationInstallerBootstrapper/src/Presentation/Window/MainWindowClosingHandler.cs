@@ -56,10 +56,9 @@ namespace Foundation.Installer.Bootstrapper.Presentation.Window
         {
             switch (_installerStateInfo.State)
             {
-                // A running setup is cancelled and the window stays open. It closes once the stage
-                // reaches Finished.
+                // A setup being cancelled is cancelled again and the window stays open. It closes
+                // once the stage reaches Finished.
                 case InstallerStage.Cancelling:
-                case InstallerStage.Processing:
                 {
                     _installationProgress.Cancel();
                     cancelEventArgs.Cancel = true;
