@@ -51,7 +51,7 @@ internal class UninstallTornetorStateRunner : IUninstallTornetorStateRunner, IDi
     await _requests.WaitForTornetorUninstallRequestedAsync(cancellationToken).ConfigureAwait(false);
     try
     {
-      // The flag is written before the transition request. If writing fails, no transition is
+      // The flag is written before the transition request. If writing throws, no transition is
       // requested.
       _tornetorMigrationService.WriteTornetorMigrationFlag();
       state.RequestTransitionTo(InstallerStage.TornetorUninstall);
@@ -77,9 +77,11 @@ internal class UninstallTornetorStateRunner : IUninstallTornetorStateRunner, IDi
     }
     catch (Exception ex)
     {
-      // Caught exceptions are logged and not rethrown, so RunAsync still completes normally.
+      // Caught exceptions are logged and not rethrown, so RunAsync still completes normally. The
+      // error is reported from a pool thread, as leaving this stage for Error waits on this run.
       _logger.Log("Exception in UninstallTornetorStateRunner: " + ex.Message);
       _logger.Log("UninstallTornetorStateRunner error stack trace: " + ex.StackTrace);
+      _ = Task.Run(() => _errorControls.ReportInstallerError(ex.HResult, ex.Message, null, GetType().Name), CancellationToken.None);
     }
   }
 
