@@ -2,12 +2,17 @@ using System;
 using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using Calvotor.Abstractions;
 using Calvotor.Abstractions.OnDemandScan;
 using Calvotor.Abstractions.Quarantine;
 using Calvotor.Abstractions.Whitelist;
+using Calvotor.Aura;
+using Calvotor.Aura.Communicator.Communication.Models;
 using Foundation.Composition;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Program.Tests.Engine
@@ -103,10 +108,54 @@ namespace Program.Tests.Engine
             Assert.True(File.Exists(_cleanFile));
         }
 
+        [Fact]
+        public void AWaiterGoingOnFromAFinishedDeferredScanStartsItsResultHandling()
+        {
+            var moderator = Engine("Calvotor.Aura.Scanner.OnAccessScan.OnAccessScanModerator", Logger("Calvotor.Aura.Scanner.OnAccessScan.OnAccessScanModerator"));
+            var item = Engine("Calvotor.Aura.Scanner.FileScanItem", _cleanFile, ScannerCallType.DeferScanOnClose);
+            var result = Engine("Calvotor.Aura.Scanner.FileScanResult", ScanFileResult.Success, new AvFileInfo(_cleanFile, AvFileType.RealTime), new AvMalwareInfo[0]);
+            var arguments = new[] { item, null };
+            Assert.True((bool)Call(moderator, "TryAddDeferred", arguments));
+            Assert.True((bool)Call(moderator, "TryStartDeferred", item));
+
+            // The scan's waiter goes on inline when the result is set, as an awaiting caller does.
+            bool? handling = null;
+            ((Task)arguments[1]).ContinueWith(_ => handling = (bool)Call(moderator, "TryStartScanResultHandling", result), TaskContinuationOptions.ExecuteSynchronously);
+            Call(moderator, "EndDeferred", item, result);
+
+            Assert.True(handling);
+        }
+
         /// <summary>
         /// The on-access driver stand-in's entry for a file access it sees.
         /// </summary>
         [DllImport("Calvotor.Sdk.OnAccess.DriverCommunication.dll", CharSet = CharSet.Unicode)]
         private static extern int DriverRaiseNotification(string fileName, string processName, uint processId, uint callType);
+
+        /// <summary>
+        /// An instance of one of the engine's internal types.
+        /// </summary>
+        private static object Engine(string type, params object[] arguments) =>
+            Activator.CreateInstance(typeof(AvAuraComponent).Assembly.GetType(type, true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
+
+        private static object Logger(string type) =>
+            Activator.CreateInstance(typeof(NullLogger<>).MakeGenericType(typeof(AvAuraComponent).Assembly.GetType(type, true)));
+
+        /// <summary>
+        /// Calls a public method of an internal type; the out arguments come back in the array.
+        /// </summary>
+        private static object Call(object target, string method, params object[] arguments)
+        {
+            var found = target.GetType().GetMethods().Single(x => x.Name == method && x.GetParameters().Length == arguments.Length
+                && x.GetParameters().Zip(arguments, (p, a) => a == null || p.ParameterType.GetElementType() != null || p.ParameterType.IsInstanceOfType(a)).All(y => y));
+            try
+            {
+                return found.Invoke(target, arguments);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException!;
+            }
+        }
     }
 }

@@ -233,8 +233,8 @@ namespace Calvotor.Aura.Scanner.OnAccessScan
         }
 
         /// <summary>
-        /// Expected order: state to Finishing, complete the shared task, then map the result back
-        /// to the item. The mapping stays until Clear so that late joiners still get the completed
+        /// Expected order: state to Finishing, map the result back to the item, then complete the
+        /// shared task. The mapping stays until Clear so that late joiners still get the completed
         /// task.
         /// </summary>
         private void EndScan(
@@ -264,6 +264,19 @@ namespace Calvotor.Aura.Scanner.OnAccessScan
                 throw new InvalidOperationException($"Wrong map state in {source}, scan item mapping is broken, item: {item}.");
             }
 
+            // Add map required to start result handling; added before the result is set, so a
+            // waiter that goes on to handle the result finds it.
+            if (!_scanResultItems.TryAdd(scanResult, item))
+            {
+                _logger.LogError(
+                    "Wrong map state in {Source}, already added scan result found now, scan state: {CurrentTaskRequestValue}, item: {Item}",
+                    source,
+                    currentTaskRequest.ScanId,
+                    item);
+                throw new InvalidOperationException(
+                    $"Wrong map state in {source}, already added scan result found now, scan state: {currentTaskRequest.ScanId}, item: {item}.");
+            }
+
             // Set result to another thread waiting for corresponding mapping.
             if (!currentTaskRequest.CompletionSource.TrySetResult(scanResult))
             {
@@ -274,18 +287,6 @@ namespace Calvotor.Aura.Scanner.OnAccessScan
                     item);
                 throw new InvalidOperationException(
                     $"Wrong map state in {source}, await attempt with stale mapping for the file, scan state: {currentTaskRequest.ScanId}, item: {item}.");
-            }
-
-            // Add map required to start result handling.
-            if (!_scanResultItems.TryAdd(scanResult, item))
-            {
-                _logger.LogError(
-                    "Wrong map state in {Source}, already added scan result found now, scan state: {CurrentTaskRequestValue}, item: {Item}",
-                    source,
-                    currentTaskRequest.ScanId,
-                    item);
-                throw new InvalidOperationException(
-                    $"Wrong map state in {source}, already added scan result found now, scan state: {currentTaskRequest.ScanId}, item: {item}.");
             }
         }
 
