@@ -8,9 +8,11 @@ using System.Threading.Tasks;
 using Calvotor.Abstractions;
 using Calvotor.Abstractions.OnDemandScan;
 using Calvotor.Abstractions.Quarantine;
+using Calvotor.Abstractions.Update;
 using Calvotor.Abstractions.Whitelist;
 using Calvotor.Aura;
 using Calvotor.Aura.Communicator.Communication.Models;
+using Foundation.Common;
 using Foundation.Composition;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
@@ -106,6 +108,27 @@ namespace Program.Tests.Engine
             // The denied file goes on to the quarantine.
             EngineFixture.WaitFor(() => !File.Exists(_testFile));
             Assert.True(File.Exists(_cleanFile));
+        }
+
+        [Fact]
+        public async Task AnUpdateThatFindsNothingNewerCompletesWithNothingUpdated()
+        {
+            // The engine stand-in's live update always finds its signatures up to date.
+            var updater = _engine.Container.GetInstance<IEngineUpdater>();
+            var completed = new TaskCompletionSource<EngineUpdateCompletedEventArgs>();
+            EventHandler<EngineUpdateCompletedEventArgs> onCompleted = (_, e) => completed.TrySetResult(e);
+            updater.UpdateCompleted += onCompleted;
+            try
+            {
+                await _engine.Container.GetInstance<IEngineUpdaterControls>().UpdateAsync(new Reason("Engine test update", Reason.ReasonTrigger.Internal));
+                Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(Timeout)));
+
+                Assert.False((await completed.Task).Updated);
+            }
+            finally
+            {
+                updater.UpdateCompleted -= onCompleted;
+            }
         }
 
         [Fact]

@@ -111,9 +111,9 @@ namespace Calvotor.Aura.Manager.Update.EngineUpdater
                     {
                         case UpdateDownloadStatus.Unmodified:
                             m_Logger.LogInformation("{Method} - No update found", nameof(UpdateAsync));
-                            // Returns true only when no update was found. Every other completed
-                            // outcome returns false.
-                            return true;
+                            // Returns true only when an update was downloaded. Every other
+                            // completed outcome returns false.
+                            return false;
                         case UpdateDownloadStatus.Failure:
                             m_Logger.LogError("{Method} - Failed to update", nameof(UpdateAsync));
                             return false;
@@ -121,10 +121,9 @@ namespace Calvotor.Aura.Manager.Update.EngineUpdater
                         case UpdateDownloadStatus.PrepackChange:
                         case UpdateDownloadStatus.PackageOutdated:
                             m_Logger.LogInformation("{Method} - Update was downloaded: {Status}", nameof(UpdateAsync), response);
-                            // Listeners merge the downloaded update. The return is false even
-                            // though something was downloaded.
+                            // Listeners merge the downloaded update.
                             MergeRequested.SafeEmit(this, GetMergeTypeValue(response));
-                            return false;
+                            return true;
                         default:
                             // A status the switch does not list ends the call with an exception
                             // rather than a result.

@@ -14,8 +14,8 @@ namespace Calvotor.Aura.Manager.Update.EngineUpdater
 		event ValueEventHandler<UpdateMergeType> MergeRequested;
 
 		/// <summary>
-		/// The result reports success as a bool, so callers must check it rather than rely on an
-		/// exception for a failed update.
+		/// The result tells whether an update was downloaded; a failed update gives false, not an
+		/// exception, so callers must check it.
 		/// </summary>
 		Task<bool> UpdateAsync(CancellationToken token);
 	}
