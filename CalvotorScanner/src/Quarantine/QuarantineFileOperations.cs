@@ -31,7 +31,15 @@ namespace Calvotor.Scanner.Quarantine
             var dir = _fileSystem.Path.GetDirectoryName(quarantinePath);
 
             // Ensure base dir exists
-            EnsureBaseDir(dir);
+            try
+            {
+                EnsureBaseDir(dir);
+            }
+            catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
+            {
+                _logger?.LogWarning(e, "Can't create the folder of {quarantinePath} to move file {source} to.", quarantinePath, source);
+                return QuarantineFileOperationAddResult.FailureMoveFailed;
+            }
 
             // Up to 5 attempts with a 5 ms pause after each, so a busy file delays the caller by
             // about 25 ms before the method gives up.

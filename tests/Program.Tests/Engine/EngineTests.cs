@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Immutable;
 using System.IO;
+using System.IO.Abstractions;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -129,6 +130,20 @@ namespace Program.Tests.Engine
             {
                 updater.UpdateCompleted -= onCompleted;
             }
+        }
+
+        [Fact]
+        public void AQuarantineMoveWhoseFolderCannotBeMadeFails()
+        {
+            // A file stands where the quarantine folder would be made.
+            var blocker = Path.Combine(_folder, "quarantine");
+            File.WriteAllText(blocker, string.Empty);
+            var operations = Engine("Calvotor.Scanner.Quarantine.QuarantineFileOperations", Logger("Calvotor.Scanner.Quarantine.QuarantineFileOperations"), new FileSystem());
+
+            var result = Call(operations, "AddFile", _cleanFile, Path.Combine(blocker, Guid.NewGuid().ToString("D")));
+
+            Assert.Equal("FailureMoveFailed", result.ToString());
+            Assert.True(File.Exists(_cleanFile));
         }
 
         [Fact]
