@@ -81,8 +81,10 @@ namespace Calvotor.Sdk.Setup.Actions.SecurityCenter
 
                 _callback = HandleWscHealthChanged;
                 _wscHealthChangedRegistration = SecurityCenterHelper.RegisterForChanges(_callback);
-                UpdateIsRunning();
+                // Set before the first read, whose change event may read IsRunning again on this
+                // thread.
                 _initialized = true;
+                UpdateIsRunning();
             }
         }
 
