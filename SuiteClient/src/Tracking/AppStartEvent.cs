@@ -10,7 +10,7 @@ namespace Suite.Client.Tracking
     [EventMetadata ("app_start")]
     public class AppStartEvent
     {
-        [JsonProperty ("m_reason")]
+        [JsonProperty ("reason")]
         public string Reason { get; init; }
 
         [JsonProperty ("source")]

@@ -20,7 +20,7 @@ namespace Suite.Service.Tracking.Lifecycle
     [EventMetadata("app_start")]
     public class AppStartEvent
     {
-        [JsonProperty("m_reason")]
+        [JsonProperty("reason")]
         public string Reason { get; set; }
         [JsonProperty("source")]
         public string Source { get; set; }
