@@ -22,7 +22,7 @@ namespace Suite.Service.Vpn.Config
             }
 
             // Only the path is built; the sessions file itself is not created here.
-            _sessionsFile = fileSystem.Path.Combine(VpnCommonDataPath, "sessions.cbor");
+            _sessionsFile = fileSystem.Path.Combine(VpnCommonDataPath, LocationsProviderConstants.SessionsFileName);
         }
 
         public string VpnCommonDataPath => _vpnCommonDataPath;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -91,11 +92,16 @@ namespace Program.Tests.Service
 
                 await Wait.UntilAsync(() => connection.State == ConnectionState.Connected && page.IsConnected).ConfigureAwait(false);
                 var lookedUp = _service.Callbacks.WaitForAsync<IPInformationCallback>(callback => IPAddress.Loopback.Equals(callback.IPInformation.Address), TimeSpan.FromSeconds(60));
+                var disconnecting = DateTime.UtcNow.AddSeconds(-1);
                 await connection.DisconnectAsync(new Reason("Test", Reason.ReasonTrigger.User)).ConfigureAwait(false);
                 await Wait.UntilAsync(() => connection.State == ConnectionState.Disconnected && !page.IsConnected).ConfigureAwait(false);
 
                 // The public address, looked up again at the disconnect, as the platform stand-in sees the service.
                 await lookedUp.ConfigureAwait(false);
+
+                // The completed session is saved in the service's VPN data folder under the sessions file's name.
+                var sessionsFile = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Suite", "WriteRoot", "vpn", "sessions.dat"));
+                await Wait.UntilAsync(() => { sessionsFile.Refresh(); return sessionsFile.Exists && sessionsFile.LastWriteTimeUtc >= disconnecting; }).ConfigureAwait(false);
             }
             finally
             {
