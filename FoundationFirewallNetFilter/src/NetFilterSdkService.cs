@@ -81,12 +81,11 @@ namespace Foundation.Firewall.NetFilter
             Check.NotNull(rules, nameof(rules));
             this.EnsureReady();
             // Existing binding rules are cleared first so the new array replaces rather than adds
-            // to them; an empty array therefore just clears all binding rules.
-            this.DeleteBindingRules();
-            // The lock is taken after the delete, so another caller can add rules between the
-            // delete and this loop; both steps use the same lock only for each native call group.
+            // to them; an empty array therefore just clears all binding rules. The lock spans the
+            // delete and the adds, so another caller's rules cannot mix with these.
             lock (this.sync)
             {
+                this.DeleteBindingRules();
                 foreach (NF_BINDING_RULE rule in rules)
                 {
                     // Each rule is added separately; if one call fails the earlier rules stay
