@@ -6,8 +6,8 @@ using Backend.UserApi.Mappers;
 namespace Backend.UserApi.Parameters
 {
     /// <summary>
-    /// Verify request parameters. Both values are marked StringifyIncluded, so ToString output
-    /// contains the password.
+    /// Verify request parameters. Only the user name is marked StringifyIncluded, so ToString output
+    /// leaves the password out.
     /// </summary>
     public class VerifyParams
     {
@@ -19,7 +19,6 @@ namespace Backend.UserApi.Parameters
         [StringifyIncluded]
         [ParamName("username")]
         public string UserName { get; }
-        [StringifyIncluded]
         [ParamName("password")]
         public string Password { get; }
         

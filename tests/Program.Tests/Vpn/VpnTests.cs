@@ -172,6 +172,17 @@ namespace Program.Tests.Vpn
         }
 
         /// <summary>
+        /// The string form of a verify request, which a log shows, names the user but not the password.
+        /// </summary>
+        [Fact]
+        public void AVerifyRequestPrintsTheUserButNotThePassword()
+        {
+            var text = new Backend.UserApi.Parameters.VerifyParams(VpnBackendFixture.User, VpnBackendFixture.Password).ToString();
+
+            Assert.Equal("UserName=" + VpnBackendFixture.User, text);
+        }
+
+        /// <summary>
         /// The domain firewall modules read the DNS replies: the address that follows a CNAME in a
         /// reply is one of its answers.
         /// </summary>
