@@ -6,8 +6,8 @@ using Backend.UserApi.Model.Users;
 namespace Backend.UserApi.Parameters
 {
     /// <summary>
-    /// Sign-in request values. Both the user name and the password are marked for inclusion in the
-    /// string form used for logging.
+    /// Sign-in request values. Only the user name is marked for inclusion in the string form used
+    /// for logging; the password is left out of it.
     /// </summary>
     public class VerifyParams
     {
@@ -18,10 +18,9 @@ namespace Backend.UserApi.Parameters
         public string UserName => _userName;
 
         /// <summary>
-        /// Marked for the string form, so ToString output holds this value as given.
+        /// Not marked for the string form, so ToString output leaves this value out.
         /// </summary>
         [ParamName("password")]
-        [StringifyIncluded]
         public string Password => _password;
 
         internal static VerifyResponseMapper ResponseMapper => new VerifyResponseMapper();
