@@ -183,6 +183,20 @@ namespace Program.Tests.Vpn
         }
 
         /// <summary>
+        /// The string form of a provided proxy server shows its headers but not the proxy's credential.
+        /// </summary>
+        [Fact]
+        public void AProxyServerPrintsItsHeadersButNotTheProxyCredential()
+        {
+            var credential = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(VpnBackendFixture.User + ":" + VpnBackendFixture.Password));
+            var text = new Backend.UserApi.Model.Provide.ProxyServer("10.0.0.1", null, "proxy.example.com", "443",
+                new Backend.UserApi.Model.Provide.ProxyServerHeaders(credential, "proxy", "https")).ToString();
+
+            Assert.Contains("Type=proxy", text);
+            Assert.DoesNotContain(credential, text);
+        }
+
+        /// <summary>
         /// The domain firewall modules read the DNS replies: the address that follows a CNAME in a
         /// reply is one of its answers.
         /// </summary>

@@ -268,7 +268,6 @@ namespace Backend.UserApi.Model.Provide
         /// names exactly, hyphens and case included.
         /// </summary>
         [DataMember(Name = "Proxy-Authorization")]
-        [StringifyIncluded]
         public string ProxyAuthorization { get => _proxyAuthorization; internal set => _proxyAuthorization = value; }
 
         [StringifyIncluded]

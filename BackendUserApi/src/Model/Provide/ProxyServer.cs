@@ -69,10 +69,9 @@ namespace Backend.UserApi.Model.Provide
         }
 
         /// <summary>
-        /// The authorization value is StringifyIncluded, so it shows up in ToString output.
+        /// The authorization value is not StringifyIncluded, so it stays out of ToString output.
         /// </summary>
         [DataMember(Name = "Proxy-Authorization")]
-        [StringifyIncluded]
         public string ProxyAuthorization { get; internal set; }
 
         [DataMember(Name = "X-Type")]
