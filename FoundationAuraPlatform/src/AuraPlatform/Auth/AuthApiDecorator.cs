@@ -44,7 +44,7 @@ internal sealed class AuthApiDecorator : IAuthApi
 
     public Task<IAccountInfo> RefreshTokensAsync(IAuthToken refreshToken)
     {
-        return ResolveAuthApi().RefreshTokensAsync(SessionTokens.Invalid);
+        return ResolveAuthApi().RefreshTokensAsync(SessionTokens.Invalid with { RefreshToken = refreshToken });
     }
 
     public Task<IDependentUser[]> DependentListAsync(IAuthToken accessToken, string parentUserId, string subscription)
