@@ -105,8 +105,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
 
                 // The flag is set before the await, so toggles raised while loading skip saving
                 // and IsWhiteListOn shows no confirmation dialog. If the service call throws, the
-                // catch below leaves the flag true, and later toggles are neither confirmed nor
-                // saved.
+                // catch below clears the flag, so later toggles are confirmed and saved again.
                 this.updatingSettings = true;
 
                 usbSettings = await iUsbManager.GetUsbSettingsAsync().ConfigureAwait(false);
@@ -160,6 +159,7 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
             }
             catch (ServiceCommunicationException exception)
             {
+                this.updatingSettings = false;
                 Logger.Error(exception, $"{3632826 ^ 0x376dd2:X}");
                 messageToastService.Show(Resources.Toast_FailedToLoadUSBSettings, isError: true);
             }

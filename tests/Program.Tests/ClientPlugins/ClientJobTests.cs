@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -20,9 +21,11 @@ using Suite.Client.Av;
 using Suite.Client.Av.Internal;
 using Suite.Client.Av.Presentation.ViewModels;
 using Suite.Client.Av.Presentation.ViewModels.Dialogs;
+using Suite.Client.Av.Presentation.ViewModels.Usb;
 using Suite.Client.Av.Presentation.Workflows.Main;
 using Suite.Client.Av.Presentation.Workflows.RecoverFiles;
 using Suite.Client.Launchers;
+using Suite.Client.Presentation.ViewModels.Dialogs;
 using Suite.Client.Presentation.ViewModels.Toasts;
 using Suite.Client.Vpn.Connection;
 using Suite.Client.Vpn.Locations;
@@ -32,6 +35,7 @@ using Suite.Common.Av;
 using Suite.Common.Av.Communication;
 using Suite.Common.Av.Communication.Callbacks;
 using Suite.Common.Av.Communication.Commands;
+using Suite.Common.Av.Communication.Queries;
 using Suite.Common.Communication;
 using Suite.Common.Communication.Callbacks;
 using Suite.Common.Vpn.Communication.Callbacks;
@@ -136,6 +140,23 @@ namespace Program.Tests.ClientPlugins
 
             Assert.Empty(toasts.Messages);
             Assert.Empty(service.ExecutedOf<QuarantineDestroyAllCommand>());
+        }
+
+        [Fact]
+        public async Task UsbWhitelistToggleIsConfirmedAndSavedAfterTheSettingsFailedToLoad()
+        {
+            var toasts = new ToastRecorder();
+            var dialogs = new ConfirmingDialogs();
+            var usb = new UnreachableUsbSettings();
+            var page = new UsbManagerViewModel(toasts, new NoFactory<IUsbConnectedDevicesViewModel>(), new NoDataAcceptor(), dialogs, usb);
+            await Wait.UntilAsync(() => toasts.Messages.Count == 1);
+
+            page.IsWhiteListOn = true;
+
+            Assert.Equal(1, dialogs.Shown);
+            Assert.True(page.IsWhiteListOn);
+            await Wait.UntilAsync(() => usb.Saved.Count == 1);
+            Assert.Equal(1, usb.Saved[0].UsbWhitelist);
         }
 
         [Fact]
@@ -248,6 +269,56 @@ namespace Program.Tests.ClientPlugins
         private sealed class DeviceHash : IEliteDeviceHashService
         {
             public Task<string> GetDeviceHash() => Task.FromResult("device-hash");
+        }
+
+        private sealed class ConfirmingDialogs : IMessageDialogService
+        {
+            public int Shown { get; private set; }
+
+            public bool ShowDialog(string title, string message, TrackingKey placement, CustomDialogButtonParameters defaultCommandParameters, CustomDialogButtonParameters cancelCommandParameters, bool showCancel, CancellationToken cancellationToken = default)
+            {
+                Shown++;
+                return true;
+            }
+
+            public bool ShowCriticalDialog(string title, string message, TrackingKey placement, CustomDialogButtonParameters defaultCommandParameters, CustomDialogButtonParameters cancelCommandParameters, bool showCancel, CancellationToken cancellationToken = default) => ShowDialog(title, message, placement, defaultCommandParameters, cancelCommandParameters, showCancel, cancellationToken);
+        }
+
+        private sealed class NoDataAcceptor : IWorkflowDataAcceptor
+        {
+            public Task SubmitAsync<TData>(TData data) where TData : class => throw new InvalidOperationException("Nothing is submitted here.");
+
+            public void Push<TData>(TData data) where TData : class => throw new InvalidOperationException("Nothing is pushed here.");
+        }
+
+        /// <summary>
+        /// USB settings whose load finds the service unreachable; saves are recorded and succeed.
+        /// </summary>
+        private sealed class UnreachableUsbSettings : IUsbManager
+        {
+            public List<UsbSettingElements> Saved { get; } = new List<UsbSettingElements>();
+
+            public Task<UsbManagerResponse> GetUsbSettingsAsync() => Task.FromException<UsbManagerResponse>(new ServiceUnavailableException("The service is not available."));
+
+            public Task<bool> SaveUsbSettingsAsync(UsbSettingElements element)
+            {
+                lock (Saved)
+                {
+                    Saved.Add(element);
+                }
+
+                return Task.FromResult(true);
+            }
+
+            public Task<AttachedUSBResponse> GetAttachedUsbAsync() => throw new InvalidOperationException("Not asked here.");
+
+            public Task<bool> SetUSBWhiteListAsync(USBElements element, string usbName) => throw new InvalidOperationException("Not asked here.");
+
+            public Task<bool> DeleteUSBWhiteListDataAsync(ObservableCollection<USBElements> deleteUsb, int count) => throw new InvalidOperationException("Not asked here.");
+
+            public Task<AttachedUSBResponse> GetWhitelistedUsbAsync() => throw new InvalidOperationException("Not asked here.");
+
+            public Task<AttachedUSBDrivesCountResponse> GetUnfilteredAttachedUsbsCountAsync() => throw new InvalidOperationException("Not asked here.");
         }
 
         private sealed class NoFactory<T> : Foundation.Composition.Lifetimes.IFactory<T> where T : class
