@@ -116,6 +116,12 @@ namespace Suite.Client.Presentation.Workflows.Shell
                  .WaitForInitializationAsync()
                  .ConfigureAwait(false);
 
+            // The connection events are subscribed after the wait above, so a connection made
+            // during it is not handled twice, but before the IsEstablished check, so a connection
+            // that comes up just after the check still reaches the Establish handler.
+            _serviceCommunication.Establish += OnServiceCommunicationEstablish;
+            _serviceCommunication.Drop += OnServiceCommunicationDrop;
+
             if (_serviceCommunication.IsEstablished)
             {
                 Logger.Info("Prepare main view...");
@@ -125,13 +131,6 @@ namespace Suite.Client.Presentation.Workflows.Shell
             {
                 Logger.Info("Communication is not established => navigation will be triggered after establishing");
             }
-
-            // The events are subscribed only after the first main-view preparation, so a
-            // connection made during the wait above is not handled twice. If the connection comes
-            // up in the gap after the IsEstablished check, no Establish handler is attached yet to
-            // catch it.
-            _serviceCommunication.Establish += OnServiceCommunicationEstablish;
-            _serviceCommunication.Drop += OnServiceCommunicationDrop;
 
             _updateWallService.UpdateWallRequested += OnUpdateWallRequested;
             _updateWallPresenter.UpdateWallRequested += OnUpdateWallRequestedByUpdateWallPresenter;
