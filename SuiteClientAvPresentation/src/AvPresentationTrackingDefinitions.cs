@@ -208,7 +208,7 @@ namespace Suite.Client.Av.Presentation
 
                 // Records a count of selected items as detail under the disinfect key.
                 yield return TrackingDefinitionBuilder
-                    .Action<ViewModels.Dialogs.IThreatDetailsDialogViewModel>("EnableAddFalsePositiveProperty")
+                    .Action<ViewModels.Dialogs.IThreatDetailsDialogViewModel>("DisinfectSelectedAction")
                     .Action(builder => builder.Action(TrackingKeys.ThreatDetailsDialog.DisinfectSelectedButton)
                         .Notes(vm => vm.SelectedCount));
 
