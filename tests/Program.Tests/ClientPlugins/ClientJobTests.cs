@@ -203,6 +203,20 @@ namespace Program.Tests.ClientPlugins
         }
 
         [Fact]
+        public void VpnCardBlamesTheNetworkForAnExposedConnectionOnlyWhenTheNetworkIsInsecure()
+        {
+            using var service = new ServiceStandIn();
+            var locationsProvider = new LocationsProvider(service.Service, service.Callbacks);
+            using var connection = new ConnectionService(service.Service, service.Communication, new ConnectionNotifyMediator(), new ConnectLocationResolver(locationsProvider), service.Callbacks);
+            var network = new NetworkStandIn();
+            var card = new VpnDashboardCardViewModel(null, connection, connection, null, new NetworkDetailsViewModel(network), locationsProvider);
+
+            Assert.Equal("Unsafe due to network settings", card.ConnectionStatusDescription);
+            network.IsSecure = true;
+            Assert.Equal("Unsafe due to connection issues", card.ConnectionStatusDescription);
+        }
+
+        [Fact]
         public async Task OpeningUltraVpnEndsOnceTheCompanionAppExitsAfterFillingItsOutput()
         {
             var launcher = new UltraVpnLauncherService(new CompanionAppStandIn(), new AuthStateStandIn(isPremium: true), new DeviceHash());
@@ -319,6 +333,19 @@ namespace Program.Tests.ClientPlugins
             public Task<AttachedUSBResponse> GetWhitelistedUsbAsync() => throw new InvalidOperationException("Not asked here.");
 
             public Task<AttachedUSBDrivesCountResponse> GetUnfilteredAttachedUsbsCountAsync() => throw new InvalidOperationException("Not asked here.");
+        }
+
+        private sealed class NetworkStandIn : Foundation.Networking.IPrimaryNetworkInformation
+        {
+            public string Name => "Home";
+
+            public bool IsSecure { get; set; }
+
+            public bool IsWireless => true;
+
+            public bool IsConnectedToNetwork => true;
+
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged { add { } remove { } }
         }
 
         private sealed class NoFactory<T> : Foundation.Composition.Lifetimes.IFactory<T> where T : class

@@ -144,8 +144,8 @@ namespace Suite.Client.Vpn.Presentation.ViewModels
 				ConnectionState.Connected => "Protected by Calvelix",
 				ConnectionState.Disconnected =>
 					NetworkDetails.IsSecure
-						 ? "Unsafe due to network settings"
-						 : "Unsafe due to connection issues",
+						 ? "Unsafe due to connection issues"
+						 : "Unsafe due to network settings",
 				ConnectionState.Connecting => "Connecting",
 				ConnectionState.Disconnecting => "Disconnecting",
 				ConnectionState.NoSubscription => "Subscription is over",
