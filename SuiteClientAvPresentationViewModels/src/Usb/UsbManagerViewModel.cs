@@ -225,7 +225,19 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                 this.IsExecuteChecked,           
                 this.IsUsbWhitelistChecked       
             );
-            bool flag = await this.iUsbManager.SaveUsbSettingsAsync(set).ConfigureAwait(false);
+            bool flag;
+            try
+            {
+                flag = await this.iUsbManager.SaveUsbSettingsAsync(set).ConfigureAwait(false);
+            }
+            catch (ServiceCommunicationException exception)
+            {
+                // A save that can't reach the service has failed too: the toast and the reload
+                // below follow.
+                Logger.Error(exception);
+                flag = false;
+            }
+
             if (flag)
             {
                 Logger.Info(string.Format(Resources.UsbConnectedDevices_ApplyUsbSettings_USBSettingsUpdated_WithDaemon, action));
@@ -329,8 +341,8 @@ namespace Suite.Client.Av.Presentation.ViewModels.Usb
                     RaisePropertyChanged(nameof(IsAutoOn));
 #pragma warning disable 4014
                     // The save runs on a thread-pool task and is not awaited, so the setter
-                    // returns at once. Errors from the save are not observed here, and rapid
-                    // toggles can start overlapping saves.
+                    // returns at once. The save handles its own failures, and rapid toggles can
+                    // start overlapping saves.
                     Task.Run(ApplyAutoScanSettings);
 #pragma warning restore 4014
                 }

@@ -160,6 +160,20 @@ namespace Program.Tests.ClientPlugins
         }
 
         [Fact]
+        public async Task UsbAutoScanSaveThatCannotReachTheServiceShowsItsToast()
+        {
+            var toasts = new ToastRecorder();
+            var usb = new UnreachableUsbSettings { SavesReachTheService = false };
+            var page = new UsbManagerViewModel(toasts, new NoFactory<IUsbConnectedDevicesViewModel>(), new NoDataAcceptor(), new ConfirmingDialogs(), usb);
+            await Wait.UntilAsync(() => toasts.Messages.Count == 1);
+
+            page.IsAutoOn = true;
+
+            await Wait.UntilAsync(() => toasts.Messages.Count == 3);
+            Assert.Equal(Suite.Client.Localization.Properties.Aura.Resources.Toast_FailedToEnableAutoUSBScan, toasts.Messages[1]);
+        }
+
+        [Fact]
         public async Task SignaturesCardShowsTheDateTheServiceReportsForTheSignatures()
         {
             using var service = new ServiceStandIn();
@@ -306,11 +320,14 @@ namespace Program.Tests.ClientPlugins
         }
 
         /// <summary>
-        /// USB settings whose load finds the service unreachable; saves are recorded and succeed.
+        /// USB settings whose load finds the service unreachable; saves are recorded and succeed,
+        /// or find the service unreachable too.
         /// </summary>
         private sealed class UnreachableUsbSettings : IUsbManager
         {
             public List<UsbSettingElements> Saved { get; } = new List<UsbSettingElements>();
+
+            public bool SavesReachTheService { get; set; } = true;
 
             public Task<UsbManagerResponse> GetUsbSettingsAsync() => Task.FromException<UsbManagerResponse>(new ServiceUnavailableException("The service is not available."));
 
@@ -321,7 +338,7 @@ namespace Program.Tests.ClientPlugins
                     Saved.Add(element);
                 }
 
-                return Task.FromResult(true);
+                return SavesReachTheService ? Task.FromResult(true) : Task.FromException<bool>(new ServiceUnavailableException("The service is not available."));
             }
 
             public Task<AttachedUSBResponse> GetAttachedUsbAsync() => throw new InvalidOperationException("Not asked here.");
