@@ -160,11 +160,11 @@ namespace Foundation.Installer.Common.Tracking
                         using (var jsonReader = new JsonTextReader(reader))
                         {
                             var metadata = _serializer.Deserialize<EventMetadata>(jsonReader);
-                            // Events without a name or payload are skipped, but their files are still
-                            // deleted below.
-                            if (metadata?.EventName != null && metadata.Payload != null)
+                            // Events without a name are skipped, but their files are still deleted
+                            // below. An event pushed with no payload is handed on with an empty one.
+                            if (metadata?.EventName != null)
                             {
-                                consumer.Invoke(metadata.EventName, metadata.Payload);
+                                consumer.Invoke(metadata.EventName, metadata.Payload ?? new Dictionary<string, object>());
                             }
                         }
 

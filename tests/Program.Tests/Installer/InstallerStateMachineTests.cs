@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -64,7 +65,7 @@ namespace Program.Tests.Installer
         }
 
         [Fact]
-        public void EventWithAListValueIsHandedOnFromTheEventsFolder()
+        public void EventsWithAListValueOrWithNoPayloadAreHandedOnFromTheEventsFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "events-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -74,10 +75,11 @@ namespace Program.Tests.Installer
                 using (var storage = new DirectoryEventsStorage(new EventsFolder(folder), new LazyLogger()))
                 {
                     storage.Push("components_selected", new Dictionary<string, object> { ["components"] = new[] { "av", "vpn" } });
-                    storage.ConsumeAll((name, payload) => consumed.Add(name));
+                    storage.Push("installer_started", null);
+                    storage.ConsumeAll((name, payload) => consumed.Add(name + ":" + payload.Count));
                 }
 
-                Assert.Equal(new[] { "components_selected" }, consumed);
+                Assert.Equal(new[] { "components_selected:1", "installer_started:0" }, consumed.OrderBy(name => name));
                 Assert.Empty(Directory.GetFiles(folder));
             }
             finally
