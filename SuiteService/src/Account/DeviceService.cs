@@ -83,8 +83,8 @@ internal sealed class DeviceService : IDeviceService
         // until an user activates the trial/paid account, to prevent the creation
         // of garbage machines in the Admin Console
         var preGeneratedShouldNotRegister = Quirks.Instance.Get<Bool>("device.registration.preGeneratedShouldNotRegister").Value ?? false;
-        // Skips only when the quirk is on and this is a test build; a missing quirk counts as off.
-        return preGeneratedShouldNotRegister && productInstance.IsTestBuild;
+        // Skips only when the quirk is on and this is not a test build; a missing quirk counts as off.
+        return preGeneratedShouldNotRegister && !productInstance.IsTestBuild;
     }
 
     private DeviceInfo GetDeviceInfo(IAuthToken accessToken)
