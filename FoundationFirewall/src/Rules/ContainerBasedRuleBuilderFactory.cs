@@ -1,3 +1,4 @@
+using System;
 using Foundation.Annotations;
 using Foundation.Composition;
 
@@ -22,11 +23,12 @@ namespace Foundation.Firewall.Rules
         }
 
         /// <summary>
-        /// The description is not passed on to the resolved builder.
+        /// The builder takes its description when it is made, so the registry's builder factory is
+        /// resolved and handed the description.
         /// </summary>
         public IFilteringRuleBuilder CreateFilteringRule(string description)
         {
-            return m_serviceRegistry.GetInstance<IFilteringRuleBuilder>();
+            return m_serviceRegistry.GetInstance<Func<string, IFilteringRuleBuilder>>()(description);
         }
     }
 }
