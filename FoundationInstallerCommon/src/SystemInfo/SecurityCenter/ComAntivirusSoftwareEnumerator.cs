@@ -38,7 +38,9 @@ namespace Foundation.Installer.Common.SystemInfo.SecurityCenter
         /// </summary>
         public async IAsyncEnumerable<AntivirusProduct> Enumerate()
         {
-            bool restoreRunningState = await EnsureSecurityServiceRunning(CancellationToken.None)
+            // A service that never reports running ends the wait after a minute.
+            using var startTimeout = new CancellationTokenSource(TimeSpan.FromMinutes(1));
+            bool restoreRunningState = await EnsureSecurityServiceRunning(startTimeout.Token)
                 .ConfigureAwait(false);
             try
             {
@@ -100,8 +102,8 @@ namespace Foundation.Installer.Common.SystemInfo.SecurityCenter
                     SecurityCenterHelper.StartSecurityCenterService();
                 }
                 
-                // The blocking wait runs on a pool thread so the caller's thread stays free. With
-                // CancellationToken.None it returns only once a running state has been reported.
+                // The blocking wait runs on a pool thread so the caller's thread stays free. It
+                // returns once a running state has been reported, or throws when the token ends it.
                 await Task.Run(() => finishEvent.Wait(cancellationToken), cancellationToken)
                           .ConfigureAwait(false);
                 _logger.Log("WSC service confirmed running");
