@@ -147,8 +147,12 @@ namespace Suite.Common.DeepLinkIPC
         /// </summary>
         private static void Disconnect()
         {
-            // Each call is null-conditional, so this is a no-op when no server exists.
-            s_pipeServer?.Disconnect();
+            // Each call is null-conditional, so this is a no-op when no server exists. A server
+            // still waiting for its client has no connection to end, and Disconnect would throw.
+            if (s_pipeServer?.IsConnected == true)
+            {
+                s_pipeServer.Disconnect();
+            }
             s_pipeServer?.Close();
             s_pipeServer?.Dispose();
         }
