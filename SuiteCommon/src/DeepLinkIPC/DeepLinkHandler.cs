@@ -93,11 +93,19 @@ namespace Suite.Common.DeepLinkIPC
                     {
                         // Only the first line is read; anything the client sends after the first
                         // newline is discarded. At end of stream the result is null and
-                        // HandleDeepLink rejects it.
+                        // HandleDeepLink rejects it; that, like a failing subscriber, is logged
+                        // and the pipe is still recreated for the next link.
                         var message = await streamReader.ReadLineAsync();
 
                         s_logger.Info("Read line: " + message);
-                        HandleDeepLink(message);
+                        try
+                        {
+                            HandleDeepLink(message);
+                        }
+                        catch (Exception ex)
+                        {
+                            s_logger.Error(ex, "Handling a deep link failed.");
+                        }
 
                         // Recreate the pipe server for the next connection
                         Disconnect();
